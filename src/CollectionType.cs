@@ -1,0 +1,10 @@
+/// <summary> カードの収集状態を分類する </summary>
+public enum CollectionType
+{
+    /// <summary> 0: 無し </summary>
+    None,
+    /// <summary> 1: 取得済み </summary>
+    Acquire,
+    /// <summary> 2: 未取得 </summary>
+    Ungained,
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Melrator {
+
+	/// <summary>
+	/// Button callback for a web view handle. user is a raw IntPtr that has no type here.
+	/// </summary>
+	public delegate void MelratorFrameWebViewButtonCallback ( MelratorFrameWebViewHandle handle, string buttonId, IntPtr user );
+
+}

@@ -1,0 +1,11 @@
+namespace Melrator {
+	public enum MelratorMovieLayout {
+		/// <summary>
+		/// AspectFit is 0, the default when nothing is set.
+		/// </summary>
+		AspectFit,
+		AspectFill,
+		ScaleToFill,
+	}
+
+}

@@ -1,0 +1,4 @@
+public class Response
+{
+	public const int SUCCESS = 0;
+}
