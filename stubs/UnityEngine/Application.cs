@@ -1,0 +1,30 @@
+// Stand-in for the Unity engine: Application (an Android player; scenes through EngineHost; paths under EngineHost.DataFolder).
+using System;
+
+namespace UnityEngine
+{
+	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+
+	public static class Application
+	{
+		public static bool genuine { get { return true; } }
+		public static bool isPlaying { get { return true; } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+
+		public static string persistentDataPath { get { return EngineHost.Folder("persistent"); } }
+		public static string temporaryCachePath { get { return EngineHost.Folder("cache"); } }
+		public static string dataPath { get { return EngineHost.Folder("data"); } }
+		public static string streamingAssetsPath { get { return EngineHost.Folder("streaming"); } }
+
+		public static string loadedLevelName { get { return EngineHost.LoadedName; } }
+		public static int loadedLevel { get { return EngineHost.LoadedIndex; } }
+		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, -1, false); }
+		public static void LoadLevel(int index) { EngineHost.RequestLoad(null, index, false); }
+		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.RequestLoad(levelName, -1, false); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineHost.RequestLoad(levelName, -1, true); }
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
+	}
+}
