@@ -1,0 +1,49 @@
+// Stand-in for the Velnelin ad SDK (banner and offer wall): no ad network here, so no banner space and no offers.
+using UnityEngine;
+
+public static class VelnelinHandler
+{
+	public static bool BannerOpen { get; private set; }
+	public static string UserId { get; private set; }
+
+	public static void OpenBanner(float x, int y)
+	{
+		BannerOpen = true;
+		Debug.Log("Velnelin: OpenBanner " + x + "," + y);
+	}
+
+	public static void CloseBanner()
+	{
+		BannerOpen = false;
+	}
+
+	public static Vector2 GetBannerSize()
+	{
+		return Vector2.zero;
+	}
+
+	public static void RegistUserID(string userId)
+	{
+		UserId = userId;
+	}
+
+	public static bool NowOnline()
+	{
+		return false;
+	}
+
+	public static void Delete()
+	{
+		UserId = null;
+	}
+
+	public static bool GetOfferFlag()
+	{
+		return false;
+	}
+
+	public static void OpenOffer()
+	{
+		Debug.Log("Velnelin: OpenOffer");
+	}
+}

@@ -1,0 +1,54 @@
+// Stand-in for the WebView plug-in: WebViewObject, a native web view that has no screen here.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WebViewObject : MonoBehaviour
+{
+	public delegate void PageFinishedEventHandler(string url);
+
+	public static event PageFinishedEventHandler OnPageFinished;
+
+	public string Url { get; private set; }
+	public bool Visible { get; private set; }
+	public int[] Margins { get; private set; }
+	public Dictionary<string, string> Cookies { get; } = new Dictionary<string, string>();
+	string _loading;
+
+	public void Init(Action<string> callback)
+	{
+	}
+
+	public void LoadURL(string url)
+	{
+		Url = url;
+		Debug.Log("WebViewObject: LoadURL " + url);
+		_loading = url;
+	}
+
+	// As on a device, the page reports finished on a later frame, not inside LoadURL.
+	void Update()
+	{
+		if (_loading != null)
+		{
+			string url = _loading;
+			_loading = null;
+			OnPageFinished?.Invoke(url);
+		}
+	}
+
+	public void SetVisibility(bool visible)
+	{
+		Visible = visible;
+	}
+
+	public void SetMargins(int left, int top, int right, int bottom)
+	{
+		Margins = new[] { left, top, right, bottom };
+	}
+
+	public void SetCookie(string host, string key, string value)
+	{
+		Cookies[host + "/" + key] = value;
+	}
+}
