@@ -195,7 +195,7 @@ public class AdvanceMapView : SubPageContent
 	{
 		if (icon != null)
 		{
-			icon.Data.SetFaceOnly(v: true);
+			icon.Data.SetFaceOnly(f: true);
 			fairyBalloonIcon.IconDataRef = icon;
 		}
 	}
@@ -250,22 +250,22 @@ public class AdvanceMapView : SubPageContent
 			_TitleLabel.text = "イベント";
 			if (Player.is_open_event_reward && forcusWorld.worldType != WorldType.SpecialMission)
 			{
-				_SideButton.SetActiveLeft(active: true);
+				_SideButton.SetActiveLeft(flag: true);
 			}
 			if (Player.is_open_event_shop && forcusWorld.worldType != WorldType.VersusEvent)
 			{
-				_SideButton.SetActiveRight(active: true);
+				_SideButton.SetActiveRight(flag: true);
 			}
 		}
 		else if (forcusWorld.worldType == WorldType.Normal)
 		{
 			_TitleLabel.text = "シナリオ";
-			_SideButton.SetActive(active: false);
+			_SideButton.SetActive(flag: false);
 		}
 		else
 		{
 			_TitleLabel.text = "ステージ選択";
-			_SideButton.SetActive(active: false);
+			_SideButton.SetActive(flag: false);
 		}
 		if (forcusWorld.worldType == WorldType.SpecialMission)
 		{
@@ -612,7 +612,7 @@ public class AdvanceMapView : SubPageContent
 			}
 			if (0 < num2)
 			{
-				MenuGameData.GetInstance().PushWorldHistory(m_CurrentID, result: true);
+				MenuGameData.GetInstance().PushWorldHistory(m_CurrentID, cleard: true);
 				Object.Instantiate(m_WorldClearEffectPrefab);
 			}
 		}

@@ -53,6 +53,50 @@ public partial class AnimClipManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Loads queued ids one by one and hands each clip to the callbacks waiting for it.
+    /// </summary>
+    IEnumerator Queueing()
+    {
+        m_Queueing++;
+        try
+        {
+            while (m_Queue.Count > 0)
+            {
+                int animation_id = m_Queue.Dequeue();
+                AssetBundleAnimationClip clip = null;
+                yield return AssetBundleController.instance.LoadAsset(ResourceNames.AnimationClip(animation_id), false, o =>
+                {
+                    GameObject go = o as GameObject;
+                    clip = (go == null) ? null : go.GetComponent<AssetBundleAnimationClip>();
+                    return null;
+                });
+
+                // Searched again after the load, since other entries may have come or gone; one
+                // still loading is never evicted.
+                int index = m_AnimClipCache.BinarySearch(AnimClipData.SearchThunk(animation_id));
+                var cache = m_AnimClipCache[index];
+                cache.data = clip;
+                foreach (var onLoad in cache.waitinglist.ToArray())
+                {
+                    try
+                    {
+                        onLoad.Invoke(new AnimClipDataRef(cache));
+                    }
+                    catch (System.Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+                cache.waitinglist.Clear();
+            }
+        }
+        finally
+        {
+            m_Queueing--;
+        }
+    }
+
+    /// <summary>
     /// Starts a loader coroutine only while fewer than 4 are counted; otherwise the id waits in the
     /// queue.
     /// </summary>

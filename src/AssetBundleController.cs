@@ -221,6 +221,15 @@ public class AssetBundleController : UnityEngine.MonoBehaviour
 		return StartCoroutine( _LoadAsset(path, cacheable, onComplete, onProgress) );
 	}
 
+	// The same load as LoadAsset, run by the caller's own coroutine.
+	public IEnumerator LoadAssetAsync( string path, bool cacheable, OnLoadDelegate onComplete, OnProgressDelegate onProgress = null )
+	{
+		downloadCount++;
+		if (UseResources)
+			return LoadAssetFromResources(path, cacheable, onComplete, onProgress);
+		return _LoadAsset(path, cacheable, onComplete, onProgress);
+	}
+
 	IEnumerator CallOnComplete(OnLoadDelegate onComplete, UnityEngine.Object asset)
 	{
 		// Null when there is no callback or it threw, so callers skip waiting.

@@ -19,6 +19,12 @@ public class AutoTapSwitch : MonoBehaviour
         CustomFlame_60,
     }
 
+    /// <summary>SetAutoTapInit に渡す値（2 はタイトル用、1 はロード用）</summary>
+    public static class _OpenMode
+    {
+        public const int Raid = 2;
+    }
+
     /// <summary>
     /// スイッチ
     /// </summary>

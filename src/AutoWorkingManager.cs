@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using JsonRpc;
+using static JsonRpc;
 
 public class AutoWorkingManager : MonoBehaviour {	
 	private static AutoWorkingManager	_Instance  = null;	

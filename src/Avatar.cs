@@ -162,8 +162,8 @@ public class Avatar
 		{
 			float val = head.attack;
 			// 装備の属性不一致の場合、装備効果値を0.95倍.
-			if(((int)ArmorAttr.Normal < (int)mstUnit.headArmor)
-			&& ((int)ArmorAttr.Normal < (int)head.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.headArmor)
+			&& ((int)ArmorType.None < (int)head.armorType)
 			&& (mstUnit.headArmor != head.armorType))
 			{
 				val *= 0.95f;
@@ -175,8 +175,8 @@ public class Avatar
 		if(upper != null)
 		{
 			float val = upper.attack;
-			if(((int)ArmorAttr.Normal < (int)mstUnit.upperArmor)
-			&& ((int)ArmorAttr.Normal < (int)upper.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.upperArmor)
+			&& ((int)ArmorType.None < (int)upper.armorType)
 			&& (mstUnit.upperArmor != upper.armorType))
 			{
 				val *= 0.95f;
@@ -187,8 +187,8 @@ public class Avatar
 		if(downer != null)
 		{
 			float val = downer.attack;
-			if(((int)ArmorAttr.Normal < (int)mstUnit.downerArmor)
-			&& ((int)ArmorAttr.Normal < (int)downer.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.downerArmor)
+			&& ((int)ArmorType.None < (int)downer.armorType)
 			&& (mstUnit.downerArmor != downer.armorType))
 			{
 				val *= 0.95f;
@@ -201,9 +201,9 @@ public class Avatar
 			float val = whole.attack;
 			// A whole-body item is penalised only when it differs from both the unit's upper and
 			// lower types and all three are above Normal. Matching either half avoids the penalty.
-			if(((int)ArmorAttr.Normal < (int)mstUnit.upperArmor)
-			&& ((int)ArmorAttr.Normal < (int)mstUnit.downerArmor)
-			&& ((int)ArmorAttr.Normal < (int)whole.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.upperArmor)
+			&& ((int)ArmorType.None < (int)mstUnit.downerArmor)
+			&& ((int)ArmorType.None < (int)whole.armorType)
 			&& (mstUnit.upperArmor != whole.armorType)
 			&& (mstUnit.downerArmor != whole.armorType))
 			{
@@ -233,8 +233,8 @@ public class Avatar
 			// rarity's maxLevel. Attack, by contrast, ignores level.
 			float val = PlayerUtils.LerpByLevel(head.defense, head.maxDefense, headLevel, rarityParam.maxLevel, true);
 			// 装備の属性不一致の場合、装備効果値を0.95倍.
-			if(((int)ArmorAttr.Normal < (int)mstUnit.headArmor)
-			&& ((int)ArmorAttr.Normal < (int)head.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.headArmor)
+			&& ((int)ArmorType.None < (int)head.armorType)
 			&& (mstUnit.headArmor != head.armorType))
 			{
 				val *= 0.95f;
@@ -247,8 +247,8 @@ public class Avatar
 		{
 			MstEquipmentLevel.Param rarityParam = MstEquipmentLevel.instance.Search(upper.rarity);
 			float val = PlayerUtils.LerpByLevel(upper.defense, upper.maxDefense, upperLevel, rarityParam.maxLevel, true);
-			if(((int)ArmorAttr.Normal < (int)mstUnit.upperArmor)
-			&& ((int)ArmorAttr.Normal < (int)upper.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.upperArmor)
+			&& ((int)ArmorType.None < (int)upper.armorType)
 			&& (mstUnit.upperArmor != upper.armorType))
 			{
 				val *= 0.95f;
@@ -260,8 +260,8 @@ public class Avatar
 		{
 			MstEquipmentLevel.Param rarityParam = MstEquipmentLevel.instance.Search(downer.rarity);
 			float val = PlayerUtils.LerpByLevel(downer.defense, downer.maxDefense, downerLevel, rarityParam.maxLevel, true);
-			if(((int)ArmorAttr.Normal < (int)mstUnit.downerArmor)
-			&& ((int)ArmorAttr.Normal < (int)downer.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.downerArmor)
+			&& ((int)ArmorType.None < (int)downer.armorType)
 			&& (mstUnit.downerArmor != downer.armorType))
 			{
 				val *= 0.95f;
@@ -273,9 +273,9 @@ public class Avatar
 		{
 			MstEquipmentLevel.Param rarityParam = MstEquipmentLevel.instance.Search(whole.rarity);
 			float val = PlayerUtils.LerpByLevel(whole.defense, whole.maxDefense, wholeLevel, rarityParam.maxLevel, true);
-			if(((int)ArmorAttr.Normal < (int)mstUnit.upperArmor)
-			&& ((int)ArmorAttr.Normal < (int)mstUnit.downerArmor)
-			&& ((int)ArmorAttr.Normal < (int)whole.armorType)
+			if(((int)ArmorType.None < (int)mstUnit.upperArmor)
+			&& ((int)ArmorType.None < (int)mstUnit.downerArmor)
+			&& ((int)ArmorType.None < (int)whole.armorType)
 			&& (mstUnit.upperArmor != whole.armorType)
 			&& (mstUnit.downerArmor != whole.armorType))
 			{

@@ -29,7 +29,7 @@ public class AvatarCheckbox : MonoBehaviour {
   }
 
   public void OnChecked () {
-    Avatar.UnitPreviewController.instance.OnAvatarCheckboxValueChange(avatar, toggle.value);
+    UnitPreviewController.instance.OnAvatarCheckboxValueChange(avatar, toggle.value);
   }
 
   public void UpdateState (MstUnit.Param mstUnit) {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using JsonRpc;
+using static JsonRpc;
 
 
 /// <summary>
@@ -494,13 +494,13 @@ public class BaggageRoomListView : SubPageContent
 	#region Panel Operations
 	public void OnBackPageClick()
 	{
-		if(MenuGameData.GetInstance().PrevMoniker.Index == (int)TopTabView.TopTabs.Home)
+		if(MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Home)
 			_MyRoomTop.OnHomeClick();
-		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)TopTabView.TopTabs.Adv)
+		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Advance)
 			_MyRoomTop.OnAdvanceClick();
-		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)TopTabView.TopTabs.Char)
+		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Troops)
 			_MyRoomTop.OnTroopsClick();
-		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)TopTabView.TopTabs.Mypage)
+		else if(MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Friends)
 			_MyRoomTop.OnFriendsClick();
 		else
 			_MyRoomTop.OnBarracksClick();

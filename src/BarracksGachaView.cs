@@ -16,7 +16,7 @@ public class BarracksGachaView : SubPageContent
 		_Background.gameObject.SetActive(true);
 		// The background switches to the GOLD_GATE style while this page is shown, and
 		// BeginPageOut restores the normal one.
-		_Background.NextBarrackType((int)QuestData.StageType.GOLD_GATE);
+		_Background.NextBarrackType(MenuBackgroundController.BarrackType.GOLD_GATE);
 
 		_ScrollPanel.CreateElements();
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDatas;
 
 /// <summary>
 /// Options page of the barracks menu; each button's visibility is decided afresh on every page-in

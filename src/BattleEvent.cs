@@ -6,6 +6,25 @@ using LitJson;
 /// 戦況ログ
 /// </summary>
 public struct BattleEvent {
+    /// <summary>ログの種類。攻撃は攻撃側ごとに対象の数だけ続き番号を空ける</summary>
+    public enum Type {
+        MAP_START,
+        MAP_END,
+        RETIRE_PLAYER_UNIT,
+        RETIRE_NPC_UNIT,
+        RETIRE_ENEMY_UNIT,
+        RETIRE_BREAKABLE_OBJECT,
+        RETIRE_ENEMY_BREAKABLE_OBJECT,
+        ATTACK_UNIT_TO_BASE,
+        ATTACK_PLAYER_UNIT_TO_UNIT,                                              // +0 プレイヤー, +1 NPC, +2 敵
+        ATTACK_NPC_UNIT_TO_UNIT = ATTACK_PLAYER_UNIT_TO_UNIT + 3,
+        ATTACK_ENEMY_UNIT_TO_UNIT = ATTACK_NPC_UNIT_TO_UNIT + 3,
+        ATTACK_PLAYER_UNIT_TO_BREAKABLE_OBJECT = ATTACK_ENEMY_UNIT_TO_UNIT + 3,  // +0 味方, +1 敵
+        ATTACK_NPC_UNIT_TO_BREAKABLE_OBJECT = ATTACK_PLAYER_UNIT_TO_BREAKABLE_OBJECT + 2,
+        ATTACK_ENEMY_UNIT_TO_BREAKABLE_OBJECT = ATTACK_NPC_UNIT_TO_BREAKABLE_OBJECT + 2,
+        CONTINUE = ATTACK_ENEMY_UNIT_TO_BREAKABLE_OBJECT + 2,
+    }
+
     public float time;
     public int type;
     public int iparam0;

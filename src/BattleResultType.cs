@@ -14,4 +14,7 @@ public enum BattleResultType
 	/// Orver follows Lose, so its value is 3.
 	/// </summary>
 	Orver,
+
+	/// <summary>引き分け</summary>
+	Draw = Orver,
 }

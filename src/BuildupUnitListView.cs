@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameDatas;
 
 
 /// <summary>
@@ -62,7 +61,7 @@ public class BuildupUnitListView : SubPageContent
 		_ThisMoniker = thisMoniker;
 
 		// 兵士と兵舎の遷移を入れ替える
-		if (MenuGameData.TroopsUnitSelectType.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
+		if (TroopsMainListMode.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
 		{
 			_UnitsCameraListView.transform.localPosition = new Vector3(0, 0, 0);
 			// Barracks sit one page width to the right while soldiers are shown.
@@ -202,7 +201,7 @@ public class BuildupUnitListView : SubPageContent
 		ResetList(true);
 		_UnitsCameraListView.ContentUpdate();
 		_BilletsCameraListView.ContentUpdate();
-		if (MenuGameData.TroopsUnitSelectType.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
+		if (TroopsMainListMode.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
 		{
 		}
 		else
@@ -227,7 +226,7 @@ public class BuildupUnitListView : SubPageContent
 		// of it.
 		Vector3 pos = _UnitsCameraListView.transform.localPosition;
 
-		if (MenuGameData.TroopsUnitSelectType.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
+		if (TroopsMainListMode.Unit == MenuGameData.GetInstance().TroopsUnitSelect)
 		{
 			if (pos.x != 0)
 			{

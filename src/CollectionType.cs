@@ -7,4 +7,6 @@ public enum CollectionType
     Acquire,
     /// <summary> 2: 未取得 </summary>
     Ungained,
+    /// <summary> 無効（None と同じ） </summary>
+    Invalid = None,
 }

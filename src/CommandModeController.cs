@@ -574,7 +574,7 @@ public class CommandModeController : MonoBehaviour
 			{
 				return true;
 			}
-			if (StageLoader.gameInfo.questNormalStatus != StageStatus.Cleard && StageLoader.gameInfo.difficulty == Difficulty.Normal)
+			if (StageLoader.gameInfo.questNormalStatus != StageStatus.Cleard && StageLoader.gameInfo.difficulty == StageDifficulty.Normal)
 			{
 				MstMap.Param param = MstMap.instance.Search(MstStage.instance.Search(StageLoader.gameInfo.stageId).mapId);
 				switch (param.mapType)

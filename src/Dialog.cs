@@ -28,7 +28,7 @@ public class Dialog : MonoBehaviour
         gameObject.SetActive( false );
 	}
 
-	public static void QueueMessage(string message, Action onClose)
+	public static void QueueMessage(string message, Action onClose = null)
 	{
         Dialog.instance.m_RootCamera.SetActive(true);
 		// While a message is showing, new ones wait in the queue as they are and skip the

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDatas;
 
 /// <summary>
 /// Starts both notice boards once the menu is enabled.

@@ -12,7 +12,10 @@ public class EntryUnit
 		FRIEND,	// フレンド
 		ENEMY,
 		MIMIC,
-		NPC		// NPC
+		NPC,		// NPC
+		VANGUARD = FRONT,	// 先鋒（プレイヤーのユニット）
+		PLAYER = FRONT,
+		UNIT = FRONT,
 	}
 	public ENTRYTYPE type;	//種類
 	public long id;			//エントリーするキャラのUniqueID(フレンドデータなら、フレンドデータのID)
@@ -163,7 +166,7 @@ public class EntryUnit
 	}
 
 
-	public EntryUnit(ENTRYTYPE _type,long _id,int _mst_id,int _level,int _levelOffset)
+	public EntryUnit(ENTRYTYPE _type,long _id,int _mst_id,int _level,int _levelOffset = 0)
 	{
 		type		= _type;
 		id			= _id;

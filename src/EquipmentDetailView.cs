@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using JsonMessage;
 
 /// <summary>
 /// Plain data holder for one piece of gear; nothing in the shown code reads or writes it.
@@ -430,11 +429,11 @@ public class EquipmentDetailView : SubPageContent
 		// The return target depends on the page that opened this one; the unit page is used only
 		// from a simple view reached from UnitPassive, and anything unrecognised goes back to the
 		// equipment list.
-		if (MenuGameData.GetInstance ().SimpleViewPage == true && prevSub.IsEqual (MonikerIndex.Troops, TroopsGroup.UnitPassive)) {
+		if (MenuGameData.GetInstance ().SimpleViewPage == true && prevSub.IsEqual (MonikerIndex.Troops, (int)TroopsMenu.UnitPassive)) {
 			_MyRoomTop.OnTroopsUnitDetailViewClick ();
-		} else if (prevSub.IsEqual (MonikerIndex.Troops, TroopsGroup.EquipEnhance)) {
+		} else if (prevSub.IsEqual (MonikerIndex.Troops, (int)TroopsMenu.Enhance)) {
 			_MyRoomTop.OnTroopsUnitEnhanceViewClick ();
-		} else if (prevSub.IsEqual (MonikerIndex.Troops, TroopsGroup.EquipEnhanceSelect)) {
+		} else if (prevSub.IsEqual (MonikerIndex.Troops, (int)TroopsMenu.EquipEnhanceSelect)) {
 			_MyRoomTop.OnClick_TroopsEquipEnhaceSelect();
 		}else {
 			_MyRoomTop.OnTroopsEquipmentListClick ();

@@ -200,23 +200,23 @@ public class EquipmentManager
 		tagList.Clear();
 
 		//タグ効果取得
-		if (param.tagEffect1 != TagEffect.none)
+		if (param.tagEffect1 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect1, param.tagEffectP1));
 		}
-		if (param.tagEffect2 != TagEffect.none)
+		if (param.tagEffect2 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect2, param.tagEffectP2));
 		}
-		if (param.tagEffect3 != TagEffect.none)
+		if (param.tagEffect3 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect3, param.tagEffectP3));
 		}
-		if (param.tagEffect4 != TagEffect.none)
+		if (param.tagEffect4 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect4, param.tagEffectP4));
 		}
-		if (param.tagEffect5 != TagEffect.none)
+		if (param.tagEffect5 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect5, param.tagEffectP5));
 		}
@@ -289,23 +289,23 @@ public class EquipmentManager
 		tagList.Clear();
 
 		//タグ効果取得
-		if (param.tagEffect1 != TagEffect.none)
+		if (param.tagEffect1 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect1, param.tagEffectP1));
 		}
-		if (param.tagEffect2 != TagEffect.none)
+		if (param.tagEffect2 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect2, param.tagEffectP2));
 		}
-		if (param.tagEffect3 != TagEffect.none)
+		if (param.tagEffect3 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect3, param.tagEffectP3));
 		}
-		if (param.tagEffect4 != TagEffect.none)
+		if (param.tagEffect4 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect4, param.tagEffectP4));
 		}
-		if (param.tagEffect5 != TagEffect.none)
+		if (param.tagEffect5 != UnitTag.none)
 		{
 			tagList.Add(MstUnitManager.GetTagEffectText(param.tagEffect5, param.tagEffectP5));
 		}
@@ -893,7 +893,7 @@ public class EquipmentManager
 			foreach (TagEffectData _tagEffect in _tagEffectList)
 			{
 				//タグNONEは省く
-				if (_tagEffect.nTag == TagEffect.none)
+				if (_tagEffect.nTag == UnitTag.none)
 				{
 					continue;
 				}

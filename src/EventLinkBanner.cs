@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Home banner for an event; pressing pauses the swipe, and clicking loads quest info then tells

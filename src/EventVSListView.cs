@@ -614,11 +614,11 @@ public class EventVSListView : SubPageContent
 				{
 					if (quest.mst_id == strParam.id)
 					{
-						if (quest.veryhard_status != Quest.Status.closed)
+						if (quest.veryhard_status != StageStatus.Close)
 							{
 								selectDifficulty = 2;
 							}
-						else if (quest.hard_status != Quest.Status.closed)
+						else if (quest.hard_status != StageStatus.Close)
 							{
 								selectDifficulty = 1;
 							}
@@ -690,11 +690,11 @@ public class EventVSListView : SubPageContent
         {
             if (quest.mst_id == stageParam.id)
             {
-                if (quest.veryhard_status != Quest.Status.closed)
+                if (quest.veryhard_status != StageStatus.Close)
                 {
                     selectDifficulty = 2;
                 }
-                else if (quest.hard_status != Quest.Status.closed)
+                else if (quest.hard_status != StageStatus.Close)
                 {
                     selectDifficulty = 1;
                 }

@@ -164,7 +164,7 @@ public class FairyController : MonoBehaviour {
 			m_Start = false;
 			if (StageInterfaceController.instance.NowShowingFairySpeech() == false && showStart == false) {
 				showStart = true;
-				Speech(start, (int)FairySpeechDatabase.MessageID.Start);
+				Speech(start, (int)SpeechTrigger.FairyStageStart);
 			}
 			// ステージの最初の方はアイドルしゃべり発動させない
 			navigationCount = 0.0f;
@@ -176,14 +176,14 @@ public class FairyController : MonoBehaviour {
 		if (GameController.instance.needWipeout()) {
 			if (StageInterfaceController.instance.NowShowingFairySpeech() == false && showWinningCondition == false) {
 				showWinningCondition = true;
-				Speech(winningCondition, (int)FairySpeechDatabase.MessageID.WinningCondition);
+				Speech(winningCondition, (int)SpeechTrigger.FairyWinningConditionNotSatisfied);
 			}
 			// 勝利条件を満たしていない場合、アイドルモードにならないようにする
 			navigationCount = 0.0f;
 			sendBalloon = false;
 			showBalloon = false;
 		} else {
-			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)FairySpeechDatabase.MessageID.WinningCondition) {
+			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)SpeechTrigger.FairyWinningConditionNotSatisfied) {
 				StageInterfaceController.instance.HideFairySpeech();
 			}
 			showWinningCondition = false;
@@ -195,14 +195,14 @@ public class FairyController : MonoBehaviour {
         if (GameController.instance.needNPCTouchdown()) {
 			if (StageInterfaceController.instance.NowShowingFairySpeech() == false && showNPCWinningCondition == false) {
 				showNPCWinningCondition = true;
-				Speech(npcWinningCondition, (int)FairySpeechDatabase.MessageID.WinningConditionNPCNotYetArrived);
+				Speech(npcWinningCondition, (int)SpeechTrigger.FairyWinningConditionNPCNotYetArrived);
 			}
 			// 勝利条件を満たしていない場合、アイドルモードにならないようにする
 			navigationCount = 0.0f;
 			sendBalloon = false;
 			showBalloon = false;
 		} else {
-			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)FairySpeechDatabase.MessageID.WinningConditionNPCNotYetArrived) {
+			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)SpeechTrigger.FairyWinningConditionNPCNotYetArrived) {
 				StageInterfaceController.instance.HideFairySpeech();
 			}
 			showNPCWinningCondition = false;
@@ -225,7 +225,7 @@ public class FairyController : MonoBehaviour {
 			// 戦闘中はメッセージを出すフラグ
 			if (inCombat == true && !StageInterfaceController.instance.NowShowingFairySpeech() && !showCombatMessage) {
 				showCombatMessage = true;
-				Speech(combat, (int)FairySpeechDatabase.MessageID.Combat);
+				Speech(combat, (int)SpeechTrigger.FairyInCombat);
 			}
 			// 戦闘中または戦闘直後。この場合アイドルモードにならないようにする
 			navigationCount = -1.0f;
@@ -233,7 +233,7 @@ public class FairyController : MonoBehaviour {
 			showBalloon = false;
 		} else {
 			// 戦闘メッセージを削除
-			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)FairySpeechDatabase.MessageID.Combat) {
+			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)SpeechTrigger.FairyInCombat) {
 				StageInterfaceController.instance.HideFairySpeech();
 			}
 			showCombatMessage = false;
@@ -248,7 +248,7 @@ public class FairyController : MonoBehaviour {
 				if( !sendBalloon ) {
 					if (StageInterfaceController.instance.NowShowingFairySpeech() == false) {
 						showBalloon = true;
-						Speech(idle, (int)FairySpeechDatabase.MessageID.Idle);
+						Speech(idle, (int)SpeechTrigger.FairyIdle);
 					}
 					sendBalloon = true;
 				}
@@ -258,7 +258,7 @@ public class FairyController : MonoBehaviour {
 			}
 		} else {
 			// アイドルモード中でないため、しゃべりを消す
-			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)FairySpeechDatabase.MessageID.Idle) {
+			if (StageInterfaceController.instance.ShowingFairySpeechMessageID() == (int)SpeechTrigger.FairyIdle) {
 				StageInterfaceController.instance.HideFairySpeech();
 			}
 			

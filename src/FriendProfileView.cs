@@ -586,7 +586,7 @@ public class FriendProfileView : SubPageContent
 
             if (clip != null)
             {
-                _UnitController.anim.CrossFade(clip.ClipName());
+                _UnitController.anim.CrossFade(Util.ClipName(clip));
                 _AnimationCoroutine = StartCoroutine(OnAnimationStop(clip.length));
                 _IsAnimPlaying = true;
             }
@@ -602,7 +602,7 @@ public class FriendProfileView : SubPageContent
 
         if (_UnitController != null)
         {
-            _UnitController.anim.CrossFade(_UnitController.normalMotion.idle.ClipName());
+            _UnitController.anim.CrossFade(Util.ClipName(_UnitController.normalMotion.idle));
             _IsAnimPlaying = false;
         }
     }

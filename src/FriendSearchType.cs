@@ -15,4 +15,10 @@ public enum FriendSearchType
 
 	/// <summary>検索結果-未申請 </summary>
 	Search,
+
+	/// <summary>ランダム検索（候補）</summary>
+	Identifier = Candidate,
+
+	/// <summary>ID 検索</summary>
+	Name = Search,
 }

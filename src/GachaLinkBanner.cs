@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Home banner for a draw; clicking sends this banner to target's named method.

@@ -1,4 +1,3 @@
-using GachaResultPlayer;
 using UnityEngine;
 
 public class GachaPickupListContent : CameraListViewContent

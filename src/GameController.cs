@@ -12,6 +12,7 @@ public partial class GameController : MonoBehaviour
 		InGame,
 		Victory,
 		Defeat,
+		Loading = Initialize,	// 読み込み中は Initialize のまま
 	}
 	
 	public static GameController instance { get; private set; }
@@ -166,6 +167,95 @@ public partial class GameController : MonoBehaviour
 				StartCoroutine(Loading());
 			});
 		});
+	}
+
+	/// <summary>
+	/// Builds the player's side and the map's units from the game info behind the loading screen,
+	/// then shows the stage title, waits for the start tap and starts the win/loss check. Front
+	/// units (the first is the leader) and friends take the field at once; summons become cards.
+	/// </summary>
+	IEnumerator Loading()
+	{
+		Map.instance.InitShowInstances();
+		StageInterfaceController.instance.Init();
+		GameInfo gameInfo = Map.instance.gameInfo;
+		List<UnitController> cards = new List<UnitController>();
+		if (gameInfo != null)
+		{
+			EntryUnit[][] entries = { gameInfo.frontUnits, gameInfo.friendUnits, gameInfo.summonUnits };
+			for (int i = 0; i < entries.Length; ++i)
+			{
+				foreach (EntryUnit eu in entries[i])
+				{
+					InitHelper(eu);
+					UnitController uc = null;
+					yield return UnitFactory.instance.CreateUnit(eu, Map.instance.playerPosition.position, Map.instance.playerPosition.rotation, UnitControllerBase.Side.Player, 0, (u, option) => { uc = u; });
+					Map.instance.Progress();
+					if (uc == null)
+					{
+						continue;
+					}
+					LoadUnitHP(uc);
+					LoadingMascot(uc);
+					if (entries[i] == gameInfo.summonUnits)
+					{
+						uc.gameObject.SetActive(false);
+						cards.Add(uc);
+					}
+					else
+					{
+						if (leader == null && entries[i] == gameInfo.frontUnits)
+						{
+							leader = uc;
+						}
+						uc.formation = formations[playerUnits.Count % formations.Length];
+					}
+					playerUnits.Add(uc);
+				}
+			}
+		}
+		yield return StartCoroutine(Map.instance.ShowInstances());
+		boss = Map.instance.boss;
+		if (Map.instance.mstStage != null)
+		{
+			stageDurabilityMax = stageDurability = Map.instance.mstStage.playerBaseHp;
+		}
+		if (Map.instance.playerDestination != null)
+		{
+			playerTarget = Map.instance.playerDestination.GetComponent<PlayerTarget>();
+		}
+		// Lines without a map are the defaults; this map's own lines override them.
+		List<MstSpeech.Param> defSpeeches = MstSpeech.instance.list.FindAll(it => it.mapId == 0);
+		List<MstSpeech.Param> ovrSpeeches = MstSpeech.instance.list.FindAll(it => it.mapId == Map.instance.mstMapId);
+		Map.instance.SpeechInit(defSpeeches, ovrSpeeches);
+		if (leader != null && fairyPrefab != null)
+		{
+			GameObject go = (GameObject)Instantiate(fairyPrefab, leader.cachedTransform.position, leader.cachedTransform.rotation);
+			fairy = go.GetComponent<FairyController>();
+			fairy.Init(defSpeeches, ovrSpeeches);
+		}
+		CommandModeController.instance.Initialize(cards);
+
+		if (LoadingController.prevInstance != null)
+		{
+			LoadingController.prevInstance.EndLoading();
+		}
+		if (Map.instance.playOpeningMotion)
+		{
+			yield return StartCoroutine(CameraController.instance.PlayOpeningCamera(Map.instance.OpeningCamera));
+		}
+		// Movie maps skip the title and the start tap.
+		StageInterfaceController.instance.GameStart(Map.instance.mapType != MapType.Movie);
+		while (!StageInterfaceController.instance.CheckStartTap())
+		{
+			yield return 0;
+		}
+		StageInterfaceController.instance.ActiveStartUI();
+		if (BuffController.instance != null)
+		{
+			BuffController.instance.Init();
+		}
+		StartCoroutine(CheckClearCondition());
 	}
 
 	/// <summary>
@@ -1103,7 +1193,13 @@ public partial class GameController : MonoBehaviour
 		// The saved state is dropped once the stage is cleared, so the continue save cannot be
 		// used again.
 		GameStateSave.DeleteState(); // クリアしたらステートを削除
-		if (!StageSelect.g_HomeMenu)
+		// The opening movies of a new player name the scene that follows them.
+		if (!string.IsNullOrEmpty(StageLoader.movieCallback))
+		{
+			SceneFade.instance.ChangeScene(StageLoader.movieCallback);
+			StageLoader.movieCallback = null;
+		}
+		else if (!StageSelect.g_HomeMenu)
 		{
 			SceneFade.instance.ChangeScene("HomeMenu");
 		}
@@ -1933,6 +2029,12 @@ public partial class GameController : MonoBehaviour
 		return Map.instance.dropUnitThreshold > pos.z;
 	}
 
+	// Formation offsets around the centre unit, in the order units join the field.
+	static readonly Vector3[] formations = new Vector3[]
+	{ 
+		Vector3.zero, new Vector3(1.5f, 0, 1.5f), new Vector3(-1.5f, 0, 1.5f), new Vector3(1.5f, 0, -1.5f), new Vector3(-1.5f, 0, -1.5f),
+	};
+
 	public void DropUnit(UnitController uc, Vector2 dropPos)
 	{
 		Vector3 pos = CameraController.instance.ScreenToWorld(dropPos, 0f);
@@ -1964,10 +2066,7 @@ public partial class GameController : MonoBehaviour
 		{
 			uc.L_diffence_Target = Vector3.zero;
 		}
-		Vector3[] f = new Vector3[]
-		{ 
-			Vector3.zero, new Vector3(1.5f, 0, 1.5f), new Vector3(-1.5f, 0, 1.5f), new Vector3(1.5f, 0, -1.5f), new Vector3(-1.5f, 0, -1.5f),
-		};
+		Vector3[] f = formations;
 		// The formation slot comes from the unit's place in the list and cycles through 5 offsets;
 		// for example, the 6th unit gets the centre slot again.
 		int index = playerUnits.FindIndex(it => it == uc);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Protocol;
 
 [System.Serializable]
 public class NoticeBoardMessage

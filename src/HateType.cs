@@ -18,4 +18,11 @@ public enum HateType
 	
 	/// <summary>残りの先鋒</summary>	
 	RemainingVanguard	= 5,
+
+	// UnitController.HateUpdate での名前
+	Hp					= MyHP,
+	TargetHp			= StageHP,
+	TargetDistance		= Territory,
+	Time				= CountDown,
+	RestHp				= RemainingVanguard,
 }

@@ -72,6 +72,18 @@ public class IconDataImpl
 	}
 
 	/// <summary>
+	/// Frees the material, which is kept out of the scene and so is not released with it.
+	/// </summary>
+	public virtual void Release()
+	{
+		if (this.mCacheMaterial != null)
+		{
+			Object.Destroy(this.mCacheMaterial);
+		}
+		this.mCacheMaterial = null;
+	}
+
+	/// <summary>
 	/// FaceOnly is not copied, so a face-only flag set through SetFaceOnly survives reloading from
 	/// the source component.
 	/// </summary>

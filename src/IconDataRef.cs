@@ -130,7 +130,7 @@ public class IconManager : MonoBehaviour
 							data.cache = new IconDataImplBundle();
 						}
 						(data.cache as IconDataImplBundle).SetIconSprite(iconsprite);
-						data.data = UnityEngine.ScriptableObject.CreateInstance<UIIconData>();
+						data.data = gameObject.AddComponent<UIIconData>();
 						data.data.IconData = data.cache;
 						foreach (IconData.OnLoadIcon onLoad1 in data.waitinglist) {
 							try {
@@ -180,7 +180,7 @@ public class IconManager : MonoBehaviour
 							data.cache = new IconDataImplBundle();
 						}
 						(data.cache as IconDataImplBundle).SetIconSprite(iconsprite);
-						data.data = UnityEngine.ScriptableObject.CreateInstance<UIIconData>();
+						data.data = gameObject.AddComponent<UIIconData>();
 						data.data.IconData = data.cache;
 						foreach (IconData.OnLoadIcon onLoad1 in data.waitinglist) {
 							try {

@@ -718,6 +718,13 @@ public partial class JsonRpc : MonoBehaviour
 	public static JsonRpc instance { get; private set; }
 
 	///Json json形式にして、int と long　の変更をする
+	private static ExporterFunc<float> ace;
+	private static ImporterFunc<double, float> acf;
+	private static ImporterFunc<double, string> acg;
+	private static ImporterFunc<int, long> ach;
+	private static ImporterFunc<int, bool> aci;
+	private static ImporterFunc<int, string> acj;
+	private static ImporterFunc<string, int> ack;
 
 	public static void InitJson()
 	{
@@ -1066,7 +1073,7 @@ public partial class JsonRpc : MonoBehaviour
 	/// <summary>
 	/// http受信完了後にクッキーを更新する
 	/// </summary>
-	private void UpdateCookieStore(WWW www)
+	internal void UpdateCookieStore(WWW www)
 	{
 		Uri uri = new Uri(www.url);
 		UpdateCookieStore(www, GetURLDomain (uri), GetURLPath (uri));
@@ -1075,7 +1082,7 @@ public partial class JsonRpc : MonoBehaviour
 	/// <summary>
 	/// リクエストヘッダ生成
 	/// </summary>
-	private void SetDefaultHeader(JsonRpcPacket packet)
+	internal void SetDefaultHeader(JsonRpcPacket packet)
 	{
 		Uri uri = new Uri(packet.url);
 		string domain = GetURLDomain (uri);
@@ -1121,7 +1128,7 @@ public partial class JsonRpc : MonoBehaviour
 	/// <summary>
 	/// ステータスコードをWWWから取得する
 	/// </summary>
-	private static string GetStatusCode(WWW www)
+	internal static string GetStatusCode(WWW www)
 	{
 		// A "STATUS" header takes priority over a "NULL" header, and both take priority over the
 		// error text. The first capture group of the pattern is returned as the code, and "504" is

@@ -3,7 +3,6 @@ using LitJson;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
 
 public partial class JsonRpc : MonoBehaviour
 {

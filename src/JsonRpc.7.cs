@@ -577,4 +577,102 @@ public abstract class JsonRpcPacket {
 	public void OnError(WWW www, string error) {
 		if(onError != null) onError(error);
 	}
+	
+	// The fields every reply carries.
+	private class Reply {
+		public int res;
+		public string errmsg;
+		public int last_activity;
+	}
+	private JsonRpc owner;
+	private WWW www;
+	private string status;
+	private int retry;
+	private int retryMax = 3;
+	
+	public string GetError() {
+		return error;
+	}
+	
+	public ref int GetRetry() {
+		return ref retry;
+	}
+	
+	public int GetRetryMax() {
+		return retryMax;
+	}
+	
+	// Sends the request with the session's headers and keeps the reply; a failed transfer leaves its error and status code.
+	public IEnumerator Communicate(JsonRpc rpc) {
+		owner = rpc;
+		error = null;
+		status = null;
+		rpc.SetDefaultHeader(this);
+		float t = Time.realtimeSinceStartup;
+		www = CreateWWW(rpc.ForceHTTP, rpc.outputJson, rpc.AuthID, rpc.SaltKey, rpc.LoggedInAt, "\"last_activity\":" + rpc.LastActivity);
+		yield return www;
+		responseTime = Time.realtimeSinceStartup - t;
+		if(!string.IsNullOrEmpty(www.error)) {
+			status = JsonRpc.GetStatusCode(www);
+			error = www.error;
+		} else {
+			rpc.UpdateCookieStore(www);
+		}
+	}
+	
+	// Decodes the reply (encrypted when it carries SESSION_ID; MessagePack when its type says so),
+	// takes a protocol error "CODE:n" from errmsg, else hands the reply to OnSuccess.
+	public IEnumerator ProcessResponse() {
+		bool msg = www.responseHeaders.ContainsKey("CONTENT-TYPE") && www.responseHeaders["CONTENT-TYPE"].Contains("msgpack");
+		object json;
+		if(www.responseHeaders.ContainsKey("SESSION_ID")) {
+			json = msg ? (object)owner.DecodeResponseMSG(www) : owner.DecodeResponseJson(www);
+		} else {
+			json = msg ? (object)www.bytes : www.text;
+		}
+		JsonDecode<Reply> mdr = new JsonDecode<Reply>(json);
+		while(!mdr.Finished()) yield return null;
+		error = mdr.GetError();
+		Reply reply = mdr.GetResult();
+		if(error == null && reply != null && reply.errmsg != null && reply.errmsg.StartsWith("CODE:")) error = reply.errmsg;
+		if(error == null) {
+			yield return owner.StartCoroutine(new SafeEnumerator(OnSuccess(www, json)));
+			if(error == null && auth) owner.LastActivity = lastActivity;
+		}
+	}
+	
+	// A "CODE:n" goes to its policy handler (the assigned one, else the Def* one), which may recover
+	// (log in again) before the retry; a retried status (408/502/503/504/509) waits for the next try;
+	// the rest end the retries and reach the packet's own callback.
+	public IEnumerator OnError(string error) {
+		int code = 0;
+		JsonRpcErrorPolicyHandler handler = null;
+		if(error.StartsWith("CODE:") && int.TryParse(error.Substring(5), out code) && 0 < code && code < 10) {
+			JsonRpcErrorPolicyHandler[] handlers = owner.AllHandler();
+			handler = handlers[code + 8] != null ? handlers[code + 8] : handlers[code - 1];
+		}
+		if(handler != null) {
+			if(handler.autoRecovery()) {
+				yield return owner.StartCoroutine(handler.Execute(code));
+				JsonRpcPacket packet = handler.ProtocolInjection();
+				if(packet != null) {
+					yield return owner.StartCoroutine(packet.Communicate(owner));
+					if(packet.GetError() == null) yield return owner.StartCoroutine(packet.ProcessResponse());
+					if(packet.GetError() != null) {
+						packet.OnError(packet.www, packet.GetError());
+						retry = retryMax;
+					}
+				}
+			} else {
+				owner.StartCoroutine(handler.Execute(code));
+				retry = retryMax;
+			}
+			if(!handler.errorFallThrough()) yield break;
+		} else if(status == "408" || status == "502" || status == "503" || status == "504" || status == "509") {
+			if(retry < retryMax) yield break;
+		} else {
+			retry = retryMax;
+		}
+		OnError(www, error);
+	}
 }

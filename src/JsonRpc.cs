@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 
 public partial class JsonRpc : MonoBehaviour
 {
-	public string DomainName { get; set; }
 	public int timeout = 5;
 
 	/// <summary>

@@ -192,7 +192,7 @@ public class LoadingController : MonoBehaviour
 	}
 
 	//	"Loading"シーンを経由して別シーンへ切り替える方法
-	public void LoadingScene(string _prev_scene, string _next_scene, bool _use_tips)
+	public void LoadingScene(string _prev_scene, string _next_scene, bool _use_tips = false)
 	{
 		// Switching to Loading while already in it is refused, so state set for the current load
 		// is not overwritten.

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using MiniJSON;
-using SimpleJson;
 
 /// <summary>
 /// Login bonus banner: loads its image from url and sends itself to target's method when clicked.

@@ -720,6 +720,80 @@ public class Map : MonoBehaviour
 		isAllEnemiesInstantiated = true;
 	}
 
+	/// <summary>
+	/// Creates the map's NPCs and enemy groups from the game info and starts the timed entry.
+	/// Enemies and mimics wait inactive; a mimic is woken by its treasure box.
+	/// </summary>
+	public IEnumerator ShowInstances()
+	{
+		movies = MstMovie.instance.list.FindAll(it => it.mapId == mstMapId);
+		List<EnemyListData> unitList = new List<EnemyListData>();
+		if (gameInfo != null)
+		{
+			foreach (EntryUnit eu in gameInfoMap.npcUnits)
+			{
+				MstNpc.Param npc = MstNpc.instance.Search((int)eu.id);
+				yield return CreateUnit(eu, UnitControllerBase.Side.Npc, (npc != null) ? npc.position : 0, (uc, option) =>
+				{
+					Progress();
+					if (uc != null)
+					{
+						npcUnits.Add(uc);
+					}
+				});
+			}
+			foreach (GameInfo.Group group in gameInfoMap.groups)
+			{
+				List<UnitController> groupUnits = new List<UnitController>();
+				foreach (EntryUnit eu in group.enemyUnits)
+				{
+					yield return CreateUnit(eu, UnitControllerBase.Side.Enemy, eu.position, (uc, option) =>
+					{
+						Progress();
+						if (uc == null)
+						{
+							return;
+						}
+						uc.enemyId = (int)eu.id;
+						uc.gameObject.SetActive(false);
+						if (eu.boss)
+						{
+							boss = uc;
+						}
+						groupUnits.Add(uc);
+						unitList.Add(new EnemyListData { id = uc.enemyId, timePivot = eu.timePivot, pivotThreshold = eu.pivotThreshold, pivotOption = eu.pivotOption, waitTime = eu.waitTime, unit = uc });
+					});
+				}
+				UnitController mimic = null;
+				if (group.mimicUnit != null)
+				{
+					yield return CreateUnit(group.mimicUnit, UnitControllerBase.Side.Enemy, 0, (uc, option) => { mimic = uc; });
+					if (mimic != null)
+					{
+						mimic.gameObject.SetActive(false);
+						enemyUnits.Add(mimic);
+					}
+				}
+				if (0 <= group.treasureId)
+				{
+					TreasureBoxController.instance.AddTreasureBox(groupUnits, mimic, Array.Find(gameInfo.treasures, it => it.id == group.treasureId));
+				}
+			}
+		}
+		StartCoroutine(ShowInstancesByTime(gameInfoMap, unitList));
+	}
+
+	/// <summary>
+	/// A unit stands at the UnitPosition with the given id (the map's own origin when there is
+	/// none), moved by its z offset.
+	/// </summary>
+	Coroutine CreateUnit(EntryUnit eu, UnitControllerBase.Side side, int position, Action<UnitController, int> onComplete)
+	{
+		UnitPosition up = Array.Find(FindObjectsOfType<UnitPosition>(), it => it.id == position);
+		Transform tr = (up != null) ? up.transform : transform;
+		return UnitFactory.instance.CreateUnit(eu, tr.position + new Vector3(0f, 0f, eu.positionOffsetZ), tr.rotation, side, 0, onComplete);
+	}
+
 	public void Progress()
 	{
 		ProgressGauge.SIncCell();

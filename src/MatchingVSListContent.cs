@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using libMatching;
 /// <summary>
 /// マッチング相手リスト用コントロール
 /// </summary>
@@ -139,21 +138,21 @@ public class MatchingVSListContent : CameraListViewContent
 			_IconNPC.SetActive(mbl.npc == 1);
 			
 			// 結果設定
-			if(mbl.result == (int)Matching.Result.Win) 
+			if(mbl.result == (int)BattleResultType.Win) 
 			{//勝ち
 				_BattleButton.SetActive(false);
 				_Result.SetActive(true);
 				_ResultWin.SetActive(true);
 				_ResultLose.SetActive(false);
 			}
-			else if(mbl.result == (int)Matching.Result.Lose) 
+			else if(mbl.result == (int)BattleResultType.Lose) 
 			{//負け
 				_BattleButton.SetActive(false);
 				_Result.SetActive(true);
 				_ResultWin.SetActive(false);
 				_ResultLose.SetActive(true);
 			}
-			else if(mbl.result == (int)Matching.Result.Draw) 
+			else if(mbl.result == (int)BattleResultType.Draw) 
 			{//引き分け
 				_BattleButton.SetActive(false);
 				_Result.SetActive(true);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using JsonRpc;
+using static JsonRpc;
 
 /// <summary>
 /// Ranked-arena opponent list page: shows daily and weekly records, starts a match against a picked
@@ -185,13 +185,13 @@ public class MatchingVSListView : SubPageContent
 					{
 						if(quest.mst_id == param_stage.id)
 						{
-							if(quest.veryhard_status != Quest.STATUS.UNLOCK)
+							if(quest.veryhard_status != StageStatus.Close)
 							{
 								// 超高難易度解放されているので最大値を入れます
 								difficulty = 2;
 							}
 							else
-							if(quest.hard_status != Quest.STATUS.UNLOCK)
+							if(quest.hard_status != StageStatus.Close)
 							{
 								// 高難易度解放されているので最大値を入れます
 								difficulty = 1;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 
 
-public static class Melrator
+public static partial class Melrator
 {
 	public static void melratorWebAppNativeToWebCallback( string callback, string message)
         {

@@ -132,6 +132,16 @@ public class MelratorDelegates : MonoBehaviour {
 			Melrator.GetRequestToken(out melratorRequestToken);
 	}
 
+	// JsonRpc keeps its queue running while this is true. Every SDK call here returns at once (or runs on
+	// its own thread), so no request is ever left pending.
+	public bool TryCompleteRequest(){
+		return false;
+	}
+
+	public System.Collections.IEnumerator Yield(){
+		yield return null;
+	}
+
 	public void OnApplicationPause( bool flag ){
 		// false means the app is resuming, so the hourly check runs only on resume.
 		if( false == flag )

@@ -13,6 +13,14 @@ public class MenuBackgroundController : MonoBehaviour {
 	}
 	#endregion	//MODELTYPE
 
+	/// <summary>NextBarrackType に渡すバラック背景の番号</summary>
+	public static class BarrackType
+	{
+		public const int BARRACK_MAIN = 0;
+		public const int Personal = 1;
+		public const int GOLD_GATE = 2;
+	}
+
 		MODELTYPE m_TargetModelType = MODELTYPE.NORMAL;
 		MODELTYPE m_CurrentModelType = MODELTYPE.NORMAL;
 		int m_TargetModelBarrackID = 0;

@@ -5,6 +5,14 @@ using UnityEngine;
 
 public class MessageManager
 {
+	/// <summary>メッセージマスターの ID</summary>
+	public static class Id
+	{
+		public const int Continue = 10005;
+		public const int ContinueConfirm = 10006;
+		public const int Continue_Vel = 10007;
+	}
+
 	/// <summary>
 	/// メッセージ内テンプレートを置換する。
 	/// </summary>

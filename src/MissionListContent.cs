@@ -151,23 +151,23 @@ public class MissionListContent : CameraListViewContent
 				_Comment.text = param.title;
 			}
 
-			if(mission.event_type == (int)MissionData.EventType.Event)
+			if(mission.event_type == (int)MissionEventType.Event)
 			{
 				_Icon.spriteName = "ui_iconQ_02";
 			}
-			else if(mission.event_type == (int)MissionData.EventType.Quest)
+			else if(mission.event_type == (int)MissionEventType.Quest)
 			{
 				_Icon.spriteName = "ui_iconQ_03";
 			}
-			else if(mission.event_type == (int)MissionData.EventType.Special)
+			else if(mission.event_type == (int)MissionEventType.Special)
 			{
 				_Icon.spriteName = "ui_iconQ_01";
 			}
-			else if(mission.event_type == (int)MissionData.EventType.Tutorial)
+			else if(mission.event_type == (int)MissionEventType.Tutorial)
 			{
 				_Icon.spriteName = "ui_iconQ_04";
 			}
-			else if(mission.event_type == (int)MissionData.EventType.LvUp)
+			else if(mission.event_type == (int)MissionEventType.LvUp)
 			{
 					_Icon.spriteName = "ui_iconQ_06";
 			}

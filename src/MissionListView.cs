@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using JsonRpc;
+using static JsonRpc;
 
 /// <summary>
 /// Mission list page: shows missions, opens a detail dialog per mission and claims rewards.

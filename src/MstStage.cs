@@ -6,6 +6,13 @@ using System.Collections.Generic;
 /// </summary>
 public class MstStage : ScriptableObject
 {
+    /// <summary>noContinue の値: 0 でコンティニュー可、1 でリトライのみ</summary>
+    public static class NoContinueMode
+    {
+        public const int OFF = 0;
+        public const int RETRY = 1;
+    }
+
     [Serializable]
     public class Param : System.IComparable<Param>
     {

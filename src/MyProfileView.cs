@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonRpc;
-using RentanoFramework;
+using static JsonRpc;
 
 /// <summary>
 /// Profile page: shows player stats and favourite unit, edits profile texts and name, and lets the

@@ -1,5 +1,5 @@
 using UnityEngine;
-using JsonRpc;
+using static JsonRpc;
 
 public class MyRoomInitializer : MonoBehaviour
 {

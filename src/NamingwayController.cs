@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Avatar;
+using static Avatar;
 
 /// <summary>
 /// Name-entry scene reached after the first opening movie; asks for the player's name, then starts

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Notice banner; unlike the others, it works without a swipe component.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using JsonRpc;
+using static JsonRpc;
 
 
 public class PartySelectListView : SubPageContent {
@@ -294,20 +294,23 @@ public class PartySelectListView : SubPageContent {
                 }
                 if( friendQuest != null )
                 {
-                    JsonRpc.FriendUnit friend = friendQuest.leader_unit;
+                    FriendUnit friend = friendQuest.leader_unit;
                     List<int> clothIDs = new List<int>();
+                    List<int> clothLvs = new List<int>();
                     if( friend.cloths != null )
                     {
-                        foreach( JsonRpc.FriendCloth tmp in friend.cloths )
+                        foreach( FriendCloth tmp in friend.cloths )
                         {
                             clothIDs.Add( tmp.mst_id );
+                            clothLvs.Add( tmp.level );
                         }
                     }
                     int weaponID = friend.weapon == null ? 0 : friend.weapon.mst_id;
+                    int weaponLv = friend.weapon == null ? 0 : friend.weapon.level;
                     // A friend with friend_flag 1 adds nothing to the cost. Other friends are
                     // costed from the leader unit with its weapon and cloths, where a missing
-                    // weapon counts as id 0.
-                    cost += friendQuest.friend_flag == 1 ? 0 : UnitManager.GetCost( friend.mst_id, weaponID, clothIDs );
+                    // weapon counts as id 0, level 0.
+                    cost += friendQuest.friend_flag == 1 ? 0 : UnitManager.GetCost( friend.mst_id, weaponID, weaponLv, clothIDs, clothLvs );
                 }
             }
         }

@@ -21,7 +21,7 @@ public class PositionSpring
 	}
 
 
-	public float Update(float target, float pos, float dt, bool skipTransition )
+	public float Update(float target, float pos, float dt, bool skipTransition = false )
 	{
 		float dif = target - pos;
 		if (skipTransition || 

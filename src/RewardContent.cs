@@ -1,5 +1,5 @@
 using UnityEngine;
-using Unit;
+using static Unit;
 
 /// <summary>
 /// This Obj Have Reward Information ( Like Item , Amount , Title , Explain )

@@ -492,7 +492,7 @@ public class ScrollList : MonoBehaviour
         return element;
     }
 
-    public void SetElement(GameObject prefabInstance, bool selected)
+    public void SetElement(GameObject prefabInstance, bool selected = false)
     {
         int currentCount    = _ScrollListElements.Count;
 

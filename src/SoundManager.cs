@@ -67,6 +67,19 @@ public class SoundManager : MonoBehaviour
 	public const int BGM_LOSE = 119;
 	public const int BGM_RESULT = 119;
 
+	/// <summary>BGM の ID</summary>
+	public static class SOUND_ID_BGM
+	{
+		public const int BGM_119 = 119;
+	}
+
+	/// <summary>ガチャ演出の BGM</summary>
+	public static class BGM
+	{
+		public const int Gacha_A = BGM_GACHA;
+		public const int Gacha_B = BGM_GACHA + 1;
+	}
+
 	[SerializeField]
 	[Range(0f, 1f)]
 	public float BGMVolume = 1f;

@@ -51,7 +51,7 @@ public class StageGraphButton : MonoBehaviour {
     /// A set _MapTypeMark takes precedence and the per-mode objects are then left untouched. A
     /// nonzero _signal or an inactive stage always shows the lock face and never a mode face.
     /// </summary>
-    public void ChangeButtonFace(bool _active, MapType mapType, int _signal)
+    public void ChangeButtonFace(bool _active, MapType mapType, int _signal = 0)
     {
 		if (_MapTypeMark != null)
         {

@@ -376,7 +376,7 @@ public class StageMovieController : MonoBehaviour
 	/// <summary>
 	/// Entry point. Calls made while a movie plays are queued, not dropped.
 	/// </summary>
-	public void Play(StageMovie demo, float speed, bool debugPlay, bool finishFadeIn, bool finishBlackOut)
+	public void Play(StageMovie demo, float speed, bool debugPlay, bool finishFadeIn, bool finishBlackOut = false)
 	{
 		StartCoroutine(_Play(demo, speed, debugPlay, finishFadeIn, finishBlackOut));
 	}

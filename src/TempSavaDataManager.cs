@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MiniJSON;
 
 /// <summary>
 /// The times here are JST (UTC+9) strings in the form "yyyy-MM-dd HH:mm:ss", stored in PlayerPrefs.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Avatar;
+using static Avatar;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Sends OnTopBannerClicked with its transition to the owner that opened it.

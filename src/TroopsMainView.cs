@@ -246,7 +246,7 @@ public class TroopsMainView : SubPageContent
 		// on the floor.
 		if(Physics.Raycast(ray, out hit, 1000f,8404992))
 		{
-			if(hit.collider.gameObject.layer == (int)GameLayer.AVATAR_H_UPPER_COLLIDER)
+			if(hit.collider.gameObject.layer == (int)LayerSettings.UNIT_WALK)
 			{
 				//キャラクター選択
 				//チャプターメニューと同じものを使いたいので、判定をコードにしました。

@@ -492,7 +492,7 @@ public class TroopsWorkingMenuView : SubPageContent
 		}
 		if(string.IsNullOrEmpty(nameList) == false)
 		{
-			MessageDialog dialog = MessageDialog.OpenOK("ユニット選択エラー", "同じ名前のユニットでパーティを組むことはできません。\n\n" + nameList);
+			MessageDialog.OpenOK("ユニット選択エラー", "同じ名前のユニットでパーティを組むことはできません。\n\n" + nameList);
 
 			return;
 		}
@@ -537,7 +537,7 @@ public class TroopsWorkingMenuView : SubPageContent
 				message = MessageManager.GetMessage(id, null);
 			}
 
-			MessageDialog dialog = MessageDialog.OpenOK(
+			MessageDialog.OpenOK(
 				title,
 				message,
 				0.15f, gameObject, "OnClosedDialog");
@@ -685,7 +685,7 @@ public class TroopsWorkingMenuView : SubPageContent
 				message = MessageManager.GetMessage(id, null);
 			}
 
-			MessageDialog dialog = MessageDialog.OpenOK(
+			MessageDialog.OpenOK(
 				title,
 				message,
 				0.15f, gameObject, string.Empty);
@@ -794,7 +794,7 @@ public class TroopsWorkingMenuView : SubPageContent
 				message = MessageManager.GetMessage(id, null);
 			}
 			
-			MessageDialog dialog = MessageDialog.OpenOK(
+			MessageDialog.OpenOK(
 				title,
 				message,
 				0.15f, gameObject, "OnClosedDialog");

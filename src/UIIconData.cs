@@ -41,6 +41,25 @@ public class UIIconData : MonoBehaviour
 
 	private IconDataImpl mCache = new IconDataImpl();
 
+	public IconDataImpl IconData
+	{
+		get { return this.mCache; }
+		set { this.mCache = value; }
+	}
+
+	/// <summary>
+	/// An icon prefab carries its settings in a UIIconData beside its PrefabData.
+	/// </summary>
+	public static UIIconData FromPrefabData(PrefabData data)
+	{
+		return data.GetComponent<UIIconData>();
+	}
+
+	public void OnLoadIconReload(UIIconData loaded)
+	{
+		this.mCache.Load(loaded);
+	}
+
 	public Material CacheIconMaterial(UIIconFrameMaster ifm)
 	{
 		this.mCache.Load(this);

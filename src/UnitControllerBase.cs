@@ -198,7 +198,7 @@ public class UnitControllerBase : MonoBehaviour
 		}
 		if (_mstUnit.skill > 0) {
 			mstSkill = MstSkill.instance.Search(_mstUnit.skill);
-			if (mstSkill != null && mstSkill.skillType == MstSkill.SkillType.Attack) {	// 攻撃スキルの場合攻撃情報を取得
+			if (mstSkill != null && mstSkill.skillType == SkillType.Attack) {	// 攻撃スキルの場合攻撃情報を取得
 				mstSkillAttack = MstAttack.instance.Search(Convert.ToInt32(mstSkill.param1));
 			}
 			// A skill is kept only when the sub weapon has the same weapon type as the main one.

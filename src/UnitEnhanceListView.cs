@@ -1014,7 +1014,7 @@ public class UnitEnhanceListView : SubPageContent
 
                         // Rarity is compared with <=, so the ★2 pass also takes ★1 units that are
                         // still unselected. Protected units are never bulk-selected.
-                        if (mstM.rarity <= targetRarity && unit.protect == (int)UnitProtectType.OFF)
+                        if (mstM.rarity <= targetRarity && unit.protect == (int)ProtectedUnitOrEquipmentStateKind.OFF)
                         {
                             MenuGameData.GetInstance().SelectionUnits.Select(unitID);
                         }
@@ -1034,7 +1034,7 @@ public class UnitEnhanceListView : SubPageContent
                         Unit unit = Player.SearchUnit(unitID);
                         MstUnit.Param mstM = MstUnit.instance.Search(unit.mst_id);
 
-                        if (mstM.rarity <= targetRarity && unit.protect == (int)UnitProtectType.OFF)
+                        if (mstM.rarity <= targetRarity && unit.protect == (int)ProtectedUnitOrEquipmentStateKind.OFF)
                         {
                             MenuGameData.GetInstance().SelectionBillets.Select(unitID);
                         }
@@ -1056,7 +1056,7 @@ public class UnitEnhanceListView : SubPageContent
                             // must be picked by hand.
                             if (weapon.unit_id <= 0 && 
                                 mstWeapon.rarity <= targetRarity && 
-                                weapon.protect == (int)EquipmentProtectType.OFF && 
+                                weapon.protect == (int)ProtectedUnitOrEquipmentStateKind.OFF && 
                                 weapon.level == 1)
                             {
                                 MenuGameData.GetInstance().SelectionWeapons.Select(equip.weaponID);
@@ -1068,7 +1068,7 @@ public class UnitEnhanceListView : SubPageContent
                             Cloth cloth = Player.SearchCloth(equip.clothID);
                             if (cloth.unit_id <= 0 && 
                                 mstAvatar.rarity <= targetRarity && 
-                                cloth.protect == (int)EquipmentProtectType.OFF && 
+                                cloth.protect == (int)ProtectedUnitOrEquipmentStateKind.OFF && 
                                 cloth.level == 1)
                             {
                                 MenuGameData.GetInstance().SelectionCloths.Select(equip.clothID);

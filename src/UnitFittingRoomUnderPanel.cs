@@ -1,5 +1,4 @@
 using UnityEngine;
-using MstStringEnum;
 
 /// <summary>
 /// Fitting-room slot panel: toggles the per-slot "cannot choose" markers and an aura on each slot

@@ -1,4 +1,3 @@
-using Ability;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -68,7 +68,7 @@ public class UnitLimitBreakListView : SubPageContent
 		// itself as material.
 		MenuGameData.GetInstance().InitUnitAndBilletList( unitIds.ToArray(), new long[] { baseId } );
 
-		if( MenuGameData.GetInstance().TroopsEnhanceSelect == TroopsEnhanceMode.Unit ) {
+		if( MenuGameData.GetInstance().TroopsEnhanceSelect == TroopsEnhanceListMode.Unit ) {
 
 			m_UnitsCameraListView.transform.localPosition = new Vector3( 0, 0, 0 );
 			// The two lists sit 640 apart side by side; the selected mode decides which one starts
@@ -155,7 +155,7 @@ public class UnitLimitBreakListView : SubPageContent
 	    Vector3 pos = m_UnitsCameraListView.transform.localPosition;
 	    // The unit list rests at 0 and the billet list at -640; the billet list is always kept 640
 	    // to the right of the unit list.
-	    if( MenuGameData.GetInstance().TroopsUnitSelect == TroopsUnitSelectMode.Unit ) {
+	    if( MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Unit ) {
 	        // ユニットリストが定位置にない場合
 	        if( pos.x != 0.0f ) {
 	            // バトルユニットのUIを表示

@@ -1687,14 +1687,14 @@ public class UnitListOrderManager {
 		// UtcNow is read again on every comparison, so the reference time moves slightly during
 		// one sort. The span difference is cast from long to int to fit the comparator signature.
 		// Descending puts the larger span first.
-		long aSpan = PlayerUtils.ServerTimeSpan(a.logged_in_at, DateTimeOffset.UtcNow);
-		long bSpan = PlayerUtils.ServerTimeSpan(b.logged_in_at, DateTimeOffset.UtcNow);
+		long aSpan = (long)PlayerUtils.ServerTimeSpan(a.logged_in_at, DateTimeOffset.UtcNow);
+		long bSpan = (long)PlayerUtils.ServerTimeSpan(b.logged_in_at, DateTimeOffset.UtcNow);
 		return (int)(bSpan - aSpan);
 	}
 	static public int Friend_CompareLoginDay_Asc(FriendQuest a,FriendQuest b)
 	{
-		long aSpan = PlayerUtils.ServerTimeSpan(a.logged_in_at, DateTimeOffset.UtcNow);
-		long bSpan = PlayerUtils.ServerTimeSpan(b.logged_in_at, DateTimeOffset.UtcNow);
+		long aSpan = (long)PlayerUtils.ServerTimeSpan(a.logged_in_at, DateTimeOffset.UtcNow);
+		long bSpan = (long)PlayerUtils.ServerTimeSpan(b.logged_in_at, DateTimeOffset.UtcNow);
 		return (int)(aSpan - bSpan);
 	}
 

@@ -49,7 +49,7 @@ public class UnitManageSquadListView : SubPageContent
 	public override void BeginPageIn(WinMoniker thisMoniker)
 	{
         // 部隊を選択していたら
-        if (MenuGameData.GetInstance().TroopsUnitSelect == TROOPSUNIT.TYPE.SQUAD)
+        if (MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Units)
         {
             // Squad layout puts the unit list at x=0 and the barracks list one page right at
             // x=640, so Update sees the spring already at rest.
@@ -125,7 +125,7 @@ public class UnitManageSquadListView : SubPageContent
 		Vector3		position = m_UnitsCameraListView.transform.localPosition;
 
         // 部隊を選択していたら
-        if (MenuGameData.GetInstance().TroopsUnitSelect == TROOPSUNIT.TYPE.SQUAD)
+        if (MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Units)
         {
             // While sliding toward the squad, both lists must stay active; the barracks side is
             // hidden only once x reaches exactly 0.
@@ -269,7 +269,7 @@ public class UnitManageSquadListView : SubPageContent
         float dir;
         // Only panels of the list on screen are gathered for the exit animation, and only active
         // panels whose ID is in the outgoing selection.
-        if (MenuGameData.GetInstance().TroopsUnitSelect == TROOPSUNIT.TYPE.SQUAD)
+        if (MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Units)
         {
             List<CameraDragPanel> lists = m_UnitsCameraListView.lists;
             for (int i = 0; i < lists.Count; i++)
@@ -378,7 +378,7 @@ public class UnitManageSquadListView : SubPageContent
         m_UnitsCameraListView.ContentUpdate();
         m_BilletsCameraListView.ContentUpdate();
 
-        if (MenuGameData.GetInstance().TroopsUnitSelect == TROOPSUNIT.TYPE.SQUAD)
+        if (MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Units)
             m_UnitsCameraListView.draggableCamera.OnScrollBar();
         else
             m_BilletsCameraListView.draggableCamera.OnScrollBar();
@@ -394,7 +394,7 @@ public class UnitManageSquadListView : SubPageContent
         m_BilletsCameraListView.ContentUpdate();
 
         // Only the scroll bar of the list on screen is refreshed.
-        if (MenuGameData.GetInstance().TroopsUnitSelect == TROOPSUNIT.TYPE.SQUAD)
+        if (MenuGameData.GetInstance().TroopsUnitSelect == TroopsMainListMode.Units)
             m_UnitsCameraListView.draggableCamera.OnScrollBar();
         else
             m_BilletsCameraListView.draggableCamera.OnScrollBar();

@@ -1837,6 +1837,18 @@ public class UnitManager
 	#endregion
 
 	#region ユニットのステージ制限
+	/// <summary>IsStageEntryCheck の戻り値 (0～6)</summary>
+	public enum StageEntryCheckResult
+	{
+		Error,
+		Possible,
+		CantUnit,
+		CantSex,
+		CantAttackType,
+		CantItemGroup,
+		MaxID,
+	}
+
 	/*
 	 * ユニットがステージに出撃可能か判定する
 	 * 

@@ -32,6 +32,8 @@ public class UnitMotionTemplate : MonoBehaviour
         Weapon,
         /// <summary>敵から見てのユニット位置にエフェクト発生（攻撃アニメーション）</summary>
         EnemyVisible,
+        /// <summary>ユニットの基点（Zero と同じ）</summary>
+        Root = Zero,
     }
 
     /// <summary>エフェクト情報</summary>

@@ -116,11 +116,11 @@ public class UnitResistGauges : MonoBehaviour
         ParamGauge.SetGaugeParam( _BarRangeResist, uc.rangeResist );
         ParamGauge.SetGaugeParam( _BarAreaResist,  uc.areaResist );
 
-        ParamGauge.SetGaugeParam( _BarPlain,     uc.GetNavmeshLayerCost( NavmeshAdjl.Plain ) );
-        ParamGauge.SetGaugeParam( _BarWasteland, uc.GetNavmeshLayerCost( NavmeshAdjl.Wasteland ) );
-        ParamGauge.SetGaugeParam( _BarDesert,    uc.GetNavmeshLayerCost( NavmeshAdjl.Desert ) );
-        ParamGauge.SetGaugeParam( _BarWater,     uc.GetNavmeshLayerCost( NavmeshAdjl.Water ) );
-        ParamGauge.SetGaugeParam( _BarBush,      uc.GetNavmeshLayerCost( NavmeshAdjl.Bush ) );
-        ParamGauge.SetGaugeParam( _BarAir,       uc.GetNavmeshLayerCost( NavmeshAdjl.Air ) );
+        ParamGauge.SetGaugeParam( _BarPlain,     uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_PLAIN ) );
+        ParamGauge.SetGaugeParam( _BarWasteland, uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_WASTELAND ) );
+        ParamGauge.SetGaugeParam( _BarDesert,    uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_DESERT ) );
+        ParamGauge.SetGaugeParam( _BarWater,     uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_WATER ) );
+        ParamGauge.SetGaugeParam( _BarBush,      uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_BUSH ) );
+        ParamGauge.SetGaugeParam( _BarAir,       uc.GetNavmeshLayerCost( LayerSettings.NAVMESH_AIR ) );
     }
 }

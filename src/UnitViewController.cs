@@ -57,7 +57,7 @@ public class UnitViewController : MonoBehaviour
 			_LeftButton.gameObject.SetActive(false);
 		}
 		_Background.BarrackBackground.SetCameraDepth(2);
-		_Background.NextBarrackType(BarrackBackgroundController.Mode.Personal);
+		_Background.NextBarrackType(MenuBackgroundController.BarrackType.Personal);
 		_ModelView.Initialize(modelView, viewMode);
 	}
 	
@@ -258,7 +258,7 @@ public class UnitViewController : MonoBehaviour
 			ChangeActivate_Model();
 			ChangeNextPrevButtonActivate(true);
 			_Background.BarrackBackground.SetCameraDepth(2);
-			_Background.NextBarrackType(BarrackBackgroundController.Mode.Personal);
+			_Background.NextBarrackType(MenuBackgroundController.BarrackType.Personal);
 			
 			if (_Owner != null){
 				_Owner.SendMessage("OnChangePickupModelView", SendMessageOptions.DontRequireReceiver);

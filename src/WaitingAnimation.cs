@@ -111,7 +111,7 @@ public class WaitingAnimation : MonoBehaviour
     /// The tween raises the cover's alpha to 1 over the duration, then the named method is called
     /// on eventReceiver. m_Connecting stays true until EndFade.
     /// </summary>
-    public void StartFade(GameObject eventReceiver, String callWhenFinished, float duration, bool waitingCursor)
+    public void StartFade(GameObject eventReceiver, String callWhenFinished, float duration, bool waitingCursor = false)
     {
         SetScreenColor(new Color(0.0f, 0.0f, 0.0f, 1.0f/255));
 

@@ -403,9 +403,9 @@ public class WeaponController : MonoBehaviour
                 bool isRate = mstSkill.param5.EndsWith("%");
                 float buffRate = System.Convert.ToSingle(mstSkill.param5.Replace("%", string.Empty));
 
-                foreach (UnitController target in targets)
+                foreach (UnitController unit in targets)
                 {
-                    target.Buff(buffType, buffRate, isRate, buffLife, Time.time + buffTime, owner);
+                    unit.Buff(buffType, buffRate, isRate, buffLife, Time.time + buffTime, owner);
 
                     // The skill hit effect is spawned once per target, under that target's
                     // transform.
@@ -413,7 +413,7 @@ public class WeaponController : MonoBehaviour
 
                     if (skillHitEffect != null)
                     {
-                        Util.Instantiate(skillHitEffect, target.cachedTransform);
+                        Util.Instantiate(skillHitEffect, unit.cachedTransform);
                     }
                 }
             }
@@ -442,9 +442,9 @@ public class WeaponController : MonoBehaviour
                     return;
                 }
 
-                foreach (UnitController target in targets)
+                foreach (UnitController unit in targets)
                 {
-                    target.HealSkill(healRate, healValue, index);
+                    unit.HealSkill(healRate, healValue, index);
                 }
             }
             break;

@@ -54,7 +54,7 @@ public partial class JsonRpc:MonoBehaviour
                     using (CryptoStream cs = CreateReadCryptoStream(key, iv, aes, ms))
                     {
                         byte[] after = new byte[data.Length];
-                        cs.Read(after, 0, after.Length);
+                        cs.ReadAtLeast(after, after.Length, false);
                         result = System.Text.Encoding.UTF8.GetString(compressed ? Ionic.Zlib.DeflateStream.UncompressBuffer(after) : after);
                     }
                 }
@@ -93,7 +93,7 @@ public partial class JsonRpc:MonoBehaviour
                 using ( CryptoStream cs = CreateReadCryptoStream( key, iv, aes, ms ) )
                 {
                     byte[] after = new byte[data.Length];
-                    cs.Read(after, 0, after.Length);
+                    cs.ReadAtLeast(after, after.Length, false);
                     return compressed ? Ionic.Zlib.DeflateStream.UncompressBuffer(after) : after;
                 }
             }
@@ -228,7 +228,7 @@ public partial class JsonRpc:MonoBehaviour
         m_Messages.Clear();
     }
     
-    public void DownloadSignleFile( string url, OnDownloadSignleFile onSuccess, OnErrorCallback onError )
+    public void DownloadSignleFile( string url, OnDownloadSignleFile onSuccess, OnErrorCallback onError = null )
     {
         StartCoroutine( DoDownloadSignleFile( url, onSuccess, onError ) );
     }

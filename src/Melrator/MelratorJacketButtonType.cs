@@ -1,4 +1,4 @@
-namespace Melrator {
+public static partial class Melrator {
 	public enum MelratorJacketButtonType {
 		/// <summary>
 		/// Values start at 1, so 0, the default, is no member.

@@ -1,4 +1,4 @@
-namespace Melrator {
+public static partial class Melrator {
 	public enum MelratorJacketType {
 		/// <summary>
 		/// BAR is 0 and the default; BAR_2 is 2, not 1.

@@ -1,4 +1,4 @@
-namespace Melrator {
+public static partial class Melrator {
 	public enum MelratorMovieLayer {
 		/// <summary>
 		/// Background is 0, the default when nothing is set.

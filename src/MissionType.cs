@@ -1,0 +1,4 @@
+/// <summary>ミッションの分類。値はマスターの整数</summary>
+public enum MissionType
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>プレゼントの並び順</summary>
+public enum PresentSort
+{
+	DateAsc,
+	DateDesc,
+}

@@ -1,0 +1,4 @@
+/// <summary>対象プラットフォーム。値はマスターの整数</summary>
+public enum SelectPlatform
+{
+}

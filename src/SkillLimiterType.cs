@@ -1,0 +1,5 @@
+/// <summary>スキルの使用制限</summary>
+public enum SkillLimiterType
+{
+	OnlyOnce,
+}

@@ -1,0 +1,5 @@
+/// <summary>ムービーの再生タイミング（FieldTrigger.TriggerType とは別）</summary>
+public enum TriggerType
+{
+	MapFinish,
+}

@@ -1,0 +1,9 @@
+/// <summary>強化画面の一覧の種類</summary>
+public enum TroopsEnhanceListMode
+{
+	Units,
+	Billets,
+	Equipments,
+
+	Unit = Units,
+}

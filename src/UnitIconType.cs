@@ -1,0 +1,7 @@
+/// <summary>ユニットアイコンの種類</summary>
+public enum UnitIconType
+{
+	Player,
+	Friend,
+	EntryImpossibility,
+}

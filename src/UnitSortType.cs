@@ -1,0 +1,4 @@
+/// <summary>ユニットの並び替え</summary>
+public enum UnitSortType
+{
+}
