@@ -565,13 +565,10 @@ namespace GameServer
 			}
 		}
 
-		// Encrypts with 16 NULs after the data: the client reads its CryptoStream once, which on .NET leaves out the
-		// last block's bytes, and it trims (JSON) or ignores (MessagePack, deflate) what follows the data.
+		// AES-128-CBC with PKCS7, as the client decrypts replies and master tables.
 		public static byte[] Seal(byte[] key, byte[] iv, byte[] data)
 		{
-			byte[] padded = new byte[data.Length + 16];
-			Buffer.BlockCopy(data, 0, padded, 0, data.Length);
-			return Aes(key, iv, padded, true);
+			return Aes(key, iv, data, true);
 		}
 
 		// Raw deflate (no zlib header), as the client's Ionic.Zlib DeflateStream reads it.

@@ -16,6 +16,10 @@ namespace UnityEngine
 		internal static int deferDepth, assetMode;
 		internal const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
+		// The player's runtime carries the legacy code pages (Ionic.Zip reads entry names as IBM437).
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void InitRuntime() { System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); }
+
 		internal static void Register(GameObject go) { if (!go.m_Asset) s_Objects.Add(go); }
 		internal static IEnumerable<GameObject> Live() { return s_Objects.Where(g => !g.m_Destroyed).ToArray(); }
 		internal static int ObjectCount { get { return s_Objects.Count; } }

@@ -109,13 +109,14 @@ namespace UnityEngine
 				f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
 		}
 
-		// What a scene file would have held: a child object for each empty component/GameObject reference,
-		// empty arrays and lists, and instances of [Serializable] classes.
+		// What a scene file would have held in the game's scripts (Assembly-CSharp): a child object for each empty
+		// component/GameObject reference, empty arrays and lists, and instances of [Serializable] classes.
+		// The plug-ins' own fields stay as they are (an empty one means "none" or "this object" there).
 		internal static void Fill(Component c, int depth, List<Type> chain)
 		{
 			foreach (var f in Fields(c.GetType()))
 			{
-				if (f.GetValue(c) != null)
+				if (f.GetValue(c) != null || f.DeclaringType.Assembly.GetName().Name != "Assembly-CSharp")
 					continue;
 				var ft = f.FieldType;
 				if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft))
