@@ -31,6 +31,8 @@ namespace GameServer
 		public List<Dictionary<string, object>> Quests = new List<Dictionary<string, object>>();
 		public List<long> Friends = new List<long>();
 		public List<long> Offerees = new List<long>();
+		// What the home menu's jobs hold (HandlersJobs.cs), made on first use.
+		public JobState Jobs;
 		// Posts on this player's board, newest first.
 		public List<Dictionary<string, object>> Board = new List<Dictionary<string, object>>();
 		private static long s_NextId = 1000;
