@@ -30,21 +30,20 @@ public enum SortMaskEquip
 
 	SHOW_MAIN_WEAPON = 1 << 16,
 	SHOW_MAIN_CLOTH = 1 << 17,
-	SHOW_OTHER_WEAPON = 1 << 18,
-	SHOW_OTHER_CLOTH = 1 << 19,
-	SHOW_OTHER_HEAD = 1 << 20,
-	SHOW_OTHER_UPPER = 1 << 21,
-	SHOW_OTHER_LOWER = 1 << 22,
-	SHOW_OTHER_EXTRA = 1 << 23,
-	SHOW_OTHER_FINGER = 1 << 24,
-	SHOW_OTHER_ARM = 1 << 25,
-	SHOW_OTHER_TAIL = 1 << 26,
-	SHOW_OTHER_WING = 1 << 27,
-	SHOW_OTHER_FACE = 1 << 28,
-	SHOW_OTHER_HAIR = 1 << 29,
+	// GameOption.CheckSortMask の名前: 絞り込みに使う 12 種と同じビット（銃は絞り込みに使われない）
+	SHOW_OTHER_WEAPON = Sword,
+	SHOW_OTHER_CLOTH = LargeSword,
+	SHOW_OTHER_HEAD = Knife,
+	SHOW_OTHER_UPPER = Club,
+	SHOW_OTHER_LOWER = Spear,
+	SHOW_OTHER_EXTRA = Bow,
+	SHOW_OTHER_FINGER = Wand,
+	SHOW_OTHER_ARM = LongBow,
+	SHOW_OTHER_TAIL = Head,
+	SHOW_OTHER_WING = Upper,
+	SHOW_OTHER_FACE = Downer,
+	SHOW_OTHER_HAIR = Whole,
 
-	/// <summary>初期値: 装備・非装備・圧縮表示・SHOW_MAIN 以外すべて</summary>
-	DefaultALL = Sword | LargeSword | Knife | Club | Spear | Bow | Wand | LongBow | Gun | Head | Upper | Downer | Whole
-		| SHOW_OTHER_WEAPON | SHOW_OTHER_CLOTH | SHOW_OTHER_HEAD | SHOW_OTHER_UPPER | SHOW_OTHER_LOWER | SHOW_OTHER_EXTRA
-		| SHOW_OTHER_FINGER | SHOW_OTHER_ARM | SHOW_OTHER_TAIL | SHOW_OTHER_WING | SHOW_OTHER_FACE | SHOW_OTHER_HAIR,
+	/// <summary>初期値: 装備・非装備・圧縮表示・SHOW_MAIN 以外すべて (GameOptionManager の 8191)</summary>
+	DefaultALL = Sword | LargeSword | Knife | Club | Spear | Bow | Wand | LongBow | Gun | Head | Upper | Downer | Whole,
 }

@@ -20,21 +20,20 @@ public enum SortMaskUnit
 	Summon = 1 << 10,
 	Favorite = 1 << 11,
 
-	SHOW_DENIAL = 1 << 12,
-	SHOW_T_SHOOTER = 1 << 13,
-	SHOW_T_NORMAL = 1 << 14,
-	SHOW_T_TANK = 1 << 15,
-	SHOW_T_BACK = 1 << 16,
-	SHOW_T_HEAL = 1 << 17,
-	SHOW_T_SPECIAL = 1 << 18,
-	SHOW_T_RUSH = 1 << 19,
-	SHOW_T_SNIPE = 1 << 20,
-	SHOW_T_SUPPORT = 1 << 21,
-	SHOW_T_SPEED = 1 << 22,
-	SHOW_FOLLOW = 1 << 23,
+	// GameOption.CheckSortMask の名前: 同じビット（既定値 2047 の 11 種と、お気に入り）
+	SHOW_DENIAL = Favorite,
+	SHOW_T_SHOOTER = Sword,
+	SHOW_T_NORMAL = LargeSword,
+	SHOW_T_TANK = Knife,
+	SHOW_T_BACK = Club,
+	SHOW_T_HEAL = Spear,
+	SHOW_T_SPECIAL = Gun,
+	SHOW_T_RUSH = Bow,
+	SHOW_T_SNIPE = Wand,
+	SHOW_T_SUPPORT = LongBow,
+	SHOW_T_SPEED = Unique,
+	SHOW_FOLLOW = Summon,
 
-	/// <summary>初期値: お気に入りと SHOW_DENIAL 以外すべて</summary>
-	DefaultALL = Sword | LargeSword | Knife | Club | Spear | Gun | Bow | Wand | LongBow | Unique | Summon
-		| SHOW_T_SHOOTER | SHOW_T_NORMAL | SHOW_T_TANK | SHOW_T_BACK | SHOW_T_HEAL | SHOW_T_SPECIAL
-		| SHOW_T_RUSH | SHOW_T_SNIPE | SHOW_T_SUPPORT | SHOW_T_SPEED | SHOW_FOLLOW,
+	/// <summary>初期値: お気に入り以外すべて (GameOptionManager の 2047)</summary>
+	DefaultALL = Sword | LargeSword | Knife | Club | Spear | Gun | Bow | Wand | LongBow | Unique | Summon,
 }
