@@ -141,6 +141,7 @@ public partial class JsonRpc:MonoBehaviour
     
     IEnumerator Messaging()
     {
+        ++m_Messageing;
         while( ( m_Messages.Count > 0 ) || ( MelratorDelegates.GetInstance() != null && MelratorDelegates.GetInstance().TryCompleteRequest() ) )
         {
 		if(m_Messages.Count > 0){
@@ -149,7 +150,6 @@ public partial class JsonRpc:MonoBehaviour
             bool request = true;
             while ( request == true )
             {
-                ++m_Messageing;
                 yield return StartCoroutine( packet.Communicate( this ) );
                 request = false;
                 if ( packet.GetError() == null )
@@ -189,13 +189,12 @@ public partial class JsonRpc:MonoBehaviour
                         next = true;
                     }
                 }
-                --m_Messageing;
             }
             
             if ( next == true )
             {
                 packet.isDone = true;
-                m_Messages.RemoveFirst();
+                m_Messages.Remove(packet);
             }
             
             yield return null;
@@ -204,6 +203,7 @@ public partial class JsonRpc:MonoBehaviour
 		}
 		yield return null;
         }
+        --m_Messageing;
 
     }
 

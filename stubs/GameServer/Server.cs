@@ -108,6 +108,7 @@ namespace GameServer
 			Data = new MasterData(dataFolder);
 			AddStartHandlers();
 			AddHomeHandlers();
+			AddJobHandlers();
 		}
 
 		public void Add(string path, bool session, Handler handler)
@@ -342,18 +343,17 @@ namespace GameServer
 			return Api(path, route, headers, Form(body, "p"));
 		}
 
-		// The engine stand-in's bundle format: the asset list is an AssetBundleVersion, every other bundle has no main asset.
+		// The engine stand-in's bundle format: the asset list is an AssetBundleVersion of data/bundles.json's names;
+		// a bundle's main asset is its description there (none for a scene bundle).
 		private byte[] Bundle(string name)
 		{
+			Dictionary<string, object> bundles = (Dictionary<string, object>)Data.File("bundles");
+			object asset;
 			if (name != "versions")
 			{
-				return Encoding.UTF8.GetBytes("{}");
+				return ToJson(bundles.TryGetValue(name, out asset) && asset != null ? Row("mainAsset", asset) : Row());
 			}
-			List<string> paths = new List<string>();
-			foreach (object it in (IList)Data.File("bundles"))
-			{
-				paths.Add((string)it);
-			}
+			List<string> paths = new List<string>(bundles.Keys);
 			paths.Sort(StringComparer.Ordinal);
 			List<object> versions = new List<object>();
 			foreach (string p in paths)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: AssetBundle, in the stand-in's own format: UTF-8 JSON
-// {"mainAsset":{"type":"<simple type name>","name":"...","fields":{...}}}; other bytes give a bundle without a main asset.
+// {"mainAsset":{"type":"<simple type name>","name":"...","fields":{...}}} (a field may hold such an object as its asset);
+// other bytes give a bundle without a main asset.
 using System;
 using System.IO;
 using System.Linq;
@@ -20,27 +21,15 @@ namespace UnityEngine
 			m_Destroyed = true;
 		}
 
-		// The main asset: a ScriptableObject of the game (fields set from "fields"), a prefab asset carrying the
-		// named script, a plain GameObject, or a blank placeholder of another asset type.
+		// The main asset, made from its description (Make).
 		internal static AssetBundle FromBytes(byte[] bytes)
 		{
 			var bundle = new AssetBundle();
 			try
 			{
 				using var doc = JsonDocument.Parse(bytes);
-				if (!doc.RootElement.TryGetProperty("mainAsset", out var main) || !main.TryGetProperty("type", out var typeName))
-					return bundle;
-				var name = main.TryGetProperty("name", out var n) ? n.GetString() : typeName.GetString();
-				var type = typeName.GetString() == "GameObject" ? typeof(GameObject) : Engine.FindType(typeName.GetString(), typeof(Object));
-				Object asset = type == null ? null
-					: type == typeof(GameObject) ? Resources.Prefab(name, null)
-					: typeof(MonoBehaviour).IsAssignableFrom(type) ? Resources.Prefab(name, type)
-					: Resources.Blank(type, name);
-				if (asset is GameObject go && type != typeof(GameObject))
-					SetFields(go.GetComponent(type), main);
-				else
-					SetFields(asset, main);
-				bundle.mainAsset = asset;
+				if (doc.RootElement.TryGetProperty("mainAsset", out var main))
+					bundle.mainAsset = Make(main);
 			}
 			catch (JsonException)
 			{
@@ -48,9 +37,36 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		static void SetFields(object target, JsonElement main)
+		// A prefab described as a bundle's main asset, named as loaded.
+		internal static Object Describe(byte[] json, string name)
 		{
-			if (target == null || !main.TryGetProperty("fields", out var fields) || fields.ValueKind != JsonValueKind.Object)
+			using var doc = JsonDocument.Parse(json);
+			var asset = Make(doc.RootElement);
+			if (asset != null)
+				asset.name = name;
+			return asset;
+		}
+
+		// An asset from {"type":"<simple type name>","name":"...","fields":{...}}: a ScriptableObject of the game,
+		// a prefab asset carrying the named script, a plain GameObject, or a blank placeholder of another asset type.
+		static Object Make(JsonElement d)
+		{
+			if (d.ValueKind != JsonValueKind.Object || !d.TryGetProperty("type", out var typeName))
+				return null;
+			var name = d.TryGetProperty("name", out var n) ? n.GetString() : typeName.GetString();
+			var type = typeName.GetString() == "GameObject" ? typeof(GameObject) : Engine.FindType(typeName.GetString(), typeof(Object));
+			Object asset = type == null ? null
+				: type == typeof(GameObject) ? Resources.Prefab(name, null)
+				: typeof(MonoBehaviour).IsAssignableFrom(type) ? Resources.Prefab(name, type)
+				: Resources.Blank(type, name);
+			if (d.TryGetProperty("fields", out var fields))
+				SetFields(asset is GameObject go && type != typeof(GameObject) ? go.GetComponent(type) : asset, fields);
+			return asset;
+		}
+
+		static void SetFields(object target, JsonElement fields)
+		{
+			if (target == null || fields.ValueKind != JsonValueKind.Object)
 				return;
 			foreach (var p in fields.EnumerateObject())
 			{
@@ -59,13 +75,39 @@ namespace UnityEngine
 					continue;
 				try
 				{
-					f.SetValue(target, p.Value.Deserialize(f.FieldType));
+					f.SetValue(target, Value(p.Value, f.FieldType));
 				}
 				catch (Exception ex) when (ex is JsonException || ex is NotSupportedException)
 				{
 					Debug.LogWarning("AssetBundle: field " + p.Name + " of " + target.GetType().Name + ": " + ex.Message);
 				}
 			}
+		}
+
+		// A field's value: an asset for an object reference (its component for a component type), arrays and
+		// [Serializable] classes member by member, the rest as JSON.
+		static object Value(JsonElement v, Type t)
+		{
+			if (typeof(Object).IsAssignableFrom(t))
+			{
+				var o = Make(v);
+				return o is GameObject go && typeof(Component).IsAssignableFrom(t) ? go.GetComponent(t) : o;
+			}
+			if (t.IsArray && v.ValueKind == JsonValueKind.Array)
+			{
+				var items = v.EnumerateArray().ToArray();
+				var a = Array.CreateInstance(t.GetElementType(), items.Length);
+				for (int i = 0; i < items.Length; i++)
+					a.SetValue(Value(items[i], t.GetElementType()), i);
+				return a;
+			}
+			if (v.ValueKind == JsonValueKind.Object && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false))
+			{
+				var o = Activator.CreateInstance(t, true);
+				SetFields(o, v);
+				return o;
+			}
+			return v.Deserialize(t);
 		}
 	}
 }

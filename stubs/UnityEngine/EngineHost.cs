@@ -29,6 +29,23 @@ namespace UnityEngine
 				s_Scenes.Add((name, build));
 		}
 
+		// A prefab asset that a scene's field points at: built outside every scene (never woken; Instantiate makes
+		// the live copies), its references filled as a scene's.
+		public static GameObject Prefab(Func<GameObject> build)
+		{
+			Engine.assetMode++;
+			try
+			{
+				var go = build();
+				Serialized.FillAll(go.InChildren(true).Select(c => c.gameObject).Distinct().ToList());
+				return go;
+			}
+			finally
+			{
+				Engine.assetMode--;
+			}
+		}
+
 		// WWW fetches a URL whose authority (host[:port]) is mapped from http://target/... instead.
 		public static void MapHost(string authority, string target) { s_Hosts[authority] = target; }
 

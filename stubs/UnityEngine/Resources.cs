@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Resources (text assets from EngineHost.ResourcesFolder, prefab assets made from the game's classes).
+// Stand-in for the Unity engine: Resources (text assets from EngineHost.ResourcesFolder, prefab assets made from the game's classes,
+// or from "<path>.prefab", a description in the asset bundles' format, where the prefab's script has another name).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,9 @@ namespace UnityEngine
 		static Object Find(string path, Type type)
 		{
 			var leaf = path.Substring(path.LastIndexOf('/') + 1);
+			var desc = Path.Combine(EngineHost.ResourcesFolder, path + ".prefab");
+			if (File.Exists(desc) && (type == typeof(Object) || type == typeof(GameObject)))
+				return AssetBundle.Describe(File.ReadAllBytes(desc), leaf);
 			if (type.IsAssignableFrom(typeof(TextAsset)))
 			{
 				foreach (var ext in new[] { "", ".txt", ".bytes", ".json" })

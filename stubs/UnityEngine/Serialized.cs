@@ -135,6 +135,8 @@ namespace UnityEngine
 					continue;
 				}
 				f.SetValue(c, ft == typeof(Transform) ? child.transform : Engine.Attach(child, ft));
+				if (f.GetValue(c) is Renderer r)
+					r.sharedMaterial = new Material((Shader)null);	// a scene's renderer has its material (a blank one)
 				chain.Add(ft);
 				foreach (var k in child.m_Components.ToArray())
 					if (!(k is Transform))

@@ -1,0 +1,39 @@
+// Example host: the touch screen and keyboard, as lines: tap <object> [<message>], type <object> <text>, list.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Taps
+{
+	// Applies one line; false when it is not a tap.
+	public static bool Run(string line)
+	{
+		var w = line.Trim().Split(' ', 3);
+		if (w[0] == "list")
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			foreach (var b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().GetMethods(all).Any(m => m.Name == "OnClick")))
+				Console.WriteLine(b.name + " (" + b.GetType().Name + ")");
+			return true;
+		}
+		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type"))
+			return false;
+		var go = GameObject.Find(w[1]);
+		if (go == null)
+			Console.WriteLine("no active object " + w[1]);
+		else if (w[0] == "tap")
+			// As a wired button delivers it: OnClick (UIButton runs its onClick delegates), or the named message.
+			go.SendMessage(w.Length > 2 ? w[2] : "OnClick", SendMessageOptions.DontRequireReceiver);
+		else
+		{
+			// The on-screen keyboard: the text goes into the object's input field.
+			var input = go.GetComponentInChildren<UIInput>();
+			if (input == null)
+				Console.WriteLine("no input in " + w[1]);
+			else
+				input.value = w.Length > 2 ? w[2] : "";
+		}
+		return true;
+	}
+}

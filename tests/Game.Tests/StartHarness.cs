@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+// The start flow's harness: the server stand-in in-process on a free port, the engine reset to the host's scene table
+// with a fresh data folder, the host's taps, and frames run until a condition holds.
+sealed class StartHarness : IDisposable
+{
+	public readonly GameServer.Server Server = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "data"));
+
+	public StartHarness()
+	{
+		Server.Start(0);
+		EngineHost.Reset();
+		EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "starttests-" + Guid.NewGuid().ToString("N"));
+		// The saved account is read once per process; a fresh data folder starts without one.
+		typeof(SPlayerPrefs).GetField("m_Vals", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Scenes.MapServer("127.0.0.1:" + Server.Port);
+		Scenes.Register();
+		Application.LoadLevel(0);
+	}
+
+	public static bool Tap(string line) { return Taps.Run(line); }
+
+	// Frames (1/30 s of game time each) until done() holds or 40 s have passed.
+	public static bool Until(Func<bool> done)
+	{
+		for (var end = DateTime.UtcNow.AddSeconds(40); !done() && DateTime.UtcNow < end; Thread.Sleep(1))
+			EngineHost.Step(1f / 30f);
+		return done();
+	}
+
+	// Frames until done() and a still screen (no fade) have held for five frames: when a player would tap.
+	public static bool Settled(Func<bool> done)
+	{
+		int frames = 0;
+		return Until(() => done() && SceneFade.instance != null && !SceneFade.instance.isFading ? ++frames >= 5 : (frames = 0) > 0);
+	}
+
+	public static bool In(string scene) { return Settled(() => Application.loadedLevelName == scene); }
+
+	// The named dialog is open (its opening motion over).
+	public static bool Opened(string dialog)
+	{
+		return Settled(() => GameObject.Find(dialog) is GameObject go && go.GetComponent<PopupDialogBase>().IsOpened);
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		Server.Stop();
+	}
+}
