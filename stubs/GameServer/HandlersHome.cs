@@ -14,7 +14,7 @@ namespace GameServer
 			{
 				Player p = c.Player;
 				return Row("user", p.User, "equipments", Row("cloths", p.Cloths, "weapons", p.Weapons), "units", p.Units, "items", p.Items,
-					"update_news_at", StartedAt, "last_quest_start_at", ZeroTime, "save_hash", p.SaveHash, "login_bonus", 0L, "present_count", 0L,
+					"update_news_at", StartedAt, "last_quest_start_at", ZeroTime, "save_hash", p.SaveHash, "login_bonus", 0L, "present_count", (long)Jobs(p).Presents.Count,
 					"event_shop", 0L, "fusion_unit_evolution", 0L, "event_panel", 0L, "fusion_avater", 0L, "work_shop", 0L, "autoWork_valid", 0L,
 					"active_levels", Row("fusion_avater_level", 0L, "fusion_unit_evolution_level", 0L, "auto_work_level", 0L));
 			});
