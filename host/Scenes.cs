@@ -38,23 +38,62 @@ public static class Scenes
 		});
 		EngineHost.RegisterScene("HomeMenu", () =>
 		{
-			var top = Root("MyRoomTop", typeof(MyRoomTop));
-			Set(Root("MyRoomInitializer", typeof(MyRoomInitializer)).GetComponent<MyRoomInitializer>(), "m_MyRoomTop", top.GetComponent<MyRoomTop>());
+			HomeMenu.Build();
+			Root("WebViewManager", typeof(WebViewManager));
+			Units();
+			// The pages pose units (troops' top page, previews) from the factory's pose template.
+			Set(UnityEngine.Object.FindObjectOfType(typeof(UnitFactory)), "unitPoseTemplate", HomeMenu.Asset("UnitPose", typeof(UnitControllerPose)));
 			Root("MenuGameData", typeof(MenuGameData));
 			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", ScriptableObject.CreateInstance<LcMstTutorial>());
 			Common();
 			Loading();
 		});
+		// The layer collision matrix: a side's weapons (player 17, enemy 18) meet only the other side's bodies (15, 16).
+		foreach (var (a, b) in new[] { (15, 17), (16, 18), (17, 17), (18, 18), (17, 18) })
+			EngineHost.IgnoreLayerCollision(a, b);
 		EngineHost.RegisterScene("MainStage", () =>
 		{
 			var ui = Root("StageInterfaceController", typeof(StageInterfaceController)).GetComponent<StageInterfaceController>();
-			ui.hpBarPrefab = Asset("HpBar", typeof(HpBar), typeof(FellowObject));
+			// The title, the panels shown later, the first result page (its stars, its auto switch), the labels over units.
+			Part(ui, "gameTitleUI", typeof(TweenAlpha), typeof(TweenScale)).SetActive(false);
+			foreach (var hidden in new[] { "bossDialog", "rankUpDialog", "PauseUI", "victoryUI", "sectionVictoryUI", "defeatUI", "timeoutUI", "retreatUI", "gameStartUI" })
+				Part(ui, hidden).SetActive(false);
+			var result = Part(ui, "gameResultUI", typeof(PreResultInterfaceController)).GetComponent<PreResultInterfaceController>();
+			Set(result, "_StageInterfaceController", ui);
+			var stars = Part(result, "m_DifficultStarsParent", typeof(ObjectList));
+			Set(stars.GetComponent<ObjectList>(), "ListItems", new[] { "StarsBase", "StarLeft", "StarCenter", "StarRight", "NewStar", "StarFinish" }.Select(n => Child(stars, n)).ToArray());
+			var resultSwitch = Part(Part(result, "_AutoTapSwitch", typeof(AutoTapSwitch)).GetComponent<AutoTapSwitch>(), "_SwitchUI", typeof(SwitchUI)).GetComponent<SwitchUI>();
+			(resultSwitch._OnTarget, resultSwitch._OffTarget) = (Child(resultSwitch.gameObject, "On"), Child(resultSwitch.gameObject, "Off"));
+			result.gameObject.SetActive(false);
+			ui.hpBarPrefab = EngineHost.Prefab(() =>
+			{
+				var bar = new GameObject("HpBar", typeof(HpBar), typeof(FellowObject));
+				var slider = Part(bar.GetComponent<HpBar>(), "slider", typeof(UISlider)).GetComponent<UISlider>();
+				slider.foregroundWidget = Child(slider.gameObject, "Foreground", typeof(UISprite)).GetComponent<UISprite>();
+				return bar;
+			});
 			ui.exclamationPrefab = Asset("Exclamation", typeof(Exclamation), typeof(FellowObject));
+			Set(ui, "popupDamageLabel", Asset("PopupDamageLabel", typeof(PopupDamageLabel)));
+			foreach (var label in new[] { "missLabel", "criticalLabel", "criticalEnemyLabel" })
+				Set(ui, label, EngineHost.Prefab(() => Child(new GameObject(label, typeof(DamageLabel)), "Label", typeof(UILabel)).transform.parent.gameObject));
 			Set(Part(ui, "_TimeCount", typeof(NGUINumberCountDown)).GetComponent<NGUINumberCountDown>(), "_MessageReceiver", ui.gameObject);
+			foreach (var banner in new[] { "UnitDeadPrefab", "EnemyDeadPrefab" })
+				Set(ui, banner, Asset(banner, typeof(UnitKnockOutBanner)));
 			foreach (var t in new[] { typeof(BuffController), typeof(TreasureBoxController),
-				typeof(SkillMovieController), typeof(StageEffectController), typeof(CoinController), typeof(CameraAnimation) })
+				typeof(SkillMovieController), typeof(StageEffectController), typeof(CameraAnimation) })
 				Root(t.Name, t);
+			// A dead enemy's crystals: coins without a label or effects (counted at once).
+			var coins = Root("CoinController", typeof(CoinController)).GetComponent<CoinController>();
+			coins.coin1 = coins.coin5 = coins.coin10 = coins.coin100 = EngineHost.Prefab(() =>
+			{
+				var coin = new GameObject("Coin", typeof(CoinObject)).GetComponent<CoinObject>();
+				coin.getEffect = coin.toGuiEffect = coin.getCoinLabel = None<GameObject>();
+				return coin.gameObject;
+			});
 			var game = Root("GameController", typeof(GameController)).GetComponent<GameController>();
+			// The defense curve: avatar defense x (level / 100 + 1).
+			game.m_UnitConfig = ScriptableObject.CreateInstance<UnitConfig>();
+			(game.m_UnitConfig.m_DefenseLevelCurveOfAvatar, game.m_UnitConfig.m_DefenseLevelCurveOfGlobal, game.m_UnitConfig.m_DefenseLevelCurveOfGuardband) = (1f, 100f, 1f);
 			Set(game, "fairyPrefab", EngineHost.Prefab(() =>
 			{
 				var fairy = new GameObject("Fairy", typeof(FairyController));
@@ -62,7 +101,8 @@ public static class Scenes
 				return fairy;
 			}));
 			Set(game, "fairy", None<FairyController>());
-			var camera = Root("CameraController", typeof(Camera), typeof(ShaderReplacement), typeof(CameraController));
+			var camera = Root("CameraController", typeof(Camera), typeof(ShaderReplacement), typeof(Animation), typeof(CameraController));
+			camera.GetComponent<Animation>().AddClip(new AnimationClip { name = "Camera_StageClear", length = 1f }, "Camera_StageClear");
 			var movie = Root("StageMovieController", typeof(StageMovieController)).GetComponent<StageMovieController>();
 			Set(movie, "m_MainCamera", camera);
 			Part(movie, "m_MovieCamera", typeof(Camera));
@@ -74,9 +114,18 @@ public static class Scenes
 		});
 		foreach (var map in new[] { "Map00001", "Map00002", "Map00003", "Map10101", "Map10102" })
 			EngineHost.RegisterScene(map, Map);
+		// A battle's end: the result pages (unit panels, reward icons) and the continue's reload of the map.
+		EngineHost.RegisterScene("StageResult", () =>
+		{
+			var result = Root("ResultInterfaceController", typeof(ResultInterfaceController)).GetComponent<ResultInterfaceController>();
+			Set(result, "m_ResultUnitPanelPrefb", Asset("ResultUnitPanel", typeof(ResultUnitPanel)));
+			Set(result, "m_IconPrefb", Asset("ResultItemIcon", typeof(ResultItemIcon)));
+			Common();
+			Loading();
+		});
+		EngineHost.RegisterScene("Continue", () => { Root("ContinueThunk", typeof(ContinueThunk)); Common(); Loading(); });
 		// The scenes after the start (their roots only; the start flow does not reach them).
-		foreach (var (name, roots) in new[] { ("StageResult", new[] { typeof(ResultInterfaceController) }), ("Continue", new[] { typeof(ContinueThunk) }),
-			("Menu", new[] { typeof(MainMenuController), typeof(StageMenuController) }), ("StageSelect", new[] { typeof(StageSelectController), typeof(StageSelect) }),
+		foreach (var (name, roots) in new[] { ("Menu", new[] { typeof(MainMenuController), typeof(StageMenuController) }), ("StageSelect", new[] { typeof(StageSelectController), typeof(StageSelect) }),
 			("UnitPreview", new[] { typeof(UnitPreviewController) }), ("ClearCache", new[] { typeof(ClearCache) }), ("RaidSupporters", new[] { typeof(SupporterController) }) })
 			EngineHost.RegisterScene(name, () =>
 			{
@@ -94,7 +143,8 @@ public static class Scenes
 			EngineHost.MapHost(host, authority);
 	}
 
-	// A map scene: the Map with its camera path (two points along z); the rest at the origin.
+	// A map scene: the Map with its camera path (two points along z), the start at the origin, the enemies' place
+	// (UnitPosition 1) 12 ahead and the goal (a trigger zone) 30 ahead.
 	static void Map()
 	{
 		var map = Root("Map", typeof(Map));
@@ -102,9 +152,15 @@ public static class Scenes
 		for (int i = 0; i < path.Length; i++)
 		{
 			path[i] = Child(map, "CameraPath" + i).transform;
-			path[i].localPosition = new Vector3(0f, 0f, 10f * i);
+			path[i].localPosition = new Vector3(0f, 0f, 30f * i);
 		}
 		map.GetComponent<Map>().cameraPath = path;
+		var goal = Part(map.GetComponent<Map>(), "playerDestination", typeof(BoxCollider), typeof(Rigidbody), typeof(PlayerTarget));
+		goal.transform.localPosition = new Vector3(0f, 0f, 30f);
+		(goal.GetComponent<BoxCollider>().isTrigger, goal.GetComponent<BoxCollider>().size, goal.GetComponent<Rigidbody>().isKinematic) = (true, new Vector3(10f, 2f, 1f), true);
+		var place = Child(map, "UnitPosition1", typeof(UnitPosition));
+		place.GetComponent<UnitPosition>().id = 1;
+		place.transform.localPosition = new Vector3(0f, 0f, 12f);
 	}
 
 	// The objects the first scene holds that live on across scenes (DontDestroyOnLoad in their Awake).
@@ -125,17 +181,19 @@ public static class Scenes
 	}
 
 	// The unit factory and unit parameters with the prefabs they build units from (unit template, shadow, hit collision).
-	static void Units()
+	internal static void Units()
 	{
 		Set(Root("UnitFactory", typeof(UnitFactory)).GetComponent<UnitFactory>(), "unitTemplate", EngineHost.Prefab(() =>
 		{
 			var unit = new GameObject("Unit", typeof(NavMeshAgent), typeof(UnitController));
 			Part(unit.GetComponent<UnitController>(), "moveAnchor", typeof(Animation));
+			Part(unit.GetComponent<UnitController>(), "modelTween", typeof(TweenScale), typeof(TweenChildrenColorProperty));
 			Child(unit, "Voice", typeof(AudioSource), typeof(UnitAudioSource));
 			return unit;
 		}));
 		var param = Root("UnitParam", typeof(UnitParam)).GetComponent<UnitParam>();
 		param.shadow = Asset("Shadow", typeof(MeshRenderer), typeof(UnitShadow));
+		param.shadow.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
 		param.collision = Asset("Collision", typeof(CapsuleCollider));
 	}
 
@@ -149,15 +207,16 @@ public static class Scenes
 	// The loading screen that carries a scene change (LoadingController.currentInstance).
 	static void Loading()
 	{
-		Root("LoadingController", typeof(LoadingController));
+		// Its camera takes taps (UICamera) only once a tips page waits for one.
+		Part(Root("LoadingController", typeof(LoadingController)).GetComponent<LoadingController>(), "_LCCamera", typeof(Camera), typeof(UICamera)).GetComponent<UICamera>().enabled = false;
 	}
 
-	static GameObject Root(string name, params Type[] components) { return new GameObject(name, components); }
+	internal static GameObject Root(string name, params Type[] components) { return new GameObject(name, components); }
 
 	// A prefab asset carrying the components.
-	static GameObject Asset(string name, params Type[] components) { return EngineHost.Prefab(() => new GameObject(name, components)); }
+	internal static GameObject Asset(string name, params Type[] components) { return EngineHost.Prefab(() => new GameObject(name, components)); }
 
-	static GameObject Child(GameObject parent, string name, params Type[] components)
+	internal static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
 		var go = new GameObject(name, components);
 		go.transform.parent = parent.transform;
@@ -165,7 +224,7 @@ public static class Scenes
 	}
 
 	// A part that the scene file links to a component: a child carrying the components, set into the named field.
-	static GameObject Part(Component owner, string field, params Type[] components)
+	internal static GameObject Part(Component owner, string field, params Type[] components)
 	{
 		var go = Child(owner.gameObject, field, components);
 		var f = owner.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
@@ -174,7 +233,7 @@ public static class Scenes
 	}
 
 	// An empty reference in the scene file (a missing object, equal to null), where no object is linked.
-	static T None<T>() where T : UnityEngine.Object
+	internal static T None<T>() where T : UnityEngine.Object
 	{
 		var go = typeof(T) == typeof(GameObject) ? new GameObject("None") : new GameObject("None", typeof(T));
 		var none = go as T ?? go.GetComponent<T>();
@@ -183,7 +242,7 @@ public static class Scenes
 	}
 
 	// Sets a serialized field (as the scene file links one object to another).
-	static void Set(object target, string field, object value)
+	internal static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 	}

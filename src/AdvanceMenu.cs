@@ -2,7 +2,7 @@
 public enum AdvanceMenu
 {
 	/// <summary>イベント</summary>
-	Event,
+	Event = 3,
 
 	/// <summary>出撃編成</summary>
 	Party = 4,

@@ -2,7 +2,7 @@
 public enum TroopsMenu
 {
 	/// <summary>装備詳細</summary>
-	Equipment,
+	Equipment = 19,
 
 	/// <summary>ユニット詳細</summary>
 	UnitPassive = 3,
@@ -22,6 +22,6 @@ public enum TroopsMenu
 	/// <summary>進化</summary>
 	Evolution = 41,
 
-	WorkPartyEdit,
+	WorkPartyEdit = 52,
 	UnitRebirth,
 }

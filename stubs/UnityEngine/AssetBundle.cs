@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: AssetBundle, in the stand-in's own format: UTF-8 JSON
-// {"mainAsset":{"type":"<simple type name>","name":"...","fields":{...}}} (a field may hold such an object as its asset);
+// {"mainAsset":{"type":"<simple type name>","name":"...","fields":{...},"components":[...],"children":[...]}} (a field may hold such an object as its asset);
 // other bytes give a bundle without a main asset.
 using System;
 using System.IO;
@@ -57,10 +57,25 @@ namespace UnityEngine
 			var type = typeName.GetString() == "GameObject" ? typeof(GameObject) : Engine.FindType(typeName.GetString(), typeof(Object));
 			Object asset = type == null ? null
 				: type == typeof(GameObject) ? Resources.Prefab(name, null)
-				: typeof(MonoBehaviour).IsAssignableFrom(type) ? Resources.Prefab(name, type)
+				: typeof(MonoBehaviour).IsAssignableFrom(type) ? Resources.Prefab(name, type, false)
 				: Resources.Blank(type, name);
 			if (d.TryGetProperty("fields", out var fields))
 				SetFields(asset is GameObject go && type != typeof(GameObject) ? go.GetComponent(type) : asset, fields);
+			// A prefab's other components ({"type","fields"}) and its child objects (descriptions, e.g. a model's mount points).
+			if (asset is GameObject g && d.TryGetProperty("components", out var comps))
+				foreach (var c in comps.EnumerateArray())
+					if (Engine.Attach(g, Engine.FindType(c.GetProperty("type").GetString(), typeof(Component))) is Component k && c.TryGetProperty("fields", out var cf))
+						SetFields(k, cf);
+			if (asset is GameObject p && d.TryGetProperty("children", out var children))
+				foreach (var c in children.EnumerateArray())
+					(Make(c) as GameObject)?.transform.SetParent(p.transform, false);
+			// The references the description leaves empty are filled as a scene's (none made for a described one).
+			if (asset is GameObject r && typeof(MonoBehaviour).IsAssignableFrom(type))
+			{
+				Engine.assetMode++;
+				try { Serialized.FillAll(new[] { r }); }
+				finally { Engine.assetMode--; }
+			}
 			return asset;
 		}
 
@@ -71,11 +86,16 @@ namespace UnityEngine
 			foreach (var p in fields.EnumerateObject())
 			{
 				var f = Serialized.Fields(target.GetType()).FirstOrDefault(x => x.Name == p.Name);
-				if (f == null)
+				// The engine's own objects take their public properties (a clip's length, a collider's isTrigger).
+				var pr = f == null && target.GetType().Assembly == typeof(Object).Assembly ? target.GetType().GetProperty(p.Name) : null;
+				if (f == null && (pr == null || !pr.CanWrite))
 					continue;
 				try
 				{
-					f.SetValue(target, Value(p.Value, f.FieldType));
+					if (f != null)
+						f.SetValue(target, Value(p.Value, f.FieldType));
+					else
+						pr.SetValue(target, Value(p.Value, pr.PropertyType));
 				}
 				catch (Exception ex) when (ex is JsonException || ex is NotSupportedException)
 				{
@@ -83,6 +103,8 @@ namespace UnityEngine
 				}
 			}
 		}
+
+		static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { IncludeFields = true };
 
 		// A field's value: an asset for an object reference (its component for a component type), arrays and
 		// [Serializable] classes member by member, the rest as JSON.
@@ -105,9 +127,12 @@ namespace UnityEngine
 			{
 				var o = Activator.CreateInstance(t, true);
 				SetFields(o, v);
+				// As the serializer leaves them: what the description does not give is empty (arrays) or made (classes).
+				foreach (var f in Serialized.Fields(t).Where(f => f.GetValue(o) == null && !typeof(Object).IsAssignableFrom(f.FieldType)))
+					f.SetValue(o, Serialized.NewValue(f.FieldType, new System.Collections.Generic.List<Type>()));
 				return o;
 			}
-			return v.Deserialize(t);
+			return v.Deserialize(t, s_Json);
 		}
 	}
 }

@@ -1,8 +1,15 @@
 // Stand-in for the Unity engine: colliders; a collider's own Raycast tests the ray against its shape, there is no physics scene.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
+		// Every collider made (scene, prefab or clone), for the trigger step; destroyed ones are dropped there.
+		internal static readonly List<Collider> made = new List<Collider>();
+
+		public Collider() { made.Add(this); }
+
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 

@@ -46,6 +46,9 @@ namespace UnityEngine
 			}
 		}
 
+		// The project's layer collision matrix: colliders of these two layers never meet.
+		public static void IgnoreLayerCollision(int layer1, int layer2) { Physics.ignoredLayers.Add((Math.Min(layer1, layer2), Math.Max(layer1, layer2))); }
+
 		// WWW fetches a URL whose authority (host[:port]) is mapped from http://target/... instead.
 		public static void MapHost(string authority, string target) { s_Hosts[authority] = target; }
 
@@ -136,7 +139,7 @@ namespace UnityEngine
 			}
 		}
 
-		// One frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, LoadLevel.
+		// One frame: Start, FixedUpdate and triggers, Update, Invoke, coroutines, navigation, LateUpdate, end of frame, Destroy, LoadLevel.
 		public static void Step(float deltaTime)
 		{
 			s_InFrame = true;
@@ -158,12 +161,14 @@ namespace UnityEngine
 					Time.deltaTime = Time.fixedDeltaTime;
 					Coroutines.phase = Coroutines.PFixed;
 					Engine.RunCallback("FixedUpdate");
+					Physics.Simulate();
 				}
 				Time.deltaTime = dt;
 				Coroutines.phase = Coroutines.PUpdate;
 				Engine.RunCallback("Update");
 				Invokes.Run();
 				Coroutines.Run(Coroutines.PResume);
+				NavMeshAgent.StepAll();
 				Coroutines.phase = Coroutines.PLate;
 				Engine.RunCallback("LateUpdate");
 				Coroutines.Run(Coroutines.PEnd);

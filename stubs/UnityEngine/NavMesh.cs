@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: NavMesh queries and agents. There is no baked navmesh: the walkable area is
 // taken as a band 10 units wide across x, unbounded in z (queries keep their height), and paths are straight.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
 	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -58,10 +61,15 @@ namespace UnityEngine
 		}
 	}
 
-	// Holds what is set on it; it steers nothing, though Move and Warp shift the agent (and its transform when it drives it).
+	// Walks straight at its destination at its speed (Step), moving its transform while it drives it; Move and Warp shift it.
+	// No navmesh path is planned: pathStatus reports a straight (partial) path, never a complete one.
 	public class NavMeshAgent : Behaviour
 	{
 		Vector3 m_Destination;
+		bool m_HasPath;
+		static readonly List<NavMeshAgent> s_Made = new List<NavMeshAgent>();
+
+		public NavMeshAgent() { s_Made.Add(this); }
 
 		public float speed { get; set; } = 3.5f;
 		public float radius { get; set; } = 0.5f;
@@ -70,7 +78,7 @@ namespace UnityEngine
 		public bool updatePosition { get; set; } = true;
 		public bool updateRotation { get; set; } = true;
 		public bool pathPending { get { return false; } }
-		public NavMeshPathStatus pathStatus { get; private set; } = NavMeshPathStatus.PathComplete;
+		public NavMeshPathStatus pathStatus { get; private set; } = NavMeshPathStatus.PathPartial;
 		public Vector3 nextPosition { get; set; }
 
 		public Vector3 destination
@@ -79,7 +87,8 @@ namespace UnityEngine
 			set
 			{
 				NavMeshHit hit;
-				pathStatus = NavMesh.SamplePosition(value, out hit, float.MaxValue, walkableMask) ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
+				m_HasPath = NavMesh.SamplePosition(value, out hit, float.MaxValue, walkableMask);
+				pathStatus = m_HasPath ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
 				m_Destination = hit.position;
 			}
 		}
@@ -101,10 +110,31 @@ namespace UnityEngine
 
 		public bool Warp(Vector3 newPosition)
 		{
+			m_HasPath = false;
 			nextPosition = newPosition;
 			if (transform != null)
 				transform.position = newPosition;
 			return true;
+		}
+
+		// The frame loop's navigation step (after Update): each driving agent walks up to speed x deltaTime toward its destination,
+		// unless the step would bring it nearer another agent than their two radii (avoidance: it waits).
+		internal static void StepAll()
+		{
+			s_Made.RemoveAll(a => a.m_Destroyed);
+			NavMeshAgent[] all = s_Made.Where(a => a.enabled && a.gameObject.activeInHierarchy).ToArray();
+			foreach (NavMeshAgent a in all)
+			{
+				if (!a.updatePosition || !a.m_HasPath)
+					continue;
+				Vector3 p = a.transform.position, to = a.m_Destination - p;
+				float d = to.magnitude, step = a.speed * Time.deltaTime;
+				Vector3 next = d <= step ? a.m_Destination : p + to * (step / d);
+				if (all.Any(o => o != a && Vector3.Distance(next, o.transform.position) < a.radius + o.radius && Vector3.Distance(next, o.transform.position) < Vector3.Distance(p, o.transform.position)))
+					continue;
+				a.transform.position = next;
+				a.m_HasPath = d > step;
+			}
 		}
 	}
 

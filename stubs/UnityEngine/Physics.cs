@@ -1,4 +1,8 @@
 // Stand-in for the Unity engine: rigid bodies, collisions and Physics; there is no physics scene, so rays hit nothing.
+// Triggers meet by their colliders' world boxes (Simulate, each fixed step).
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
 	[System.Flags]
@@ -76,6 +80,42 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+		}
+
+		internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		// Pairs of enabled colliders, one a trigger, one with a rigidbody (on it or above), layers not ignored, whose boxes
+		// meet: OnTriggerEnter to both objects when they start to meet, OnTriggerExit when they part (not when one is disabled or gone).
+		internal static void Simulate()
+		{
+			Collider.made.RemoveAll(c => c.m_Destroyed);
+			HashSet<Collider> all = new HashSet<Collider>(Collider.made.Where(c => c.enabled && c.gameObject.activeInHierarchy));
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (Collider a in all.Where(c => c.isTrigger).ToArray())
+				foreach (Collider b in all)
+				{
+					int la = a.gameObject.layer, lb = b.gameObject.layer;
+					if (b != a && !(b.isTrigger && b.GetInstanceID() < a.GetInstanceID()) && !ignoredLayers.Contains((System.Math.Min(la, lb), System.Math.Max(la, lb)))
+						&& (a.GetComponentInParent<Rigidbody>() != null || b.GetComponentInParent<Rigidbody>() != null) && Meet(a.bounds, b.bounds))
+						now.Add((a, b));
+				}
+			foreach (var p in now.Except(s_Touching).ToArray())
+				Touch(p, "OnTriggerEnter");
+			foreach (var p in s_Touching.Except(now).Where(p => all.Contains(p.Item1) && all.Contains(p.Item2)).ToArray())
+				Touch(p, "OnTriggerExit");
+			s_Touching = now;
+		}
+
+		static bool Meet(Bounds a, Bounds b)
+		{
+			return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z;
+		}
+
+		static void Touch((Collider a, Collider b) p, string message)
+		{
+			Engine.Send(new[] { p.a.gameObject }, message, p.b, SendMessageOptions.DontRequireReceiver);
+			Engine.Send(new[] { p.b.gameObject }, message, p.a, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -49,8 +49,9 @@ namespace UnityEngine
 			return Blank(type, leaf);
 		}
 
-		// A prefab asset: a GameObject outside every scene, carrying the script, its references filled as a scene's.
-		internal static GameObject Prefab(string name, Type script)
+		// A prefab asset: a GameObject outside every scene, carrying the script, its references filled as a scene's
+		// (unless the caller fills it after giving what its description holds).
+		internal static GameObject Prefab(string name, Type script, bool fill = true)
 		{
 			Engine.assetMode++;
 			try
@@ -59,7 +60,8 @@ namespace UnityEngine
 				if (script != null)
 				{
 					Engine.Attach(go, script);
-					Serialized.FillAll(new[] { go });
+					if (fill)
+						Serialized.FillAll(new[] { go });
 				}
 				return go;
 			}

@@ -145,7 +145,7 @@ namespace UnityEngine
 			}
 		}
 
-		static object NewValue(Type t, List<Type> chain)
+		internal static object NewValue(Type t, List<Type> chain)
 		{
 			if (t.IsArray)
 				return Array.CreateInstance(t.GetElementType(), 0);

@@ -17,6 +17,8 @@ sealed class StartHarness : IDisposable
 		EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "starttests-" + Guid.NewGuid().ToString("N"));
 		// The saved account is read once per process; a fresh data folder starts without one.
 		typeof(SPlayerPrefs).GetField("m_Vals", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		// As at launch, no opening movie waits to name its next scene (a start left mid-movie sets one).
+		StageLoader.movieCallback = null;
 		Scenes.MapServer("127.0.0.1:" + Server.Port);
 		Scenes.Register();
 		Application.LoadLevel(0);
