@@ -93,6 +93,10 @@ public static class HomeMenu
 				Many(list, "ListItems", 0, "highlight");
 			}
 		});
+		HomeUnits.Register();
+		HomeGoods.Register();
+		HomeQuests.Register();
+		HomeSocial.Register();
 	}
 
 	// A prefab asset carrying the components, with the parts their types need (Parts), filled as a scene's.
@@ -160,8 +164,24 @@ public static class HomeMenu
 				typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(go, null);
 	}
 
+	// The part in the field (null: the owner's own object) is a button whose click calls the target's (the owner's) method,
+	// an onClick delegate as the scene set it.
+	public static void Button(Component owner, string field, string method, MonoBehaviour target = null)
+	{
+		var call = new EventDelegate();
+		call.Set(target ?? (MonoBehaviour)owner, method);
+		Button(owner, field, call);
+	}
+
+	public static void Button(Component owner, string field, EventDelegate call)
+	{
+		Carry(owner, field, typeof(UIButton));
+		var part = field == null ? owner : Get<object>(owner, field);
+		((part as GameObject) ?? ((Component)part).gameObject).GetComponent<UIButton>().onClick.Add(call);
+	}
+
 	// A terrain effect list: the effects a unit's terrain fitness shows.
-	static void Terrain(ObjectList list)
+	public static void Terrain(ObjectList list)
 	{
 		Many(list, "ListItems", 0, "TerrainProper", "TerrainProper_AuraMiniShine", "TerrainProper_Aura");
 	}
@@ -240,8 +260,8 @@ public static class HomeMenu
 		(typeof(UnitLimitBreakConfView), "_UnitsCameraListView", typeof(UnitPickupListContent)), (typeof(UnitRecoveryListView), "_UnitsCameraListView", typeof(UnitRecoveryContent)),
 		(typeof(UnitSellingListView), "m_UnitsCameraListView", typeof(UnitPickupListContent)), (typeof(TroopsWorkPartySelect), "_CameraListView", typeof(UnitWorkPartySelectContent)),
 		(typeof(TroopsSkillStateView), "_CameraListView", typeof(TroopsSkillContent)), (typeof(UnitFittingRoomView), "m_CameraListView", typeof(FittingIconListContent)),
-		(typeof(EquipmentListView), "_CameraListView", typeof(EquipmentListContent)), (typeof(EquipmentEnhanceSelect), "_CameraListView", typeof(EquipmentListContent)),
-		(typeof(EquipmentEnhanceListView), "_CameraListView", typeof(EquipmentEnhanceListContent)), (typeof(EquipmentEnhanceConfView), "_CameraListView", typeof(EquipmentPickupListContent)),
+		(typeof(EquipmentListView), "_CameraListView", typeof(EquipmentListContent)), (typeof(EquipmentEnhanceSelect), "_CameraListView", typeof(EquipmentEnhanceListContent)),
+		(typeof(EquipmentEnhanceListView), "_CameraListView", typeof(EquipmentListContent)), (typeof(EquipmentEnhanceConfView), "_CameraListView", typeof(EquipmentPickupListContent)),
 		(typeof(EquipmentSellingListView), "m_CameraListView", typeof(EquipmentPickupListContent)),
 		(typeof(FriendListView), "_CameraListView", typeof(FriendListContent)), (typeof(FriendOfferListView), "_CameraListView", typeof(FriendPickupListContent)),
 		(typeof(FriendRequestListView), "_CameraListView", typeof(FriendPickupListContent)), (typeof(FriendSearchView), "_CameraListView", typeof(FriendPickupListContent)),

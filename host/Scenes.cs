@@ -44,7 +44,7 @@ public static class Scenes
 			// The pages pose units (troops' top page, previews) from the factory's pose template.
 			Set(UnityEngine.Object.FindObjectOfType(typeof(UnitFactory)), "unitPoseTemplate", HomeMenu.Asset("UnitPose", typeof(UnitControllerPose)));
 			Root("MenuGameData", typeof(MenuGameData));
-			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", ScriptableObject.CreateInstance<LcMstTutorial>());
+			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", HomeSocial.Tutorial());
 			Common();
 			Loading();
 		});

@@ -1,5 +1,6 @@
-// Example host: the touch screen and keyboard, as lines: tap <object> [<message>], type <object> <text>, list.
+// Example host: the touch screen and keyboard, as lines: tap <object> [<message>], type <object> <text>, drag <object> <dx> <dy>, list.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -17,11 +18,20 @@ public static class Taps
 				Console.WriteLine(b.name + " (" + b.GetType().Name + ")");
 			return true;
 		}
-		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type"))
+		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type" && w[0] != "drag"))
 			return false;
 		var go = GameObject.Find(w[1]);
 		if (go == null)
 			Console.WriteLine("no active object " + w[1]);
+		else if (w[0] == "drag")
+		{
+			// A finger pressed low on the screen's middle and moved by (dx, dy), held there (the battle field's OnPress, OnDrag).
+			var d = (w.Length > 2 ? w[2] : "0 0").Split(' ').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+			UICamera.currentTouch = new UICamera.MouseOrTouch { pos = new Vector2(Screen.width / 2, Screen.height / 5) };
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			UICamera.currentTouch.pos += new Vector2(d[0], d[1]);
+			go.SendMessage("OnDrag", new Vector2(d[0], d[1]), SendMessageOptions.DontRequireReceiver);
+		}
 		else if (w[0] == "tap")
 			// As a wired button delivers it: OnClick (UIButton runs its onClick delegates), or the named message.
 			go.SendMessage(w.Length > 2 ? w[2] : "OnClick", SendMessageOptions.DontRequireReceiver);

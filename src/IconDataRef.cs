@@ -122,7 +122,7 @@ public class IconManager : MonoBehaviour
 					}
 					if (iconsprite != null) {
 						iconsprite.Name = iconname;
-						IconData data = IconData.SearchThunk(iconname + "/" + iconLayer);
+						IconData data = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
 						if ((data.cache as IconDataImplBundle) == null) {
 							if (data.cache != null)
 								data.cache.Release();

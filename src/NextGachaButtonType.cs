@@ -1,7 +1,7 @@
-/// <summary>ガチャ結果画面の次へボタンの種類</summary>
+/// <summary>ガチャ結果画面の次へボタンの種類（0 は未設定: GachaScrollPanel が未設定か見てから決める）</summary>
 public enum NextGachaButtonType
 {
-	SpecialGaugeOn,
+	SpecialGaugeOn = 1,
 	OneMore,
 	BackOnly,
 }

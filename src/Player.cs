@@ -2071,6 +2071,7 @@ public static class Player
                     // base_idを更新する
                     UpdateEquipment(base_id, res.equipment.level, res.equipment.exp);
                     DoneEquipmentSell(res.fusion_ids);
+                    user.zec -= res.use_zec;
 
                     onSuccess(res);
                 } else {

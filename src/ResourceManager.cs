@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public static class ResourceManager
 {
-	/// <summary>バンドル管理を使うか。この版は使わず、プレハブが見つからないときだけ LoadIconSprite を使う</summary>
+	/// <summary>バンドル管理を使うか。この版は常に LoadIconSprite で Resources のテクスチャを読む</summary>
 	public static bool IsenableBundleManager()
 	{
-		return false;
+		return true;
 	}
 
 	/// <summary>

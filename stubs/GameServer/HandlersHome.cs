@@ -13,9 +13,10 @@ namespace GameServer
 			Add("user", true, c =>
 			{
 				Player p = c.Player;
+				// Open to a new player (Player.cs: 1 or 2 is open): evolution (2, evolution) and the troops' work (1).
 				return Row("user", p.User, "equipments", Row("cloths", p.Cloths, "weapons", p.Weapons), "units", p.Units, "items", p.Items,
 					"update_news_at", StartedAt, "last_quest_start_at", ZeroTime, "save_hash", p.SaveHash, "login_bonus", 0L, "present_count", (long)Jobs(p).Presents.Count,
-					"event_shop", 0L, "fusion_unit_evolution", 0L, "event_panel", 0L, "fusion_avater", 0L, "work_shop", 0L, "autoWork_valid", 0L,
+					"event_shop", 0L, "fusion_unit_evolution", 2L, "event_panel", 0L, "fusion_avater", 0L, "work_shop", 0L, "autoWork_valid", 1L,
 					"active_levels", Row("fusion_avater_level", 0L, "fusion_unit_evolution_level", 0L, "auto_work_level", 0L));
 			});
 			Add("friend", true, c =>
@@ -92,7 +93,16 @@ namespace GameServer
 				return Row("banner_list", banners, "gacha_icon_url", string.Empty);
 			});
 			Add("gacha", true, c => Row("gacha_list", Data.File("gacha")));
-			Add("notice_board", true, c => Row("message", new List<object>(), "respect_point", c.Player.User["respect_point"]));
+			Add("notice_board", true, c =>
+			{
+				// A friend request waiting for the player is a category-2 notice (PlayerManager.IsFriendAcceptPending).
+				List<object> notices = new List<object>();
+				if (Players.All.Exists(o => o.Name != null && o.Offerees.Contains(c.Player.Id)))
+				{
+					notices.Add(Row("category", 2L, "text", "友軍申請が届いています。", "start_at", ZeroTime, "end_at", After(86400), "place", 0L, "decoration", 0L));
+				}
+				return Row("message", notices, "respect_point", c.Player.User["respect_point"]);
+			});
 			Add("bbs", true, c =>
 			{
 				long uid = c.Long("view_uid");
@@ -125,7 +135,7 @@ namespace GameServer
 						b.Board.RemoveAt(b.Board.Count - 1);
 					}
 				}
-				return Board(target, c.Str("request_time"));
+				return Board(target, c.Str("request_time"), post);	// with the post even when written in the second of request_time
 			});
 			Add("tutorial", true, c => Row("progress", c.Player.TutorialProgress));
 			Add("tutorial/clear", true, c =>
@@ -143,10 +153,10 @@ namespace GameServer
 			Add("billing/order", true, c => Fail(1707, Word(1707)));
 		}
 
-		// A board's posts newer than request_time (all when empty), newest first.
-		private Dictionary<string, object> Board(Player target, string since)
+		// A board's posts newer than request_time (all when empty) and the one just written, newest first.
+		private Dictionary<string, object> Board(Player target, string since, Dictionary<string, object> post = null)
 		{
-			List<Dictionary<string, object>> list = target.Board.FindAll(it => string.IsNullOrEmpty(since) || string.CompareOrdinal((string)it["created_at"], since) > 0);
+			List<Dictionary<string, object>> list = target.Board.FindAll(it => it == post || string.IsNullOrEmpty(since) || string.CompareOrdinal((string)it["created_at"], since) > 0);
 			if (list.Count > BoardMax)
 			{
 				list.RemoveRange(BoardMax, list.Count - BoardMax);

@@ -298,7 +298,8 @@ namespace GameServer
 				units.ForEach(it => exp += MaterialExp(unit, it));
 				gears.ForEach(it => exp += GearExp(p, it));
 				noMatch = units.Count + gears.Count == 0 ? 1 : 0;
-				zec = (units.Count + gears.Count) * (100 + 10 * L(unit["level"]));
+				// As the enhance list shows it: rarity times level times coeficent_setting_zec per material.
+				zec = (units.Count + gears.Count) * Data.Int("mst_units", L(unit["mst_id"]), "rarity") * L(unit["level"]) * L(p.User["coeficent_setting_zec"]);
 				AddUnitExp(after, exp);
 			}
 			else if (type == 1)

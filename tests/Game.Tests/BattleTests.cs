@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static StartHarness;
 
-// The quest battle job: a stage started as the advance-map screen starts it (quest/start), fought on the engine stand-in
+// The quest battle job: a stage started by the advance-map screen's taps (quest/start), fought on the engine stand-in
 // with the leader walked on by a finger, then quest/finish and the result screens, or the continue dialog.
 [Collection("Engine")]
 public class BattleTests
@@ -12,8 +13,8 @@ public class BattleTests
 	public void WonStageIsRecordedAndTheResultLeadsHome()
 	{
 		using var h = new StartHarness();
-		Home(h, "Kai");
-		Fight(10001);
+		h.Home("Kai");
+		Fight(() => QuestsJobTests.Sortie(10001));
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
 		Assert.True(Map.instance.enemyUnits.All(u => u.isDead) && GameController.instance.leader.hp < GameController.instance.leader.maxHP);
 		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
@@ -32,9 +33,9 @@ public class BattleTests
 	public void LostStageWithTooLittleVelOffersTheShopAndEndsUncleared()
 	{
 		using var h = new StartHarness();
-		GameServer.Player p = Home(h, "Ren");
+		GameServer.Player p = h.Home("Ren");
 		Wound(p);
-		Fight(10001);
+		Fight(() => QuestsJobTests.Sortie(10001));
 		ContinueDialog dialog = Offered();
 		Assert.Equal((50, 0), (dialog.GetPrice(), Player.user.vel));
 		StartHarness.Tap("tap ContinueDialog(Clone) OnOK");
@@ -51,10 +52,10 @@ public class BattleTests
 	public void PaidContinueRestartsTheMap()
 	{
 		using var h = new StartHarness();
-		GameServer.Player p = Home(h, "Mio");
+		GameServer.Player p = h.Home("Mio");
 		Wound(p);
 		p.User["vel"] = 100L;
-		Fight(10001);
+		Fight(() => QuestsJobTests.Sortie(10001));
 		Offered();
 		StartHarness.Tap("tap ContinueDialog(Clone) OnOK");
 		StartHarness.Tap("tap ContinueDialog(Clone) OnConfirmOk");
@@ -65,16 +66,78 @@ public class BattleTests
 		Assert.Equal(GameController.instance.leader.maxHP, GameController.instance.leader.hp);
 	}
 
-	// A new player signed up on this install, logged in at the home menu; the server's record of them.
-	static GameServer.Player Home(StartHarness h, string name)
+	[Fact]
+	public void DraftMatching()
 	{
-		Assert.True(StartHarness.In("Title"));
-		bool done = false;
-		LoginController.Signup(name, UnitGenderType.Male, () => done = true, e => Assert.Fail(e), null);
-		Assert.True(StartHarness.Until(() => done && LoginController.isSignuped));
-		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
-		Assert.True(StartHarness.In("HomeMenu"));
-		return h.Server.Players.All.Single(x => x.Name == name);
+		using var h = new StartHarness();
+		h.SignUp("Aki");
+		GameServer.Player me = h.Home("Kai");
+		Fight(QuestsJobTests.MatchingSortie);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
+		Console.WriteLine("DRAFT " + me.Jobs.Daily[0] + " " + me.Jobs.Battle);
+		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
+		Assert.True(StartHarness.In("StageResult"));
+		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
+		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
+	}
+
+	static void Draft(string label, Func<string> state)
+	{
+		bool v = StartHarness.Until(() => GameController.instance.state == GameController.State.Victory);
+		Console.WriteLine("DRAFT victory " + v + " " + GameController.instance.state);
+		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
+		Console.WriteLine("DRAFT " + label + " " + state());
+		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
+		Assert.True(StartHarness.In("StageResult"));
+		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
+		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
+		int n = 0; StartHarness.Until(() => ++n > 200);
+		Console.WriteLine("DRAFT after " + label + " " + state() + " page " + Field<UILabel>(Find<TopTitleControl>(), "m_TitleLabel").text);
+	}
+
+	[Fact]
+	public void DraftEvent()
+	{
+		using var h = new StartHarness();
+		h.SignUp("Aki");
+		GameServer.Player me = h.Home("Kai");
+		Fight(QuestsJobTests.EventSortie);
+		Draft("event", () => (me.Jobs.EventPoints.TryGetValue(1, out long ep) ? ep : 0) + " client " + MenuGameData.GetInstance().EventBattleInfo.EventPoint + " user " + Player.user.exp);
+	}
+
+	[Fact]
+	public void DraftRaid()
+	{
+		using var h = new StartHarness();
+		GameServer.Raid raid = null;
+		GameServer.Player me = h.Home("Kai", p => { long id = h.Server.FoundRaid(p, 10001, 20001, 3); raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id); });
+		Fight(QuestsJobTests.RaidSortie);
+		Draft("raid", () => raid.Row["hp"] + " dmg " + string.Join(",", raid.Damage.Values) + " client " + string.Join(",", Player.raidstages.Select(r => r.hp)) + " user " + Player.user.exp);
+	}
+
+	[Fact]
+	public void DraftFriend()
+	{
+		using var h = new StartHarness();
+		h.SignUp("Aki");
+		GameServer.Player me = h.Home("Kai", p =>
+		{
+			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
+			(p.Friends, aki.Friends) = (new System.Collections.Generic.List<long> { aki.Id }, new System.Collections.Generic.List<long> { p.Id });
+		});
+		Fight(() =>
+		{
+			StartHarness.Tap("tap Button_Friends"); Assert.True(Page("Friends"));
+			StartHarness.Tap("tap FriendMenuView OnFriendListViewClick"); Assert.True(Page("FriendsListView"));
+			Assert.True(StartHarness.Settled(() => GameObject.Find("FriendListContent(Clone)") != null));
+			StartHarness.Tap("tap FriendListContent(Clone) OnFriendDetailClick"); Assert.True(Page("FriendsProfile"));
+			StartHarness.Tap("tap _FriendVersusButton"); Assert.True(Page("AdvanceNormalVSConf"));
+			QuestsJobTests.PickParty("AdvanceNormalVSConf");
+			StartHarness.Tap("tap _GameStartButton");
+			Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
+		});
+		Draft("friend", () => me.Jobs.KeepWin + " " + (me.Jobs.Battle == null) + " user " + Player.user.exp + " " + me.User["exp"]);
 	}
 
 	// The leader left at 1 HP by an earlier battle (HP carries over between battles).
@@ -84,62 +147,15 @@ public class BattleTests
 		p.Units[0]["last_hp_at"] = GameServer.Server.Now();
 	}
 
-	// The stage started as the advance-map screen starts it, the title tapped away, then a finger pressed low on the
+	// The stage started by the advance-map screen's taps, the title tapped away, then a finger pressed low on the
 	// field and pushed up: the leader walks on at the enemy.
-	static void Fight(int stageId)
+	static void Fight(Action sortie)
 	{
-		StartQuest(stageId);
+		sortie();
 		Assert.True(StartHarness.Until(() => StageInterfaceController.instance != null && StageInterfaceController.instance.gameTitleUI.activeSelf));
 		StartHarness.Tap("tap StageInterfaceController OnStartTap");
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame));
-		GameObject field = StageInterfaceController.instance.gameObject;
-		UICamera.currentTouch = new UICamera.MouseOrTouch { pos = new Vector2(Screen.width / 2, Screen.height / 5) };
-		field.SendMessage("OnPress", true);
-		UICamera.currentTouch.pos += new Vector2(0f, 100f);
-		field.SendMessage("OnDrag", new Vector2(0f, 100f));
-	}
-
-	// As AdvanceMapSelectSideMenuContent.DoGameStartExtension starts a normal quest from what the advance-map and party
-	// screens leave selected: quest/start, the game info built from its answer, the save state activated, the first map.
-	static void StartQuest(int stageId)
-	{
-		MenuGameData menu = MenuGameData.GetInstance();
-		menu.SelectStage = stageId;
-		menu.SelectDifficulty = 0;
-		menu.StartersUnitIDs = Player.units.Where(u => u.party_id != 0).Select(u => u.id).ToArray();
-		GameInfo gameInfo = new GameInfo { targetId = menu.SelectTarget, raidId = menu.SelectRaid, stageId = menu.SelectStage, difficulty = StageDifficulty.Normal };
-		gameInfo.updateMissionClearedAt = Player.user_update_mission_cleared_at();
-		MstStage.Param mstStage = MstStage.instance.Search(gameInfo.stageId);
-		gameInfo.units = menu.StartersUnitIDs;
-		foreach (Quest quest in Player.quests.Where(q => q.mst_id == gameInfo.stageId))
-		{
-			gameInfo.questId = quest.id;
-			gameInfo.questCleared = quest.cleared;
-			(gameInfo.questNormalStatus, gameInfo.questHardStatus, gameInfo.questVeryHardStatus) = (quest.normal_status, quest.hard_status, quest.veryhard_status);
-		}
-		bool loading = false;
-		Player.QuestStart(gameInfo.questId, gameInfo.units, gameInfo.friends, gameInfo.difficulty, (res, cascadeOnError) =>
-		{
-			gameInfo.friends = res.friends;
-			gameInfo.treasures = res.treasures;
-			gameInfo.raid_mst_stage_id = res.raid_mst_stage_id;
-			gameInfo.raid_boss_lv = res.raid_boss_lv;
-			gameInfo.partySkill = res.party_skill;
-			gameInfo.questCode = res.quest_code;
-			gameInfo.BuildGameInfo();
-			gameInfo.BuildUnitState();
-			StageLoader.mstStage = mstStage;
-			StageLoader.mapOrder = gameInfo.mapOrder = 0;
-			StageLoader.gameInfo = gameInfo;
-			string backupRawData;
-			GameStateSave.SaveState(LoginController.authid, LoginController.melratorUserID, ServerAddress.MaintenanceID.ToString(), ServerAddress.ContinueID.ToString(), res.last_quest_start_at, gameInfo, out backupRawData);
-			Player.SavestateActivate(mstStage.id, gameInfo.questCode, backupRawData, _ =>
-			{
-				LoadingController.currentInstance.LoadMap(gameInfo.maps[StageLoader.mapOrder].mapId, false);
-				loading = true;
-			}, cascadeOnError);
-		}, e => Assert.Fail(e));
-		Assert.True(StartHarness.Until(() => loading));
+		StartHarness.Tap("drag StageInterfaceController 0 100");
 	}
 
 	// Defeat, then the continue dialog with the price that `continue` answered (before it, 0, then a placeholder).

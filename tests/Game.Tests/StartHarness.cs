@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using Xunit;
 
 // The start flow's harness: the server stand-in in-process on a free port, the engine reset to the host's scene table
 // with a fresh data folder, the host's taps, and frames run until a condition holds.
@@ -15,8 +17,9 @@ sealed class StartHarness : IDisposable
 		Server.Start(0);
 		EngineHost.Reset();
 		EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "starttests-" + Guid.NewGuid().ToString("N"));
-		// The saved account is read once per process; a fresh data folder starts without one.
+		// The saved account and tutorial flags are read once per process; a fresh data folder starts without one.
 		typeof(SPlayerPrefs).GetField("m_Vals", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(TutorialController).GetField("m_TutorialFlag", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		// As at launch, no opening movie waits to name its next scene (a start left mid-movie sets one).
 		StageLoader.movieCallback = null;
 		Scenes.MapServer("127.0.0.1:" + Server.Port);
@@ -47,6 +50,44 @@ sealed class StartHarness : IDisposable
 	public static bool Opened(string dialog)
 	{
 		return Settled(() => GameObject.Find(dialog) is GameObject go && go.GetComponent<PopupDialogBase>().IsOpened);
+	}
+
+	// A new player signed up on this install as the avatar screen signs up; the server's record of them.
+	public GameServer.Player SignUp(string name)
+	{
+		Assert.True(In("Title"));
+		bool done = false;
+		LoginController.Signup(name, UnitGenderType.Male, () => done = true, e => Assert.Fail(e), null);
+		Assert.True(Until(() => done && LoginController.isSignuped));
+		return Server.Players.All.Single(p => p.Name == name);
+	}
+
+	// Signed up, setup run on the server's record, then logged in from the title: the home menu.
+	public GameServer.Player Home(string name, Action<GameServer.Player> setup = null)
+	{
+		GameServer.Player p = SignUp(name);
+		setup?.Invoke(p);
+		Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
+		Assert.True(In("HomeMenu"));
+		return p;
+	}
+
+	// The page whose title bar shows the caption has come in.
+	public static bool Page(string caption)
+	{
+		var title = Find<TopTitleControl>();
+		return Settled(() => Field<UILabel>(title, "m_TitleLabel").text == caption && title.WindowState == WindowState.EndPageIn);
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
+
+	// A field, private or inherited, of a game object.
+	public static T Field<T>(object owner, string name)
+	{
+		for (var t = owner.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+				return (T)f.GetValue(owner);
+		throw new MissingFieldException(owner.GetType().Name, name);
 	}
 
 	public void Dispose()

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static StartHarness;
 
 // The start of the game, driven as the host drives it: boot and version check, sign-up, login, master data, home menu.
 [Collection("Engine")]
@@ -55,7 +56,7 @@ public class StartTests
 	public void SavedPlayerLogsIn()
 	{
 		using var h = new StartHarness();
-		SignUp("Ren");
+		h.SignUp("Ren");
 		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
 		Assert.True(StartHarness.Until(() => JsonRpc.instance.LoggedInAt != null));
 		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Ren").LoggedInAt, JsonRpc.instance.LoggedInAt);
@@ -78,20 +79,11 @@ public class StartTests
 	public void HomeMenuStartsWithThePlayersData()
 	{
 		using var h = new StartHarness();
-		SignUp("Mio");
+		h.SignUp("Mio");
 		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
 		Assert.True(StartHarness.In("HomeMenu"));
 		Assert.True(StartHarness.Until(() => MenuGameData.GetInstance() != null && TutorialController.instance != null));
 		Assert.Equal("Mio", Player.name);
 		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Mio").Units.Count, Player.units.Length);
-	}
-
-	// An account saved on this install, made as the avatar screen makes it (auth/signup), then back at the title.
-	static void SignUp(string name)
-	{
-		Assert.True(StartHarness.In("Title"));
-		bool done = false;
-		LoginController.Signup(name, UnitGenderType.Male, () => done = true, e => Assert.Fail(e), null);
-		Assert.True(StartHarness.Until(() => done && LoginController.isSignuped));
 	}
 }

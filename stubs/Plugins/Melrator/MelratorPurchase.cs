@@ -25,10 +25,10 @@ public static class MelratorPurchase
 		s_TestPaid = paid;
 	}
 
-	// The store sells nothing here.
+	// The store's one item (the game server's product vel_100); a payment for it never completes.
 	public static int GetItemList(string accessToken, out string json)
 	{
-		json = "{\"stat\":\"ok\",\"coinBalance\":\"0\",\"items\":[]}";
+		json = "{\"stat\":\"ok\",\"coinBalance\":\"0\",\"items\":[{\"id\":1,\"code\":\"vel_100\",\"name\":\"魔石100個\",\"summary\":\"\",\"coinQuantity\":\"120\"}]}";
 		return SUCCESS;
 	}
 

@@ -1,0 +1,315 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using static StartHarness;
+
+// The goods' jobs from the home menu (equipment, gacha, shop, presents, item exchange), each driven by its taps.
+[Collection("Engine")]
+public class GoodsJobTests
+{
+	[Fact]
+	public void EquipmentListSellsTheCheckedGear()
+	{
+		using var h = new StartHarness();
+		long id = 0;
+		var p = h.Home("Kai", s => id = s.AddEquipment(s.Weapons, 1001, 0));
+		EquipmentList();
+		// The row's check, the sell button, the sale page's button and its confirmation: equipment/sale.
+		EquipmentRow<EquipmentListContent>(id).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _SellButton");
+		Assert.True(Page("TroopsEquipmentSelling"));
+		Assert.Equal("50", Field<UILabel>(Find<EquipmentSellingListView>(), "_SellValue").text);
+		StartHarness.Tap("tap EquipmentSellingListView OnSellClick");
+		Ok();
+		Assert.True(StartHarness.Settled(() => Player.SearchWeapon(id) == null && Player.user.zec == 3050));
+		Ok();
+		Assert.True(Page("TroopsEquipmentList"));
+		Assert.Equal(Player.GetEquipmentNum().ToString(), Field<UILabel>(Find<EquipmentListView>(), "_ListNumCount").text);
+		Assert.DoesNotContain(p.Weapons, w => (long)w["id"] == id);
+		Assert.Equal(3050L, (long)p.User["zec"]);
+	}
+
+	[Fact]
+	public void SellingNothingIsRefused()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Mio");
+		EquipmentList();
+		// Nothing checked: the sell button takes no touch, and the list's sale shows its error.
+		StartHarness.Tap("tap _SellButton");
+		StartHarness.Tap("tap EquipmentListView OnSellClick");
+		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
+		Assert.Equal("対象が選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text.Split(']').Last());
+		Assert.True(Page("TroopsEquipmentList"));
+		Assert.Equal(4, p.Weapons.Count + p.Cloths.Count);
+	}
+
+	[Fact]
+	public void EquipmentPageProtectsTheGearFromSale()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Ren");
+		long id = (long)p.Weapons[0]["id"];
+		EquipmentList();
+		EquipmentRow<EquipmentListContent>(id).SendMessage("OnContentIconClick");
+		Assert.True(Page("TroopsEquipmentDetailView"));
+		// equipment/protect: the lock; a locked piece's sale button takes no touch.
+		StartHarness.Tap("tap EquipmentDetailView OnLockClicked");
+		Assert.True(StartHarness.Settled(() => Player.SearchWeapon(id).protect == 1));
+		Assert.Equal(1L, (long)p.Weapons[0]["protect"]);
+		StartHarness.Tap("tap _ButtonSale");
+		Assert.True(Page("TroopsEquipmentDetailView"));
+	}
+
+	[Fact]
+	public void EnhanceFusesTheMaterialIntoTheGear()
+	{
+		using var h = new StartHarness();
+		long material = 0;
+		var p = h.Home("Aoi", s => material = s.AddEquipment(s.Weapons, 1001, 0));
+		long id = (long)p.Weapons[0]["id"];
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap MyRoomTop OnTroopsStrengthenClick");
+		Assert.True(Page("TroopsStrengthenList"));
+		StartHarness.Tap("tap MyRoomTop OnClick_TroopsEquipEnhaceSelect");
+		Assert.True(Page("TroopsEquipmentEnhanceSelect"));
+		// The gear to enhance, its material, the entry: fusion_equipment/check shows the gain and the price.
+		EquipmentRow<EquipmentEnhanceListContent>(id).SendMessage("OnContentSelectClick");
+		Assert.True(Page("TroopsEquipmentEnhanceView"));
+		EquipmentRow<EquipmentListContent>(material).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap EquipmentEnhanceListView OnClick_ButtonEnhanceEntry");
+		Assert.True(Page("TroopsEquipmentEnhanceConf"));
+		var conf = Find<EquipmentEnhanceConfView>();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(conf, "_UseGoldLabel").text == "50"));
+		Assert.Equal("60", Field<UILabel>(conf, "_GetExpLabel").text);
+		// fusion_equipment/start: the material is used up, the gear gains its level, the price is paid.
+		StartHarness.Tap("tap EquipmentEnhanceConfView OnClick_ButtonEnhanceStart");
+		Assert.True(Page("TroopsEquipmentEnhanceResult"));
+		Assert.Null(Player.SearchWeapon(material));
+		Assert.Equal((60, 2950), (Player.SearchWeapon(id).exp, Player.user.zec));
+		Assert.True(Player.SearchWeapon(id).level > 1);
+		Assert.Equal((1, 2950L), (p.Weapons.Count, (long)p.User["zec"]));
+	}
+
+	[Fact]
+	public void FittingRoomEquipsTheChosenWeapon()
+	{
+		using var h = new StartHarness();
+		long id = 0;
+		var p = h.Home("Sora", s => id = s.AddEquipment(s.Weapons, 1001, 0));
+		long unit = (long)p.Units[0]["id"];
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap MyRoomTop OnTroopsUnitListClick");
+		Assert.True(Page("TroopsUnitList"));
+		StartHarness.Tap("tap UnitListContent(Clone) OnContentIconClick");
+		Assert.True(Page("TroopsUnitDetailView"));
+		StartHarness.Tap("tap UnitDetailView OnGotoFittingRoom");
+		Assert.True(Page("TroopsUnitFittingRoom"));
+		// The weapon slot, the new weapon's icon, the decision: equipment/equip.
+		StartHarness.Tap("tap UnitFittingRoomView OnWeaponIconClick");
+		var row = StartHarness.Until(() => Rows<FittingIconListContent>().Length == 2) ? Rows<FittingIconListContent>()
+			.Single(r => MenuGameData.GetInstance().EquipmentListItems[r.Index].weaponID == id) : null;
+		row.SendMessage("OnBaseClick");
+		StartHarness.Tap("tap UnitFittingRoomView OnEquipmentDecide");
+		Assert.True(Page("TroopsUnitDetailView"));
+		Assert.Equal((id, unit), (Player.SearchUnit(unit).weapon, Player.SearchWeapon(id).unit_id));
+		Assert.Equal(id, (long)p.Unit(unit)["weapon"]);
+	}
+
+	[Fact]
+	public void EquipmentListExtendsTheCapacityForVel()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Yui", s => s.User["vel"] = 50L);
+		EquipmentList();
+		int max = PlayerManager.GetEquipmentMaxCount();
+		// user/equip_ext_confirm: the price asked; user/equip_extension once confirmed.
+		StartHarness.Tap("tap EquipmentListView OnButtonEquipCapacityExtension");
+		Ok();
+		Assert.True(StartHarness.Settled(() => PlayerManager.GetEquipmentMaxCount() == max + 10 && Player.user.vel == 0));
+		Assert.Equal((max + 10).ToString(), Field<UILabel>(Find<EquipmentListView>(), "_ListMaxCount").text);
+		Assert.Equal((0L, 10L), ((long)p.User["vel"], (long)p.User["additional_equipment"]));
+	}
+
+	[Fact]
+	public void ShopMenuExtendsTheBarracksThenOffersTheShopWithoutVel()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Rin", s => s.User["vel"] = 50L);
+		ShopMenu();
+		int max = PlayerManager.GetBarracksMaxCount();
+		// user/barrack_ext_confirm and user/barrack_extension: 50 vel for 5 more places.
+		StartHarness.Tap("tap ShopMenuView OnButton_BarrackExtension");
+		Ok();
+		Assert.True(StartHarness.Settled(() => PlayerManager.GetBarracksMaxCount() == max + 5 && Player.user.vel == 0));
+		Assert.Equal((0L, 5L), ((long)p.User["vel"], (long)p.User["additional_unit"]));
+		Ok();
+		// No vel left: the equipment extension asks to buy vel, and its OK opens the shop; nothing is paid.
+		StartHarness.Tap("tap ShopMenuView OnButton_EquipExtension");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		Assert.Equal("魔石不足", Field<UILabel>(GameObject.Find("MessageDialog(Clone)").GetComponent<MessageDialog>(), "_CaptionLabel").text);
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("ShopDialog(Clone)") != null));
+		Assert.Equal(0L, (long)p.User["additional_equipment"]);
+	}
+
+	[Fact]
+	public void ShopPurchaseStaysUnpaid()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Nao");
+		ShopMenu();
+		// billing: the store's item; its purchase is answered unpaid, skipped as error 1707, and nothing is credited.
+		var log = new System.Collections.Generic.List<string>();
+		EngineHost.LogHandler = (t, s) => log.Add(s);
+		try
+		{
+			StartHarness.Tap("tap ShopMenuView OnShopClick");
+			Assert.True(StartHarness.Settled(() => GameObject.Find("ShopItemPanel(Clone)") != null));
+			StartHarness.Tap("tap ShopItemPanel(Clone) OnOKClick");
+			Assert.True(StartHarness.Settled(() => log.Contains("OnSendBillingOrder: error and skip") && GameObject.Find("ShopItemPanel(Clone)") != null));
+		}
+		finally { EngineHost.LogHandler = null; }
+		MelratorPurchase.GetUnmarkedHistory("", 1, out string open);
+		Assert.Equal("[]", open);
+		StartHarness.Tap("tap ShopDialog(Clone) OnCancel");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("ShopDialog(Clone)") == null));
+		Assert.Equal((0, 0L), (Player.user.vel, (long)p.User["vel"]));
+	}
+
+	[Fact]
+	public void GachaDrawAddsWhatItDraws()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Eri");
+		long[] units = Player.units.Select(u => u.id).ToArray(), weapons = Player.equipments.weapons.Select(w => w.id).ToArray();
+		StartHarness.Tap("tap Button_Barracks");
+		Assert.True(Page("Barracks"));
+		StartHarness.Tap("tap MyRoomTop OnBarracksGachaClick");
+		Assert.True(Page("BarracksGacha") && StartHarness.Settled(() => GameObject.Find("_LeftButton") != null));
+		// gacha/draw: the card's draw button, the show (a tap starts it), its result cards, the way back.
+		StartHarness.Tap("tap _LeftButton");
+		Assert.True(StartHarness.Settled(() => Find<GachaResultEffectView>() is GachaResultEffectView v && Field<object>(v, "_State").ToString() == "Idle"));
+		var drawn = MenuGameData.GetInstance().PickupGachaResults.Single();
+		Assert.Equal(new[] { drawn.PickUpID }, drawn.ItemType == RewardType.Unit ? Player.units.Where(u => !units.Contains(u.id)).Select(u => u.mst_id)
+			: Player.equipments.weapons.Where(w => !weapons.Contains(w.id)).Select(w => w.mst_id));
+		Assert.Equal((Player.units.Length, Player.equipments.weapons.Length), (p.Units.Count, p.Weapons.Count));
+		StartHarness.Tap("tap GachaResultEffectView(Clone) OnTapScreen");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("_BackButton") != null));
+		Assert.Equal(drawn.PickUpID, Find<PrizmCardControl>().MasterID);
+		StartHarness.Tap("tap _BackButton");
+		Assert.True(StartHarness.Settled(() => Find<GachaResultEffectView>() == null && GameObject.Find("_LeftButton") != null));
+	}
+
+	[Fact]
+	public void PresentsAreReceivedIntoThePlayersThings()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Hana");
+		// The home header's present box shows the count.
+		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "3"));
+		StartHarness.Tap("tap Button_Barracks");
+		Assert.True(Page("Barracks"));
+		StartHarness.Tap("tap MyRoomTop OnBarracksBaggageRoomClick");
+		Assert.True(Page("BarracksBaggageRoom"));
+		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 3));
+		// Nothing selected: the receipt is refused.
+		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
+		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
+		Assert.EndsWith("選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text);
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		// All selected, present/receive: the items and the unit are the player's, the box is empty.
+		StartHarness.Tap("tap _ButtonSelect");
+		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
+		Assert.True(StartHarness.Settled(() => Player.present_count == 0 && Player.units.Length == 2));
+		Assert.Equal((5, 3), (Player.items.Single(i => i.mst_item_id == 7).amount, Player.items.Single(i => i.mst_item_id == 5).amount));
+		Assert.Equal("0", Field<UILabel>(Find<BaggageRoomListView>(), "_Possession").text);
+		Assert.Equal(2, p.Units.Count);
+		// The item list holds them.
+		StartHarness.Tap("tap MyRoomTop OnBarracksItemListClick");
+		Assert.True(Page("BarracksItemList"));
+		Assert.Contains(Player.items.Single(i => i.mst_item_id == 7).id, MenuGameData.GetInstance().ItemIDs);
+	}
+
+	[Fact]
+	public void ItemExchangeSendsTheGoodsToThePresents()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Mei", s => s.Grant(h.Server.Data, 1, 7, 3));
+		ItemExchange();
+		// exchangeshop/exchange: three medals for a dagger, sent to the presents.
+		StartHarness.Tap("tap _ButtonOK");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("MessageDialog(Clone)") != null && Player.items.All(i => i.mst_item_id != 7 || i.amount == 0)));
+		Assert.DoesNotContain(p.Items, i => (long)i["mst_item_id"] == 7 && (long)i["amount"] > 0);
+		Assert.Equal(4, p.Jobs.Presents.Count);
+		Assert.Equal(1002L, (long)p.Jobs.Presents.Last()["target_id"]);
+	}
+
+	[Fact]
+	public void ItemExchangeWithoutMedalsIsRefused()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Tao");
+		ItemExchange();
+		// Too few medals: the dialog says so and its OK takes no touch.
+		var dialog = Find<ItemExchangeDialog>();
+		Assert.Equal("交換メダルが足りません。", Field<UILabel>(dialog, "_CenterLabel").text);
+		StartHarness.Tap("tap _ButtonOK");
+		Assert.True(StartHarness.Settled(() => dialog.IsOpened));
+		Assert.Equal(3, p.Jobs.Presents.Count);
+	}
+
+	static void EquipmentList()
+	{
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap MyRoomTop OnTroopsEquipmentListClick");
+		Assert.True(Page("TroopsEquipmentList"));
+	}
+
+	static void ShopMenu()
+	{
+		StartHarness.Tap("tap Button_Barracks");
+		Assert.True(Page("Barracks"));
+		StartHarness.Tap("tap MyRoomTop OnBarracksShopMenuClick");
+		Assert.True(Page("BarracksShopMenu"));
+	}
+
+	// The exchange's page and its one row's dialog.
+	static void ItemExchange()
+	{
+		StartHarness.Tap("tap Button_Barracks");
+		Assert.True(Page("Barracks"));
+		StartHarness.Tap("tap MyRoomTop OnBarracksItemExchangeClick");
+		Assert.True(Page("BarracksItemExchange") && StartHarness.Settled(() => Rows<ItemExchangeListContent>().Length == 1));
+		StartHarness.Tap("tap ItemExchangeListContent(Clone) OnContentSelectClick");
+		Assert.True(StartHarness.Opened("ItemExchangeDialog(Clone)"));
+	}
+
+	// The MessageDialog's OK once it is open.
+	static void Ok()
+	{
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+	}
+
+	// The row of an equipment list that shows the piece (alone or in its stack).
+	static GameObject EquipmentRow<T>(long id) where T : EquipmentBaseContent
+	{
+		Assert.True(StartHarness.Settled(() => Rows<T>().Any(r => Holds(r.Index, id))));
+		return Rows<T>().First(r => Holds(r.Index, id)).gameObject;
+	}
+
+	static bool Holds(int index, long id)
+	{
+		var items = MenuGameData.GetInstance().EquipmentListItems;
+		return index < items.Length && (items[index].weaponID == id || items[index].clothID == id || items[index].List.Any(i => i.weaponID == id || i.clothID == id));
+	}
+
+	static T[] Rows<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
+}

@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using static StartHarness;
+
+// The troops' jobs from the home menu, each driven by its taps.
+[Collection("Engine")]
+public class UnitsJobTests
+{
+	[Fact]
+	public void UnitListMovesUnitsOutOfAndIntoTheTroops()
+	{
+		using var h = new StartHarness();
+		long troop = 0, billet = 0;
+		var p = h.Home("Kai", s => { troop = Id(s.AddUnit(h.Server.Data, 9, 1)); billet = Id(s.AddUnit(h.Server.Data, 9, 0)); });
+		UnitList();
+		// party/release: a troop's row checked, then the move to the billets.
+		Row<UnitListContent>(troop).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _MoveToBillet");
+		Assert.True(StartHarness.Settled(() => Player.SearchUnit(troop).party_id == 0 && MenuGameData.GetInstance().BilletIDs.Contains(troop)));
+		Assert.Equal(0L, (long)p.Unit(troop)["party_id"]);
+		// party/entry: the billets' list, a billet's row checked, then the move to the troops.
+		StartHarness.Tap("tap TroopsHeaderMainControl OnChangeBilletSelectMode");
+		Assert.True(StartHarness.Settled(() => Rows<BilletListContent>().Any(r => r.UnitID == billet)));
+		Row<BilletListContent>(billet).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _MoveToUnit");
+		Assert.True(StartHarness.Settled(() => Player.SearchUnit(billet).party_id == 1 && MenuGameData.GetInstance().UnitIDs.Contains(billet)));
+		Assert.Equal(1L, (long)p.Unit(billet)["party_id"]);
+	}
+
+	[Fact]
+	public void NothingCheckedIsNeitherSoldNorMoved()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Mei");
+		int units = p.Units.Count;
+		UnitList();
+		// No unit checked: the sell and move buttons are off and the list stays as it is.
+		StartHarness.Tap("tap _UnitSellButton");
+		StartHarness.Tap("tap _MoveToBillet");
+		Assert.True(Page("TroopsUnitList"));
+		Assert.Equal(units, p.Units.Count);
+		Assert.Equal(units, Player.units.Length);
+		Assert.Equal(1L, (long)p.Units[0]["party_id"]);
+		Assert.Equal(units, MenuGameData.GetInstance().UnitIDs.Count);
+	}
+
+	[Fact]
+	public void UnitPageProtectsTheUnit()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Sora", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		UnitPage(unit);
+		// unit/protect: the favourite mark (not yet a favourite) protects the unit.
+		StartHarness.Tap("tap m_FavoriteUnregistered");
+		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit).protect == 1 && GameObject.Find("m_FavoriteRegistered") != null));
+		Assert.Equal(1L, (long)p.Unit(unit)["protect"]);
+	}
+
+	[Fact]
+	public void UnitPageMakesTheUnitLeader()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Rin", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		UnitPage(unit);
+		// unit/leader: the leader button; the page then shows the leader mark instead.
+		StartHarness.Tap("tap _SetLeaderButton");
+		Assert.True(StartHarness.Settled(() => Player.user.leader_unit_id == unit && GameObject.Find("_SetLeaderButton") == null));
+		Assert.Equal(unit, (long)p.User["leader_unit_id"]);
+	}
+
+	[Fact]
+	public void SaleSellsTheCheckedUnitsForTheShownPrice()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Yui", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		long zec = Player.user.zec;
+		UnitList();
+		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _UnitSellButton");
+		Assert.True(Page("TroopsUnitSelling"));
+		// The price shown: the master selling price times the coefficient in tenths.
+		var page = Find<UnitSellingListView>();
+		Assert.Equal("100", Field<UILabel>(page, "_SellValue").text);
+		// unit/sale: the page's sell button, then the confirmation's OK.
+		StartHarness.Tap("tap UnitSellingListView OnSellClick");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit) == null && Player.user.zec == zec + 100));
+		Assert.Null(p.Unit(unit));
+		// The result's OK leads back to the unit list.
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(Page("TroopsUnitList"));
+	}
+
+	[Fact]
+	public void HealingHealsTheCheckedUnitWithAHerb()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Nao", s =>
+		{
+			var u = s.AddUnit(h.Server.Data, 9, 1);
+			h.Server.SetHp(u, 1);
+			unit = Id(u);
+			s.Grant(h.Server.Data, 1, 5, 1);	// one herb
+		});
+		UnitList();
+		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _UnitRecoveryButton");
+		Assert.True(Page("TroopsUnitHealing"));
+		// unit/recovery: the page's heal button, then the confirmation's OK.
+		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => !Player.items.Any(i => i.mst_item_id == 5 && i.amount > 0) && UnitManager.GetRecoveryTargetUnits(new List<long> { unit }).Count == 0));
+		Assert.Equal(h.Server.MaxHp(p.Unit(unit)), (long)p.Unit(unit)["hp"]);
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(Page("TroopsUnitList"));
+	}
+
+	[Fact]
+	public void HealingAUnitAtFullHpIsRefused()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Nana", s => s.Grant(h.Server.Data, 1, 5, 1));
+		long unit = Player.units[0].id;
+		UnitList();
+		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap _UnitRecoveryButton");
+		Assert.True(Page("TroopsUnitHealing"));
+		// No unit needs healing: the heal button only tells so; the herb stays.
+		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		Assert.EndsWith(MessageManager.GetTitle(10002), Field<UILabel>(Find<MessageDialog>(), "_CaptionLabel").text);
+		Assert.Equal(1, Player.items.Single(i => i.mst_item_id == 5).amount);
+		Assert.Equal(1L, (long)p.Items.Single(i => (long)i["mst_item_id"] == 5)["amount"]);
+	}
+
+	[Fact]
+	public void EnhanceFusesTheCheckedUnitIntoTheBase()
+	{
+		using var h = new StartHarness();
+		long unit = 0, material = 0;
+		var p = h.Home("Aki", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
+		long zec = Player.user.zec;
+		UnitPage(unit);
+		StartHarness.Tap("tap _UnitEnhanceButton");
+		Assert.True(Page("TroopsUnitEnhanceView"));
+		Row<UnitEnhanceUnitListContent>(material).SendMessage("OnContentSelectClick");
+		var price = Find<UnitEnhanceListView>().GetComponentInChildren<EnhanceViewPanel>().PriceLabel.text;
+		// fusion_unit/check: the confirmation page shows the exp and price the server answers.
+		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
+		Assert.True(Page("TroopsUnitEnhanceConf"));
+		var panel = Find<UnitEnhanceConfView>().GetComponentInChildren<EnhanceViewPanel>();
+		Assert.True(StartHarness.Settled(() => panel.ExpLabel.text != "-"));
+		Assert.Equal("110", panel.ExpLabel.text);
+		Assert.Equal(price, panel.PriceLabel.text);
+		// fusion_unit/start: the base gains the exp, the material is gone, the result page opens.
+		StartHarness.Tap("tap UnitEnhanceConfView OnEnhanceStart");
+		Assert.True(Page("TroopsUnitEnhanceResult"));
+		Assert.Equal(110, Player.SearchUnit(unit).exp);
+		Assert.Null(Player.SearchUnit(material));
+		Assert.Equal(zec - int.Parse(price), Player.user.zec);
+		Assert.Null(p.Unit(material));
+		Assert.Equal(110L, (long)p.Unit(unit)["exp"]);
+	}
+
+	[Fact]
+	public void LimitBreakRaisesTheBasesLevelCap()
+	{
+		using var h = new StartHarness();
+		long unit = 0, material = 0;
+		var p = h.Home("Ema", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
+		long zec = Player.user.zec;
+		int cap = UnitManager.GetMaxLevel(Player.SearchUnit(unit));
+		UnitPage(unit);
+		StartHarness.Tap("tap _UnitEnhanceButton");
+		Assert.True(Page("TroopsUnitEnhanceView"));
+		// The base's limit break button (a copy of the unit is there), a copy checked, the confirmation.
+		StartHarness.Tap("tap _LimitBreakButtonEnable");
+		Assert.True(Page("TroopsUnitLimitBreakView"));
+		Row<UnitListContent>(material).SendMessage("OnContentSelectClick");
+		StartHarness.Tap("tap UnitLimitBreakListView OnUnitLimitBreakConf");
+		Assert.True(Page("TroopsUnitLimitBreakConf"));
+		// fusion_unit/check (type limit break): the price the server answers.
+		var panel = Find<UnitLimitBreakConfView>().GetComponentInChildren<EnhanceViewPanel>();
+		Assert.True(StartHarness.Settled(() => panel.PriceLabel.text == "1000"));
+		// fusion_unit/start: the cap rises, the copy is gone, the result page opens.
+		StartHarness.Tap("tap UnitLimitBreakConfView OnUnitLimitBreakStart");
+		Assert.True(Page("TroopsUnitLimitBreakResult"));
+		Assert.Equal(cap + 5, UnitManager.GetMaxLevel(Player.SearchUnit(unit)));
+		Assert.Null(Player.SearchUnit(material));
+		Assert.Equal(zec - 1000, Player.user.zec);
+		Assert.Equal(5L, (long)p.Unit(unit)["additional_level"]);
+	}
+
+	[Fact]
+	public void EnhanceAndLimitBreakWithoutMaterialAreRefused()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Hina", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.AddUnit(h.Server.Data, 9, 1); });
+		UnitPage(unit);
+		StartHarness.Tap("tap _UnitEnhanceButton");
+		Assert.True(Page("TroopsUnitEnhanceView"));
+		// Nothing checked: enhance says so and stays.
+		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
+		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
+		Assert.EndsWith("合成対象が選択されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.True(Page("TroopsUnitEnhanceView"));
+		// The same for limit break.
+		StartHarness.Tap("tap _LimitBreakButtonEnable");
+		Assert.True(Page("TroopsUnitLimitBreakView"));
+		StartHarness.Tap("tap UnitLimitBreakListView OnUnitLimitBreakConf");
+		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.True(Page("TroopsUnitLimitBreakView"));
+		Assert.Equal(3, p.Units.Count);
+		Assert.Equal(0L, (long)p.Unit(unit)["exp"]);
+		Assert.Equal(0L, (long)p.Unit(unit)["additional_level"]);
+	}
+
+	[Fact]
+	public void EvolutionTurnsTheUnitIntoItsNextForm()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Kou", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
+		EvolutionMaterials(unit);
+		// Two crystals (50 points each of the 100 needed) on the material's slider, then the confirmation.
+		var slider = Find<UnitEvolutionSliderContent>().gameObject;
+		slider.SendMessage("OnSliderUp");
+		slider.SendMessage("OnSliderUp");
+		Assert.Equal(100, EvolutionMaterial.GetEvolutionSuccessRate());
+		StartHarness.Tap("tap UnitEvolutionMaterialView OnEnterEvolutionClick");
+		Assert.True(Page("TroopsUnitEvolutionConf"));
+		// fusion_unit/start (type evolution): the unit becomes its next form, the crystals are used.
+		StartHarness.Tap("tap UnitEvolutionConfView OnEvolutionStart");
+		Assert.True(Page("TroopsUnitEvolutionResult"));
+		Assert.Equal(1, Player.SearchUnit(unit).mst_id);
+		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 11 && i.amount > 0);
+		Assert.Equal(1L, (long)p.Unit(unit)["mst_id"]);
+	}
+
+	[Fact]
+	public void EvolutionWithoutMaterialIsRefused()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		var p = h.Home("Sara", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
+		EvolutionMaterials(unit);
+		// No crystal on the slider: evolving is refused with a note and the page stays.
+		StartHarness.Tap("tap UnitEvolutionMaterialView OnEnterEvolutionClick");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		Assert.EndsWith("進化素材が設定されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(Page("TroopsUnitEvolutionMaterial"));
+		Assert.Equal(9L, (long)p.Unit(unit)["mst_id"]);
+		Assert.Equal(2, Player.items.Single(i => i.mst_item_id == 11).amount);
+	}
+
+	[Fact]
+	public void WorkSendsTheChosenUnitsAndCallsThemBack()
+	{
+		using var h = new StartHarness();
+		var p = h.Home("Tae");
+		long unit = Player.units[0].id;
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		// The work button shows for a new player (autoWork_valid); autowork/get_worker: nobody works yet.
+		StartHarness.Tap("tap _AutoWorkButton");
+		Assert.True(Page("TroopsWorkingMenu"));
+		// The party's icon, a unit's row, OK, then the start button.
+		StartHarness.Tap("tap TroopsWorkingMenuView OnClickUnitIcon");
+		Assert.True(Page("TroopsWorkPartySelect"));
+		Row<UnitWorkPartySelectContent>(unit).SendMessage("OnContentSelectClick");
+		Assert.Contains(unit, TroopsWorkPartySelect.PartyUnitID);
+		StartHarness.Tap("tap TroopsWorkPartySelect OnOKButton");
+		Assert.True(Page("TroopsWorkingMenu"));
+		// autowork/set_worker: the unit goes to work; the manager learns when the first run ends (autowork/check_reward).
+		StartHarness.Tap("tap TroopsWorkingMenuView OnButtonWorkStart");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		Assert.Equal(new[] { unit }, h.Server.Jobs(p).Workers);
+		Assert.Contains(unit, TroopsWorkPartySelect.ActivePartyUnitID);
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => AutoWorkingManager.GetTimeLeft != string.Empty));
+		// autowork/cancel_expedition: the cancel button, then the confirmation's OK; the work is off.
+		StartHarness.Tap("tap TroopsWorkingMenuView OnButton_Cancel");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => h.Server.Jobs(p).Workers.Count == 0 && AutoWorkingManager.GetTimeLeft == string.Empty));
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+	}
+
+	[Fact]
+	public void WorkRewardIsTaken()
+	{
+		using var h = new StartHarness();
+		long unit = 0;
+		// The unit was sent out two hours ago: two runs (an hour each) are done.
+		var p = h.Home("Uta", s =>
+		{
+			unit = (long)s.Units[0]["id"];
+			h.Server.Jobs(s).Workers.Add(unit);
+			h.Server.Jobs(s).WorkSince = GameServer.Server.After(-2 * 3600 - 60);
+		});
+		long zec = Player.user.zec;
+		int exp = Player.SearchUnit(unit).exp;
+		// autowork/check_reward and get_reward_num on the way in: the reward is ready.
+		Assert.True(StartHarness.Settled(() => AutoWorkingManager.IsGetRewardCheck && AutoWorkingManager.GetRewardNum == 2));
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap _AutoWorkButton");
+		Assert.True(Page("TroopsWorkingMenu"));
+		// autowork/get_reward: exp to the worker and gold to the player, shown in the exp and reward dialogs.
+		StartHarness.Tap("tap TroopsWorkingMenuView OnButtonGetReward");
+		Assert.True(StartHarness.Settled(() => SimpleExpViewDialog.IsInstance() != null));
+		Assert.Equal(zec + 200, Player.user.zec);
+		Assert.Equal(exp + 40, Player.SearchUnit(unit).exp);
+		Assert.Empty(h.Server.Jobs(p).Workers);
+		Assert.True(StartHarness.Settled(() => All<SimpleExpContent>().Length == 1));
+		StartHarness.Tap("tap SimpleExpViewDialog(Clone) OnButton_OK");
+		Assert.True(StartHarness.Settled(() => RewardDialog.IsInstance() != null));
+		Assert.True(StartHarness.Settled(() => All<RewardContent>().Length == 1));
+		Assert.Equal("200G", Field<UILabel>(Find<RewardContent>(), "_AmountLabel").text);
+		StartHarness.Tap("tap RewardDialog(Clone) OnButton_GetReward");
+		Assert.True(StartHarness.Settled(() => RewardDialog.IsInstance() == null && !AutoWorkingManager.IsGetRewardCheck));
+	}
+
+	[Fact]
+	public void SkillsShowTheTroopsSkillLevels()
+	{
+		using var h = new StartHarness();
+		h.Home("Ayu");
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		// party/skill: each skill's level (one per five ranks past the first: none yet) of its maximum, in the page's list.
+		StartHarness.Tap("tap MyRoomTop OnTroopsSkillViewClick");
+		Assert.True(Page("TroopsSkillState"));
+		TroopsSkillContent growth = null;
+		Assert.True(StartHarness.Settled(() => (growth = All<TroopsSkillContent>().FirstOrDefault(c => Field<UILabel>(c, "_Title").text == "成長")) != null));
+		Assert.Equal("0", Field<UILabel>(growth, "_LevelNumerator").text);
+		Assert.Equal("5", Field<UILabel>(growth, "_LevelDenominator").text);
+	}
+
+	[Fact]
+	public void PictureBookCountsTheUnitsOwned()
+	{
+		using var h = new StartHarness();
+		h.Home("Ren", s => s.AddUnit(h.Server.Data, 201, 0));
+		StartHarness.Tap("tap Button_Barracks");
+		Assert.True(Page("Barracks"));
+		// collection/unit: the units ever owned (two of the collectible masters) among all of them.
+		StartHarness.Tap("tap MyRoomTop OnUnitCollectionListClick");
+		Assert.True(Page("UnitCollectionList"));
+		var page = Find<UnitCollectionListView>();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(page, "_ActiveCount").text == "2"));
+		Assert.Equal(MstUnit.instance.list.Count(u => u.collection == 1).ToString(), Field<UILabel>(page, "_MaxCount").text);
+		Assert.Equal(2, Player.unitCollections.Count(c => c.category == CollectionType.Acquire));
+	}
+
+	// The troops' unit list (from the troops tab).
+	static void UnitList()
+	{
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap MyRoomTop OnTroopsUnitListClick");
+		Assert.True(Page("TroopsUnitList"));
+	}
+
+	// The unit's page by its row's icon in the unit list.
+	static void UnitPage(long unit)
+	{
+		UnitList();
+		Row<UnitListContent>(unit).SendMessage("OnContentIconClick");
+		Assert.True(Page("TroopsUnitDetailView"));
+		Assert.Equal(unit, MenuGameData.GetInstance().FocusUnitID);
+	}
+
+	// The strengthen menu's evolution (fusion_unit/evolution: the units that can evolve), then the unit's materials.
+	static void EvolutionMaterials(long unit)
+	{
+		StartHarness.Tap("tap Button_Troops");
+		Assert.True(Page("Troops"));
+		StartHarness.Tap("tap MyRoomTop OnTroopsStrengthenClick");
+		Assert.True(Page("TroopsStrengthenList"));
+		StartHarness.Tap("tap _ButtonEvolution");
+		Assert.True(Page("TroopsUnitEvolutionBase"));
+		Assert.True(StartHarness.Settled(() => Rows<EvolutionUnitListContent>().Any(r => r.UnitID == unit)));
+		Row<EvolutionUnitListContent>(unit).SendMessage("OnContentSelectClick");
+		Assert.True(Page("TroopsUnitEvolutionMaterial"));
+	}
+
+	static long Id(Dictionary<string, object> unit) { return (long)unit["id"]; }
+
+	// The rows of a list on screen, and the row showing a unit.
+	static T[] Rows<T>() where T : UnitListContent { return All<T>().Where(r => r.GetType() == typeof(T)).ToArray(); }
+
+	static GameObject Row<T>(long unit) where T : UnitListContent { return Rows<T>().Single(r => r.UnitID == unit).gameObject; }
+
+	static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
+}
