@@ -80,8 +80,10 @@ public static class Scenes
 			foreach (var banner in new[] { "UnitDeadPrefab", "EnemyDeadPrefab" })
 				Set(ui, banner, Asset(banner, typeof(UnitKnockOutBanner)));
 			foreach (var t in new[] { typeof(BuffController), typeof(TreasureBoxController),
-				typeof(SkillMovieController), typeof(StageEffectController), typeof(CameraAnimation) })
+				typeof(SkillMovieController), typeof(StageEffectController) })
 				Root(t.Name, t);
+			// The shake when the base is hit (raid and defense maps).
+			Root("CameraAnimation", typeof(Animation), typeof(CameraAnimation)).GetComponent<Animation>().AddClip(new AnimationClip { name = "CameraShake", length = 0.5f }, "CameraShake");
 			// A dead enemy's crystals: coins without a label or effects (counted at once).
 			var coins = Root("CoinController", typeof(CoinController)).GetComponent<CoinController>();
 			coins.coin1 = coins.coin5 = coins.coin10 = coins.coin100 = EngineHost.Prefab(() =>
@@ -120,6 +122,9 @@ public static class Scenes
 			var result = Root("ResultInterfaceController", typeof(ResultInterfaceController)).GetComponent<ResultInterfaceController>();
 			Set(result, "m_ResultUnitPanelPrefb", Asset("ResultUnitPanel", typeof(ResultUnitPanel)));
 			Set(result, "m_IconPrefb", Asset("ResultItemIcon", typeof(ResultItemIcon)));
+			// The raid reward's and the event points' dialogs.
+			foreach (var dialog in new[] { "m_RaidRewardDlg", "m_RaidRewardDlgSimple" })
+				Set(result, dialog, HomeMenu.Asset(dialog, typeof(RaidRewardDialog)));
 			Common();
 			Loading();
 		});

@@ -1,4 +1,4 @@
-// Example host: the touch screen and keyboard, as lines: tap <object> [<message>], type <object> <text>, drag <object> <dx> <dy>, list.
+// Example host: the touch screen and keyboard, as lines: tap <object>[#n] [<message>], type <object> <text>, drag <object> <dx> <dy>, list.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -20,7 +20,9 @@ public static class Taps
 		}
 		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type" && w[0] != "drag"))
 			return false;
-		var go = GameObject.Find(w[1]);
+		// <name>#<n>: the n-th (from 0) active object of that name, where a list holds several.
+		var at = w[1].Split('#');
+		var go = at.Length > 1 ? UnityEngine.Object.FindObjectsOfType<GameObject>().Where(o => o.name == at[0]).ElementAtOrDefault(int.Parse(at[1])) : GameObject.Find(w[1]);
 		if (go == null)
 			Console.WriteLine("no active object " + w[1]);
 		else if (w[0] == "drag")

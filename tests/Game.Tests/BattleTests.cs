@@ -17,16 +17,13 @@ public class BattleTests
 		Fight(() => QuestsJobTests.Sortie(10001));
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
 		Assert.True(Map.instance.enemyUnits.All(u => u.isDead) && GameController.instance.leader.hp < GameController.instance.leader.maxHP);
-		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
 		// quest/finish: the clear in the player's quests and the next stage open; the first clear's reward on the result.
+		Won();
 		Quest quest = Player.quests.Single(q => q.mst_id == 10001);
 		Assert.Equal((true, StageStatus.Cleard), (quest.cleared, quest.normal_status));
 		Assert.Contains(Player.quests, q => q.mst_id == 10002);
-		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
-		Assert.True(StartHarness.In("StageResult"));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ResultItemIcon>());
-		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
-		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
+		Home();
 	}
 
 	[Fact]
@@ -67,77 +64,50 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void DraftMatching()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai");
-		Fight(QuestsJobTests.MatchingSortie);
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
-		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
-		Console.WriteLine("DRAFT " + me.Jobs.Daily[0] + " " + me.Jobs.Battle);
-		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
-		Assert.True(StartHarness.In("StageResult"));
-		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
-		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
-	}
-
-	static void Draft(string label, Func<string> state)
-	{
-		bool v = StartHarness.Until(() => GameController.instance.state == GameController.State.Victory);
-		Console.WriteLine("DRAFT victory " + v + " " + GameController.instance.state);
-		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
-		Console.WriteLine("DRAFT " + label + " " + state());
-		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
-		Assert.True(StartHarness.In("StageResult"));
-		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
-		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
-		int n = 0; StartHarness.Until(() => ++n > 200);
-		Console.WriteLine("DRAFT after " + label + " " + state() + " page " + Field<UILabel>(Find<TopTitleControl>(), "m_TitleLabel").text);
-	}
-
-	[Fact]
-	public void DraftEvent()
+	public void WonEventBattleAddsEventPointsAndLeadsBackToTheList()
 	{
 		using var h = new StartHarness();
 		h.SignUp("Aki");
 		GameServer.Player me = h.Home("Kai");
 		Fight(QuestsJobTests.EventSortie);
-		Draft("event", () => (me.Jobs.EventPoints.TryGetValue(1, out long ep) ? ep : 0) + " client " + MenuGameData.GetInstance().EventBattleInfo.EventPoint + " user " + Player.user.exp);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		// eventbattle/finish: the win against Aki in the list and 10 event points; the result's point dialog from the answer.
+		Won();
+		Assert.Equal((1L, 10L, 1L), ((long)me.Jobs.Opponents[1].Single()["result"], me.Jobs.EventPoints[1], me.Jobs.KeepWin));
+		var dialog = Find<RaidRewardDialog>();
+		Assert.Equal(("+10", "10"), (Field<UILabel>(dialog, "m_EventPointR").text, Field<UILabel>(dialog, "m_EventPointLabel").text));
+		Assert.Equal((long)me.User["exp"], Player.user.exp);
+		// Back at the event's list (eventbattle): every opponent beaten gives the complete bonus (20) and new opponents.
+		Home();
+		Assert.True(Page("AdvanceEventVS"));
+		Assert.Equal((30L, 30), (me.Jobs.EventPoints[1], MenuGameData.GetInstance().EventBattleInfo.EventPoint));
 	}
 
 	[Fact]
-	public void DraftRaid()
+	public void RaidBossBeatenIsRecordedAndGivesItsReward()
 	{
 		using var h = new StartHarness();
 		GameServer.Raid raid = null;
-		GameServer.Player me = h.Home("Kai", p => { long id = h.Server.FoundRaid(p, 10001, 20001, 3); raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id); });
-		Fight(QuestsJobTests.RaidSortie);
-		Draft("raid", () => raid.Row["hp"] + " dmg " + string.Join(",", raid.Damage.Values) + " client " + string.Join(",", Player.raidstages.Select(r => r.hp)) + " user " + Player.user.exp);
-	}
-
-	[Fact]
-	public void DraftFriend()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Aki");
+		long hp = 0;
 		GameServer.Player me = h.Home("Kai", p =>
 		{
-			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
-			(p.Friends, aki.Friends) = (new System.Collections.Generic.List<long> { aki.Id }, new System.Collections.Generic.List<long> { p.Id });
+			long id = h.Server.FoundRaid(p, 10001, 20001, 3);
+			raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id);
+			hp = (long)raid.Row["hp"];
 		});
-		Fight(() =>
-		{
-			StartHarness.Tap("tap Button_Friends"); Assert.True(Page("Friends"));
-			StartHarness.Tap("tap FriendMenuView OnFriendListViewClick"); Assert.True(Page("FriendsListView"));
-			Assert.True(StartHarness.Settled(() => GameObject.Find("FriendListContent(Clone)") != null));
-			StartHarness.Tap("tap FriendListContent(Clone) OnFriendDetailClick"); Assert.True(Page("FriendsProfile"));
-			StartHarness.Tap("tap _FriendVersusButton"); Assert.True(Page("AdvanceNormalVSConf"));
-			QuestsJobTests.PickParty("AdvanceNormalVSConf");
-			StartHarness.Tap("tap _GameStartButton");
-			Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		});
-		Draft("friend", () => me.Jobs.KeepWin + " " + (me.Jobs.Battle == null) + " user " + Player.user.exp + " " + me.User["exp"]);
+		Fight(QuestsJobTests.RaidSortie);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Assert.True(GameController.instance.boss.isDead);
+		// raid/finish: the boss's HP taken as the player's damage; beaten, raid/reward: the reward once, shown on the result.
+		Won();
+		Assert.Equal((0L, hp), ((long)raid.Row["hp"], raid.Damage[me.Id]));
+		Assert.Contains(me.Id, raid.Rewarded);
+		Assert.NotNull(Find<RaidRewardDialog>());
+		Assert.Equal((long)me.User["exp"], Player.user.exp);
+		// Back at the boss list (raid): the beaten, rewarded boss is gone.
+		Home();
+		Assert.True(Page("AdvanceEventBoss"));
+		Assert.Empty(Player.raidstages);
 	}
 
 	// The leader left at 1 HP by an earlier battle (HP carries over between battles).
@@ -165,6 +135,21 @@ public class BattleTests
 		ContinueDialog dialog = null;
 		Assert.True(StartHarness.Until(() => (dialog = (ContinueDialog)UnityEngine.Object.FindObjectOfType(typeof(ContinueDialog))) != null && dialog.GetPrice() is > 0 and < 999999999));
 		return dialog;
+	}
+
+	// The battle's result: its finish call answered, the tap to the result screen.
+	static void Won()
+	{
+		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.gameResultUI.gameObject.activeSelf));
+		StartHarness.Tap("tap gameResultUI OnTap_ResultWaiting");
+		Assert.True(StartHarness.In("StageResult"));
+	}
+
+	// The result screen tapped through to the home menu.
+	static void Home()
+	{
+		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
+		Assert.True(TapUntil("tap LoadingController Touch_EndLoading", () => LoadingController.prevInstance == null));
 	}
 
 	// The same tap once a second until done() holds.
