@@ -52,11 +52,11 @@ public class QuestsJobTests
 		long unit = MenuGameData.GetInstance().StartersUnitIDs[0];
 		Assert.Contains(me.Units, u => (long)u["id"] == unit);
 		Assert.Contains(MenuGameData.GetInstance().TeamHistoris.Values, t => t.records.Any(r => r.units.Contains(unit)));
-		// quest/start: the stage's action points taken, the battle's code, the stage's first map.
+		// quest/start: the party's cost in action points taken (5 of 11), the battle's code, the stage's first map.
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
 		Assert.Equal(("quest", 10001L, unit), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId, me.Jobs.Battle.Units.Single()));
-		Assert.Equal((1, me.Jobs.Battle.Code), (Player.user.active_point, (long)StageLoader.gameInfo.questCode));
+		Assert.Equal((6, me.Jobs.Battle.Code), (Player.user.active_point, (long)StageLoader.gameInfo.questCode));
 	}
 
 	[Fact]
@@ -127,7 +127,7 @@ public class QuestsJobTests
 		Assert.True(StartHarness.Until(() => GameObject.Find("_GameStartButton").GetComponent<UIButton>().isEnabled));
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		Assert.Equal(("quest", 1L), (me.Jobs.Battle.Kind, (long)me.User["active_point"]));
+		Assert.Equal(("quest", 6L), (me.Jobs.Battle.Kind, (long)me.User["active_point"]));	// the party's cost, 5
 	}
 
 	[Fact]
