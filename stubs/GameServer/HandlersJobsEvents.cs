@@ -239,7 +239,7 @@ namespace GameServer
 				{
 					return Err(quest == null ? ErrTarget : ErrClosed);
 				}
-				if (Ap(p) < Data.Int("mst_stages", mst, "cost"))
+				if (Ap(p) < PartyAp(c, mst))
 				{
 					return Err(ErrAp);
 				}
@@ -249,7 +249,7 @@ namespace GameServer
 				{
 					return Err(ErrTarget);
 				}
-				SetAp(p, Ap(p) - Data.Int("mst_stages", mst, "cost"));
+				SetAp(p, Ap(p) - PartyAp(c, mst));
 				Jobs(p).Challenges[b.QuestId] = Jobs(p).Challenges.GetValueOrDefault(b.QuestId) + 1;
 				b.Target = holder == null ? 0 : holder.Id;
 				return Row("units", UnitRows(p, b.Units), "enemies", holder == null ? new List<object>() : Team(holder), "quest_code", b.Code);
@@ -305,7 +305,7 @@ namespace GameServer
 					return Err(raid == null ? ErrTarget : ErrClosed);
 				}
 				long mst = L(raid.Row["mst_stage_id"]), item = c.Long("mst_item_id");
-				if (Ap(p) < Data.Int("mst_stages", mst, "cost"))
+				if (Ap(p) < PartyAp(c, mst))
 				{
 					return Err(ErrAp);
 				}
@@ -331,7 +331,7 @@ namespace GameServer
 				b.RaidId = L(raid.Row["id"]);
 				b.Helpers = helpers;
 				Take(p, item, item > 0 ? 1 : 0);
-				SetAp(p, Ap(p) - Data.Int("mst_stages", mst, "cost"));
+				SetAp(p, Ap(p) - PartyAp(c, mst));
 				List<object> help = new List<object>();
 				foreach (KeyValuePair<long, long> d in raid.Damage)
 				{

@@ -119,13 +119,21 @@ namespace GameServer
 			return team;
 		}
 
+		// The action points a start takes: the party's cost, at least the difficulty's floor (as ActiveCostIndicator shows it).
+		private long PartyAp(Call c, long mst, long difficulty = 0)
+		{
+			long cost = Data.Int("mst_stages", mst, new[] { "leastCost", "hardLeastCost", "veryHardLeastCost" }[difficulty]);
+			(Owned(c.Player, c.Longs("unit_ids")) ?? new List<Dictionary<string, object>>()).ForEach(u => cost += Data.Int("mst_units", L(u["mst_id"]), "cost"));
+			return cost;
+		}
+
 		private void AddQuestJobs()
 		{
 			Add("quest/reload", true, c => Row("stages", c.Player.Quests, "user", c.Player.User));
 			Add("quest/start", true, c =>
 			{
-				// stage_id is the player's quest row; the party's cost in action points is taken, at least the difficulty's
-				// floor (as ActiveCostIndicator shows it). A stage with raidRate may offer its mstRaidStageGroupId stage as a boss to find.
+				// stage_id is the player's quest row; the party's cost in action points is taken. A stage with raidRate
+				// may offer its mstRaidStageGroupId stage as a boss to find.
 				Player p = c.Player;
 				Dictionary<string, object> quest = Quest(p, c.Long("stage_id"));
 				long difficulty = c.Long("difficulty");
@@ -133,8 +141,7 @@ namespace GameServer
 				{
 					return Err(ErrTarget);
 				}
-				long mst = L(quest["mst_id"]), cost = Data.Int("mst_stages", mst, new[] { "leastCost", "hardLeastCost", "veryHardLeastCost" }[difficulty]);
-				(Owned(p, c.Longs("unit_ids")) ?? new List<Dictionary<string, object>>()).ForEach(u => cost += Data.Int("mst_units", L(u["mst_id"]), "cost"));
+				long mst = L(quest["mst_id"]), cost = PartyAp(c, mst, difficulty);
 				if (Since(quest["restart_at"]) < 0)
 				{
 					return Err(ErrClosed);
