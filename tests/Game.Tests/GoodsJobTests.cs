@@ -18,8 +18,7 @@ public class GoodsJobTests
 		EquipmentList();
 		// The row's check, the sell button, the sale page's button and its confirmation: equipment/sale.
 		EquipmentRow<EquipmentListContent>(id).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap _SellButton");
-		Assert.True(Page("TroopsEquipmentSelling"));
+		Open("tap _SellButton", "TroopsEquipmentSelling");
 		Assert.Equal("50", Field<UILabel>(Find<EquipmentSellingListView>(), "_SellValue").text);
 		StartHarness.Tap("tap EquipmentSellingListView OnSellClick");
 		Ok();
@@ -59,8 +58,7 @@ public class GoodsJobTests
 		StartHarness.Tap("tap EquipmentDetailView OnLockClicked");
 		Assert.True(StartHarness.Settled(() => Player.SearchWeapon(id).protect == 1));
 		Assert.Equal(1L, (long)p.Weapons[0]["protect"]);
-		StartHarness.Tap("tap _ButtonSale");
-		Assert.True(Page("TroopsEquipmentDetailView"));
+		Open("tap _ButtonSale", "TroopsEquipmentDetailView");
 	}
 
 	[Fact]
@@ -70,24 +68,19 @@ public class GoodsJobTests
 		long material = 0;
 		var p = h.Home("Aoi", s => material = s.AddEquipment(s.Weapons, 1001, 0));
 		long id = (long)p.Weapons[0]["id"];
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsStrengthenClick");
-		Assert.True(Page("TroopsStrengthenList"));
-		StartHarness.Tap("tap MyRoomTop OnClick_TroopsEquipEnhaceSelect");
-		Assert.True(Page("TroopsEquipmentEnhanceSelect"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsStrengthenClick", "TroopsStrengthenList");
+		Open("tap MyRoomTop OnClick_TroopsEquipEnhaceSelect", "TroopsEquipmentEnhanceSelect");
 		// The gear to enhance, its material, the entry: fusion_equipment/check shows the gain and the price.
 		EquipmentRow<EquipmentEnhanceListContent>(id).SendMessage("OnContentSelectClick");
 		Assert.True(Page("TroopsEquipmentEnhanceView"));
 		EquipmentRow<EquipmentListContent>(material).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap EquipmentEnhanceListView OnClick_ButtonEnhanceEntry");
-		Assert.True(Page("TroopsEquipmentEnhanceConf"));
+		Open("tap EquipmentEnhanceListView OnClick_ButtonEnhanceEntry", "TroopsEquipmentEnhanceConf");
 		var conf = Find<EquipmentEnhanceConfView>();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(conf, "_UseGoldLabel").text == "50"));
 		Assert.Equal("60", Field<UILabel>(conf, "_GetExpLabel").text);
 		// fusion_equipment/start: the material is used up, the gear gains its level, the price is paid.
-		StartHarness.Tap("tap EquipmentEnhanceConfView OnClick_ButtonEnhanceStart");
-		Assert.True(Page("TroopsEquipmentEnhanceResult"));
+		Open("tap EquipmentEnhanceConfView OnClick_ButtonEnhanceStart", "TroopsEquipmentEnhanceResult");
 		Assert.Null(Player.SearchWeapon(material));
 		Assert.Equal((60, 2950), (Player.SearchWeapon(id).exp, Player.user.zec));
 		Assert.True(Player.SearchWeapon(id).level > 1);
@@ -101,21 +94,16 @@ public class GoodsJobTests
 		long id = 0;
 		var p = h.Home("Sora", s => id = s.AddEquipment(s.Weapons, 1001, 0));
 		long unit = (long)p.Units[0]["id"];
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsUnitListClick");
-		Assert.True(Page("TroopsUnitList"));
-		StartHarness.Tap("tap UnitListContent(Clone) OnContentIconClick");
-		Assert.True(Page("TroopsUnitDetailView"));
-		StartHarness.Tap("tap UnitDetailView OnGotoFittingRoom");
-		Assert.True(Page("TroopsUnitFittingRoom"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
+		Open("tap UnitListContent(Clone) OnContentIconClick", "TroopsUnitDetailView");
+		Open("tap UnitDetailView OnGotoFittingRoom", "TroopsUnitFittingRoom");
 		// The weapon slot, the new weapon's icon, the decision: equipment/equip.
 		StartHarness.Tap("tap UnitFittingRoomView OnWeaponIconClick");
 		var row = StartHarness.Until(() => Rows<FittingIconListContent>().Length == 2) ? Rows<FittingIconListContent>()
 			.Single(r => MenuGameData.GetInstance().EquipmentListItems[r.Index].weaponID == id) : null;
 		row.SendMessage("OnBaseClick");
-		StartHarness.Tap("tap UnitFittingRoomView OnEquipmentDecide");
-		Assert.True(Page("TroopsUnitDetailView"));
+		Open("tap UnitFittingRoomView OnEquipmentDecide", "TroopsUnitDetailView");
 		Assert.Equal((id, unit), (Player.SearchUnit(unit).weapon, Player.SearchWeapon(id).unit_id));
 		Assert.Equal(id, (long)p.Unit(unit)["weapon"]);
 	}
@@ -187,8 +175,7 @@ public class GoodsJobTests
 		using var h = new StartHarness();
 		var p = h.Home("Eri");
 		long[] units = Player.units.Select(u => u.id).ToArray(), weapons = Player.equipments.weapons.Select(w => w.id).ToArray();
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
+		Open("tap Button_Barracks", "Barracks");
 		StartHarness.Tap("tap MyRoomTop OnBarracksGachaClick");
 		Assert.True(Page("BarracksGacha") && StartHarness.Settled(() => GameObject.Find("_LeftButton") != null));
 		// gacha/draw: the card's draw button, the show (a tap starts it), its result cards, the way back.
@@ -213,10 +200,8 @@ public class GoodsJobTests
 		// The home header's present box shows the count.
 		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "3"));
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
-		StartHarness.Tap("tap MyRoomTop OnBarracksBaggageRoomClick");
-		Assert.True(Page("BarracksBaggageRoom"));
+		Open("tap Button_Barracks", "Barracks");
+		Open("tap MyRoomTop OnBarracksBaggageRoomClick", "BarracksBaggageRoom");
 		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 3));
 		// Nothing selected: the receipt is refused.
 		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
@@ -231,8 +216,7 @@ public class GoodsJobTests
 		Assert.Equal("0", Field<UILabel>(Find<BaggageRoomListView>(), "_Possession").text);
 		Assert.Equal(2, p.Units.Count);
 		// The item list holds them.
-		StartHarness.Tap("tap MyRoomTop OnBarracksItemListClick");
-		Assert.True(Page("BarracksItemList"));
+		Open("tap MyRoomTop OnBarracksItemListClick", "BarracksItemList");
 		Assert.Contains(Player.items.Single(i => i.mst_item_id == 7).id, MenuGameData.GetInstance().ItemIDs);
 	}
 
@@ -266,25 +250,20 @@ public class GoodsJobTests
 
 	static void EquipmentList()
 	{
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsEquipmentListClick");
-		Assert.True(Page("TroopsEquipmentList"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsEquipmentListClick", "TroopsEquipmentList");
 	}
 
 	static void ShopMenu()
 	{
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
-		StartHarness.Tap("tap MyRoomTop OnBarracksShopMenuClick");
-		Assert.True(Page("BarracksShopMenu"));
+		Open("tap Button_Barracks", "Barracks");
+		Open("tap MyRoomTop OnBarracksShopMenuClick", "BarracksShopMenu");
 	}
 
 	// The exchange's page and its one row's dialog.
 	static void ItemExchange()
 	{
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
+		Open("tap Button_Barracks", "Barracks");
 		StartHarness.Tap("tap MyRoomTop OnBarracksItemExchangeClick");
 		Assert.True(Page("BarracksItemExchange") && StartHarness.Settled(() => Rows<ItemExchangeListContent>().Length == 1));
 		StartHarness.Tap("tap ItemExchangeListContent(Clone) OnContentSelectClick");

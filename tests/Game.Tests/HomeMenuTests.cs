@@ -26,10 +26,8 @@ public class HomeMenuTests
 	{
 		using var h = new StartHarness();
 		h.Home("Ren");
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsUnitListClick");
-		Assert.True(Page("TroopsUnitList"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
 		var page = Find<TroopsListView>();
 		int rows = Field<CameraListView>(page, "m_UnitsCameraListView").lists.Count + Field<CameraListView>(page, "m_BilletsCameraListView").lists.Count;
 		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Ren").Units.Count, rows);

@@ -368,10 +368,4 @@ public class QuestsJobTests
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName.StartsWith("Map")));
 	}
-
-	static void Open(string tap, string caption)
-	{
-		StartHarness.Tap(tap);
-		Assert.True(Page(caption), caption);
-	}
 }

@@ -77,8 +77,7 @@ public class SocialJobTests
 		using var h = new StartHarness();
 		var (me, aki) = Home(h, "Mio", "Aki", (me, aki) => me.Offerees.Add(aki.Id));
 		Friends("tap FriendMenuView OnFriendListViewClick", "FriendsListView");
-		StartHarness.Tap("tap FriendListView OnFriendOfferViewClick");
-		Assert.True(Page("FriendsOfferView"));
+		Open("tap FriendListView OnFriendOfferViewClick", "FriendsOfferView");
 		Assert.True(StartHarness.Settled(() => Row("FriendPickupListContent(Clone)")));
 		StartHarness.Tap("tap FriendPickupListContent(Clone) OnFriendCancelClick");
 		Assert.True(StartHarness.Settled(() => me.Offerees.Count == 0 && MenuGameData.GetInstance().PickupFriendIDs.Count == 0));
@@ -109,10 +108,8 @@ public class SocialJobTests
 		StartHarness.Tap("tap FriendListView OnFriendListViewClick");	// the list's tab: friend
 		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().FriendIDs.SequenceEqual(new[] { aki.Id })));
 		// The page shows the new list when it comes in again.
-		StartHarness.Tap("tap FriendListView OnFriendOfferViewClick");
-		Assert.True(Page("FriendsOfferView"));
-		StartHarness.Tap("tap FriendOfferListView OnFriendListViewClick");
-		Assert.True(Page("FriendsListView"));
+		Open("tap FriendListView OnFriendOfferViewClick", "FriendsOfferView");
+		Open("tap FriendOfferListView OnFriendListViewClick", "FriendsListView");
 		Assert.True(StartHarness.Settled(() => Row("FriendListContent(Clone)")));
 		Assert.Equal("Aki", Find<FriendListContent>().GetContentUserName());
 	}
@@ -128,8 +125,7 @@ public class SocialJobTests
 		});
 		Friends("tap FriendMenuView OnFriendListViewClick", "FriendsListView");
 		Assert.True(StartHarness.Settled(() => Row("FriendListContent(Clone)")));
-		StartHarness.Tap("tap FriendListContent(Clone) OnFriendDetailClick");
-		Assert.True(Page("FriendsProfile"));
+		Open("tap FriendListContent(Clone) OnFriendDetailClick", "FriendsProfile");
 		// bbs: Aki's board on the profile.
 		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().PickupFriendBBS.Count == 1 && Row("FriendBBSListContent(Clone)")));
 		StartHarness.Tap("type FriendProfileView Hello");
@@ -185,8 +181,7 @@ public class SocialJobTests
 	{
 		using var h = new StartHarness();
 		var (me, _) = Home(h, "Mio", null, (me, _) => Clear(me, 10001));
-		StartHarness.Tap("tap MyRoomTop OnMissionListClick");
-		Assert.True(Page("HomeMission"));
+		Open("tap MyRoomTop OnMissionListClick", "HomeMission");
 		Assert.True(StartHarness.Settled(() => Row("MissionListContent(Clone)")));
 		int Herbs() => Player.items.Where(i => i.mst_item_id == 5).Sum(i => i.amount);
 		var herbs = Herbs();
@@ -202,8 +197,7 @@ public class SocialJobTests
 	{
 		using var h = new StartHarness();
 		var (me, _) = Home(h, "Mio", null);
-		StartHarness.Tap("tap MyRoomTop OnMyProfileClick");
-		Assert.True(Page("HomeProfile"));
+		Open("tap MyRoomTop OnMyProfileClick", "HomeProfile");
 		StartHarness.Tap("type _InputProfile Hi there");
 		StartHarness.Tap("tap MyProfileView OnProfileCommentWriting");
 		Assert.True(StartHarness.Settled(() => (string)me.User["comment"] == "Hi there" && Player.user.comment == "Hi there"));
@@ -239,8 +233,7 @@ public class SocialJobTests
 		using var h = new StartHarness();
 		Home(h, "Mio", null);
 		Barracks();
-		StartHarness.Tap("tap BarracksSystemView OnOptionClick");
-		Assert.True(Page("BarracksOption"));
+		Open("tap BarracksSystemView OnOptionClick", "BarracksOption");
 		Assert.False(GameOptionManager.GetGameOption().MuteBGM);
 		StartHarness.Tap("tap _OptionPanel OnBGMMute");
 		StartHarness.Tap("tap _OptionPanel OnEnterClicked");
@@ -356,18 +349,14 @@ public class SocialJobTests
 	// The friends' tab, then the tap to the page with the caption.
 	static void Friends(string tap, string caption)
 	{
-		StartHarness.Tap("tap Button_Friends");
-		Assert.True(Page("Friends"));
-		StartHarness.Tap(tap);
-		Assert.True(Page(caption));
+		Open("tap Button_Friends", "Friends");
+		Open(tap, caption);
 	}
 
 	static void Barracks()
 	{
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
-		StartHarness.Tap("tap MyRoomTop OnBarracksSystemClick");
-		Assert.True(Page("BarracksSystem"));
+		Open("tap Button_Barracks", "Barracks");
+		Open("tap MyRoomTop OnBarracksSystemClick", "BarracksSystem");
 	}
 
 	// The tap that opens the input dialog, the text typed (null: none), its OK.
@@ -383,8 +372,7 @@ public class SocialJobTests
 	// The profile page's rename: changename, the dialog, the name typed, its OK.
 	static void Rename(string name)
 	{
-		StartHarness.Tap("tap MyRoomTop OnMyProfileClick");
-		Assert.True(Page("HomeProfile"));
+		Open("tap MyRoomTop OnMyProfileClick", "HomeProfile");
 		StartHarness.Tap("tap MyProfileView OnRenameWriting");
 		Assert.True(StartHarness.Opened("RenameDialog(Clone)"));
 		StartHarness.Tap("type RenameDialog(Clone) " + name);

@@ -79,6 +79,13 @@ sealed class StartHarness : IDisposable
 		return Settled(() => Field<UILabel>(title, "m_TitleLabel").text == caption && title.WindowState == WindowState.EndPageIn);
 	}
 
+	// A tap that opens the page whose title bar shows the caption.
+	public static void Open(string tap, string caption)
+	{
+		Tap(tap);
+		Assert.True(Page(caption), caption);
+	}
+
 	public static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
 
 	// A field, private or inherited, of a game object.

@@ -40,8 +40,7 @@ public class UnitsJobTests
 		UnitList();
 		// No unit checked: the sell and move buttons are off and the list stays as it is.
 		StartHarness.Tap("tap _UnitSellButton");
-		StartHarness.Tap("tap _MoveToBillet");
-		Assert.True(Page("TroopsUnitList"));
+		Open("tap _MoveToBillet", "TroopsUnitList");
 		Assert.Equal(units, p.Units.Count);
 		Assert.Equal(units, Player.units.Length);
 		Assert.Equal(1L, (long)p.Units[0]["party_id"]);
@@ -83,8 +82,7 @@ public class UnitsJobTests
 		long zec = Player.user.zec;
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap _UnitSellButton");
-		Assert.True(Page("TroopsUnitSelling"));
+		Open("tap _UnitSellButton", "TroopsUnitSelling");
 		// The price shown: the master selling price times the coefficient in tenths.
 		var page = Find<UnitSellingListView>();
 		Assert.Equal("100", Field<UILabel>(page, "_SellValue").text);
@@ -96,8 +94,7 @@ public class UnitsJobTests
 		Assert.Null(p.Unit(unit));
 		// The result's OK leads back to the unit list.
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
-		Assert.True(Page("TroopsUnitList"));
+		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
 	}
 
 	[Fact]
@@ -114,8 +111,7 @@ public class UnitsJobTests
 		});
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap _UnitRecoveryButton");
-		Assert.True(Page("TroopsUnitHealing"));
+		Open("tap _UnitRecoveryButton", "TroopsUnitHealing");
 		// unit/recovery: the page's heal button, then the confirmation's OK.
 		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
@@ -123,8 +119,7 @@ public class UnitsJobTests
 		Assert.True(StartHarness.Settled(() => !Player.items.Any(i => i.mst_item_id == 5 && i.amount > 0) && UnitManager.GetRecoveryTargetUnits(new List<long> { unit }).Count == 0));
 		Assert.Equal(h.Server.MaxHp(p.Unit(unit)), (long)p.Unit(unit)["hp"]);
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
-		Assert.True(Page("TroopsUnitList"));
+		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
 	}
 
 	[Fact]
@@ -135,8 +130,7 @@ public class UnitsJobTests
 		long unit = Player.units[0].id;
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap _UnitRecoveryButton");
-		Assert.True(Page("TroopsUnitHealing"));
+		Open("tap _UnitRecoveryButton", "TroopsUnitHealing");
 		// No unit needs healing: the heal button only tells so; the herb stays.
 		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
@@ -153,20 +147,17 @@ public class UnitsJobTests
 		var p = h.Home("Aki", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
 		long zec = Player.user.zec;
 		UnitPage(unit);
-		StartHarness.Tap("tap _UnitEnhanceButton");
-		Assert.True(Page("TroopsUnitEnhanceView"));
+		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
 		Row<UnitEnhanceUnitListContent>(material).SendMessage("OnContentSelectClick");
 		var price = Find<UnitEnhanceListView>().GetComponentInChildren<EnhanceViewPanel>().PriceLabel.text;
 		// fusion_unit/check: the confirmation page shows the exp and price the server answers.
-		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
-		Assert.True(Page("TroopsUnitEnhanceConf"));
+		Open("tap UnitEnhanceListView OnUnitEnhanceConf", "TroopsUnitEnhanceConf");
 		var panel = Find<UnitEnhanceConfView>().GetComponentInChildren<EnhanceViewPanel>();
 		Assert.True(StartHarness.Settled(() => panel.ExpLabel.text != "-"));
 		Assert.Equal("110", panel.ExpLabel.text);
 		Assert.Equal(price, panel.PriceLabel.text);
 		// fusion_unit/start: the base gains the exp, the material is gone, the result page opens.
-		StartHarness.Tap("tap UnitEnhanceConfView OnEnhanceStart");
-		Assert.True(Page("TroopsUnitEnhanceResult"));
+		Open("tap UnitEnhanceConfView OnEnhanceStart", "TroopsUnitEnhanceResult");
 		Assert.Equal(110, Player.SearchUnit(unit).exp);
 		Assert.Null(Player.SearchUnit(material));
 		Assert.Equal(zec - int.Parse(price), Player.user.zec);
@@ -183,20 +174,16 @@ public class UnitsJobTests
 		long zec = Player.user.zec;
 		int cap = UnitManager.GetMaxLevel(Player.SearchUnit(unit));
 		UnitPage(unit);
-		StartHarness.Tap("tap _UnitEnhanceButton");
-		Assert.True(Page("TroopsUnitEnhanceView"));
+		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
 		// The base's limit break button (a copy of the unit is there), a copy checked, the confirmation.
-		StartHarness.Tap("tap _LimitBreakButtonEnable");
-		Assert.True(Page("TroopsUnitLimitBreakView"));
+		Open("tap _LimitBreakButtonEnable", "TroopsUnitLimitBreakView");
 		Row<UnitListContent>(material).SendMessage("OnContentSelectClick");
-		StartHarness.Tap("tap UnitLimitBreakListView OnUnitLimitBreakConf");
-		Assert.True(Page("TroopsUnitLimitBreakConf"));
+		Open("tap UnitLimitBreakListView OnUnitLimitBreakConf", "TroopsUnitLimitBreakConf");
 		// fusion_unit/check (type limit break): the price the server answers.
 		var panel = Find<UnitLimitBreakConfView>().GetComponentInChildren<EnhanceViewPanel>();
 		Assert.True(StartHarness.Settled(() => panel.PriceLabel.text == "1000"));
 		// fusion_unit/start: the cap rises, the copy is gone, the result page opens.
-		StartHarness.Tap("tap UnitLimitBreakConfView OnUnitLimitBreakStart");
-		Assert.True(Page("TroopsUnitLimitBreakResult"));
+		Open("tap UnitLimitBreakConfView OnUnitLimitBreakStart", "TroopsUnitLimitBreakResult");
 		Assert.Equal(cap + 5, UnitManager.GetMaxLevel(Player.SearchUnit(unit)));
 		Assert.Null(Player.SearchUnit(material));
 		Assert.Equal(zec - 1000, Player.user.zec);
@@ -210,21 +197,17 @@ public class UnitsJobTests
 		long unit = 0;
 		var p = h.Home("Hina", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.AddUnit(h.Server.Data, 9, 1); });
 		UnitPage(unit);
-		StartHarness.Tap("tap _UnitEnhanceButton");
-		Assert.True(Page("TroopsUnitEnhanceView"));
+		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
 		// Nothing checked: enhance says so and stays.
 		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
 		Assert.EndsWith("合成対象が選択されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
-		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
-		Assert.True(Page("TroopsUnitEnhanceView"));
+		Open("tap MessageDialogSimple(Clone) OnClickOKButton", "TroopsUnitEnhanceView");
 		// The same for limit break.
-		StartHarness.Tap("tap _LimitBreakButtonEnable");
-		Assert.True(Page("TroopsUnitLimitBreakView"));
+		Open("tap _LimitBreakButtonEnable", "TroopsUnitLimitBreakView");
 		StartHarness.Tap("tap UnitLimitBreakListView OnUnitLimitBreakConf");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
-		Assert.True(Page("TroopsUnitLimitBreakView"));
+		Open("tap MessageDialogSimple(Clone) OnClickOKButton", "TroopsUnitLimitBreakView");
 		Assert.Equal(3, p.Units.Count);
 		Assert.Equal(0L, (long)p.Unit(unit)["exp"]);
 		Assert.Equal(0L, (long)p.Unit(unit)["additional_level"]);
@@ -242,11 +225,9 @@ public class UnitsJobTests
 		slider.SendMessage("OnSliderUp");
 		slider.SendMessage("OnSliderUp");
 		Assert.Equal(100, EvolutionMaterial.GetEvolutionSuccessRate());
-		StartHarness.Tap("tap UnitEvolutionMaterialView OnEnterEvolutionClick");
-		Assert.True(Page("TroopsUnitEvolutionConf"));
+		Open("tap UnitEvolutionMaterialView OnEnterEvolutionClick", "TroopsUnitEvolutionConf");
 		// fusion_unit/start (type evolution): the unit becomes its next form, the crystals are used.
-		StartHarness.Tap("tap UnitEvolutionConfView OnEvolutionStart");
-		Assert.True(Page("TroopsUnitEvolutionResult"));
+		Open("tap UnitEvolutionConfView OnEvolutionStart", "TroopsUnitEvolutionResult");
 		Assert.Equal(1, Player.SearchUnit(unit).mst_id);
 		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 11 && i.amount > 0);
 		Assert.Equal(1L, (long)p.Unit(unit)["mst_id"]);
@@ -263,8 +244,7 @@ public class UnitsJobTests
 		StartHarness.Tap("tap UnitEvolutionMaterialView OnEnterEvolutionClick");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		Assert.EndsWith("進化素材が設定されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
-		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
-		Assert.True(Page("TroopsUnitEvolutionMaterial"));
+		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitEvolutionMaterial");
 		Assert.Equal(9L, (long)p.Unit(unit)["mst_id"]);
 		Assert.Equal(2, Player.items.Single(i => i.mst_item_id == 11).amount);
 	}
@@ -275,18 +255,14 @@ public class UnitsJobTests
 		using var h = new StartHarness();
 		var p = h.Home("Tae");
 		long unit = Player.units[0].id;
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
+		Open("tap Button_Troops", "Troops");
 		// The work button shows for a new player (autoWork_valid); autowork/get_worker: nobody works yet.
-		StartHarness.Tap("tap _AutoWorkButton");
-		Assert.True(Page("TroopsWorkingMenu"));
+		Open("tap _AutoWorkButton", "TroopsWorkingMenu");
 		// The party's icon, a unit's row, OK, then the start button.
-		StartHarness.Tap("tap TroopsWorkingMenuView OnClickUnitIcon");
-		Assert.True(Page("TroopsWorkPartySelect"));
+		Open("tap TroopsWorkingMenuView OnClickUnitIcon", "TroopsWorkPartySelect");
 		Row<UnitWorkPartySelectContent>(unit).SendMessage("OnContentSelectClick");
 		Assert.Contains(unit, TroopsWorkPartySelect.PartyUnitID);
-		StartHarness.Tap("tap TroopsWorkPartySelect OnOKButton");
-		Assert.True(Page("TroopsWorkingMenu"));
+		Open("tap TroopsWorkPartySelect OnOKButton", "TroopsWorkingMenu");
 		// autowork/set_worker: the unit goes to work; the manager learns when the first run ends (autowork/check_reward).
 		StartHarness.Tap("tap TroopsWorkingMenuView OnButtonWorkStart");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
@@ -319,10 +295,8 @@ public class UnitsJobTests
 		int exp = Player.SearchUnit(unit).exp;
 		// autowork/check_reward and get_reward_num on the way in: the reward is ready.
 		Assert.True(StartHarness.Settled(() => AutoWorkingManager.IsGetRewardCheck && AutoWorkingManager.GetRewardNum == 2));
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap _AutoWorkButton");
-		Assert.True(Page("TroopsWorkingMenu"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap _AutoWorkButton", "TroopsWorkingMenu");
 		// autowork/get_reward: exp to the worker and gold to the player, shown in the exp and reward dialogs.
 		StartHarness.Tap("tap TroopsWorkingMenuView OnButtonGetReward");
 		Assert.True(StartHarness.Settled(() => SimpleExpViewDialog.IsInstance() != null));
@@ -343,11 +317,9 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		h.Home("Ayu");
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
+		Open("tap Button_Troops", "Troops");
 		// party/skill: each skill's level (one per five ranks past the first: none yet) of its maximum, in the page's list.
-		StartHarness.Tap("tap MyRoomTop OnTroopsSkillViewClick");
-		Assert.True(Page("TroopsSkillState"));
+		Open("tap MyRoomTop OnTroopsSkillViewClick", "TroopsSkillState");
 		TroopsSkillContent growth = null;
 		Assert.True(StartHarness.Settled(() => (growth = All<TroopsSkillContent>().FirstOrDefault(c => Field<UILabel>(c, "_Title").text == "成長")) != null));
 		Assert.Equal("0", Field<UILabel>(growth, "_LevelNumerator").text);
@@ -359,11 +331,9 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		h.Home("Ren", s => s.AddUnit(h.Server.Data, 201, 0));
-		StartHarness.Tap("tap Button_Barracks");
-		Assert.True(Page("Barracks"));
+		Open("tap Button_Barracks", "Barracks");
 		// collection/unit: the units ever owned (two of the collectible masters) among all of them.
-		StartHarness.Tap("tap MyRoomTop OnUnitCollectionListClick");
-		Assert.True(Page("UnitCollectionList"));
+		Open("tap MyRoomTop OnUnitCollectionListClick", "UnitCollectionList");
 		var page = Find<UnitCollectionListView>();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(page, "_ActiveCount").text == "2"));
 		Assert.Equal(MstUnit.instance.list.Count(u => u.collection == 1).ToString(), Field<UILabel>(page, "_MaxCount").text);
@@ -373,10 +343,8 @@ public class UnitsJobTests
 	// The troops' unit list (from the troops tab).
 	static void UnitList()
 	{
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsUnitListClick");
-		Assert.True(Page("TroopsUnitList"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
 	}
 
 	// The unit's page by its row's icon in the unit list.
@@ -391,12 +359,9 @@ public class UnitsJobTests
 	// The strengthen menu's evolution (fusion_unit/evolution: the units that can evolve), then the unit's materials.
 	static void EvolutionMaterials(long unit)
 	{
-		StartHarness.Tap("tap Button_Troops");
-		Assert.True(Page("Troops"));
-		StartHarness.Tap("tap MyRoomTop OnTroopsStrengthenClick");
-		Assert.True(Page("TroopsStrengthenList"));
-		StartHarness.Tap("tap _ButtonEvolution");
-		Assert.True(Page("TroopsUnitEvolutionBase"));
+		Open("tap Button_Troops", "Troops");
+		Open("tap MyRoomTop OnTroopsStrengthenClick", "TroopsStrengthenList");
+		Open("tap _ButtonEvolution", "TroopsUnitEvolutionBase");
 		Assert.True(StartHarness.Settled(() => Rows<EvolutionUnitListContent>().Any(r => r.UnitID == unit)));
 		Row<EvolutionUnitListContent>(unit).SendMessage("OnContentSelectClick");
 		Assert.True(Page("TroopsUnitEvolutionMaterial"));
