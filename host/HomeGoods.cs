@@ -64,9 +64,7 @@ static class HomeGoods
 			{
 				HomeMenu.Button(dialog, "_ButtonOK", "OnClickOKButton");
 				HomeMenu.Button(dialog, "_ButtonCancel", "OnClickCancelButton");
-				var change = new EventDelegate();
-				change.Set(dialog, "OnSliderValueChange");
-				HomeMenu.Get<UISlider>(dialog, "_Slider").onChange.Add(change);
+				HomeMenu.Get<UISlider>(dialog, "_Slider").onChange.Add(HomeMenu.Call(dialog, "OnSliderValueChange"));
 				HomeMenu.Dress(prefab);
 			}
 			return prefab;

@@ -168,9 +168,15 @@ public static class HomeMenu
 	// an onClick delegate as the scene set it.
 	public static void Button(Component owner, string field, string method, MonoBehaviour target = null)
 	{
+		Button(owner, field, Call(target ?? (MonoBehaviour)owner, method));
+	}
+
+	// A delegate to the target's method by name, so a prefab's copy calls its own.
+	public static EventDelegate Call(MonoBehaviour target, string method)
+	{
 		var call = new EventDelegate();
-		call.Set(target ?? (MonoBehaviour)owner, method);
-		Button(owner, field, call);
+		call.Set(target, method);
+		return call;
 	}
 
 	public static void Button(Component owner, string field, EventDelegate call)
@@ -406,9 +412,7 @@ public static class HomeMenu
 					foreach (var (field, tab, click) in Tabs)
 					{
 						var button = Scenes.Child(tabs, tab, typeof(UIButton), typeof(BoxCollider), typeof(UIButtonHighlight));
-						var call = new EventDelegate();
-						call.Set(top, click);
-						button.GetComponent<UIButton>().onClick.Add(call);
+						button.GetComponent<UIButton>().onClick.Add(Call(top, click));
 						Scenes.Set(top, field, button.GetComponent<UIButtonHighlight>());
 					}
 				}

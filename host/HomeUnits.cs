@@ -27,12 +27,7 @@ static class HomeUnits
 		HomeMenu.Part<UnitEmphaticContent>(c => HomeMenu.Button(c, "_LimitBreakButtonEnable", "OnUnitLimitBreakClick"));
 		// Evolution: the strengthen menu's button opens its base list (MyRoomTop's method with its default); a material's slider reports its amount.
 		HomeMenu.Part<StrengthenMenuView>(v => HomeMenu.Button(v, "_ButtonEvolution", new EventDelegate(() => Top().OnTroopsUnitEvolutionBaseViewClick())));
-		HomeMenu.Part<UnitEvolutionSliderContent>(c =>
-		{
-			var change = new EventDelegate();
-			change.Set(c, "OnSliderValueChange");	// by name, so a row's copy calls its own
-			HomeMenu.Get<UISlider>(c, "_Slider").onChange.Add(change);
-		});
+		HomeMenu.Part<UnitEvolutionSliderContent>(c => HomeMenu.Get<UISlider>(c, "_Slider").onChange.Add(HomeMenu.Call(c, "OnSliderValueChange")));
 		// The troops' work: its button on the troops' page; the manager that follows the work's reward sits in the scene.
 		HomeMenu.Part<TroopsMainView>(v => HomeMenu.Button(v, "_AutoWorkButton", new EventDelegate(() => Top().OnTroopsWorkingMenuClick())));
 		HomeMenu.Part<TroopsWorkingMenuView>(v => v._Car = Scenes.None<GameObject>());	// the car (found by name, CarriageA) belongs to a background model; the art-free one has none
