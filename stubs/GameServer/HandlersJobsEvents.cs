@@ -296,8 +296,9 @@ namespace GameServer
 			Add("raid/status", true, c => Row("valid", 1L, "raid_stage_exist", RaidsOf(c.Player, c.Long("event_id")).Exists(Alive) ? 1L : 0L));
 			Add("raid/start", true, c =>
 			{
-				// An alive boss the player sees, for its stage's action point cost; mst_item_id, when given, is used
-				// up and its param is the damage it deals.
+				// An alive boss the player sees; mst_item_id, when given, is used up and its param is the damage it deals.
+				// No action points are taken: the client checks none for a normal-raid map or a boss without a restart
+				// time, and the stand-in sets none.
 				Player p = c.Player;
 				Raid raid = RaidOf(p, c.Long("raid_stage_id"));
 				if (raid == null || !Alive(raid) || Since(raid.Row["restart_at"]) < 0)
@@ -305,10 +306,6 @@ namespace GameServer
 					return Err(raid == null ? ErrTarget : ErrClosed);
 				}
 				long mst = L(raid.Row["mst_stage_id"]), item = c.Long("mst_item_id");
-				if (Ap(p) < PartyAp(c, mst))
-				{
-					return Err(ErrAp);
-				}
 				if (item > 0 && Count(p, item) < 1)
 				{
 					return Err(ErrItem);
@@ -331,7 +328,6 @@ namespace GameServer
 				b.RaidId = L(raid.Row["id"]);
 				b.Helpers = helpers;
 				Take(p, item, item > 0 ? 1 : 0);
-				SetAp(p, Ap(p) - PartyAp(c, mst));
 				List<object> help = new List<object>();
 				foreach (KeyValuePair<long, long> d in raid.Damage)
 				{

@@ -110,6 +110,31 @@ public class BattleTests
 		Assert.Empty(Player.raidstages);
 	}
 
+	[Fact]
+	public void BossOfferedByAStageIsTakenOnAndAttackedFromTheResult()
+	{
+		using var h = new StartHarness();
+		GameServer.Player me = h.Home("Kai", p =>
+		{
+			p.Quests.Single(q => (long)q["mst_id"] == 10001)["cleared"] = true;
+			h.Server.OpenStages(p, s => (long)s["id"] == 10002);
+		});
+		// quest/start on stage 10002 (raidRate 100) offers its raid stage: the won battle's boss dialog waits for the answer.
+		QuestsJobTests.Sortie(10002);
+		Assert.True(StartHarness.Until(() => StageInterfaceController.instance != null && StageInterfaceController.instance.gameTitleUI.activeSelf));
+		StartHarness.Tap("tap StageInterfaceController OnStartTap");
+		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.InBossDialog()));
+		StartHarness.Tap("tap StageInterfaceController BossJoin");
+		// quest/finish records the boss as found; the result ends on the boss, whose tap starts the raid (raid/start).
+		Won();
+		Assert.Equal(20001, Player.raidstages.Single().mst_stage_id);
+		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Field<GameObject>(Find<ResultInterfaceController>(), "m_BossRoot").activeSelf));
+		StartHarness.Tap("tap ResultInterfaceController OBossBaseTap");
+		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
+		// A normal raid takes no action points: only the quest's 5 of 11 are gone.
+		Assert.Equal(("raid", 20001L, 6L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId, (long)me.User["active_point"]));
+	}
+
 	// The leader left at 1 HP by an earlier battle (HP carries over between battles).
 	static void Wound(GameServer.Player p)
 	{
