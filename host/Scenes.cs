@@ -109,7 +109,15 @@ public static class Scenes
 			Set(movie, "m_MainCamera", camera);
 			Part(movie, "m_MovieCamera", typeof(Camera));
 			Part(movie, "m_MovieBGCamera", typeof(Camera));
-			Part(Root("CommandModeController", typeof(CommandModeController)).GetComponent<CommandModeController>(), "_CommandModeUI", typeof(UIPanel));
+			var command = Root("CommandModeController", typeof(CommandModeController)).GetComponent<CommandModeController>();
+			Part(command, "_CommandModeUI", typeof(UIPanel));
+			// A defense map's unit cards.
+			Set(command, "dropUnitIcon", EngineHost.Prefab(() =>
+			{
+				var card = new GameObject("DragDropUnitIcon", typeof(DragDropUnitIcon));
+				Child(card, "Cost", typeof(UILabel));
+				return card;
+			}));
 			Units();
 			Common();
 			Loading();
@@ -149,7 +157,7 @@ public static class Scenes
 	}
 
 	// A map scene: the Map with its camera path (two points along z), the start at the origin, the enemies' place
-	// (UnitPosition 1) 12 ahead and the goal (a trigger zone) 30 ahead.
+	// (UnitPosition 1) 12 ahead and the goal (a trigger zone) 30 ahead; the defense gates at the goal and the start.
 	static void Map()
 	{
 		var map = Root("Map", typeof(Map));
@@ -163,6 +171,9 @@ public static class Scenes
 		var goal = Part(map.GetComponent<Map>(), "playerDestination", typeof(BoxCollider), typeof(Rigidbody), typeof(PlayerTarget));
 		goal.transform.localPosition = new Vector3(0f, 0f, 30f);
 		(goal.GetComponent<BoxCollider>().isTrigger, goal.GetComponent<BoxCollider>().size, goal.GetComponent<Rigidbody>().isKinematic) = (true, new Vector3(10f, 2f, 1f), true);
+		// A defense map's two gates (breakable): the enemies' far off, which the player's units break, and the player's own at the start.
+		Part(map.GetComponent<Map>(), "playerDestinationForLineDefense", typeof(BoxCollider), typeof(BreakableObject)).transform.localPosition = new Vector3(0f, 0f, 30f);
+		Part(map.GetComponent<Map>(), "enemyDestination", typeof(BoxCollider), typeof(BreakableObject));
 		var place = Child(map, "UnitPosition1", typeof(UnitPosition));
 		place.GetComponent<UnitPosition>().id = 1;
 		place.transform.localPosition = new Vector3(0f, 0f, 12f);
