@@ -131,6 +131,25 @@ public class QuestsJobTests
 	}
 
 	[Fact]
+	public void ActionPointsRecoveredWithARecoveryItemBeforeVel()
+	{
+		using var h = new StartHarness();
+		GameServer.Player me = h.Home("Kai", p =>
+		{
+			(p.User["active_point"], p.User["vel"]) = (2L, 100L);
+			p.Grant(h.Server.Data, 1, 4, 1);
+		});
+		ToStage(10001);
+		PickParty();
+		// A recovery item held is offered before vel: user/recovery uses it up, the points to the maximum, the vel kept.
+		StartHarness.Tap("tap _GameStartButton");
+		Assert.Contains("行動薬 1 → 0", Dialog("MessageDialogSimple(Clone)"));
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Until(() => Player.ActivePoint(Player.user) == 11));
+		Assert.Equal((100L, 0L), ((long)me.User["vel"], GameServer.Server.Count(me, 4)));
+	}
+
+	[Fact]
 	public void StageWaitCutShortWithVel()
 	{
 		using var h = new StartHarness();
