@@ -120,9 +120,7 @@ public class BattleTests
 			h.Server.OpenStages(p, s => (long)s["id"] == 10002);
 		});
 		// quest/start on stage 10002 (raidRate 100) offers its raid stage: the won battle's boss dialog waits for the answer.
-		QuestsJobTests.Sortie(10002);
-		Assert.True(StartHarness.Until(() => StageInterfaceController.instance != null && StageInterfaceController.instance.gameTitleUI.activeSelf));
-		StartHarness.Tap("tap StageInterfaceController OnStartTap");
+		Begin(() => QuestsJobTests.Sortie(10002));
 		Assert.True(StartHarness.Until(() => StageInterfaceController.instance.InBossDialog()));
 		StartHarness.Tap("tap StageInterfaceController BossJoin");
 		// quest/finish records the boss as found; the result ends on the boss, whose tap starts the raid (raid/start).
@@ -142,15 +140,20 @@ public class BattleTests
 		p.Units[0]["last_hp_at"] = GameServer.Server.Now();
 	}
 
-	// The stage started by the advance-map screen's taps, the title tapped away, then a finger pressed low on the
-	// field and pushed up: the leader walks on at the enemy.
+	// The stage started, then a finger pressed low on the field and pushed up: the leader walks on at the enemy.
 	static void Fight(Action sortie)
+	{
+		Begin(sortie);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame));
+		StartHarness.Tap("drag StageInterfaceController 0 100");
+	}
+
+	// The stage started by the advance-map screen's taps, the title tapped away.
+	static void Begin(Action sortie)
 	{
 		sortie();
 		Assert.True(StartHarness.Until(() => StageInterfaceController.instance != null && StageInterfaceController.instance.gameTitleUI.activeSelf));
 		StartHarness.Tap("tap StageInterfaceController OnStartTap");
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame));
-		StartHarness.Tap("drag StageInterfaceController 0 100");
 	}
 
 	// Defeat, then the continue dialog with the price that `continue` answered (before it, 0, then a placeholder).
