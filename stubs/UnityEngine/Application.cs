@@ -1,5 +1,8 @@
 // Stand-in for the Unity engine: Application (an Android player; scenes through EngineHost; paths under EngineHost.DataFolder).
 using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 
 namespace UnityEngine
 {
@@ -7,7 +10,17 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static bool genuine { get { return true; } }
+		// The player's check that the game's assembly is the one built: its SHA-256 against the checksum the build wrote beside it.
+		static readonly Lazy<bool> s_Genuine = new Lazy<bool>(() =>
+		{
+			var game = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Assembly-CSharp");
+			if (game == null || !File.Exists(game.Location + ".sha256"))
+				return false;
+			string sum = Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(game.Location)));
+			return string.Equals(sum, File.ReadAllText(game.Location + ".sha256").Trim(), StringComparison.OrdinalIgnoreCase);
+		});
+
+		public static bool genuine { get { return s_Genuine.Value; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
