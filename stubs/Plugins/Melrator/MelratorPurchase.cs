@@ -17,13 +17,6 @@ public static class MelratorPurchase
 	}
 
 	static readonly List<Payment> s_Payments = new List<Payment>();
-	static bool s_TestPaid;
-
-	// Only tests call this: makes IsPurchased report payments as paid.
-	public static void TestOnlySetPurchased(bool paid)
-	{
-		s_TestPaid = paid;
-	}
 
 	// The store's one item (the game server's product vel_100); a payment for it never completes.
 	public static int GetItemList(string accessToken, out string json)
@@ -56,7 +49,7 @@ public static class MelratorPurchase
 	public static int IsPurchased(string accessToken, string paymentId, out int purchased, out string orderDate, out string itemCode)
 	{
 		Payment p = Find(paymentId);
-		purchased = (p != null && s_TestPaid) ? 1 : 0;
+		purchased = 0;
 		orderDate = p?.orderDate.ToString("yyyy-MM-dd HH:mm:ss");
 		itemCode = p?.itemCode;
 		return (p != null) ? SUCCESS : ERROR_BAD_ARGUMENT;
