@@ -11,13 +11,13 @@ namespace AnimationOrTween
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once }
 
 	static public UITweener current;
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
+	public AnimationCurve animationCurve;
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
@@ -30,12 +30,6 @@ public abstract class UITweener : MonoBehaviour
 	float mDelayLeft = 0f;
 	float mSign = 1f;
 	float mFactor = 0f;
-
-	// Change of the factor per second, negative when playing in reverse.
-	public float amountPerDelta
-	{
-		get { return mSign * (duration > 0f ? 1f / duration : 1000f); }
-	}
 
 	protected virtual void Start() { }
 
@@ -55,30 +49,12 @@ public abstract class UITweener : MonoBehaviour
 			mDelayLeft = 0f;
 		}
 
-		float apd = amountPerDelta;
-		mFactor += apd * delta;
-		if (style == Style.Loop)
+		// The factor runs from 0 to 1 over the duration (back to 0 when reversed); without a duration the tween ends at once.
+		if (duration > 0f)
+			mFactor += mSign * delta / duration;
+		if (duration <= 0f || (mSign > 0f && mFactor >= 1f) || (mSign < 0f && mFactor <= 0f))
 		{
-			if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mSign = -1f;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mFactor -= Mathf.Floor(mFactor);
-				mSign = 1f;
-			}
-		}
-
-		if (style == Style.Once && (duration == 0f || (apd > 0f && mFactor >= 1f) || (apd < 0f && mFactor <= 0f)))
-		{
-			mFactor = Mathf.Clamp01(mFactor);
+			mFactor = mSign > 0f ? 1f : 0f;
 			Sample(mFactor, true);
 			enabled = false;
 			UITweener before = current;
@@ -94,16 +70,16 @@ public abstract class UITweener : MonoBehaviour
 		else Sample(mFactor, false);
 	}
 
-	// Applies the easing method and the curve to the factor and hands the result to OnUpdate.
+	// Eases the factor by the method (quadratic: slow start, slow end; smoothstep: both), maps it through the curve
+	// when one is set, and hands the result to OnUpdate.
 	public void Sample(float factor, bool isFinished)
 	{
 		float val = Mathf.Clamp01(factor);
-		const float pi2 = Mathf.PI * 2f;
 		switch (method)
 		{
-			case Method.EaseIn: val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val)); break;
-			case Method.EaseOut: val = Mathf.Sin(0.5f * Mathf.PI * val); break;
-			case Method.EaseInOut: val = val - Mathf.Sin(val * pi2) / pi2; break;
+			case Method.EaseIn: val = val * val; break;
+			case Method.EaseOut: val = val * (2f - val); break;
+			case Method.EaseInOut: val = val * val * (3f - 2f * val); break;
 		}
 		if (animationCurve != null && animationCurve.length > 0) val = animationCurve.Evaluate(val);
 		OnUpdate(val, isFinished);
@@ -145,7 +121,6 @@ public abstract class UITweener : MonoBehaviour
 		comp.mFactor = 0f;
 		comp.mSign = 1f;
 		comp.style = Style.Once;
-		comp.animationCurve = new AnimationCurve(new Keyframe(0f, 0f, 0f, 1f), new Keyframe(1f, 1f, 1f, 0f));
 		comp.eventReceiver = null;
 		comp.callWhenFinished = null;
 		comp.onFinished.Clear();
