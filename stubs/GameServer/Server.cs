@@ -258,18 +258,7 @@ namespace GameServer
 		{
 			string v;
 			MemoryStream ms = new MemoryStream();
-			if (headers.TryGetValue("Transfer-Encoding", out v) && v.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0)
-			{
-				for (int n = Convert.ToInt32(ReadLine(s).Split(';')[0].Trim(), 16); 0 < n; n = Convert.ToInt32(ReadLine(s).Split(';')[0].Trim(), 16))
-				{
-					Copy(s, ms, n);
-					ReadLine(s);
-				}
-				while (!string.IsNullOrEmpty(ReadLine(s)))
-				{
-				}
-			}
-			else if (headers.TryGetValue("Content-Length", out v))
+			if (headers.TryGetValue("Content-Length", out v))
 			{
 				Copy(s, ms, int.Parse(v, CultureInfo.InvariantCulture));
 			}
@@ -311,10 +300,6 @@ namespace GameServer
 			int q = target.IndexOf('?');
 			string query = q < 0 ? string.Empty : target.Substring(q + 1);
 			string path = Uri.UnescapeDataString(q < 0 ? target : target.Substring(0, q));
-			if (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
-			{
-				path = new Uri(path).AbsolutePath;
-			}
 			path = path.TrimStart('/');
 			if (path.StartsWith("index.php/", StringComparison.Ordinal))
 			{
@@ -365,20 +350,10 @@ namespace GameServer
 			return ToJson(Row("mainAsset", Row("type", "AssetBundleVersion", "fields", fields)));
 		}
 
-		// The POST form's field (url-encoded, or multipart when the body starts with a boundary).
+		// The POST form's field (url-encoded).
 		private static string Form(byte[] body, string name)
 		{
 			string text = Encoding.UTF8.GetString(body);
-			if (text.StartsWith("--", StringComparison.Ordinal))
-			{
-				int i = text.IndexOf("name=\"" + name + "\"", StringComparison.Ordinal);
-				if (i < 0)
-				{
-					return null;
-				}
-				int start = text.IndexOf("\r\n\r\n", i, StringComparison.Ordinal) + 4;
-				return text.Substring(start, text.IndexOf("\r\n--", start, StringComparison.Ordinal) - start);
-			}
 			foreach (string pair in text.Split('&'))
 			{
 				int eq = pair.IndexOf('=');

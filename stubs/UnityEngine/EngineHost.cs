@@ -183,8 +183,7 @@ namespace UnityEngine
 			ProcessLoads();
 		}
 
-		// Sends OnApplicationPause / OnApplicationQuit to every live behaviour (the host's part of the app's life).
-		public static void SendPause(bool paused) { Engine.Broadcast("OnApplicationPause", typeof(bool), paused); }
+		// Sends OnApplicationQuit to every live behaviour (the host's part of the app's life).
 		public static void SendQuit() { Engine.Broadcast("OnApplicationQuit", null, null); }
 
 		// For tests: destroys every object at once, forgets scenes, loads, timers and assets; keeps the folders and mappings.

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Screen, a fixed-size portrait display (640x960 unless set) and SleepTimeout.
+// Stand-in for the Unity engine: Screen, a fixed-size portrait display (640x960) and SleepTimeout.
 namespace UnityEngine
 {
 	public static class SleepTimeout
@@ -12,11 +12,5 @@ namespace UnityEngine
 		public static int width { get; private set; } = 640;
 		public static int height { get; private set; } = 960;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-		public static void SetResolution(int w, int h, bool fullscreen)
-		{
-			width = w;
-			height = h;
-		}
 	}
 }

@@ -5,15 +5,6 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-	public enum Sorting { None, Alphabetic }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public Sorting sorting = Sorting.None;
-	public int maxPerLine = 0;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	public bool hideInactive = true;
 	public bool repositionNow = false;
 
 	void Start() { Reposition(); }
@@ -25,34 +16,22 @@ public class UIGrid : MonoBehaviour
 		Reposition();
 	}
 
-	// Places the children cell by cell, filling lines of maxPerLine (0: a single line).
+	// Places the active children in one row, a cell of 200 units apart.
 	public void Reposition()
 	{
 		repositionNow = false;
-		List<Transform> list = new List<Transform>();
 		Transform t = transform;
+		int x = 0;
 		for (int i = 0; i < t.childCount; ++i)
 		{
 			Transform c = t.GetChild(i);
-			if (!hideInactive || c.gameObject.activeSelf) list.Add(c);
-		}
-		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		for (int i = 0; i < list.Count; ++i)
-		{
-			int along = maxPerLine > 0 ? i % maxPerLine : i;
-			int across = maxPerLine > 0 ? i / maxPerLine : 0;
-			int x = arrangement == Arrangement.Horizontal ? along : across;
-			int y = arrangement == Arrangement.Horizontal ? across : along;
-			Vector3 pos = list[i].localPosition;
-			list[i].localPosition = new Vector3(x * cellWidth, -y * cellHeight, pos.z);
+			if (c.gameObject.activeSelf) c.localPosition = new Vector3(x++ * 200f, 0f, c.localPosition.z);
 		}
 	}
 }
 
 public class UITable : MonoBehaviour
 {
-	public int columns = 0;
-	public Vector2 padding = Vector2.zero;
 	public bool hideInactive = true;
 	public bool repositionNow = false;
 
@@ -65,13 +44,12 @@ public class UITable : MonoBehaviour
 		Reposition();
 	}
 
-	// Stacks the children by their widgets' bounds: left to right, a new row every 'columns' (0: one row).
+	// Stacks the children by their widgets' bounds in one row, left to right.
 	public void Reposition()
 	{
 		repositionNow = false;
 		Transform t = transform;
-		float x = 0f, y = 0f, rowHeight = 0f;
-		int col = 0;
+		float x = 0f;
 		for (int i = 0; i < t.childCount; ++i)
 		{
 			Transform c = t.GetChild(i);
@@ -80,16 +58,8 @@ public class UITable : MonoBehaviour
 			if (!NGUIMath.RelativeWidgetBounds(c, c, out b)) b = new Bounds();
 			Vector3 s = c.localScale;
 			Vector3 min = Vector3.Scale(b.min, s), max = Vector3.Scale(b.max, s);
-			c.localPosition = new Vector3(x + padding.x - min.x, y - padding.y - max.y, c.localPosition.z);
-			x += (max.x - min.x) + padding.x * 2f;
-			rowHeight = Mathf.Max(rowHeight, (max.y - min.y) + padding.y * 2f);
-			if (columns > 0 && ++col >= columns)
-			{
-				col = 0;
-				x = 0f;
-				y -= rowHeight;
-				rowHeight = 0f;
-			}
+			c.localPosition = new Vector3(x - min.x, -max.y, c.localPosition.z);
+			x += max.x - min.x;
 		}
 	}
 }

@@ -51,7 +51,6 @@ public class UISpriteData
 
 public class UIAtlas : MonoBehaviour
 {
-	public Material spriteMaterial;
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 
 	public UISpriteData GetSprite(string name)
@@ -82,11 +81,6 @@ public class UISprite : UIWidget
 	{
 		get { return mFillAmount; }
 		set { float f = Mathf.Clamp01(value); if (mFillAmount != f) { mFillAmount = f; MarkAsChanged(); } }
-	}
-
-	public override Material material
-	{
-		get { return mAtlas != null ? mAtlas.spriteMaterial : null; }
 	}
 
 	// Takes the size of the sprite in its atlas.

@@ -1,16 +1,12 @@
-// Stand-in for the SmartBeat crash-reporter SDK: holds its settings and logs them.
+// Stand-in for the SmartBeat crash-reporter SDK: logs its settings.
 using UnityEngine;
 
 namespace SmartBeat
 {
 	public static class SmartBeat
 	{
-		public static bool Enabled { get; private set; }
-		public static bool Paused { get; private set; }
-
 		public static void init(string appKey, bool enabled)
 		{
-			Enabled = enabled;
 			Debug.Log("SmartBeat: init (enabled " + enabled + ")");
 		}
 
@@ -31,7 +27,6 @@ namespace SmartBeat
 
 		public static void onPause(bool pause)
 		{
-			Paused = pause;
 		}
 	}
 }

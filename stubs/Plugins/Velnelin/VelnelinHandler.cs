@@ -4,7 +4,6 @@ using UnityEngine;
 public static class VelnelinHandler
 {
 	public static bool BannerOpen { get; private set; }
-	public static string UserId { get; private set; }
 
 	public static void OpenBanner(float x, int y)
 	{
@@ -24,7 +23,6 @@ public static class VelnelinHandler
 
 	public static void RegistUserID(string userId)
 	{
-		UserId = userId;
 	}
 
 	public static bool NowOnline()
@@ -34,7 +32,6 @@ public static class VelnelinHandler
 
 	public static void Delete()
 	{
-		UserId = null;
 	}
 
 	public static bool GetOfferFlag()

@@ -1,6 +1,5 @@
 // Stand-in for the WebView plug-in: WebViewObject, a native web view that has no screen here.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
@@ -9,10 +8,6 @@ public class WebViewObject : MonoBehaviour
 
 	public static event PageFinishedEventHandler OnPageFinished;
 
-	public string Url { get; private set; }
-	public bool Visible { get; private set; }
-	public int[] Margins { get; private set; }
-	public Dictionary<string, string> Cookies { get; } = new Dictionary<string, string>();
 	string _loading;
 
 	public void Init(Action<string> callback)
@@ -21,7 +16,6 @@ public class WebViewObject : MonoBehaviour
 
 	public void LoadURL(string url)
 	{
-		Url = url;
 		Debug.Log("WebViewObject: LoadURL " + url);
 		_loading = url;
 	}
@@ -39,16 +33,13 @@ public class WebViewObject : MonoBehaviour
 
 	public void SetVisibility(bool visible)
 	{
-		Visible = visible;
 	}
 
 	public void SetMargins(int left, int top, int right, int bottom)
 	{
-		Margins = new[] { left, top, right, bottom };
 	}
 
 	public void SetCookie(string host, string key, string value)
 	{
-		Cookies[host + "/" + key] = value;
 	}
 }
