@@ -39,15 +39,6 @@ static class HomeSocial
 		});
 	}
 
-	// The tutorial's script (its asset is not in the tree), one step: the home menu reached with the first stage cleared.
-	internal static LcMstTutorial Tutorial()
-	{
-		var script = ScriptableObject.CreateInstance<LcMstTutorial>();
-		var step = new LcMstTutorial.Item { function = "SetProgress", condition = "Condition:QuestCleared10001=1", param1 = "1", callbackTarget = "", callbackMethod = "", callbackParam = "" };
-		script.list.Add(new LcMstTutorial.Record { name = "MyRoomInitializer/Initialize", items = { step } });
-		return script;
-	}
-
 	// A prefab loaded by name, dressed as the host's own (an input field's label).
 	static GameObject Dressed(string path)
 	{

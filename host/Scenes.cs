@@ -44,7 +44,8 @@ public static class Scenes
 			// The pages pose units (troops' top page, previews) from the factory's pose template.
 			Set(UnityEngine.Object.FindObjectOfType(typeof(UnitFactory)), "unitPoseTemplate", HomeMenu.Asset("UnitPose", typeof(UnitControllerPose)));
 			Root("MenuGameData", typeof(MenuGameData));
-			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", HomeSocial.Tutorial());
+			// The tutorial's script (src/Resources/Tutorial/TutorialData), one step: the home menu reached with the first stage cleared.
+			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", Resources.Load("Tutorial/TutorialData"));
 			Common();
 			Loading();
 		});
@@ -93,9 +94,8 @@ public static class Scenes
 				return coin.gameObject;
 			});
 			var game = Root("GameController", typeof(GameController)).GetComponent<GameController>();
-			// The defense curve: avatar defense x (level / 100 + 1).
-			game.m_UnitConfig = ScriptableObject.CreateInstance<UnitConfig>();
-			(game.m_UnitConfig.m_DefenseLevelCurveOfAvatar, game.m_UnitConfig.m_DefenseLevelCurveOfGlobal, game.m_UnitConfig.m_DefenseLevelCurveOfGuardband) = (1f, 100f, 1f);
+			// The defense curve (src/Resources/Config/UnitConfig): avatar defense x (level / 100 + 1).
+			game.m_UnitConfig = (UnitConfig)Resources.Load("Config/UnitConfig");
 			Set(game, "fairyPrefab", EngineHost.Prefab(() =>
 			{
 				var fairy = new GameObject("Fairy", typeof(FairyController));
