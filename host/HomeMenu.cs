@@ -97,6 +97,7 @@ public static class HomeMenu
 		HomeGoods.Register();
 		HomeQuests.Register();
 		HomeSocial.Register();
+		HomeSort.Register();
 	}
 
 	// A prefab asset carrying the components, with the parts their types need (Parts), filled as a scene's.

@@ -11,6 +11,14 @@ public static class Taps
 	public static bool Run(string line)
 	{
 		var w = line.Trim().Split(' ', 3);
+		if (w[0] == "show" && w.Length > 1)
+		{
+			// What the screen shows under an active object: its labels' texts in order (a list's rows, a dialog's message).
+			var shown = GameObject.Find(w[1]);
+			Console.WriteLine(shown == null ? "no active object " + w[1]
+				: w[1] + ": " + string.Join(" | ", shown.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.name + " " + l.text)));
+			return true;
+		}
 		if (w[0] == "list")
 		{
 			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
