@@ -81,58 +81,63 @@ public class UnitListOrderTests : IDisposable
 		Assert.Equal(filtered, new GameOption().CheckSortMask((SortMaskUnit)mask));
 	}
 
-	static UnitListOrderPanel Panel(params SortMaskUnit[] types)
+	// The sort window of the troops' unit list, opened by its tap, its presets applied (the controller's frames).
+	static UnitListOrderPanel Window()
 	{
-		GameObject go = new GameObject("panel");
-		go.SetActive(false);
-		UnitListOrderPanel panel = go.AddComponent<UnitListOrderPanel>();
-		List<SortMaskUnitElement> list = new List<SortMaskUnitElement>();
-		foreach (SortMaskUnit t in types)
-		{
-			GameObject e = new GameObject(t.ToString());
-			e.transform.parent = go.transform;
-			SortMaskUnitElement element = e.AddComponent<SortMaskUnitElement>();
-			RuleHarness.Set(element, "_Type", t);
-			UIToggleButton toggle = e.AddComponent<UIToggleButton>();
-			RuleHarness.Set(toggle, "_On", new GameObject("on"));
-			RuleHarness.Set(toggle, "_Off", new GameObject("off"));
-			toggle.value = t != SortMaskUnit.Favorite;
-			list.Add(element);
-		}
-		RuleHarness.Set(panel, "_MaskList", list);
-		RuleHarness.Set(panel, "_SortList", new List<SortTypeElement>());
-		RuleHarness.Set(panel, "_OrderList", new List<SortOrderElement>());
-		return panel;
+		StartHarness.Tap("tap TroopsListView OpenPanel");
+		var sort = StartHarness.Find<TroopsListView>().GetComponent<SortOrderController>();
+		Assert.True(StartHarness.Settled(() => GameObject.Find("UnitListOrderPanel(Clone)") != null && StartHarness.Field<int>(sort, "_UpdateCounter") == 0));
+		return GameObject.Find("UnitListOrderPanel(Clone)").GetComponent<UnitListOrderPanel>();
 	}
 
-	static readonly SortMaskUnit[] All = { SortMaskUnit.Sword, SortMaskUnit.LargeSword, SortMaskUnit.Knife, SortMaskUnit.Club,
-		SortMaskUnit.Spear, SortMaskUnit.Bow, SortMaskUnit.Wand, SortMaskUnit.LongBow, SortMaskUnit.Summon, SortMaskUnit.Favorite };
-
-	// The panel's own bits (AllUnitMaskBits, ExtraUnitMaskBit) must name the same kinds as the enum.
-	[Theory]
-	[InlineData(null, false)]
-	[InlineData(SortMaskUnit.Favorite, true)]
-	[InlineData(SortMaskUnit.Summon, true)]
-	public void PanelReportsAFilterWhenAKindIsToggled(SortMaskUnit? toggled, bool filtered)
+	static void UnitList()
 	{
-		RuleHarness.Fresh();
-		UnitListOrderPanel panel = Panel(All);
-		if (toggled != null)
-		{
-			SortMaskUnitElement e = panel.MaskList.First(x => x.Type == toggled);
-			e.SetEnabled(!e.IsEnabled());
-		}
-		Assert.Equal(filtered, panel.SortMaskNow());
+		StartHarness.Open("tap Button_Troops", "Troops");
+		StartHarness.Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
 	}
 
+	// The window from the unit list: an order re-sorts the list and is kept in the options; favourites only, when no
+	// unit is one, shows message 10026 before it empties the list.
 	[Fact]
-	public void PanelSwitchesTheLastKindBackOnWhenOnlyGunIsLeft()
+	public void SortWindowReordersTheUnitListAndWarnsOfAnEmptyFilter()
 	{
-		RuleHarness.Fresh();
-		UnitListOrderPanel panel = Panel(SortMaskUnit.Gun, SortMaskUnit.Bow);
-		panel.MaskList_Update();
-		panel.MaskList[1].SetEnabled(false);
-		Assert.False(panel.MaskList_Update());
-		Assert.Equal(SortMaskUnit.Gun | SortMaskUnit.Bow, panel.GetMask());
+		using var h = new StartHarness();
+		long rare = 0, plain = 0;
+		h.Home("Yui", s => { plain = (long)s.Units[0]["id"]; rare = (long)s.AddUnit(h.Server.Data, 1, 1)["id"]; });
+		UnitList();
+		Assert.Equal(new[] { rare, plain }, MenuGameData.GetInstance().UnitIDs);	// the first run's rarity, descending
+		Window();
+		StartHarness.Tap("tap Asc");
+		StartHarness.Tap("tap UnitListOrderPanel(Clone) OnEnterClicked");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("UnitListOrderPanel(Clone)") == null));
+		Assert.Equal(new[] { plain, rare }, MenuGameData.GetInstance().UnitIDs);
+		Assert.Equal((int)SortOrder.Asc, GameOptionManager.GetGameOption().GetSortOrder(GameOption.SortMenuType.UnitList));
+
+		Window();
+		StartHarness.Tap("tap Favorite");
+		StartHarness.Tap("tap UnitListOrderPanel(Clone) OnEnterClicked");
+		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
+		Assert.EndsWith("条件に合うユニットがいません。", StartHarness.Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text);
+		Assert.Equal(2, MenuGameData.GetInstance().UnitIDs.Count);
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().UnitIDs.Count == 0));
+		Assert.True(GameObject.Find("_SortButtonCover") != null);
+	}
+
+	// The window's own rules: a toggled kind reports a filter (its bits name the enum's kinds); with every kind off but
+	// Gun, the last kind on is switched back on.
+	[Fact]
+	public void WindowReportsAFilterAndKeepsAKindOn()
+	{
+		using var h = new StartHarness();
+		h.Home("Eri");
+		UnitList();
+		UnitListOrderPanel panel = Window();
+		Assert.False(panel.SortMaskNow());
+		StartHarness.Tap("tap Summon");
+		Assert.True(panel.SortMaskNow());
+		foreach (SortMaskUnitElement kind in panel.MaskList.Where(e => e.Type != SortMaskUnit.Gun && e.Type != SortMaskUnit.Summon && e.Type != SortMaskUnit.Favorite))
+			StartHarness.Tap("tap " + kind.name);
+		Assert.True(StartHarness.Settled(() => panel.GetMask() == (SortMaskUnit.Gun | SortMaskUnit.Sword)));
 	}
 }
