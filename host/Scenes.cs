@@ -118,6 +118,7 @@ public static class Scenes
 				Child(card, "Cost", typeof(UILabel));
 				return card;
 			}));
+			BattleHud.Build(ui);
 			Units();
 			Common();
 			Loading();
