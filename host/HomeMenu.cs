@@ -93,6 +93,7 @@ public static class HomeMenu
 				Many(list, "ListItems", 0, "highlight");
 			}
 		});
+		HomeHolds.Register();
 		HomeUnits.Register();
 		HomeGoods.Register();
 		HomeQuests.Register();

@@ -46,7 +46,7 @@ public static class Program
 				if (w[0] == "wait" && w.Length > 1)
 					waitUntil = clock.Elapsed.TotalSeconds + double.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture);
 				else if (w[0].Length > 0 && !Taps.Run(line))
-					Console.WriteLine("? tap <object> [<message>] | type <object> <text> | drag <object> <dx> <dy> | wait <seconds> | list | quit");
+					Console.WriteLine("? tap <object> [<message>] | type <object> <text> | drag <object> <dx> <dy> | hold <object> | show <object> | wait <seconds> | list | quit");
 			}
 			EngineHost.Step(1f / 30f);
 			next += 1.0 / 30.0;

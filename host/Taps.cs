@@ -1,4 +1,4 @@
-// Example host: the touch screen and keyboard, as lines: tap <object>[#n] [<message>], type <object> <text>, drag <object> <dx> <dy>, list.
+// Example host: the touch screen and keyboard, as lines: tap <object>[#n] [<message>], type <object> <text>, drag <object> <dx> <dy>, hold <object>, show <object>, list.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -18,7 +18,7 @@ public static class Taps
 				Console.WriteLine(b.name + " (" + b.GetType().Name + ")");
 			return true;
 		}
-		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type" && w[0] != "drag"))
+		if (w.Length < 2 || (w[0] != "tap" && w[0] != "type" && w[0] != "drag" && w[0] != "hold" && w[0] != "show"))
 			return false;
 		// <name>#<n>: the n-th (from 0) active object of that name, where a list holds several.
 		var at = w[1].Split('#');
@@ -34,6 +34,13 @@ public static class Taps
 			UICamera.currentTouch.pos += new Vector2(d[0], d[1]);
 			go.SendMessage("OnDrag", new Vector2(d[0], d[1]), SendMessageOptions.DontRequireReceiver);
 		}
+		else if (w[0] == "hold")
+			// A finger pressed on the object and kept there (a UIButtonPressAndHold sends its message after its hold time).
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		else if (w[0] == "show")
+			// What the object shows: its sliders' values and its labels' texts, its own and those beneath it.
+			foreach (var c in go.GetComponentsInChildren<MonoBehaviour>().Where(c => c is UIProgressBar || c is UILabel))
+				Console.WriteLine(c.name + ": " + (c is UIProgressBar bar ? bar.value.ToString(CultureInfo.InvariantCulture) : ((UILabel)c).text));
 		else if (w[0] == "tap")
 			// As a wired button delivers it: OnClick (UIButton runs its onClick delegates), or the named message.
 			go.SendMessage(w.Length > 2 ? w[2] : "OnClick", SendMessageOptions.DontRequireReceiver);
