@@ -296,7 +296,7 @@ namespace GameServer
 			Add("raid/status", true, c => Row("valid", 1L, "raid_stage_exist", RaidsOf(c.Player, c.Long("event_id")).Exists(Alive) ? 1L : 0L));
 			Add("raid/start", true, c =>
 			{
-				// An alive boss the player sees; mst_item_id, when given, is used up and its param is the damage it deals.
+				// An alive boss the player sees; mst_item_id, when given, is used up and its param3 is the damage it deals.
 				// No action points are taken: the client checks none for a normal-raid map or a boss without a restart
 				// time, and the stand-in sets none.
 				Player p = c.Player;
@@ -340,7 +340,7 @@ namespace GameServer
 					}
 				}
 				return Row("units", UnitRows(p, b.Units), "friends", helpers.ConvertAll(it => (object)Profile(it, false)), "treasures", new List<object>(),
-					"active_point", p.User["active_point"], "raid_stage", raid.Row, "help_users", help, "item_damage", item > 0 ? Data.Int("mst_items", item, "param") : 0L,
+					"active_point", p.User["active_point"], "raid_stage", raid.Row, "help_users", help, "item_damage", item > 0 ? Data.Int("mst_items", item, "param3") : 0L,
 					"party_skill", PartySkill(p), "quest_code", b.Code);
 			});
 			Add("raid/finish", true, c =>
