@@ -141,7 +141,7 @@ public class BattleTests
 	}
 
 	// The stage started, then a finger pressed low on the field and pushed up: the leader walks on at the enemy.
-	static void Fight(Action sortie)
+	internal static void Fight(Action sortie)
 	{
 		Begin(sortie);
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame));
@@ -149,7 +149,7 @@ public class BattleTests
 	}
 
 	// The stage started by the advance-map screen's taps, the title tapped away.
-	static void Begin(Action sortie)
+	internal static void Begin(Action sortie)
 	{
 		sortie();
 		Assert.True(StartHarness.Until(() => StageInterfaceController.instance != null && StageInterfaceController.instance.gameTitleUI.activeSelf));

@@ -348,7 +348,7 @@ public class UnitsJobTests
 	}
 
 	// The unit's page by its row's icon in the unit list.
-	static void UnitPage(long unit)
+	internal static void UnitPage(long unit)
 	{
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentIconClick");
