@@ -12,7 +12,8 @@ static class HomeHolds
 			foreach (var slot in new[] { "Weapon", "Upper", "Downer", "Head" })
 				Hold(HomeMenu.Get<Component>(icons, "_" + slot + "Icon").gameObject, v.gameObject, "On" + slot + "IconHold");
 		});
-		// A party's unit icon (a prefab's, so it holds on to itself): the icon tells its owner (the unit's quick view).
+		// A party's unit icon (in the party panel's prefab, so the hold targets the icon itself): the icon gives the party
+		// select its index and tells its owner (the unit's quick view).
 		HomeMenu.Part<PartyScrollListElement>(e => e.UnitIcons.ForEach(i => Hold(i.gameObject, i.gameObject, "OnUnitIconLongPress")));
 	}
 
