@@ -442,10 +442,12 @@ namespace GameServer
 				{
 					r.Headers.Add(new KeyValuePair<string, string>("Set-Cookie", "sid=" + call.Cookie + "; path=/"));
 				}
+				Console.WriteLine(path + " " + (call.Player == null ? 0 : call.Player.Id) + " res=" + reply["res"]);
 				return r;
 			}
 			catch (ProtocolException e)
 			{
+				Console.WriteLine(path + " " + (call.Player == null ? 0 : call.Player.Id) + " res=" + e.Code);
 				return Encode(Row("res", (long)e.Code, "errmsg", e.Message, "last_activity", 0L), null);
 			}
 		}
