@@ -61,7 +61,7 @@ namespace GameServer
 			});
 			Add("login", true, c =>
 			{
-				// The daily bonus: once a (JST) day, the next row of mst_login_bonuses, given at once.
+				// The daily bonus: once a (JST) day, the next row of mst_login_bonuses, given at once (魔石 as vel, as Give does).
 				Player p = c.Player;
 				string now = Now();
 				object daily = null;
@@ -72,7 +72,7 @@ namespace GameServer
 					{
 						Dictionary<string, object> bonus = bonuses[(int)(p.BonusDays % bonuses.Count)];
 						p.BonusDays++;
-						p.Grant(Data, L(bonus["typeId"]), L(bonus["targetId"]), L(bonus["amount"]));
+						Give(p, L(bonus["typeId"]), L(bonus["targetId"]), L(bonus["amount"]), new Gain(), true, "ログインボーナス");
 						daily = Row("id", bonus["id"], "day", p.BonusDays);
 					}
 					p.LastBonusAt = now;
