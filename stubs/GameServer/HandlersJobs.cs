@@ -22,7 +22,7 @@ namespace GameServer
 		public Dictionary<long, long> Challenges = new Dictionary<long, long>();
 		public Dictionary<long, List<Dictionary<string, object>>> Opponents = new Dictionary<long, List<Dictionary<string, object>>>();	// event (0: matching) -> list
 		public long[] Daily = new long[3], Weekly = new long[3];	// win, lose, keep_win
-		public long KeepWin;
+		public long KeepWin;	// event battles won in a row
 		public string BattleDay = string.Empty, BattleWeek = string.Empty;
 		public long InvitedBy, Invites, Review;
 		public long[] VsParty = new long[0];

@@ -394,7 +394,10 @@ namespace GameServer
 			{
 				rows.FindAll(it => L(it["id"]) == b.Target).ForEach(it => it["result"] = won ? 1L : 2L);
 			}
-			j.KeepWin = won ? j.KeepWin + 1 : 0;
+			if (kind == "eventbattle")
+			{
+				j.KeepWin = won ? j.KeepWin + 1 : 0;
+			}
 			if (kind == "matchingbattle")
 			{
 				foreach (long[] s in new[] { j.Daily, j.Weekly })

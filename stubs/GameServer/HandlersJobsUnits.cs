@@ -421,6 +421,7 @@ namespace GameServer
 				j.Workers = new List<long>();
 				workers.ForEach(id => AddUnitExp(p.Unit(id), runs * RuleAt("work", 2)));
 				p.User["zec"] = L(p.User["zec"]) + runs * RuleAt("work", 3);
+				// The gold row counts runs: the client shows its amount times the gold a run.
 				List<object> rewards = new List<object> { Row("type", 5L, "mst_id", 0L, "amount", runs, "treasure", 0L) };
 				return Row("workerunits", workers, "user", p.User, "units", p.Units, "profile", Profile(p, false),
 					"work_reward", new List<object> { Row("requestname", Rule("work_name"), "runcount", runs, "exp", RuleAt("work", 2), "gold", RuleAt("work", 3), "rewards", rewards) });
