@@ -9,8 +9,8 @@ public class MessageManager
 	public static class Id
 	{
 		public const int Continue = 10005;
-		public const int ContinueConfirm = 10006;
-		public const int Continue_Vel = 10007;
+		public const int ContinueConfirm = 10014;
+		public const int Continue_Vel = 10019;
 	}
 
 	/// <summary>
