@@ -173,13 +173,15 @@ public class GoodsJobTests
 	public void GachaDrawAddsWhatItDraws()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Eri");
+		var p = h.Home("Eri", s => s.User["vel"] = 50L);	// one draw's price
 		long[] units = Player.units.Select(u => u.id).ToArray(), weapons = Player.equipments.weapons.Select(w => w.id).ToArray();
 		Open("tap Button_Barracks", "Barracks");
 		StartHarness.Tap("tap MyRoomTop OnBarracksGachaClick");
 		Assert.True(Page("BarracksGacha") && StartHarness.Settled(() => GameObject.Find("_LeftButton") != null));
-		// gacha/draw: the card's draw button, the show (a tap starts it), its result cards, the way back.
+		// gacha/draw: the card's draw button and the price's OK, the show (a tap starts it), its result cards, the way back.
 		StartHarness.Tap("tap _LeftButton");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => Find<GachaResultEffectView>() is GachaResultEffectView v && Field<object>(v, "_State").ToString() == "Idle"));
 		var drawn = MenuGameData.GetInstance().PickupGachaResults.Single();
 		Assert.Equal(new[] { drawn.PickUpID }, drawn.ItemType == RewardType.Unit ? Player.units.Where(u => !units.Contains(u.id)).Select(u => u.mst_id)
@@ -199,10 +201,10 @@ public class GoodsJobTests
 		var p = h.Home("Hana");
 		// The home header's present box shows the count.
 		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
-		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "3"));
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "4"));
 		Open("tap Button_Barracks", "Barracks");
 		Open("tap MyRoomTop OnBarracksBaggageRoomClick", "BarracksBaggageRoom");
-		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 3));
+		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 4));
 		// Nothing selected: the receipt is refused.
 		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
@@ -230,7 +232,7 @@ public class GoodsJobTests
 		StartHarness.Tap("tap _ButtonOK");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("MessageDialog(Clone)") != null && Player.items.All(i => i.mst_item_id != 7 || i.amount == 0)));
 		Assert.DoesNotContain(p.Items, i => (long)i["mst_item_id"] == 7 && (long)i["amount"] > 0);
-		Assert.Equal(4, p.Jobs.Presents.Count);
+		Assert.Equal(5, p.Jobs.Presents.Count);
 		Assert.Equal(1002L, (long)p.Jobs.Presents.Last()["target_id"]);
 	}
 
@@ -245,7 +247,7 @@ public class GoodsJobTests
 		Assert.Equal("交換メダルが足りません。", Field<UILabel>(dialog, "_CenterLabel").text);
 		StartHarness.Tap("tap _ButtonOK");
 		Assert.True(StartHarness.Settled(() => dialog.IsOpened));
-		Assert.Equal(3, p.Jobs.Presents.Count);
+		Assert.Equal(4, p.Jobs.Presents.Count);
 	}
 
 	static void EquipmentList()

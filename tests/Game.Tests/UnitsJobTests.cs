@@ -284,12 +284,12 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		// The unit was sent out two hours ago: two runs (an hour each) are done.
+		// The unit was sent out two minutes ago: two runs (a minute each) are done.
 		var p = h.Home("Uta", s =>
 		{
 			unit = (long)s.Units[0]["id"];
 			h.Server.Jobs(s).Workers.Add(unit);
-			h.Server.Jobs(s).WorkSince = GameServer.Server.After(-2 * 3600 - 60);
+			h.Server.Jobs(s).WorkSince = GameServer.Server.After(-2 * 60);
 		});
 		long zec = Player.user.zec;
 		int exp = Player.SearchUnit(unit).exp;
