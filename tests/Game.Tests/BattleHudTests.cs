@@ -55,7 +55,7 @@ public class BattleHudTests
 		using var h = new StartHarness();
 		h.Home("Kai", p =>
 		{
-			h.Server.FoundRaid(p, 70001, 20001, 1);
+			h.Server.FoundRaid(p, 70002, 20001, 1);
 			p.Grant(h.Server.Data, 1, 12, 1);
 		});
 		// The event's boss list (raid of event 3), the boss's stage, its card's item (a 魔獣の罠), the start with it (raid/start).
