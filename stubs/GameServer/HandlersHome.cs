@@ -95,8 +95,9 @@ namespace GameServer
 			Add("gacha", true, c => Row("gacha_list", Data.File("gacha")));
 			Add("notice_board", true, c =>
 			{
-				// A friend request waiting for the player is a category-2 notice (PlayerManager.IsFriendAcceptPending).
-				List<object> notices = new List<object>();
+				// The notices of data/notices.json (category 1), and a friend request waiting for the player as a category-2 notice
+				// (PlayerManager.IsFriendAcceptPending).
+				List<object> notices = new List<object>((List<object>)Data.File("notices"));
 				if (Players.All.Exists(o => o.Name != null && o.Offerees.Contains(c.Player.Id)))
 				{
 					notices.Add(Row("category", 2L, "text", "友軍申請が届いています。", "start_at", ZeroTime, "end_at", After(86400), "place", 0L, "decoration", 0L));

@@ -15,7 +15,7 @@ namespace GameServer
 
 		// data/mst_<table>.json: rows whose keys are those the client's Mst*.Unpacker reads.
 		public readonly Dictionary<string, List<Dictionary<string, object>>> Tables = new Dictionary<string, List<Dictionary<string, object>>>();
-		// The other data/*.json (newplayer, gacha, products, bundles), by file name.
+		// The other data/*.json (newplayer, gacha, products, bundles, notices), by file name.
 		public readonly Dictionary<string, object> Files = new Dictionary<string, object>();
 		// data_dl_key: the file's AES key, made at start.
 		public readonly byte[] Key = RandomNumberGenerator.GetBytes(16);
