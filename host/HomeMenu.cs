@@ -97,6 +97,7 @@ public static class HomeMenu
 		HomeGoods.Register();
 		HomeQuests.Register();
 		HomeSocial.Register();
+		HomeScreens.Register();
 	}
 
 	// A prefab asset carrying the components, with the parts their types need (Parts), filled as a scene's.
@@ -406,6 +407,8 @@ public static class HomeMenu
 				}
 				if (f.Name == "m_HeaderHomeMain")
 					Place<HeaderBaseControl>(bar, "HeaderValues", typeof(HeaderBaseControl));	// rank, stones and coins beside the marks
+				if (f.Name == "m_HeaderBarracksGacha")
+					Place<GachaPossessionView>(bar, "GachaPossessionView", typeof(GachaPossessionView));	// troops, billets and equipment against their caps
 				if (f.Name == "m_FooterMain")
 				{
 					var tabs = Scenes.Child(bar, "Tabs");
