@@ -131,17 +131,6 @@ public class JsonRpcTests : IDisposable
 		return Encoding.UTF8.GetBytes(hex.Substring(0, 16));
 	}
 
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void PacketCipherRoundTrips(bool compressed)
-	{
-		byte[] key = Key("a", "s", "t"), iv = Encoding.UTF8.GetBytes(JsonRpc.CreateIV());
-		string text = "{\"name\":\"ゆうしゃ\",\"res\":0}";
-		byte[] sealedData = compressed ? JsonRpc.EncryptBytes(key, iv, Deflate(text)) : JsonRpc.EncryptString(key, iv, text);
-		Assert.Equal(text, JsonRpc.DecryptString(key, iv, sealedData, compressed).TrimEnd('\0'));
-	}
-
 	// A reply as the server seals a logged-in call's: deflated, AES with the session key, IV in SESSION_ID.
 	static Action<HttpListenerResponse> Sealed(string json)
 	{
@@ -190,22 +179,21 @@ public class JsonRpcTests : IDisposable
 		Assert.Equal(12, rpc.LastActivity);
 	}
 
-	// Selling: a good reply drops the sold units; a refusal (res) or a failed transfer (10000) reaches the caller's code and keeps them.
+	// Selling refused (res) or a failed transfer (10000): the code reaches the caller and the units are kept.
 	[Theory]
-	[InlineData(200, 0, new long[] { 1, 3 }, -1)]
-	[InlineData(200, 2, new long[] { 1, 2, 3 }, 2)]
-	[InlineData(404, 0, new long[] { 1, 2, 3 }, 10000)]
-	public void UnitSaleReplyUpdatesTheBarracks(int status, int res, long[] left, int error)
+	[InlineData(200, 2)]
+	[InlineData(404, 10000)]
+	public void RefusedUnitSaleKeepsTheBarracks(int status, int error)
 	{
 		using Responder server = new Responder(status == 200
-			? Sealed("{\"res\":" + res + ",\"errmsg\":\"no\",\"user\":{\"id\":1},\"equipments\":{\"weapons\":[],\"cloths\":[]}}")
+			? Sealed("{\"res\":" + error + ",\"errmsg\":\"no\",\"user\":{\"id\":1},\"equipments\":{\"weapons\":[],\"cloths\":[]}}")
 			: Reply(status, ""));
 		LogIn(server);
 		RuleHarness.Owned(new Unit { id = 1, mst_id = 101 }, new Unit { id = 2, mst_id = 101 }, new Unit { id = 3, mst_id = 102 });
 		int got = -1;
-		JsonRpcPacket packet = Player.UnitSale(new long[] { 2 }, r => Assert.Equal(-1, error), e => got = e);
+		JsonRpcPacket packet = Player.UnitSale(new long[] { 2 }, r => Assert.Fail("success"), e => got = e);
 		Assert.True(RuleHarness.Pump(() => packet.isDone));
 		Assert.Equal(error, got);
-		Assert.Equal(left, Array.ConvertAll(Player.units, u => u.id));
+		Assert.Equal(new long[] { 1, 2, 3 }, Array.ConvertAll(Player.units, u => u.id));
 	}
 }

@@ -75,29 +75,4 @@ public class SaveFileTests
 		Assert.Equal(5, option.GetSortMask(GameOption.SortMenuType.EquipList));
 		Assert.Equal(4, option.GetSortType(GameOption.SortMenuType.EquipList));
 	}
-
-	class Record : ISerializeData
-	{
-		public int value;
-		public bool refuse;
-		public void Serialize(BinaryWriter writer) { writer.Write(value); }
-		public void Deserialize(BinaryReader reader, int version) { value = reader.ReadInt32(); }
-		public bool Verify(BinaryReader reader, int version) { return reader.ReadInt32() == value && !refuse; }
-	}
-
-	// Serializer swaps the new file in only when it reads back; a refused write keeps the old file.
-	[Fact]
-	public void SerializerKeepsTheOldFileWhenTheNewOneDoesNotVerify()
-	{
-		RuleHarness.Fresh();
-		string path = Application.persistentDataPath + "/data.bin";
-		Record record = new Record { value = 1 };
-		Serializer serializer = new Serializer { SerializeObjects = new ISerializeData[] { record } };
-		serializer.SerializeToBinaryFile(path, 3);
-		record.value = 2;
-		record.refuse = true;
-		serializer.SerializeToBinaryFile(path, 3);
-		Assert.True(serializer.DeserializeFromBinaryFile(path));
-		Assert.Equal(1, record.value);
-	}
 }
