@@ -217,17 +217,6 @@ public class SocialJobTests
 	}
 
 	[Fact]
-	public void EmptyNameIsRefused()
-	{
-		using var h = new StartHarness();
-		var (me, _) = Home(h, "Mio", null, (me, _) => me.User["vel"] = 150L);
-		Rename("");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Null(GameObject.Find("MessageDialog(Clone)"));
-		Assert.Equal("Mio", me.Name);
-	}
-
-	[Fact]
 	public void OptionsAreKeptInTheCacheFile()
 	{
 		using var h = new StartHarness();

@@ -52,38 +52,26 @@ public class StartTests
 		Assert.Equal("Aoi", Player.name);
 	}
 
+	// A saved player's start from the title: auth/login, the master data decoded into the tables, the home page with
+	// the player's data.
 	[Fact]
-	public void SavedPlayerLogsIn()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Ren");
-		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
-		Assert.True(StartHarness.Until(() => JsonRpc.instance.LoggedInAt != null));
-		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Ren").LoggedInAt, JsonRpc.instance.LoggedInAt);
-	}
-
-	[Fact]
-	public void MasterDataIsDecodedIntoTheTables()
+	public void SavedPlayerLogsInToTheHomePage()
 	{
 		using var h = new StartHarness();
 		var before = MstUnit.instance;
-		Assert.True(StartHarness.In("Title"));
-		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
-		Assert.True(StartHarness.Until(() => MstUnit.instance != before && MstStage.instance != null));
+		GameServer.Player me = h.Home("Mio");
+		Assert.Equal(me.LoggedInAt, JsonRpc.instance.LoggedInAt);
+		Assert.NotSame(before, MstUnit.instance);
 		Assert.Equal(h.Server.Data.Table("mst_units").Count, MstUnit.instance.list.Count);
 		Assert.Equal(h.Server.Data.Row("mst_units", 9)["name"], MstUnit.instance.Search(9).name);
 		Assert.Equal(10101, MstStage.instance.Search(10101).mapId);
-	}
-
-	[Fact]
-	public void HomeMenuStartsWithThePlayersData()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Mio");
-		StartHarness.Tap("tap TitleController OnDevelopmentServer1ButtonClicked");
-		Assert.True(StartHarness.In("HomeMenu"));
-		Assert.True(StartHarness.Until(() => MenuGameData.GetInstance() != null && TutorialController.instance != null));
-		Assert.Equal("Mio", Player.name);
-		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Mio").Units.Count, Player.units.Length);
+		Assert.Equal(h.Server.Data.Row("mst_messages", 10070)["message"], MstMessage.instance.Search(10070).message);
+		Assert.Equal(("Mio", me.Units.Count), (Player.name, Player.units.Length));
+		var home = Find<BBSListView>();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(home, "_PlayerName").text == "Mio"));
+		Assert.Equal(Player.cuid.ToString(), Field<UILabel>(home, "_PlayerID").text);
+		// The main header's values: the player's rank.
+		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
+		Assert.True(StartHarness.Until(() => Field<UILabel>(header, "_Rank").text == Player.user.level.ToString()));
 	}
 }

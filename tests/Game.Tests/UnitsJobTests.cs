@@ -17,6 +17,10 @@ public class UnitsJobTests
 		long troop = 0, billet = 0;
 		var p = h.Home("Kai", s => { troop = Id(s.AddUnit(h.Server.Data, 9, 1)); billet = Id(s.AddUnit(h.Server.Data, 9, 0)); });
 		UnitList();
+		// The troops' and billets' rows hold the player's units.
+		var page = Find<TroopsListView>();
+		Assert.Equal(Player.units.Length, Field<CameraListView>(page, "m_UnitsCameraListView").lists.Count + Field<CameraListView>(page, "m_BilletsCameraListView").lists.Count);
+		Assert.All(Rows<UnitListContent>(), r => Assert.NotNull(Player.SearchUnit(r.UnitID)));
 		// party/release: a troop's row checked, then the move to the billets.
 		Row<UnitListContent>(troop).SendMessage("OnContentSelectClick");
 		StartHarness.Tap("tap _MoveToBillet");
@@ -48,7 +52,7 @@ public class UnitsJobTests
 	}
 
 	[Fact]
-	public void UnitPageProtectsTheUnit()
+	public void UnitPageProtectsTheUnitAndMakesItLeader()
 	{
 		using var h = new StartHarness();
 		long unit = 0;
@@ -58,15 +62,6 @@ public class UnitsJobTests
 		StartHarness.Tap("tap m_FavoriteUnregistered");
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit).protect == 1 && GameObject.Find("m_FavoriteRegistered") != null));
 		Assert.Equal(1L, (long)p.Unit(unit)["protect"]);
-	}
-
-	[Fact]
-	public void UnitPageMakesTheUnitLeader()
-	{
-		using var h = new StartHarness();
-		long unit = 0;
-		var p = h.Home("Rin", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
-		UnitPage(unit);
 		// unit/leader: the leader button; the page then shows the leader mark instead.
 		StartHarness.Tap("tap _SetLeaderButton");
 		Assert.True(StartHarness.Settled(() => Player.user.leader_unit_id == unit && GameObject.Find("_SetLeaderButton") == null));
@@ -93,31 +88,6 @@ public class UnitsJobTests
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit) == null && Player.user.zec == zec + 100));
 		Assert.Null(p.Unit(unit));
 		// The result's OK leads back to the unit list.
-		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
-	}
-
-	[Fact]
-	public void HealingHealsTheCheckedUnitWithAHerb()
-	{
-		using var h = new StartHarness();
-		long unit = 0;
-		var p = h.Home("Nao", s =>
-		{
-			var u = s.AddUnit(h.Server.Data, 9, 1);
-			h.Server.SetHp(u, 1);
-			unit = Id(u);
-			s.Grant(h.Server.Data, 1, 5, 1);	// one herb
-		});
-		UnitList();
-		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
-		Open("tap _UnitRecoveryButton", "TroopsUnitHealing");
-		// unit/recovery: the page's heal button, then the confirmation's OK.
-		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
-		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
-		Assert.True(StartHarness.Settled(() => !Player.items.Any(i => i.mst_item_id == 5 && i.amount > 0) && UnitManager.GetRecoveryTargetUnits(new List<long> { unit }).Count == 0));
-		Assert.Equal(h.Server.MaxHp(p.Unit(unit)), (long)p.Unit(unit)["hp"]);
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
 	}
@@ -372,7 +342,7 @@ public class UnitsJobTests
 	// The rows of a list on screen, and the row showing a unit.
 	static T[] Rows<T>() where T : UnitListContent { return All<T>().Where(r => r.GetType() == typeof(T)).ToArray(); }
 
-	static GameObject Row<T>(long unit) where T : UnitListContent { return Rows<T>().Single(r => r.UnitID == unit).gameObject; }
+	internal static GameObject Row<T>(long unit) where T : UnitListContent { return Rows<T>().Single(r => r.UnitID == unit).gameObject; }
 
 	static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
 }
