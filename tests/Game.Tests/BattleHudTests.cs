@@ -8,37 +8,7 @@ using static StartHarness;
 public class BattleHudTests
 {
 	[Fact]
-	public void LifeBarShowsTheLeadersHp()
-	{
-		using var h = new StartHarness();
-		h.Home("Kai");
-		BattleTests.Fight(() => QuestsJobTests.Sortie(10001));
-		UISlider bar = Slider("PlayerLifeBar");
-		Assert.Equal(1f, bar.value);
-		// The enemy's blows show on the bar: the leader's HP over its maximum.
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
-		EngineHost.Step(1f / 30f);
-		UnitController leader = GameController.instance.leader;
-		Assert.True(bar.value < 1f);
-		Assert.Equal((float)leader.hp / leader.maxHP, bar.value);
-	}
-
-	[Fact]
-	public void ProgressBarEmptiesWhenTheEnemiesAreWipedOut()
-	{
-		using var h = new StartHarness();
-		h.Home("Kai");
-		BattleTests.Fight(() => QuestsJobTests.Sortie(10001));
-		// Stage 10001 is won by a wipeout: the bar is the enemies' HP left, full once the enemy is out, empty once won.
-		UISlider bar = Slider("ClearConditionProgressBar");
-		Assert.True(StartHarness.Until(() => Map.instance.enemyUnits.Count > 0 && bar.value == 1f));
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
-		EngineHost.Step(1f / 30f);
-		Assert.Equal(0f, bar.value);
-	}
-
-	[Fact]
-	public void MovieButtonPlaysItsMovieOnceTheBattleBegins()
+	public void HudShowsTheBattleAndPlaysTheMovie()
 	{
 		using var h = new StartHarness();
 		h.Home("Kai");
@@ -47,6 +17,17 @@ public class BattleHudTests
 		Assert.Equal(0, PlayerPrefs.GetInt(seen, 0));
 		// In game, the movie plays and is marked seen on this install.
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame && PlayerPrefs.GetInt(seen, 0) == 1));
+		StartHarness.Tap("drag StageInterfaceController 0 100");
+		UISlider life = Slider("PlayerLifeBar"), progress = Slider("ClearConditionProgressBar");
+		Assert.Equal(1f, life.value);
+		// Stage 10001 is won by a wipeout: the progress bar is the enemies' HP left, full once the enemy is out, empty once
+		// won; the enemy's blows show on the life bar: the leader's HP over its maximum.
+		Assert.True(StartHarness.Until(() => Map.instance.enemyUnits.Count > 0 && progress.value == 1f));
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		EngineHost.Step(1f / 30f);
+		UnitController leader = GameController.instance.leader;
+		Assert.Equal((0f, (float)leader.hp / leader.maxHP), (progress.value, life.value));
+		Assert.True(life.value < 1f);
 	}
 
 	[Fact]
@@ -59,8 +40,7 @@ public class BattleHudTests
 			p.Grant(h.Server.Data, 1, 12, 1);
 		});
 		// The event's boss list (raid of event 3), the boss's stage, its card's item (a 魔獣の罠), the start with it (raid/start).
-		Open("tap Button_Advance", "Advance");
-		Open("tap m_EventButtonPrefab(Clone)#2", "AdvanceMap");
+		QuestsJobTests.ToWorld("m_EventButtonPrefab(Clone)#2");
 		Open("tap AdvanceFooter OnBossTest", "AdvanceEventBoss");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("AdvanceBossListContent(Clone)") != null));
 		Open("tap AdvanceBossListContent(Clone) OnAttack", "AdvanceStageSelect");

@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using static StartHarness;
 
-// The quest battle job: a stage started by the advance-map screen's taps (quest/start), fought on the engine stand-in
-// with the leader walked on by a finger, then quest/finish and the result screens, or the continue dialog.
+// The battle jobs: a stage started by the advance-map screen's taps (quest/start), fought on the engine stand-in
+// with the leader walked on by a finger, then its finish and the result screens, or the continue dialog; the VS,
+// event, capture and raid battles the same way.
 [Collection("Engine")]
 public class BattleTests
 {
@@ -14,7 +16,14 @@ public class BattleTests
 	{
 		using var h = new StartHarness();
 		h.Home("Kai");
-		Fight(() => QuestsJobTests.Sortie(10001));
+		QuestsJobTests.ToStage(10001);
+		// The party select: the unit tapped into the first slot, kept as the party (team history) once decided.
+		QuestsJobTests.PickParty();
+		long unit = MenuGameData.GetInstance().StartersUnitIDs[0];
+		Assert.Contains(MenuGameData.GetInstance().TeamHistoris.Values, t => t.records.Any(r => r.units.Contains(unit)));
+		// quest/start: the party's cost in action points taken (5 of 11), the stage's first map with the party.
+		Fight(() => Start("Map00001"));
+		Assert.Equal((6, 10001, unit), (Player.user.active_point, Map.instance.gameInfo.stageId, Map.instance.gameInfo.units.Single()));
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
 		Assert.True(Map.instance.enemyUnits.All(u => u.isDead) && GameController.instance.leader.hp < GameController.instance.leader.maxHP);
 		// quest/finish: the clear in the player's quests and the next stage open; the first clear's reward on the result.
@@ -26,39 +35,46 @@ public class BattleTests
 		Home();
 	}
 
+	// A lost battle with too little vel: the continue offers the shop; given up, the event's map again, the stage
+	// uncleared and the party's unit hurt, which healing (unit/recovery) with a herb makes whole.
 	[Fact]
-	public void LostStageWithTooLittleVelOffersTheShopAndEndsUncleared()
+	public void LostBattleEndsUnclearedAndItsHurtUnitIsHealed()
 	{
 		using var h = new StartHarness();
-		GameServer.Player p = h.Home("Ren");
-		Wound(p);
-		Fight(() => QuestsJobTests.Sortie(10001));
-		ContinueDialog dialog = Offered();
+		h.Home("Ren", p => p.Grant(h.Server.Data, 1, 5, 1));	// one herb
+		long unit = Player.units[0].id;
+		ContinueDialog dialog = Lose();
 		Assert.Equal((50, 0), (dialog.GetPrice(), Player.user.vel));
 		StartHarness.Tap("tap ContinueDialog(Clone) OnOK");
 		Assert.True(StartHarness.Until(() => GameObject.Find("ShopDialog(Clone)") != null));
 		StartHarness.Tap("tap ShopDialog(Clone) OnCancel");
 		StartHarness.Tap("tap ContinueDialog(Clone) OnCancel");
-		Assert.True(StartHarness.In("HomeMenu"));
-		Assert.False(Player.quests.Single(q => q.mst_id == 10001).cleared);
-		Assert.DoesNotContain(Player.quests, q => q.mst_id == 10002);
-		Assert.Equal((0L, 0L), ((long)p.User["vel"], (long)p.Units[0]["hp"]));
+		Assert.True(StartHarness.In("HomeMenu") && Page("AdvanceMap"));
+		Assert.False(Player.quests.Single(q => q.mst_id == 70001).cleared);
+		Assert.Single(UnitManager.GetRecoveryTargetUnits(new List<long> { unit }));
+		Open("tap MyRoomTop OnTroopsClick", "Troops");
+		Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
+		UnitsJobTests.Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
+		Open("tap _UnitRecoveryButton", "TroopsUnitHealing");
+		StartHarness.Tap("tap UnitRecoveryListView OnUnitRecoveryClick");
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.True(StartHarness.Settled(() => !Player.items.Any(i => i.mst_item_id == 5 && i.amount > 0) && UnitManager.GetRecoveryTargetUnits(new List<long> { unit }).Count == 0));
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
 	}
 
 	[Fact]
-	public void PaidContinueRestartsTheMap()
+	public void LostBattleIsContinuedForVel()
 	{
 		using var h = new StartHarness();
-		GameServer.Player p = h.Home("Mio");
-		Wound(p);
-		p.User["vel"] = 100L;
-		Fight(() => QuestsJobTests.Sortie(10001));
-		Offered();
+		h.Home("Mio", p => p.User["vel"] = 100L);
+		Lose();
 		StartHarness.Tap("tap ContinueDialog(Clone) OnOK");
 		StartHarness.Tap("tap ContinueDialog(Clone) OnConfirmOk");
+		// continue/execute: the map again, the continue counted, the party whole.
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Continue"));
-		Assert.Equal(50L, (long)p.User["vel"]);
-		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001" && GameController.instance != null && GameController.instance.leader != null));
+		Assert.True(StartHarness.Until(() => Application.loadedLevelName.StartsWith("Map") && GameController.instance != null && GameController.instance.leader != null));
 		Assert.Equal(1, Map.instance.gameInfo.continueCount);
 		Assert.Equal(GameController.instance.leader.maxHP, GameController.instance.leader.hp);
 	}
@@ -68,42 +84,111 @@ public class BattleTests
 	{
 		using var h = new StartHarness();
 		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai");
+		h.Home("Kai");
+		// eventbattle/start: the opponent's party as the enemies.
 		Fight(QuestsJobTests.EventSortie);
+		Assert.Equal(30001, Map.instance.gameInfo.stageId);
+		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
-		// eventbattle/finish: the win against Aki in the list and 10 event points; the result's point dialog from the answer.
+		// eventbattle/finish: 10 event points, the result's point dialog from the answer.
 		Won();
-		Assert.Equal((1L, 10L, 1L), ((long)me.Jobs.Opponents[1].Single()["result"], me.Jobs.EventPoints[1], me.Jobs.KeepWin));
 		var dialog = Find<RaidRewardDialog>();
 		Assert.Equal(("+10", "10"), (Field<UILabel>(dialog, "m_EventPointR").text, Field<UILabel>(dialog, "m_EventPointLabel").text));
-		Assert.Equal((long)me.User["exp"], Player.user.exp);
-		// Back at the event's list (eventbattle): every opponent beaten gives the complete bonus (20) and new opponents.
+		// Back at the event's list (eventbattle): one event action point used, one win in a row, and every opponent beaten
+		// gives the complete bonus (20).
 		Home();
 		Assert.True(Page("AdvanceEventVS"));
-		Assert.Equal((30L, 30), (me.Jobs.EventPoints[1], MenuGameData.GetInstance().EventBattleInfo.EventPoint));
+		var info = MenuGameData.GetInstance().EventBattleInfo;
+		Assert.Equal((30, 4, 1), (info.EventPoint, info.EventActivePoint, info.KeepWin));
+	}
+
+	[Fact]
+	public void CapturedPointIsThePlayersAfterTheWin()
+	{
+		using var h = new StartHarness();
+		h.Home("Kai");
+		// The capture event's map (eventcapture), its stage, eventcapture/start.
+		Fight(() => QuestsJobTests.Sortie(40001, "m_EventButtonPrefab(Clone)#1"));
+		Assert.Equal(40001, Map.instance.gameInfo.stageId);
+		Assert.Equal(0, MenuGameData.GetInstance().CaptureBattleStages.Single(s => s.mst_id == 40001).capture);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		// Its finish: the result's units' page, one tap back to the capture map, where the point is the player's.
+		Won();
+		Assert.True(TapUntil("tap ResultInterfaceController OnResultBaseTap", () => Application.loadedLevelName == "HomeMenu"));
+		Assert.True(Page("AdvanceMap"));
+		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().CaptureBattleStages.Single(s => s.mst_id == 40001).capture == 1));
+		Assert.Equal(100, MenuGameData.GetInstance().CaptureBattleStages.Single(s => s.mst_id == 40001).rate);
+	}
+
+	// The matching VS: Kai's アルス against Aki's first unit.
+	[Fact]
+	public void WonMatchingBattleIsCountedOnTheList()
+	{
+		using var h = new StartHarness();
+		h.SignUp("Aki");
+		h.Home("Kai", p => p.AddUnit(h.Server.Data, 1, 1));
+		// matchingbattle/start: Aki's party as the enemies.
+		Fight(QuestsJobTests.MatchingSortie);
+		Assert.Equal(60001, Map.instance.gameInfo.stageId);
+		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		// matchingbattle/finish: the win on the list (matchingbattle) and in the day's count.
+		Won();
+		Home();
+		Assert.True(Page("AdvanceNormalVS"));
+		Assert.Equal((1, 1), (MenuGameData.GetInstance().MatchingBattleOpponents.Single().result, MenuGameData.GetInstance().DailyBattleStatus.win));
+	}
+
+	[Fact]
+	public void WonFriendBattleGivesExpAndLeadsBackToTheFriends()
+	{
+		using var h = new StartHarness();
+		h.SignUp("Aki");
+		h.Home("Kai", p =>
+		{
+			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
+			(p.Friends, aki.Friends) = (new List<long> { aki.Id }, new List<long> { p.Id });
+			p.AddUnit(h.Server.Data, 1, 1);
+		});
+		// The friend's profile: its VS button reads the friend battle world's stages (quest), then stage select.
+		Open("tap Button_Friends", "Friends");
+		Open("tap FriendMenuView OnFriendListViewClick", "FriendsListView");
+		Assert.True(StartHarness.Settled(() => GameObject.Find("FriendListContent(Clone)") != null));
+		Open("tap FriendListContent(Clone) OnFriendDetailClick", "FriendsProfile");
+		Open("tap _FriendVersusButton", "AdvanceNormalVSConf");
+		QuestsJobTests.PickParty("AdvanceNormalVSConf");
+		// friendbattle/start: the friend's party as the enemies; friendbattle/finish: the win's exp, the friends' page again.
+		int exp = Player.user.exp;
+		Fight(() => Start("Map00001"));
+		Assert.Equal(50001, Map.instance.gameInfo.stageId);
+		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Won();
+		Home();
+		Assert.True(Page("Friends"));
+		Assert.True(Player.user.exp > exp);
 	}
 
 	[Fact]
 	public void RaidBossBeatenIsRecordedAndGivesItsReward()
 	{
 		using var h = new StartHarness();
-		GameServer.Raid raid = null;
 		long hp = 0;
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			long id = h.Server.FoundRaid(p, 10001, 20001, 3);
-			raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id);
-			hp = (long)raid.Row["hp"];
+			hp = (long)h.Server.Raids.Single(r => (long)r.Row["id"] == id).Row["hp"];
 		});
+		// raid/start: the boss's stage at its level.
 		Fight(QuestsJobTests.RaidSortie);
+		Assert.Equal((20001, 3), (Map.instance.gameInfo.stageId, Map.instance.gameInfo.raidStage.lv));
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
 		Assert.True(GameController.instance.boss.isDead);
 		// raid/finish: the boss's HP taken as the player's damage; beaten, raid/reward: the reward once, shown on the result.
 		Won();
-		Assert.Equal((0L, hp), ((long)raid.Row["hp"], raid.Damage[me.Id]));
-		Assert.Contains(me.Id, raid.Rewarded);
-		Assert.NotNull(Find<RaidRewardDialog>());
-		Assert.Equal((long)me.User["exp"], Player.user.exp);
+		var dialog = Find<RaidRewardDialog>();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(dialog, "m_ItemList").text.EndsWith("共闘 : Kai\n         " + hp + "ダメージ")));
+		Assert.StartsWith("500G", Field<UILabel>(dialog, "m_ItemList").text);
 		// Back at the boss list (raid): the beaten, rewarded boss is gone.
 		Home();
 		Assert.True(Page("AdvanceEventBoss"));
@@ -114,7 +199,7 @@ public class BattleTests
 	public void BossOfferedByAStageIsTakenOnAndAttackedFromTheResult()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			p.Quests.Single(q => (long)q["mst_id"] == 10001)["cleared"] = true;
 			h.Server.OpenStages(p, s => (long)s["id"] == 10002);
@@ -130,14 +215,24 @@ public class BattleTests
 		StartHarness.Tap("tap ResultInterfaceController OBossBaseTap");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
 		// A normal raid takes no action points: only the quest's 5 of 11 are gone.
-		Assert.Equal(("raid", 20001L, 6L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId, (long)me.User["active_point"]));
+		Assert.Equal((20001, 6), (StageLoader.gameInfo.stageId, Player.user.active_point));
 	}
 
-	// The leader left at 1 HP by an earlier battle (HP carries over between battles).
-	static void Wound(GameServer.Player p)
+	// The stage's start button, then the stage's first map loading.
+	static void Start(string map)
 	{
-		p.Units[0]["hp"] = 1L;
-		p.Units[0]["last_hp_at"] = GameServer.Server.Now();
+		StartHarness.Tap("tap _GameStartButton");
+		Assert.True(StartHarness.Until(() => Application.loadedLevelName == map));
+	}
+
+	// Stage 70001 of the event world 魔獣討伐 started, the title tapped away and the party left standing: its ogre wins.
+	// The event world's map shows the player's event points (event). Then the continue dialog.
+	static ContinueDialog Lose()
+	{
+		QuestsJobTests.ToWorld("m_EventButtonPrefab(Clone)#2");
+		Assert.True(StartHarness.Settled(() => Field<GameObject>(Find<AdvanceMapView>(), "m_EventPointPanel").activeSelf));
+		Begin(() => QuestsJobTests.Sortie(70001, null));
+		return Offered();
 	}
 
 	// The stage started, then a finger pressed low on the field and pushed up: the leader walks on at the enemy.

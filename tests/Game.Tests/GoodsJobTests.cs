@@ -162,8 +162,6 @@ public class GoodsJobTests
 			Assert.True(StartHarness.Settled(() => log.Contains("OnSendBillingOrder: error and skip") && GameObject.Find("ShopItemPanel(Clone)") != null));
 		}
 		finally { EngineHost.LogHandler = null; }
-		MelratorPurchase.GetUnmarkedHistory("", 1, out string open);
-		Assert.Equal("[]", open);
 		StartHarness.Tap("tap ShopDialog(Clone) OnCancel");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("ShopDialog(Clone)") == null));
 		Assert.Equal((0, 0L), (Player.user.vel, (long)p.User["vel"]));

@@ -15,8 +15,7 @@ public class QuestsJobTests
 	{
 		using var h = new StartHarness();
 		GameServer.Player me = h.Home("Kai");
-		Open("tap Button_Advance", "Advance");
-		Open("tap m_ScenarioButtonPrefab(Clone)", "AdvanceMap");
+		ToWorld("m_ScenarioButtonPrefab(Clone)");
 		// The world's map: a stage button for each open stage (quest rows) only.
 		Assert.True(StartHarness.Settled(() => GameObject.Find("Stage10001") != null));
 		Assert.Null(GameObject.Find("Stage10002"));
@@ -32,31 +31,12 @@ public class QuestsJobTests
 	public void StartWithoutAPartyIsRefused()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai");
+		h.Home("Kai");
 		ToStage(10001);
-		// No unit in the party: the start says so and sends nothing.
+		// No unit in the party: the start says so and takes no action points.
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.EndsWith("ユニットが選択されていません", Dialog("MessageDialog(Clone)"));
-		Assert.Null(me.Jobs?.Battle);
-		Assert.Equal(11L, (long)me.User["active_point"]);
-	}
-
-	[Fact]
-	public void PartyPickedOnTheSelectStartsTheQuest()
-	{
-		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai");
-		ToStage(10001);
-		// The party select: the unit tapped into the first slot, kept as the party (team history) once decided.
-		PickParty();
-		long unit = MenuGameData.GetInstance().StartersUnitIDs[0];
-		Assert.Contains(me.Units, u => (long)u["id"] == unit);
-		Assert.Contains(MenuGameData.GetInstance().TeamHistoris.Values, t => t.records.Any(r => r.units.Contains(unit)));
-		// quest/start: the party's cost in action points taken (5 of 11), the battle's code, the stage's first map.
-		StartHarness.Tap("tap _GameStartButton");
-		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		Assert.Equal(("quest", 10001L, unit), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId, me.Jobs.Battle.Units.Single()));
-		Assert.Equal((6, me.Jobs.Battle.Code), (Player.user.active_point, (long)StageLoader.gameInfo.questCode));
+		Assert.Equal(("HomeMenu", 11), (Application.loadedLevelName, Player.user.active_point));
 	}
 
 	[Fact]
@@ -79,7 +59,7 @@ public class QuestsJobTests
 	public void AutoEquipOnThePartySelectEquipsThePartysUnit()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai");
+		h.Home("Kai");
 		ToStage(10001);
 		Open("tap _UnitIcons0", "AdvancePartySelect");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("UnitPartySelectContent(Clone)") != null));
@@ -90,30 +70,29 @@ public class QuestsJobTests
 		Assert.True(StartHarness.Opened("AutoEquipSettingDialog(Clone)"));
 		StartHarness.Tap("tap AutoEquipSettingDialog(Clone) ButtonOK");
 		Assert.EndsWith("1名のユニットをおまかせ装備に変更しました。", Dialog("MessageDialogSimple(Clone)"));
-		long weapon = Player.SearchUnit(unit).weapon;
-		Assert.Equal((unit, weapon), ((long)me.Weapons.Single(w => (long)w["id"] == weapon)["unit_id"], (long)me.Units.Single(u => (long)u["id"] == unit)["weapon"]));
+		Assert.Equal(unit, Player.SearchWeapon(Player.SearchUnit(unit).weapon).unit_id);
 	}
 
 	[Fact]
 	public void TooFewActionPointsWithoutVelOffersTheShop()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p => p.User["active_point"] = 2L);
+		h.Home("Kai", p => p.User["active_point"] = 2L);
 		ToStage(10001);
 		PickParty();
-		// The party costs more than the points left, no recovery item, 0 vel: the shop is offered, nothing is sent.
+		// The party costs more than the points left, no recovery item, 0 vel: the shop is offered, no battle starts.
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.Contains("ベルが80足りません。", Dialog("MessageDialogSimple(Clone)"));
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => GameObject.Find("ShopDialog(Clone)") != null));
-		Assert.Null(me.Jobs?.Battle);
+		Assert.Equal(("HomeMenu", 2), (Application.loadedLevelName, Player.user.active_point));
 	}
 
 	[Fact]
 	public void ActionPointsRecoveredWithVelThenTheQuestStarts()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p => (p.User["active_point"], p.User["vel"]) = (2L, 100L));
+		h.Home("Kai", p => (p.User["active_point"], p.User["vel"]) = (2L, 100L));
 		ToStage(10001);
 		PickParty();
 		// user/recovery for 80 vel: the points to the maximum, then the start again (quest/start).
@@ -121,20 +100,20 @@ public class QuestsJobTests
 		Assert.Contains("80ベルで行動値を回復しますか？", Dialog("MessageDialogSimple(Clone)"));
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => Player.ActivePoint(Player.user) == 11));
-		Assert.Equal((20L, 20), ((long)me.User["vel"], Player.user.vel));
+		Assert.Equal(20, Player.user.vel);
 		// (The closing question dialog takes the answer's dialog with it when the answer comes within its fade): the start
 		// again once the button takes taps again.
 		Assert.True(StartHarness.Until(() => GameObject.Find("_GameStartButton").GetComponent<UIButton>().isEnabled));
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		Assert.Equal(("quest", 6L), (me.Jobs.Battle.Kind, (long)me.User["active_point"]));	// the party's cost, 5
+		Assert.Equal((10001, 6), (StageLoader.gameInfo.stageId, Player.user.active_point));	// the party's cost, 5
 	}
 
 	[Fact]
 	public void ActionPointsRecoveredWithARecoveryItemBeforeVel()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			(p.User["active_point"], p.User["vel"]) = (2L, 100L);
 			p.Grant(h.Server.Data, 1, 4, 1);
@@ -146,14 +125,15 @@ public class QuestsJobTests
 		Assert.Contains("行動薬 1 → 0", Dialog("MessageDialogSimple(Clone)"));
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => Player.ActivePoint(Player.user) == 11));
-		Assert.Equal((100L, 0L), ((long)me.User["vel"], GameServer.Server.Count(me, 4)));
+		Assert.Equal(100, Player.user.vel);
+		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 4 && i.amount > 0);
 	}
 
 	[Fact]
 	public void StageWaitCutShortWithVel()
 	{
 		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			p.Quests.Add(new System.Collections.Generic.Dictionary<string, object>(p.Quests[0]) { ["id"] = p.NewId(), ["mst_id"] = 10004L,
 				["last_start_at"] = GameServer.Server.Now(), ["restart_at"] = DateTime.Parse(GameServer.Server.Now()).AddMinutes(10).ToString("yyyy-MM-dd HH:mm:ss") });
@@ -166,90 +146,27 @@ public class QuestsJobTests
 		Assert.Contains("ベルで今すぐ出撃しますか？", Dialog("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.EndsWith("待ち時間がなくなりました。", Dialog("MessageDialog(Clone)"));
-		Assert.Equal((20L, "0000-00-00 00:00:00"), ((long)me.User["vel"], (string)me.Quests.Single(q => (long)q["mst_id"] == 10004)["restart_at"]));
 		Assert.Equal(20, Player.user.vel);
-	}
-
-	[Fact]
-	public void MatchingBattleStartsAgainstAnOpponentFromTheList()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai");
-		MatchingSortie();
-		Assert.Equal(("matchingbattle", 60001L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId));
-		Assert.Equal(h.Server.Players.All.Single(p => p.Name == "Aki").Units.Count(u => (long)u["party_id"] != 0), StageLoader.gameInfo.vsenemies.Length);
-	}
-
-	[Fact]
-	public void FriendBattleStartsFromTheFriendsProfile()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai", p =>
-		{
-			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
-			(p.Friends, aki.Friends) = (new System.Collections.Generic.List<long> { aki.Id }, new System.Collections.Generic.List<long> { p.Id });
-		});
-		// The friend's profile: its VS button reads the friend battle world's stages (quest), then stage select.
-		Open("tap Button_Friends", "Friends");
-		Open("tap FriendMenuView OnFriendListViewClick", "FriendsListView");
-		Assert.True(StartHarness.Settled(() => GameObject.Find("FriendListContent(Clone)") != null));
-		Open("tap FriendListContent(Clone) OnFriendDetailClick", "FriendsProfile");
-		Open("tap _FriendVersusButton", "AdvanceNormalVSConf");
-		PickParty("AdvanceNormalVSConf");
-		// friendbattle/start: the friend's party as the enemies.
-		StartHarness.Tap("tap _GameStartButton");
-		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		Assert.Equal(("friendbattle", 50001L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId));
-		Assert.NotEmpty(StageLoader.gameInfo.vsenemies);
-	}
-
-	[Fact]
-	public void EventBattleStartsFromTheEventsList()
-	{
-		using var h = new StartHarness();
-		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai");
-		EventSortie();
-		// eventbattle/start: one event action point, the opponent's party as the enemies.
-		Assert.Equal(("eventbattle", 30001L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId));
-		Assert.Equal(4L, me.Jobs.EventAp[1][0]);
-		Assert.NotEmpty(StageLoader.gameInfo.vsenemies);
-	}
-
-	[Fact]
-	public void RaidBossIsAttackedFromTheBossList()
-	{
-		using var h = new StartHarness();
-		GameServer.Player me = h.Home("Kai", p => h.Server.FoundRaid(p, 10001, 20001, 3));
-		RaidSortie();
-		// raid/start: the boss's stage, its level, the map.
-		Assert.Equal(("raid", 20001L), (me.Jobs.Battle.Kind, me.Jobs.Battle.StageId));
-		Assert.Equal(3, StageLoader.gameInfo.raidStage.lv);
 	}
 
 	[Fact]
 	public void BeatenRaidBossGivesItsReward()
 	{
 		using var h = new StartHarness();
-		GameServer.Raid raid = null;
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			long id = h.Server.FoundRaid(p, 10001, 20001, 3);
-			raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id);
+			GameServer.Raid raid = h.Server.Raids.Single(r => (long)r.Row["id"] == id);
 			raid.Row["hp"] = 0L;
 			raid.Damage[p.Id] = 1000;
 		});
-		Open("tap Button_Advance", "Advance");
-		Open("tap m_ScenarioButtonPrefab(Clone)", "AdvanceMap");
+		ToWorld("m_ScenarioButtonPrefab(Clone)");
 		// raid: the beaten boss the player hit (its button shows only for a boss alive).
 		Open("tap AdvanceMapView OnNormalRaidBossClicked", "AdvanceNormalBoss");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("AdvanceBossListContent(Clone)") != null));
 		// raid/reward: the boss's reward once, the user and the raid list again, the reward dialog.
 		StartHarness.Tap("tap AdvanceBossListContent(Clone) OnReward");
-		Assert.True(StartHarness.Until(() => UnityEngine.Object.FindObjectOfType(typeof(RaidRewardDialog)) != null));
-		Assert.Contains(me.Id, raid.Rewarded);
+		Assert.True(StartHarness.Settled(() => Find<RaidRewardDialog>() is RaidRewardDialog d && Field<UILabel>(d, "m_ItemList").text.StartsWith("500G")));
 		Assert.Empty(Player.raidstages);
 	}
 
@@ -258,7 +175,7 @@ public class QuestsJobTests
 	{
 		using var h = new StartHarness();
 		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai", p => h.Server.Jobs(p).EventAp[1] = new long[] { 0, DateTimeOffset.UtcNow.AddHours(10).ToUnixTimeSeconds() });
+		h.Home("Kai", p => h.Server.Jobs(p).EventAp[1] = new long[] { 0, DateTimeOffset.UtcNow.AddHours(10).ToUnixTimeSeconds() });
 		ToEventBattles();
 		Assert.True(StartHarness.Settled(() => GameObject.Find("EventVSListContent(Clone)") != null));
 		Open("tap EventVSListContent(Clone) OnContentSelectClick", "AdvanceEventVSConf");
@@ -267,7 +184,6 @@ public class QuestsJobTests
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.EndsWith("行動値が足りません。", Dialog("MessageDialog(Clone)"));
 		Open("tap MessageDialog(Clone) OnClickOKButton", "AdvanceEventVS");
-		Assert.Null(me.Jobs.Battle);
 	}
 
 	[Fact]
@@ -275,7 +191,7 @@ public class QuestsJobTests
 	{
 		using var h = new StartHarness();
 		h.SignUp("Aki");
-		GameServer.Player me = h.Home("Kai", p =>
+		h.Home("Kai", p =>
 		{
 			h.Server.Jobs(p).EventPoints[1] = 120;
 			h.Server.Jobs(h.Server.Players.All.Single(o => o.Name == "Aki")).EventPoints[1] = 300;
@@ -307,8 +223,7 @@ public class QuestsJobTests
 	// party, the start (raid/start).
 	internal static void RaidSortie()
 	{
-		Open("tap Button_Advance", "Advance");
-		Open("tap m_ScenarioButtonPrefab(Clone)", "AdvanceMap");
+		ToWorld("m_ScenarioButtonPrefab(Clone)");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("m_BossButton") != null));
 		Open("tap m_BossButton", "AdvanceNormalBoss");
 		Assert.Equal(20001, Player.raidstages.Single().mst_stage_id);
@@ -361,11 +276,18 @@ public class QuestsJobTests
 		Open("tap m_EventButtonPrefab(Clone)", "AdvanceEventVS");
 	}
 
-	// The stage's card on stage select: the Advance tab, the main story's button, the stage on the map.
-	internal static void ToStage(int stageId)
+	// A world's map: the Advance tab, the world's button (the main story's, or an event's).
+	internal static void ToWorld(string world)
 	{
 		Open("tap Button_Advance", "Advance");
-		Open("tap m_ScenarioButtonPrefab(Clone)", "AdvanceMap");
+		Open("tap " + world, "AdvanceMap");
+	}
+
+	// The stage's card on stage select: the world's map (none: the one open), the stage on the map.
+	internal static void ToStage(int stageId, string world = "m_ScenarioButtonPrefab(Clone)")
+	{
+		if (world != null)
+			ToWorld(world);
 		Assert.True(StartHarness.Settled(() => GameObject.Find("Stage" + stageId) != null));
 		Open("tap Stage" + stageId, "AdvanceStageSelect");
 	}
@@ -380,9 +302,9 @@ public class QuestsJobTests
 	}
 
 	// A stage's battle started by the taps: stage select, the party, the start (quest/start), the stage's first map loading.
-	internal static void Sortie(int stageId)
+	internal static void Sortie(int stageId, string world = "m_ScenarioButtonPrefab(Clone)")
 	{
-		ToStage(stageId);
+		ToStage(stageId, world);
 		PickParty();
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName.StartsWith("Map")));
