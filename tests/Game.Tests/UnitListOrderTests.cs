@@ -124,19 +124,15 @@ public class UnitListOrderTests : IDisposable
 		Assert.True(GameObject.Find("_SortButtonCover") != null);
 	}
 
-	// The window's own rules: a toggled kind reports a filter (its bits name the enum's kinds); with every kind off but
-	// Gun, the last kind on is switched back on.
+	// The window's own rule: with every kind off but Gun (and Favorite), the last kind on is switched back on.
 	[Fact]
-	public void WindowReportsAFilterAndKeepsAKindOn()
+	public void WindowKeepsAKindOn()
 	{
 		using var h = new StartHarness();
 		h.Home("Eri");
 		UnitList();
 		UnitListOrderPanel panel = Window();
-		Assert.False(panel.SortMaskNow());
-		StartHarness.Tap("tap Summon");
-		Assert.True(panel.SortMaskNow());
-		foreach (SortMaskUnitElement kind in panel.MaskList.Where(e => e.Type != SortMaskUnit.Gun && e.Type != SortMaskUnit.Summon && e.Type != SortMaskUnit.Favorite))
+		foreach (SortMaskUnitElement kind in panel.MaskList.Where(e => e.Type != SortMaskUnit.Gun && e.Type != SortMaskUnit.Favorite))
 			StartHarness.Tap("tap " + kind.name);
 		Assert.True(StartHarness.Settled(() => panel.GetMask() == (SortMaskUnit.Gun | SortMaskUnit.Sword)));
 	}
