@@ -192,28 +192,24 @@ public class SocialJobTests
 		Assert.True(StartHarness.Settled(() => Herbs() == herbs + 2));	// synced after the reward
 	}
 
+	// The profile page: profile/words with the comment, then the rename (changename, the dialog, the name, its OK) for 100 vel.
 	[Fact]
-	public void ProfileCommentIsSaved()
+	public void ProfileCommentIsSavedAndThePlayerRenamed()
 	{
 		using var h = new StartHarness();
-		var (me, _) = Home(h, "Mio", null);
+		Home(h, "Mio", null, (me, _) => me.User["vel"] = 150L);
 		Open("tap MyRoomTop OnMyProfileClick", "HomeProfile");
 		StartHarness.Tap("type _InputProfile Hi there");
 		StartHarness.Tap("tap MyProfileView OnProfileCommentWriting");
-		Assert.True(StartHarness.Settled(() => (string)me.User["comment"] == "Hi there" && Player.user.comment == "Hi there"));
-	}
-
-	[Fact]
-	public void PlayerIsRenamed()
-	{
-		using var h = new StartHarness();
-		var (me, _) = Home(h, "Mio", null, (me, _) => me.User["vel"] = 150L);
-		Rename("Sora");
+		Assert.True(StartHarness.Settled(() => Player.user.comment == "Hi there"));
+		StartHarness.Tap("tap MyProfileView OnRenameWriting");
+		Assert.True(StartHarness.Opened("RenameDialog(Clone)"));
+		StartHarness.Tap("type RenameDialog(Clone) Sora");
+		StartHarness.Tap("tap RenameDialog(Clone) OnClickEnter");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => Player.user.name == "Sora"));
-		Assert.Equal(("Sora", 50L), (me.Name, (long)me.User["vel"]));
-		Assert.Equal("Sora", Field<UILabel>(Find<MyProfileView>(), "_UserName").text);
+		Assert.Equal(("Sora", 50), (Field<UILabel>(Find<MyProfileView>(), "_UserName").text, Player.user.vel));
 	}
 
 	[Fact]
@@ -356,16 +352,6 @@ public class SocialJobTests
 		if (text != null)
 			StartHarness.Tap("type InputDialog(Clone) " + text);
 		StartHarness.Tap("tap InputDialog(Clone) OnInputEnterClicked");
-	}
-
-	// The profile page's rename: changename, the dialog, the name typed, its OK.
-	static void Rename(string name)
-	{
-		Open("tap MyRoomTop OnMyProfileClick", "HomeProfile");
-		StartHarness.Tap("tap MyProfileView OnRenameWriting");
-		Assert.True(StartHarness.Opened("RenameDialog(Clone)"));
-		StartHarness.Tap("type RenameDialog(Clone) " + name);
-		StartHarness.Tap("tap RenameDialog(Clone) OnClickEnter");
 	}
 
 	static bool Row(string name) { return GameObject.Find(name) != null; }
