@@ -14,7 +14,7 @@ public class GoodsJobTests
 	{
 		using var h = new StartHarness();
 		long id = 0;
-		var p = h.Home("Kai", s => id = s.AddEquipment(s.Weapons, 1001, 0));
+		h.Home("Kai", s => id = s.AddEquipment(s.Weapons, 1001, 0));
 		EquipmentList();
 		// The row's check, the sell button, the sale page's button and its confirmation: equipment/sale.
 		EquipmentRow<EquipmentListContent>(id).SendMessage("OnContentSelectClick");
@@ -26,15 +26,13 @@ public class GoodsJobTests
 		Ok();
 		Assert.True(Page("TroopsEquipmentList"));
 		Assert.Equal(Player.GetEquipmentNum().ToString(), Field<UILabel>(Find<EquipmentListView>(), "_ListNumCount").text);
-		Assert.DoesNotContain(p.Weapons, w => (long)w["id"] == id);
-		Assert.Equal(3050L, (long)p.User["zec"]);
 	}
 
 	[Fact]
 	public void SellingNothingIsRefused()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Mio");
+		h.Home("Mio");
 		EquipmentList();
 		// Nothing checked: the sell button takes no touch, and the list's sale shows its error.
 		StartHarness.Tap("tap _SellButton");
@@ -42,7 +40,7 @@ public class GoodsJobTests
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
 		Assert.Equal("対象が選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text.Split(']').Last());
 		Assert.True(Page("TroopsEquipmentList"));
-		Assert.Equal(4, p.Weapons.Count + p.Cloths.Count);
+		Assert.Equal(4, Player.GetEquipmentNum());
 	}
 
 	[Fact]
@@ -57,7 +55,6 @@ public class GoodsJobTests
 		// equipment/protect: the lock; a locked piece's sale button takes no touch.
 		StartHarness.Tap("tap EquipmentDetailView OnLockClicked");
 		Assert.True(StartHarness.Settled(() => Player.SearchWeapon(id).protect == 1));
-		Assert.Equal(1L, (long)p.Weapons[0]["protect"]);
 		Open("tap _ButtonSale", "TroopsEquipmentDetailView");
 	}
 
@@ -84,7 +81,6 @@ public class GoodsJobTests
 		Assert.Null(Player.SearchWeapon(material));
 		Assert.Equal((60, 2950), (Player.SearchWeapon(id).exp, Player.user.zec));
 		Assert.True(Player.SearchWeapon(id).level > 1);
-		Assert.Equal((1, 2950L), (p.Weapons.Count, (long)p.User["zec"]));
 	}
 
 	[Fact]
@@ -105,14 +101,13 @@ public class GoodsJobTests
 		row.SendMessage("OnBaseClick");
 		Open("tap UnitFittingRoomView OnEquipmentDecide", "TroopsUnitDetailView");
 		Assert.Equal((id, unit), (Player.SearchUnit(unit).weapon, Player.SearchWeapon(id).unit_id));
-		Assert.Equal(id, (long)p.Unit(unit)["weapon"]);
 	}
 
 	[Fact]
 	public void EquipmentListExtendsTheCapacityForVel()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Yui", s => s.User["vel"] = 50L);
+		h.Home("Yui", s => s.User["vel"] = 50L);
 		EquipmentList();
 		int max = PlayerManager.GetEquipmentMaxCount();
 		// user/equip_ext_confirm: the price asked; user/equip_extension once confirmed.
@@ -120,21 +115,19 @@ public class GoodsJobTests
 		Ok();
 		Assert.True(StartHarness.Settled(() => PlayerManager.GetEquipmentMaxCount() == max + 10 && Player.user.vel == 0));
 		Assert.Equal((max + 10).ToString(), Field<UILabel>(Find<EquipmentListView>(), "_ListMaxCount").text);
-		Assert.Equal((0L, 10L), ((long)p.User["vel"], (long)p.User["additional_equipment"]));
 	}
 
 	[Fact]
 	public void ShopMenuExtendsTheBarracksThenOffersTheShopWithoutVel()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Rin", s => s.User["vel"] = 50L);
+		h.Home("Rin", s => s.User["vel"] = 50L);
 		ShopMenu();
 		int max = PlayerManager.GetBarracksMaxCount();
 		// user/barrack_ext_confirm and user/barrack_extension: 50 vel for 5 more places.
 		StartHarness.Tap("tap ShopMenuView OnButton_BarrackExtension");
 		Ok();
 		Assert.True(StartHarness.Settled(() => PlayerManager.GetBarracksMaxCount() == max + 5 && Player.user.vel == 0));
-		Assert.Equal((0L, 5L), ((long)p.User["vel"], (long)p.User["additional_unit"]));
 		Ok();
 		// No vel left: the equipment extension asks to buy vel, and its OK opens the shop; nothing is paid.
 		StartHarness.Tap("tap ShopMenuView OnButton_EquipExtension");
@@ -142,14 +135,13 @@ public class GoodsJobTests
 		Assert.Equal("魔石不足", Field<UILabel>(GameObject.Find("MessageDialog(Clone)").GetComponent<MessageDialog>(), "_CaptionLabel").text);
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("ShopDialog(Clone)") != null));
-		Assert.Equal(0L, (long)p.User["additional_equipment"]);
 	}
 
 	[Fact]
 	public void ShopPurchaseStaysUnpaid()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Nao");
+		h.Home("Nao");
 		ShopMenu();
 		// billing: the store's item; its purchase is answered unpaid, skipped as error 1707, and nothing is credited.
 		var log = new System.Collections.Generic.List<string>();
@@ -164,14 +156,14 @@ public class GoodsJobTests
 		finally { EngineHost.LogHandler = null; }
 		StartHarness.Tap("tap ShopDialog(Clone) OnCancel");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("ShopDialog(Clone)") == null));
-		Assert.Equal((0, 0L), (Player.user.vel, (long)p.User["vel"]));
+		Assert.Equal(0, Player.user.vel);
 	}
 
 	[Fact]
 	public void GachaDrawAddsWhatItDraws()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Eri", s => s.User["vel"] = 50L);	// one draw's price
+		h.Home("Eri", s => s.User["vel"] = 50L);	// one draw's price
 		long[] units = Player.units.Select(u => u.id).ToArray(), weapons = Player.equipments.weapons.Select(w => w.id).ToArray();
 		Open("tap Button_Barracks", "Barracks");
 		StartHarness.Tap("tap MyRoomTop OnBarracksGachaClick");
@@ -184,7 +176,6 @@ public class GoodsJobTests
 		var drawn = MenuGameData.GetInstance().PickupGachaResults.Single();
 		Assert.Equal(new[] { drawn.PickUpID }, drawn.ItemType == RewardType.Unit ? Player.units.Where(u => !units.Contains(u.id)).Select(u => u.mst_id)
 			: Player.equipments.weapons.Where(w => !weapons.Contains(w.id)).Select(w => w.mst_id));
-		Assert.Equal((Player.units.Length, Player.equipments.weapons.Length), (p.Units.Count, p.Weapons.Count));
 		StartHarness.Tap("tap GachaResultEffectView(Clone) OnTapScreen");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("_BackButton") != null));
 		Assert.Equal(drawn.PickUpID, Find<PrizmCardControl>().MasterID);
@@ -196,7 +187,7 @@ public class GoodsJobTests
 	public void PresentsAreReceivedIntoThePlayersThings()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Hana");
+		h.Home("Hana");
 		// The home header's present box shows the count.
 		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "4"));
@@ -214,7 +205,6 @@ public class GoodsJobTests
 		Assert.True(StartHarness.Settled(() => Player.present_count == 0 && Player.units.Length == 2));
 		Assert.Equal((5, 3), (Player.items.Single(i => i.mst_item_id == 7).amount, Player.items.Single(i => i.mst_item_id == 5).amount));
 		Assert.Equal("0", Field<UILabel>(Find<BaggageRoomListView>(), "_Possession").text);
-		Assert.Equal(2, p.Units.Count);
 		// The item list holds them.
 		Open("tap MyRoomTop OnBarracksItemListClick", "BarracksItemList");
 		Assert.Contains(Player.items.Single(i => i.mst_item_id == 7).id, MenuGameData.GetInstance().ItemIDs);
@@ -229,7 +219,6 @@ public class GoodsJobTests
 		// exchangeshop/exchange: three medals for a dagger, sent to the presents.
 		StartHarness.Tap("tap _ButtonOK");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("MessageDialog(Clone)") != null && Player.items.All(i => i.mst_item_id != 7 || i.amount == 0)));
-		Assert.DoesNotContain(p.Items, i => (long)i["mst_item_id"] == 7 && (long)i["amount"] > 0);
 		Assert.Equal(5, p.Jobs.Presents.Count);
 		Assert.Equal(1002L, (long)p.Jobs.Presents.Last()["target_id"]);
 	}

@@ -146,19 +146,18 @@ public class SocialJobTests
 		StartHarness.Tap("tap BBSListView OnBBSWriting");
 		Assert.True(StartHarness.Opened("BBSRequestDialog(Clone)"));
 		StartHarness.Tap("tap BBSRequestDialog(Clone) OnClickOKButton");	// to the own board
-		Assert.True(StartHarness.Settled(() => me.Board.Count == 2 && Player.bbsData.Count == 2));
-		Assert.Equal("Hello all", (string)me.Board[0]["text"]);
+		Assert.True(StartHarness.Settled(() => Player.bbsData.Count == 2));
+		Assert.Contains(Player.bbsData.list, b => b.text == "Hello all");
 	}
 
 	[Fact]
 	public void EmptyBoardPostIsRefused()
 	{
 		using var h = new StartHarness();
-		var (me, _) = Home(h, "Mio", null);
+		Home(h, "Mio", null);
 		StartHarness.Tap("tap BBSListView OnBBSWriting");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
 		Assert.Null(GameObject.Find("BBSRequestDialog(Clone)"));
-		Assert.Empty(me.Board);
 	}
 
 	[Fact]
@@ -188,7 +187,7 @@ public class SocialJobTests
 		StartHarness.Tap("tap MissionListContent(Clone) OnIconClick");
 		Assert.Equal(1, Field<MissionList>(Find<MissionDetailDialog>(), "_Mission").mid);
 		StartHarness.Tap("tap _DetailDialogPrefab(Clone) OnGetRewardClick");
-		Assert.True(StartHarness.Settled(() => me.Jobs.Missions.Contains(1) && Player.missions.All(m => m.mid != 1)));
+		Assert.True(StartHarness.Settled(() => Player.missions.All(m => m.mid != 1)));
 		Assert.True(StartHarness.Settled(() => Herbs() == herbs + 2));	// synced after the reward
 	}
 

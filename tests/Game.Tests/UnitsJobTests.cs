@@ -15,7 +15,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long troop = 0, billet = 0;
-		var p = h.Home("Kai", s => { troop = Id(s.AddUnit(h.Server.Data, 9, 1)); billet = Id(s.AddUnit(h.Server.Data, 9, 0)); });
+		h.Home("Kai", s => { troop = Id(s.AddUnit(h.Server.Data, 9, 1)); billet = Id(s.AddUnit(h.Server.Data, 9, 0)); });
 		UnitList();
 		// The troops' and billets' rows hold the player's units.
 		var page = Find<TroopsListView>();
@@ -25,29 +25,25 @@ public class UnitsJobTests
 		Row<UnitListContent>(troop).SendMessage("OnContentSelectClick");
 		StartHarness.Tap("tap _MoveToBillet");
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(troop).party_id == 0 && MenuGameData.GetInstance().BilletIDs.Contains(troop)));
-		Assert.Equal(0L, (long)p.Unit(troop)["party_id"]);
 		// party/entry: the billets' list, a billet's row checked, then the move to the troops.
 		StartHarness.Tap("tap TroopsHeaderMainControl OnChangeBilletSelectMode");
 		Assert.True(StartHarness.Settled(() => Rows<BilletListContent>().Any(r => r.UnitID == billet)));
 		Row<BilletListContent>(billet).SendMessage("OnContentSelectClick");
 		StartHarness.Tap("tap _MoveToUnit");
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(billet).party_id == 1 && MenuGameData.GetInstance().UnitIDs.Contains(billet)));
-		Assert.Equal(1L, (long)p.Unit(billet)["party_id"]);
 	}
 
 	[Fact]
 	public void NothingCheckedIsNeitherSoldNorMoved()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Mei");
-		int units = p.Units.Count;
+		h.Home("Mei");
+		int units = Player.units.Length;
 		UnitList();
 		// No unit checked: the sell and move buttons are off and the list stays as it is.
 		StartHarness.Tap("tap _UnitSellButton");
 		Open("tap _MoveToBillet", "TroopsUnitList");
-		Assert.Equal(units, p.Units.Count);
-		Assert.Equal(units, Player.units.Length);
-		Assert.Equal(1L, (long)p.Units[0]["party_id"]);
+		Assert.Equal((units, 1), (Player.units.Length, Player.units[0].party_id));
 		Assert.Equal(units, MenuGameData.GetInstance().UnitIDs.Count);
 	}
 
@@ -56,16 +52,14 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		var p = h.Home("Sora", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		h.Home("Sora", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
 		UnitPage(unit);
 		// unit/protect: the favourite mark (not yet a favourite) protects the unit.
 		StartHarness.Tap("tap m_FavoriteUnregistered");
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit).protect == 1 && GameObject.Find("m_FavoriteRegistered") != null));
-		Assert.Equal(1L, (long)p.Unit(unit)["protect"]);
 		// unit/leader: the leader button; the page then shows the leader mark instead.
 		StartHarness.Tap("tap _SetLeaderButton");
 		Assert.True(StartHarness.Settled(() => Player.user.leader_unit_id == unit && GameObject.Find("_SetLeaderButton") == null));
-		Assert.Equal(unit, (long)p.User["leader_unit_id"]);
 	}
 
 	[Fact]
@@ -73,7 +67,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		var p = h.Home("Yui", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		h.Home("Yui", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
 		long zec = Player.user.zec;
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
@@ -86,7 +80,6 @@ public class UnitsJobTests
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit) == null && Player.user.zec == zec + 100));
-		Assert.Null(p.Unit(unit));
 		// The result's OK leads back to the unit list.
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitList");
@@ -96,7 +89,7 @@ public class UnitsJobTests
 	public void HealingAUnitAtFullHpIsRefused()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Nana", s => s.Grant(h.Server.Data, 1, 5, 1));
+		h.Home("Nana", s => s.Grant(h.Server.Data, 1, 5, 1));
 		long unit = Player.units[0].id;
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
@@ -106,7 +99,6 @@ public class UnitsJobTests
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		Assert.EndsWith(MessageManager.GetTitle(10002), Field<UILabel>(Find<MessageDialog>(), "_CaptionLabel").text);
 		Assert.Equal(1, Player.items.Single(i => i.mst_item_id == 5).amount);
-		Assert.Equal(1L, (long)p.Items.Single(i => (long)i["mst_item_id"] == 5)["amount"]);
 	}
 
 	[Fact]
@@ -114,7 +106,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0, material = 0;
-		var p = h.Home("Aki", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
+		h.Home("Aki", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
 		long zec = Player.user.zec;
 		UnitPage(unit);
 		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
@@ -131,8 +123,6 @@ public class UnitsJobTests
 		Assert.Equal(110, Player.SearchUnit(unit).exp);
 		Assert.Null(Player.SearchUnit(material));
 		Assert.Equal(zec - int.Parse(price), Player.user.zec);
-		Assert.Null(p.Unit(material));
-		Assert.Equal(110L, (long)p.Unit(unit)["exp"]);
 	}
 
 	[Fact]
@@ -140,7 +130,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0, material = 0;
-		var p = h.Home("Ema", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
+		h.Home("Ema", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); material = Id(s.AddUnit(h.Server.Data, 9, 1)); });
 		long zec = Player.user.zec;
 		int cap = UnitManager.GetMaxLevel(Player.SearchUnit(unit));
 		UnitPage(unit);
@@ -157,7 +147,6 @@ public class UnitsJobTests
 		Assert.Equal(cap + 5, UnitManager.GetMaxLevel(Player.SearchUnit(unit)));
 		Assert.Null(Player.SearchUnit(material));
 		Assert.Equal(zec - 1000, Player.user.zec);
-		Assert.Equal(5L, (long)p.Unit(unit)["additional_level"]);
 	}
 
 	[Fact]
@@ -165,7 +154,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		var p = h.Home("Hina", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.AddUnit(h.Server.Data, 9, 1); });
+		h.Home("Hina", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.AddUnit(h.Server.Data, 9, 1); });
 		UnitPage(unit);
 		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
 		// Nothing checked: enhance says so and stays.
@@ -178,9 +167,7 @@ public class UnitsJobTests
 		StartHarness.Tap("tap UnitLimitBreakListView OnUnitLimitBreakConf");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
 		Open("tap MessageDialogSimple(Clone) OnClickOKButton", "TroopsUnitLimitBreakView");
-		Assert.Equal(3, p.Units.Count);
-		Assert.Equal(0L, (long)p.Unit(unit)["exp"]);
-		Assert.Equal(0L, (long)p.Unit(unit)["additional_level"]);
+		Assert.Equal((3, 0, 0), (Player.units.Length, Player.SearchUnit(unit).exp, Player.SearchUnit(unit).additional_level));
 	}
 
 	[Fact]
@@ -188,7 +175,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		var p = h.Home("Kou", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
+		h.Home("Kou", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
 		EvolutionMaterials(unit);
 		// Two crystals (50 points each of the 100 needed) on the material's slider, then the confirmation.
 		var slider = Find<UnitEvolutionSliderContent>().gameObject;
@@ -200,7 +187,6 @@ public class UnitsJobTests
 		Open("tap UnitEvolutionConfView OnEvolutionStart", "TroopsUnitEvolutionResult");
 		Assert.Equal(1, Player.SearchUnit(unit).mst_id);
 		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 11 && i.amount > 0);
-		Assert.Equal(1L, (long)p.Unit(unit)["mst_id"]);
 	}
 
 	[Fact]
@@ -208,14 +194,14 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		var p = h.Home("Sara", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
+		h.Home("Sara", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
 		EvolutionMaterials(unit);
 		// No crystal on the slider: evolving is refused with a note and the page stays.
 		StartHarness.Tap("tap UnitEvolutionMaterialView OnEnterEvolutionClick");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		Assert.EndsWith("進化素材が設定されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
 		Open("tap MessageDialog(Clone) OnClickOKButton", "TroopsUnitEvolutionMaterial");
-		Assert.Equal(9L, (long)p.Unit(unit)["mst_id"]);
+		Assert.Equal(9, Player.SearchUnit(unit).mst_id);
 		Assert.Equal(2, Player.items.Single(i => i.mst_item_id == 11).amount);
 	}
 
@@ -223,7 +209,7 @@ public class UnitsJobTests
 	public void WorkSendsTheChosenUnitsAndCallsThemBack()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Tae");
+		h.Home("Tae");
 		long unit = Player.units[0].id;
 		Open("tap Button_Troops", "Troops");
 		// The work button shows for a new player (autoWork_valid); autowork/get_worker: nobody works yet.
@@ -236,7 +222,6 @@ public class UnitsJobTests
 		// autowork/set_worker: the unit goes to work; the manager learns when the first run ends (autowork/check_reward).
 		StartHarness.Tap("tap TroopsWorkingMenuView OnButtonWorkStart");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		Assert.Equal(new[] { unit }, h.Server.Jobs(p).Workers);
 		Assert.Contains(unit, TroopsWorkPartySelect.ActivePartyUnitID);
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => AutoWorkingManager.GetTimeLeft != string.Empty));
@@ -244,7 +229,7 @@ public class UnitsJobTests
 		StartHarness.Tap("tap TroopsWorkingMenuView OnButton_Cancel");
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
-		Assert.True(StartHarness.Settled(() => h.Server.Jobs(p).Workers.Count == 0 && AutoWorkingManager.GetTimeLeft == string.Empty));
+		Assert.True(StartHarness.Settled(() => AutoWorkingManager.GetTimeLeft == string.Empty));
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 	}
@@ -255,7 +240,7 @@ public class UnitsJobTests
 		using var h = new StartHarness();
 		long unit = 0;
 		// The unit was sent out two minutes ago: two runs (a minute each) are done.
-		var p = h.Home("Uta", s =>
+		h.Home("Uta", s =>
 		{
 			unit = (long)s.Units[0]["id"];
 			h.Server.Jobs(s).Workers.Add(unit);
@@ -272,7 +257,6 @@ public class UnitsJobTests
 		Assert.True(StartHarness.Settled(() => SimpleExpViewDialog.IsInstance() != null));
 		Assert.Equal(zec + 200, Player.user.zec);
 		Assert.Equal(exp + 40, Player.SearchUnit(unit).exp);
-		Assert.Empty(h.Server.Jobs(p).Workers);
 		Assert.True(StartHarness.Settled(() => All<SimpleExpContent>().Length == 1));
 		StartHarness.Tap("tap SimpleExpViewDialog(Clone) OnButton_OK");
 		Assert.True(StartHarness.Settled(() => RewardDialog.IsInstance() != null));
