@@ -39,7 +39,8 @@ public static class Scenes
 		EngineHost.RegisterScene("HomeMenu", () =>
 		{
 			HomeMenu.Build();
-			Root("WebViewManager", typeof(WebViewManager));
+			// The manager carries the native web view, and its panel prefab (header, footers, the loading cover) opens over the page.
+			Set(Root("WebViewManager", typeof(WebViewManager), typeof(WebViewObject)).GetComponent<WebViewManager>(), "_WebViewPrefab", HomeMenu.Asset("WebViewPanel", typeof(WebViewPanel)));
 			Units();
 			// The pages pose units (troops' top page, previews) from the factory's pose template.
 			Set(UnityEngine.Object.FindObjectOfType(typeof(UnitFactory)), "unitPoseTemplate", HomeMenu.Asset("UnitPose", typeof(UnitControllerPose)));
