@@ -207,6 +207,7 @@ public partial class GameController : MonoBehaviour
 						if (leader == null && entries[i] == gameInfo.frontUnits)
 						{
 							leader = uc;
+							centerUnit = uc;
 						}
 						uc.formation = formations[playerUnits.Count % formations.Length];
 					}
