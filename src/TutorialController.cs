@@ -1198,10 +1198,10 @@ public class TutorialController : MonoBehaviour
 			// before the failure are kept.
 			try
 			{
-				var lst = JsonMapper.ToObject<KeyValuePair<string, int>[]>(SPlayerPrefs.GetString("TutorialFlag", String.Empty));
-				for (int j = 0; j < lst.Length; ++j)
+				var lst = JsonMapper.ToObject(SPlayerPrefs.GetString("TutorialFlag", String.Empty));
+				for (int j = 0; j < lst.Count; ++j)
 				{
-					m_TutorialFlag.Add(lst[j].Key, lst[j].Value);
+					m_TutorialFlag.Add((string)lst[j]["Key"], (int)lst[j]["Value"]);
 				}
 			}
 			catch (Exception e)
