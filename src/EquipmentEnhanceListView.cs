@@ -480,6 +480,8 @@ public class EquipmentEnhanceListView : SubPageContent {
 
 		// 強化素材リストの再初期化
 		MenuGameData.GetInstance().InitEquipmentList(select_items.ToArray());
+		_CameraListView.ResetScrollArea(select_items.Count);
+		_CameraListView.ContentUpdate();
 
 
 		_IsNextPage = true;
