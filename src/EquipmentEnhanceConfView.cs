@@ -306,7 +306,7 @@ public class EquipmentEnhanceConfView : SubPageContent
 	public void OnClick_ButtonBack()
 	{
 		Debug.LogWarning("OnClick_ButtonBack");
-		_MyRoomTop.OnClick_TroopsEquipEnhaceConf();
+		_MyRoomTop.OnClick_TroopsEquipEnhaceView();
 	}
 
 	//強化開始
