@@ -209,35 +209,36 @@ public class MyProfileView : SubPageContent
 		if(input.label.text != registeredString)
 		{
 			// もし前回もってきた文章と違うなら、submitかけます
+			string text = input.label.text;
 			MenuNetworkManager.PostWriteProfile(this.gameObject, wordsType, input.label.text, (ProfileWordsRes res) => {
 				
 				// 代入する
 				switch(wordsType)
 				{
 					case ProfileWordsType.Comment	:
-						Player.user.comment	= input.label.text;
+						Player.user.comment	= text;
 						// On success the stored user text is updated and the input cleared;
 						// ResetInput then refills the label from the stored text.
 						_InputProfile.value	= string.Empty;
 					break;
 
 					case ProfileWordsType.Entry		:
-						Player.user.entry_words = input.label.text;
+						Player.user.entry_words = text;
 						_InputEntry.value		= string.Empty;
 					break;
 
 					case ProfileWordsType.Skill		:
-						Player.user.skill_words = input.label.text;
+						Player.user.skill_words = text;
 						_InputSkill.value		= string.Empty;
 					break;
 
 					case ProfileWordsType.Help		:
-						Player.user.help_words	= input.label.text;
+						Player.user.help_words	= text;
 						_InputHelp.value		= string.Empty;
 					break;
 
 					case ProfileWordsType.Death		:
-						Player.user.death_words = input.label.text;
+						Player.user.death_words = text;
 						_InputDead.value		= string.Empty;
 					break;
 				}
