@@ -143,11 +143,11 @@ public class MessageDialogSimple : PopupDialogBase {
 	}
 	
 	static GameObject _Instance;
-	public static MessageDialog instance
+	public static MessageDialogSimple instance
 	{
 		get
 		{ 
-			return (_Instance != null)? _Instance.GetComponent<MessageDialog>(): CreateInstance("Prefabs/" + typeof(MessageDialogSimple).Name); 
+			return (_Instance != null)? _Instance.GetComponent<MessageDialogSimple>(): CreateInstance("Prefabs/" + typeof(MessageDialogSimple).Name); 
 		}
 	}
 
@@ -209,10 +209,10 @@ public class MessageDialogSimple : PopupDialogBase {
 	}
 
 	//Prefabのリソースからインスタンス生成
-	public static MessageDialog CreateInstance(string prefabName)
+	public static MessageDialogSimple CreateInstance(string prefabName)
 	{
 		_Instance = GameObject.Instantiate(Resources.Load(prefabName)) as GameObject;
-		return _Instance.GetComponent<MessageDialog>();
+		return _Instance.GetComponent<MessageDialogSimple>();
 	}
 	
 	//サーバーから返ってくるエラークリエイター

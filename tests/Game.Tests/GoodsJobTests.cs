@@ -40,7 +40,7 @@ public class GoodsJobTests
 		StartHarness.Tap("tap _SellButton");
 		StartHarness.Tap("tap EquipmentListView OnSellClick");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Equal("対象が選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text.Split(']').Last());
+		Assert.Equal("対象が選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text.Split(']').Last());
 		Assert.True(Page("TroopsEquipmentList"));
 		Assert.Equal(4, p.Weapons.Count + p.Cloths.Count);
 	}
@@ -206,7 +206,7 @@ public class GoodsJobTests
 		// Nothing selected: the receipt is refused.
 		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text);
+		Assert.EndsWith("選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text);
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		// All selected, present/receive: the items and the unit are the player's, the box is empty.
 		StartHarness.Tap("tap _ButtonSelect");

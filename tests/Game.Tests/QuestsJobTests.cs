@@ -122,10 +122,9 @@ public class QuestsJobTests
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => Player.ActivePoint(Player.user) == 11));
 		Assert.Equal((20L, 20), ((long)me.User["vel"], Player.user.vel));
-		// (The closing question dialog takes the answer's dialog with it when the answer comes within its fade): the start
-		// again once the button takes taps again.
-		Assert.True(StartHarness.Until(() => GameObject.Find("_GameStartButton").GetComponent<UIButton>().isEnabled));
-		StartHarness.Tap("tap _GameStartButton");
+		// The answer's dialog: its OK starts the quest again.
+		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
 		Assert.Equal(("quest", 6L), (me.Jobs.Battle.Kind, (long)me.User["active_point"]));	// the party's cost, 5
 	}

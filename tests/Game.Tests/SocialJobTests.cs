@@ -382,5 +382,5 @@ public class SocialJobTests
 	static bool Row(string name) { return GameObject.Find(name) != null; }
 
 	// The text of the simple message dialog (a MessageDialog loaded as Prefabs/MessageDialogSimple).
-	static string Message() { return Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text; }
+	static string Message() { return Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text; }
 }

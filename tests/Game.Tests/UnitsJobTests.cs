@@ -201,7 +201,7 @@ public class UnitsJobTests
 		// Nothing checked: enhance says so and stays.
 		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("合成対象が選択されていません。", Field<UILabel>(Find<MessageDialog>(), "_MessageLabel").text);
+		Assert.EndsWith("合成対象が選択されていません。", Field<UILabel>(Find<MessageDialogSimple>(), "_MessageLabel").text);
 		Open("tap MessageDialogSimple(Clone) OnClickOKButton", "TroopsUnitEnhanceView");
 		// The same for limit break.
 		Open("tap _LimitBreakButtonEnable", "TroopsUnitLimitBreakView");
