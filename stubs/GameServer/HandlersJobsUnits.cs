@@ -148,8 +148,11 @@ namespace GameServer
 						lv = Math.Max(lv, L(unit["level"]));
 						add = Math.Max(add, L(unit["additional_level"]));
 					}
-					long step = Math.Max(1, L(UnitLevelRow(mst).GetValueOrDefault("addAdditionalLevel", 1L)));
-					rows.Add(Row("mst_unit_id", mst, "category", 1L, "lv_max", lv, "lv_limit_break_max", lv, "limit_break_max", add / step));
+					Dictionary<string, object> levels = UnitLevelRow(mst);
+					long step = Math.Max(1, L(levels.GetValueOrDefault("addAdditionalLevel", 1L)));
+					// The milestones as flags: the rarity's max level reached, its limit-break level reached.
+					long lvMax = lv >= L(levels.GetValueOrDefault("maxLevel")) ? 1 : 0, lvLimitBreakMax = lv >= L(levels.GetValueOrDefault("limitBreak")) ? 1 : 0;
+					rows.Add(Row("mst_unit_id", mst, "category", 1L, "lv_max", lvMax, "lv_limit_break_max", lvLimitBreakMax, "limit_break_max", add / step));
 				}
 				return Row("units", rows);
 			});
