@@ -296,6 +296,7 @@ public static class HomeMenu
 		(typeof(MissionListView), "_DetailDialogPrefab", new[] { typeof(MissionDetailDialog) }), (typeof(PartySelectScrollPanel), "_ListElementPrefab", new[] { typeof(PartyScrollListElement) }),
 		(typeof(GachaScrollPanel), "_GachaListButtonPrefabs", new[] { typeof(GachaShortcutButton), typeof(UIButtonHighlight) }), (typeof(UnitDetailView), "_UnitViewPrefab", new[] { typeof(UnitViewController) }),
 		(typeof(UnitCollectionListView), "_UnitViewPrefab", new[] { typeof(UnitViewController) }), (typeof(UnitEnhanceListView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
+		(typeof(UnitCollectionListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }),
 		(typeof(UnitEnhanceListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitEnhanceConfView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
 		(typeof(UnitEnhanceConfView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitLimitBreakListView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
 		(typeof(UnitLimitBreakListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitLimitBreakConfView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
