@@ -371,9 +371,11 @@ public static class HomeMenu
 			else if (host == 0)
 			{
 				control = Place<SubPageControl>(hosts[0], "Page" + name, typeof(SubPageControl));
-				var pivot = Scenes.Part(control, "m_Pivot");
-				pivot.SetActive(false);
-				Scenes.Set(control, "m_Content", views[page.view] = Place<SubPageContent>(pivot, page.view.Name, page.view));
+				// The view's own object is the pivot: a caller that shows the view (PartySelectScrollPanel) can message it at once.
+				var view = Place<SubPageContent>(control.gameObject, page.view.Name, page.view);
+				view.gameObject.SetActive(false);
+				Scenes.Set(control, "m_Pivot", view.gameObject);
+				Scenes.Set(control, "m_Content", views[page.view] = view);
 			}
 			else if (host >= 2)
 			{
