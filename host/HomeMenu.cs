@@ -299,6 +299,7 @@ public static class HomeMenu
 		(typeof(MissionListView), "_DetailDialogPrefab", new[] { typeof(MissionDetailDialog) }), (typeof(PartySelectScrollPanel), "_ListElementPrefab", new[] { typeof(PartyScrollListElement) }),
 		(typeof(GachaScrollPanel), "_GachaListButtonPrefabs", new[] { typeof(GachaShortcutButton), typeof(UIButtonHighlight) }), (typeof(UnitDetailView), "_UnitViewPrefab", new[] { typeof(UnitViewController) }),
 		(typeof(UnitCollectionListView), "_UnitViewPrefab", new[] { typeof(UnitViewController) }), (typeof(UnitEnhanceListView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
+		(typeof(UnitCollectionListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }),
 		(typeof(UnitEnhanceListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitEnhanceConfView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
 		(typeof(UnitEnhanceConfView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitLimitBreakListView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
 		(typeof(UnitLimitBreakListView), "_ContentPrefab", new[] { typeof(UnitEmphaticContent) }), (typeof(UnitLimitBreakConfView), "_PanelPrefab", new[] { typeof(EnhanceViewPanel) }),
@@ -373,9 +374,11 @@ public static class HomeMenu
 			else if (host == 0)
 			{
 				control = Place<SubPageControl>(hosts[0], "Page" + name, typeof(SubPageControl));
-				var pivot = Scenes.Part(control, "m_Pivot");
-				pivot.SetActive(false);
-				Scenes.Set(control, "m_Content", views[page.view] = Place<SubPageContent>(pivot, page.view.Name, page.view));
+				// The view's own object is the pivot: a caller that shows the view (PartySelectScrollPanel) can message it at once.
+				var view = Place<SubPageContent>(control.gameObject, page.view.Name, page.view);
+				view.gameObject.SetActive(false);
+				Scenes.Set(control, "m_Pivot", view.gameObject);
+				Scenes.Set(control, "m_Content", views[page.view] = view);
 			}
 			else if (host >= 2)
 			{

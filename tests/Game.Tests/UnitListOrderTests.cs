@@ -117,7 +117,7 @@ public class UnitListOrderTests : IDisposable
 		StartHarness.Tap("tap Favorite");
 		StartHarness.Tap("tap UnitListOrderPanel(Clone) OnEnterClicked");
 		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("条件に合うユニットがいません。", StartHarness.Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialog>(), "_MessageLabel").text);
+		Assert.EndsWith("条件に合うユニットがいません。", StartHarness.Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text);
 		Assert.Equal(2, MenuGameData.GetInstance().UnitIDs.Count);
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().UnitIDs.Count == 0));
