@@ -42,44 +42,10 @@ namespace UnityEngine
 		// (a relative name under persistentDataPath).
 		public static void CaptureScreenshot(string filename)
 		{
-			var path = System.IO.Path.Combine(persistentDataPath, filename);
+			var path = Path.Combine(persistentDataPath, filename);
 			Debug.Log("Application.CaptureScreenshot: " + path);
-			var rows = new System.IO.MemoryStream();
-			using (var z = new System.IO.Compression.ZLibStream(rows, System.IO.Compression.CompressionLevel.Fastest, true))
-				for (int y = 0; y < Screen.height; y++)
-					z.Write(new byte[1 + Screen.width * 3]);	// filter 0, then RGB 0 0 0
-			var header = new byte[13];
-			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, Screen.width);
-			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), Screen.height);
-			(header[8], header[9]) = (8, 2);	// 8 bits a channel, RGB
-			using (var png = System.IO.File.Create(path))
-			{
-				png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
-				Chunk(png, "IHDR", header);
-				Chunk(png, "IDAT", rows.ToArray());
-				Chunk(png, "IEND", new byte[0]);
-			}
-		}
-
-		// A PNG chunk: its length, its type and data, their CRC-32.
-		static void Chunk(System.IO.Stream png, string type, byte[] data)
-		{
-			var body = new byte[4 + data.Length];
-			System.Text.Encoding.ASCII.GetBytes(type, 0, 4, body, 0);
-			data.CopyTo(body, 4);
-			uint crc = 0xFFFFFFFF;
-			foreach (var b in body)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++)
-					crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
-			}
-			var word = new byte[4];
-			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(word, data.Length);
-			png.Write(word);
-			png.Write(body);
-			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(word, ~crc);
-			png.Write(word);
+			using (var png = File.Create(path))
+				BigGustave.PngBuilder.Create(Screen.width, Screen.height, false).Save(png);
 		}
 	}
 }
