@@ -143,11 +143,10 @@ public class BattleTests
 	public void WonFriendBattleGivesExpAndLeadsBackToTheFriends()
 	{
 		using var h = new StartHarness();
-		h.SignUp("Aki");
+		GameServer.Player aki = h.SignUp("Aki");
 		h.Home("Kai", p =>
 		{
-			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
-			(p.Friends, aki.Friends) = (new List<long> { aki.Id }, new List<long> { p.Id });
+			Befriend(p, aki);
 			p.AddUnit(h.Server.Data, 1, 1);
 		});
 		// The friend's profile: its VS button reads the friend battle world's stages (quest), then stage select.

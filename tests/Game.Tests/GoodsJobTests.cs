@@ -37,8 +37,7 @@ public class GoodsJobTests
 		// Nothing checked: the sell button takes no touch, and the list's sale shows its error.
 		StartHarness.Tap("tap _SellButton");
 		StartHarness.Tap("tap EquipmentListView OnSellClick");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Equal("対象が選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text.Split(']').Last());
+		Assert.Equal("対象が選択されていません。", Dialog("MessageDialogSimple(Clone)").Split(']').Last());
 		Assert.True(Page("TroopsEquipmentList"));
 		Assert.Equal(4, Player.GetEquipmentNum());
 	}
@@ -196,8 +195,7 @@ public class GoodsJobTests
 		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 4));
 		// Nothing selected: the receipt is refused.
 		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("選択されていません。", Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text);
+		Assert.EndsWith("選択されていません。", Dialog("MessageDialogSimple(Clone)"));
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		// All selected, present/receive: the items and the unit are the player's, the box is empty.
 		StartHarness.Tap("tap _ButtonSelect");

@@ -43,12 +43,8 @@ public class QuestsJobTests
 	public void StageSelectListsTheFriendsAsHelpers()
 	{
 		using var h = new StartHarness();
-		h.SignUp("Aki");
-		h.Home("Kai", p =>
-		{
-			GameServer.Player aki = h.Server.Players.All.Single(o => o.Name == "Aki");
-			(p.Friends, aki.Friends) = (new System.Collections.Generic.List<long> { aki.Id }, new System.Collections.Generic.List<long> { p.Id });
-		});
+		GameServer.Player aki = h.SignUp("Aki");
+		h.Home("Kai", p => Befriend(p, aki));
 		// The stage's side menu asks friend/quest for the helpers; the party select's friend list shows them.
 		ToStage(10001);
 		Assert.True(StartHarness.Until(() => MenuGameData.GetInstance().PickupFriendlyForces.Count == 1));
@@ -259,13 +255,6 @@ public class QuestsJobTests
 		PickParty("AdvanceEventVSConf");
 		StartHarness.Tap("tap _GameStartButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-	}
-
-	// The text of the named dialog once it is open.
-	static string Dialog(string name)
-	{
-		Assert.True(StartHarness.Opened(name), name);
-		return Field<UILabel>(GameObject.Find(name).GetComponent<PopupDialogBase>(), "_MessageLabel").text;
 	}
 
 	// The VS event's opponents: the Advance tab, the event's button.

@@ -232,8 +232,7 @@ public class SocialJobTests
 		var (me, _) = Home(h, "Mio", null);
 		Barracks();
 		Input("tap _SerialButton", "1234567890123456");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Contains("受け取り所に送られました", Message());
+		Assert.Contains("受け取り所に送られました", Dialog("MessageDialogSimple(Clone)"));
 		Assert.Contains("1234567890123456", me.Jobs.Serials);
 		Assert.Contains(me.Jobs.Presents, p => (string)p["title"] == "シリアルコード");
 	}
@@ -245,8 +244,7 @@ public class SocialJobTests
 		var (me, _) = Home(h, "Mio", null);
 		Barracks();
 		Input("tap _SerialButton", null);
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Contains("シリアルが入力されていません。", Message());
+		Assert.Contains("シリアルが入力されていません。", Dialog("MessageDialogSimple(Clone)"));
 		Assert.Empty(me.Jobs?.Serials ?? new HashSet<string>());
 	}
 
@@ -260,8 +258,7 @@ public class SocialJobTests
 		StartHarness.Tap("tap _InviteButton");
 		Assert.True(StartHarness.Settled(() => Find<FriendInviteDialog>() is FriendInviteDialog d && d._MyInviteCode_Label.text == GameServer.Server.InviteCode(me)));
 		Input("tap _InviteDialogPrefab(Clone) Open_InputDialog", GameServer.Server.InviteCode(aki));
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Contains("を3個受け取りました", Message());
+		Assert.Contains("を3個受け取りました", Dialog("MessageDialogSimple(Clone)"));
 		Assert.Equal((aki.Id, 1L), (me.Jobs.InvitedBy, aki.Jobs.Invites));
 		Assert.All(new[] { me, aki }, p => Assert.Contains(p.Jobs.Presents, r => (string)r["title"] == "招待"));
 	}
@@ -275,8 +272,7 @@ public class SocialJobTests
 		StartHarness.Tap("tap _InviteButton");
 		Assert.True(StartHarness.Settled(() => GameObject.Find("_InviteDialogPrefab(Clone)") != null));
 		Input("tap _InviteDialogPrefab(Clone) Open_InputDialog", null);
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.Contains("招待コードが入力されていません。", Message());
+		Assert.Contains("招待コードが入力されていません。", Dialog("MessageDialogSimple(Clone)"));
 		Assert.Equal(0L, me.Jobs.InvitedBy);
 	}
 
@@ -315,12 +311,6 @@ public class SocialJobTests
 		return (h.Home(name, p => setup?.Invoke(p, o)), o);
 	}
 
-	static void Befriend(ServerPlayer a, ServerPlayer b)
-	{
-		a.Friends.Add(b.Id);
-		b.Friends.Add(a.Id);
-	}
-
 	// The stage cleared on the server (its quest row made if the player has none).
 	static void Clear(ServerPlayer p, long stage)
 	{
@@ -354,7 +344,4 @@ public class SocialJobTests
 	}
 
 	static bool Row(string name) { return GameObject.Find(name) != null; }
-
-	// The text of the simple message dialog (a MessageDialog loaded as Prefabs/MessageDialogSimple).
-	static string Message() { return Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text; }
 }

@@ -88,6 +88,20 @@ sealed class StartHarness : IDisposable
 
 	public static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
 
+	// The text of the named dialog once it is open.
+	public static string Dialog(string name)
+	{
+		Assert.True(Opened(name), name);
+		return Field<UILabel>(GameObject.Find(name).GetComponent<PopupDialogBase>(), "_MessageLabel").text;
+	}
+
+	// Two players made friends on the server.
+	public static void Befriend(GameServer.Player a, GameServer.Player b)
+	{
+		a.Friends.Add(b.Id);
+		b.Friends.Add(a.Id);
+	}
+
 	// A field, private or inherited, of a game object.
 	public static T Field<T>(object owner, string name)
 	{

@@ -90,12 +90,6 @@ public class UnitListOrderTests : IDisposable
 		return GameObject.Find("UnitListOrderPanel(Clone)").GetComponent<UnitListOrderPanel>();
 	}
 
-	static void UnitList()
-	{
-		StartHarness.Open("tap Button_Troops", "Troops");
-		StartHarness.Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
-	}
-
 	// The window from the unit list: an order re-sorts the list and is kept in the options; favourites only, when no
 	// unit is one, shows message 10026 before it empties the list.
 	[Fact]
@@ -104,7 +98,7 @@ public class UnitListOrderTests : IDisposable
 		using var h = new StartHarness();
 		long rare = 0, plain = 0;
 		h.Home("Yui", s => { plain = (long)s.Units[0]["id"]; rare = (long)s.AddUnit(h.Server.Data, 1, 1)["id"]; });
-		UnitList();
+		UnitsJobTests.UnitList();
 		Assert.Equal(new[] { rare, plain }, MenuGameData.GetInstance().UnitIDs);	// the first run's rarity, descending
 		Window();
 		StartHarness.Tap("tap Asc");
@@ -116,8 +110,7 @@ public class UnitListOrderTests : IDisposable
 		Window();
 		StartHarness.Tap("tap Favorite");
 		StartHarness.Tap("tap UnitListOrderPanel(Clone) OnEnterClicked");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("条件に合うユニットがいません。", StartHarness.Field<UILabel>(GameObject.Find("MessageDialogSimple(Clone)").GetComponent<MessageDialogSimple>(), "_MessageLabel").text);
+		Assert.EndsWith("条件に合うユニットがいません。", StartHarness.Dialog("MessageDialogSimple(Clone)"));
 		Assert.Equal(2, MenuGameData.GetInstance().UnitIDs.Count);
 		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Settled(() => MenuGameData.GetInstance().UnitIDs.Count == 0));
@@ -130,7 +123,7 @@ public class UnitListOrderTests : IDisposable
 	{
 		using var h = new StartHarness();
 		h.Home("Eri");
-		UnitList();
+		UnitsJobTests.UnitList();
 		UnitListOrderPanel panel = Window();
 		foreach (SortMaskUnitElement kind in panel.MaskList.Where(e => e.Type != SortMaskUnit.Gun && e.Type != SortMaskUnit.Favorite))
 			StartHarness.Tap("tap " + kind.name);

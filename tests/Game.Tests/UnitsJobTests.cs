@@ -159,8 +159,7 @@ public class UnitsJobTests
 		Open("tap _UnitEnhanceButton", "TroopsUnitEnhanceView");
 		// Nothing checked: enhance says so and stays.
 		StartHarness.Tap("tap UnitEnhanceListView OnUnitEnhanceConf");
-		Assert.True(StartHarness.Opened("MessageDialogSimple(Clone)"));
-		Assert.EndsWith("合成対象が選択されていません。", Field<UILabel>(Find<MessageDialogSimple>(), "_MessageLabel").text);
+		Assert.EndsWith("合成対象が選択されていません。", Dialog("MessageDialogSimple(Clone)"));
 		Open("tap MessageDialogSimple(Clone) OnClickOKButton", "TroopsUnitEnhanceView");
 		// The same for limit break.
 		Open("tap _LimitBreakButtonEnable", "TroopsUnitLimitBreakView");
@@ -295,7 +294,7 @@ public class UnitsJobTests
 	}
 
 	// The troops' unit list (from the troops tab).
-	static void UnitList()
+	internal static void UnitList()
 	{
 		Open("tap Button_Troops", "Troops");
 		Open("tap MyRoomTop OnTroopsUnitListClick", "TroopsUnitList");
