@@ -60,6 +60,8 @@ public static class Scenes
 			Part(ui, "gameTitleUI", typeof(TweenAlpha), typeof(TweenScale)).SetActive(false);
 			foreach (var hidden in new[] { "bossDialog", "rankUpDialog", "PauseUI", "victoryUI", "sectionVictoryUI", "defeatUI", "timeoutUI", "retreatUI", "gameStartUI" })
 				Part(ui, hidden).SetActive(false);
+			// The UI's camera takes the touches (UICamera).
+			Part(ui, "uiCamera", typeof(Camera), typeof(UICamera));
 			var result = Part(ui, "gameResultUI", typeof(PreResultInterfaceController)).GetComponent<PreResultInterfaceController>();
 			Set(result, "_StageInterfaceController", ui);
 			var stars = Part(result, "m_DifficultStarsParent", typeof(ObjectList));
@@ -104,7 +106,9 @@ public static class Scenes
 				return fairy;
 			}));
 			Set(game, "fairy", None<FairyController>());
+			// The battle camera (MainCamera), raised behind the field and looking down at it.
 			var camera = Root("CameraController", typeof(Camera), typeof(ShaderReplacement), typeof(Animation), typeof(CameraController));
+			(camera.tag, camera.transform.position, camera.transform.rotation) = ("MainCamera", new Vector3(0f, 12f, -10f), Quaternion.Euler(45f, 0f, 0f));
 			camera.GetComponent<Animation>().AddClip(new AnimationClip { name = "Camera_StageClear", length = 1f }, "Camera_StageClear");
 			var movie = Root("StageMovieController", typeof(StageMovieController)).GetComponent<StageMovieController>();
 			Set(movie, "m_MainCamera", camera);
@@ -112,10 +116,12 @@ public static class Scenes
 			Part(movie, "m_MovieBGCamera", typeof(Camera));
 			var command = Root("CommandModeController", typeof(CommandModeController)).GetComponent<CommandModeController>();
 			Part(command, "_CommandModeUI", typeof(UIPanel));
-			// A defense map's unit cards.
+			// The cut-in of a deployed unit.
+			Part(command, "unitEnter", typeof(UnitEnter));
+			// A defense map's unit cards, dragged onto the field.
 			Set(command, "dropUnitIcon", EngineHost.Prefab(() =>
 			{
-				var card = new GameObject("DragDropUnitIcon", typeof(DragDropUnitIcon));
+				var card = new GameObject("DragDropUnitIcon", typeof(DragDropUnitIcon), typeof(UIDragObject));
 				Child(card, "Cost", typeof(UILabel));
 				return card;
 			}));
@@ -205,7 +211,8 @@ public static class Scenes
 		{
 			var unit = new GameObject("Unit", typeof(NavMeshAgent), typeof(UnitController));
 			Part(unit.GetComponent<UnitController>(), "moveAnchor", typeof(Animation));
-			Part(unit.GetComponent<UnitController>(), "modelTween", typeof(TweenScale), typeof(TweenChildrenColorProperty));
+			// The model's colour tween (the materials' _Color).
+			Part(unit.GetComponent<UnitController>(), "modelTween", typeof(TweenScale), typeof(TweenChildrenColorProperty)).GetComponent<TweenChildrenColorProperty>().property = "_Color";
 			Child(unit, "Voice", typeof(AudioSource), typeof(UnitAudioSource));
 			return unit;
 		}));
