@@ -217,6 +217,26 @@ public class BattleTests
 		Assert.Equal((20001, 6), (StageLoader.gameInfo.stageId, Player.user.active_point));
 	}
 
+	// The line-defence stage 10004 (its quest row given, as 10003 cleared opens it): a unit card dragged onto the field
+	// is deployed for its crystals, walks to the enemies' gate and breaks it; quest/finish clears the stage.
+	[Fact]
+	public void LineDefenceStageIsClearedByADeployedCard()
+	{
+		using var h = new StartHarness();
+		h.Home("Kai", p => p.Quests.Add(new Dictionary<string, object>(p.Quests[0]) { ["id"] = p.NewId(), ["mst_id"] = 10004L }));
+		Begin(() => QuestsJobTests.Sortie(10004));
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame && GameObject.Find("DragDropUnitIcon(Clone)") != null));
+		int crystals = CoinController.instance.Coin;
+		StartHarness.Tap("drag DragDropUnitIcon(Clone) 0 0");
+		// The party's unit on the field, the card gone from the hand, its cost (5) paid in crystals.
+		Assert.True(StartHarness.Until(() => GameController.instance.GetUnits(true).Any()));
+		Assert.Equal((Player.units[0].id, crystals - 5), (GameController.instance.GetUnits(true).Single().entryUnit.id, CoinController.instance.Coin));
+		Assert.Null(GameObject.Find("DragDropUnitIcon(Clone)"));
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Won();
+		Assert.True(Player.quests.Single(q => q.mst_id == 10004).cleared);
+	}
+
 	// The stage's start button, then the stage's first map loading.
 	static void Start(string map)
 	{
