@@ -296,7 +296,8 @@ namespace GameServer
 			Add("raid/status", true, c => Row("valid", 1L, "raid_stage_exist", RaidsOf(c.Player, c.Long("event_id")).Exists(Alive) ? 1L : 0L));
 			Add("raid/start", true, c =>
 			{
-				// An alive boss the player sees; mst_item_id, when given, is used up and its param3 is the damage it deals.
+				// An alive boss the player sees; mst_item_id, when given, is used up and its param3 is the damage it deals:
+				// taken off the boss's hp as the player's damage before the battle (raid_stage answers the hp after it).
 				// No action points are taken: the client checks none for a normal-raid map or a boss without a restart
 				// time, and the stand-in sets none.
 				Player p = c.Player;
@@ -328,6 +329,12 @@ namespace GameServer
 				b.RaidId = L(raid.Row["id"]);
 				b.Helpers = helpers;
 				Take(p, item, item > 0 ? 1 : 0);
+				if (item > 0)
+				{
+					long hurt = Math.Min(L(raid.Row["hp"]), Data.Int("mst_items", item, "param3"));
+					raid.Row["hp"] = L(raid.Row["hp"]) - hurt;
+					raid.Damage[p.Id] = raid.Damage.GetValueOrDefault(p.Id) + hurt;
+				}
 				List<object> help = new List<object>();
 				foreach (KeyValuePair<long, long> d in raid.Damage)
 				{

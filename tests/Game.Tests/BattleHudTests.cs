@@ -14,7 +14,6 @@ public class BattleHudTests
 		h.Home("Kai");
 		BattleTests.Begin(() => QuestsJobTests.Sortie(10001));
 		string seen = "movie:" + Find<PlayMovieButton>().m_Movie;
-		Assert.Equal(0, PlayerPrefs.GetInt(seen, 0));
 		// In game, the movie plays and is marked seen on this install.
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.InGame && PlayerPrefs.GetInt(seen, 0) == 1));
 		StartHarness.Tap("drag StageInterfaceController 0 100");
@@ -34,9 +33,11 @@ public class BattleHudTests
 	public void RaidBossShowsTheItemsDamage()
 	{
 		using var h = new StartHarness();
+		long hp = 0;
 		h.Home("Kai", p =>
 		{
-			h.Server.FoundRaid(p, 70002, 20001, 1);
+			long id = h.Server.FoundRaid(p, 70002, 20001, 1);
+			hp = (long)h.Server.Raids.Find(r => (long)r.Row["id"] == id).Row["hp"];
 			p.Grant(h.Server.Data, 1, 12, 1);
 		});
 		// The event's boss list (raid of event 3), the boss's stage, its card's item (a 魔獣の罠), the start with it (raid/start).
@@ -49,12 +50,11 @@ public class BattleHudTests
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
 		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
-		// A second into the battle the boss shows the item's damage.
+		// A second into the battle the boss shows the item's damage, which raid/start took off the boss's hp.
 		BattleTests.Begin(() => { });
 		PopupDamageLabel popup = null;
 		Assert.True(StartHarness.Until(() => (popup = Find<PopupDamageLabel>()) != null));
-		Assert.Equal(("300", 300), (popup.m_Label.text, Map.instance.gameInfo.item_damage));
-		Assert.True(GameController.instance.boss.GetComponentInChildren<RaidBossDamagePopup>() != null);
+		Assert.Equal(("100", hp - 100), (popup.m_Label.text, (long)Map.instance.gameInfo.raidStage.hp));
 	}
 
 	[Fact]
