@@ -72,6 +72,9 @@ public class GoodsJobTests
 		Assert.True(Page("TroopsEquipmentEnhanceView"));
 		EquipmentRow<EquipmentListContent>(material).SendMessage("OnContentSelectClick");
 		Open("tap EquipmentEnhanceListView OnClick_ButtonEnhanceEntry", "TroopsEquipmentEnhanceConf");
+		// The confirm page's Back returns to the material page, the material still chosen for the entry.
+		Open("tap EquipmentEnhanceConfView OnClick_ButtonBack", "TroopsEquipmentEnhanceView");
+		Open("tap EquipmentEnhanceListView OnClick_ButtonEnhanceEntry", "TroopsEquipmentEnhanceConf");
 		var conf = Find<EquipmentEnhanceConfView>();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(conf, "_UseGoldLabel").text == "50"));
 		Assert.Equal("60", Field<UILabel>(conf, "_GetExpLabel").text);
@@ -191,8 +194,7 @@ public class GoodsJobTests
 		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(header, "_PresentBoxLabel").text == "4"));
 		Open("tap Button_Barracks", "Barracks");
-		Open("tap MyRoomTop OnBarracksBaggageRoomClick", "BarracksBaggageRoom");
-		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == 4));
+		PresentBox(4);
 		// Nothing selected: the receipt is refused.
 		StartHarness.Tap("tap BaggageRoomListView OnPresentAcceptanceClick");
 		Assert.EndsWith("選択されていません。", Dialog("MessageDialogSimple(Clone)"));
@@ -212,27 +214,29 @@ public class GoodsJobTests
 	public void ItemExchangeSendsTheGoodsToThePresents()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Mei", s => s.Grant(h.Server.Data, 1, 7, 3));
+		h.Home("Mei", s => s.Grant(h.Server.Data, 1, 7, 3));
 		ItemExchange();
-		// exchangeshop/exchange: three medals for a dagger, sent to the presents.
+		// exchangeshop/exchange: three medals for a dagger, sent to the present box.
 		StartHarness.Tap("tap _ButtonOK");
-		Assert.True(StartHarness.Settled(() => GameObject.Find("MessageDialog(Clone)") != null && Player.items.All(i => i.mst_item_id != 7 || i.amount == 0)));
-		Assert.Equal(5, p.Jobs.Presents.Count);
-		Assert.Equal(1002L, (long)p.Jobs.Presents.Last()["target_id"]);
+		Assert.EndsWith("アイテムは受け取り所に送られました。", Dialog("MessageDialog(Clone)"));
+		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 7 && i.amount > 0);
+		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		Assert.Contains(PresentBox(5), r => r.type_id == RewardType.Weapon && r.target_id == 1002);
 	}
 
 	[Fact]
 	public void ItemExchangeWithoutMedalsIsRefused()
 	{
 		using var h = new StartHarness();
-		var p = h.Home("Tao");
+		h.Home("Tao");
 		ItemExchange();
-		// Too few medals: the dialog says so and its OK takes no touch.
+		// Too few medals: the dialog says so and its OK takes no touch; the present box holds only the new player's four.
 		var dialog = Find<ItemExchangeDialog>();
 		Assert.Equal("交換メダルが足りません。", Field<UILabel>(dialog, "_CenterLabel").text);
 		StartHarness.Tap("tap _ButtonOK");
 		Assert.True(StartHarness.Settled(() => dialog.IsOpened));
-		Assert.Equal(4, p.Jobs.Presents.Count);
+		StartHarness.Tap("tap ItemExchangeDialog(Clone) OnClickCancelButton");
+		PresentBox(4);
 	}
 
 	static void EquipmentList()
@@ -255,6 +259,14 @@ public class GoodsJobTests
 		Assert.True(Page("BarracksItemExchange") && StartHarness.Settled(() => Rows<ItemExchangeListContent>().Length == 1));
 		StartHarness.Tap("tap ItemExchangeListContent(Clone) OnContentSelectClick");
 		Assert.True(StartHarness.Opened("ItemExchangeDialog(Clone)"));
+	}
+
+	// The present box's page (present) once it lists the count of rows: the player's presents.
+	internal static Present[] PresentBox(int count)
+	{
+		Open("tap MyRoomTop OnBarracksBaggageRoomClick", "BarracksBaggageRoom");
+		Assert.True(StartHarness.Settled(() => Rows<ItemStockListContent>().Length == count));
+		return Player.presents;
 	}
 
 	// The MessageDialog's OK once it is open.

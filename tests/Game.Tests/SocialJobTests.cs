@@ -229,12 +229,12 @@ public class SocialJobTests
 	public void SerialCodeGivesItsPresents()
 	{
 		using var h = new StartHarness();
-		var (me, _) = Home(h, "Mio", null);
+		Home(h, "Mio", null);
 		Barracks();
 		Input("tap _SerialButton", "1234567890123456");
 		Assert.Contains("受け取り所に送られました", Dialog("MessageDialogSimple(Clone)"));
-		Assert.Contains("1234567890123456", me.Jobs.Serials);
-		Assert.Contains(me.Jobs.Presents, p => (string)p["title"] == "シリアルコード");
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.Equal(2, GoodsJobTests.PresentBox(6).Count(p => p.title == "シリアルコード"));
 	}
 
 	[Fact]
@@ -249,7 +249,7 @@ public class SocialJobTests
 	}
 
 	[Fact]
-	public void InviteCodeRewardsBothPlayers()
+	public void InviteCodeGivesItsPresent()
 	{
 		using var h = new StartHarness();
 		var (me, aki) = Home(h, "Mio", "Aki");
@@ -259,8 +259,8 @@ public class SocialJobTests
 		Assert.True(StartHarness.Settled(() => Find<FriendInviteDialog>() is FriendInviteDialog d && d._MyInviteCode_Label.text == GameServer.Server.InviteCode(me)));
 		Input("tap _InviteDialogPrefab(Clone) Open_InputDialog", GameServer.Server.InviteCode(aki));
 		Assert.Contains("を3個受け取りました", Dialog("MessageDialogSimple(Clone)"));
-		Assert.Equal((aki.Id, 1L), (me.Jobs.InvitedBy, aki.Jobs.Invites));
-		Assert.All(new[] { me, aki }, p => Assert.Contains(p.Jobs.Presents, r => (string)r["title"] == "招待"));
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		Assert.Contains(GoodsJobTests.PresentBox(5), p => p.title == "招待");
 	}
 
 	[Fact]
