@@ -15,17 +15,27 @@ public class BattleTests
 	public void WonStageIsRecordedAndTheResultLeadsHome()
 	{
 		using var h = new StartHarness();
-		h.Home("Kai");
+		long arus = 0;
+		h.Home("Kai", p => arus = (long)p.AddUnit(h.Server.Data, 1, 1)["id"]);	// アルス in the troops beside the first unit
+		long[] party = { arus, Player.units.Single(u => u.id != arus).id };
 		QuestsJobTests.ToStage(10001);
-		// The party select: the unit tapped into the first slot, kept as the party (team history) once decided.
-		QuestsJobTests.PickParty();
-		long unit = MenuGameData.GetInstance().StartersUnitIDs[0];
-		Assert.Contains(MenuGameData.GetInstance().TeamHistoris.Values, t => t.records.Any(r => r.units.Contains(unit)));
-		// quest/start: the party's cost in action points taken (5 of 11), the stage's first map with the party.
+		// The party select: both units tapped into the slots, kept as the party (team history) once decided.
+		Open("tap _UnitIcons0", "AdvancePartySelect");
+		Assert.True(StartHarness.Settled(() => UnityEngine.Object.FindObjectsOfType<UnitPartySelectContent>().Length == 2));
+		foreach (long id in party)
+			UnitsJobTests.Row<UnitPartySelectContent>(id).SendMessage("OnContentSelectClick");
+		Open("tap AdvancePartySelectView OnPartyDecide", "AdvanceStageSelect");
+		Assert.Contains(MenuGameData.GetInstance().TeamHistoris.Values, t => t.records.Any(r => party.All(r.units.Contains)));
+		// quest/start: the party's cost in action points taken (5 a unit: 10 of 11), the stage's first map with the party.
 		Fight(() => Start("Map00001"));
-		Assert.Equal((6, 10001, unit), (Player.user.active_point, Map.instance.gameInfo.stageId, Map.instance.gameInfo.units.Single()));
+		Assert.Equal((1, 10001), (Player.user.active_point, Map.instance.gameInfo.stageId));
+		Assert.Equal(party, Map.instance.gameInfo.units);
 		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
-		Assert.True(Map.instance.enemyUnits.All(u => u.isDead) && GameController.instance.leader.hp < GameController.instance.leader.maxHP);
+		var leader = GameController.instance.leader;
+		Assert.True(Map.instance.enemyUnits.All(u => u.isDead) && leader.hp < leader.maxHP);
+		// The leader is the centre the other unit follows: it has kept within the formation's reach (1.4 ranges).
+		var other = GameController.instance.GetUnits(true).Single(u => u != leader);
+		Assert.InRange((other.cachedTransform.position - leader.cachedTransform.position).magnitude, 0f, UnitParam.instance.unitFormationRange * 1.4f);
 		// quest/finish: the clear in the player's quests and the next stage open; the first clear's reward on the result.
 		Won();
 		Quest quest = Player.quests.Single(q => q.mst_id == 10001);
