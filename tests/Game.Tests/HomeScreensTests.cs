@@ -13,18 +13,28 @@ public class HomeScreensTests
 	public void NoticeTickerShowsTheNoticeOnceQuest10020IsCleared()
 	{
 		using var h = new StartHarness();
-		h.Home("Mio", p =>
+		var me = h.Home("Mio", p =>
 		{
 			p.LastBonusAt = GameServer.Server.After(0);	// today's login bonus taken
 			foreach (var id in new long[] { 10001, 10002, 10003, 10020 })
 			{
 				h.Server.OpenStages(p, s => (long)s["id"] == id);
-				p.Quests.Single(q => (long)q["mst_id"] == id)["cleared"] = true;
+				p.Quests.Single(q => (long)q["mst_id"] == id)["cleared"] = id != 10020;
 			}
 		});
-		// notice_board's operator notice (category 1) scrolls on the top board; the middle board (2) has none and hides its mask.
 		var ticker = Find<ElectricNoticeBoardController>();
 		var top = Field<ElectricNoticeBoard>(ticker, "_Top_Board");
+		// Before 10020 is cleared the notices come in (notice_board), but a second on the top board is still empty.
+		int frames = 0;
+		Assert.True(StartHarness.Until(() => MenuGameData.GetInstance().ElectricNoticeMessages.Count > 0 && ++frames > 30));
+		Assert.Equal((false, ""), (Field<GameObject>(top, "_Anchor").activeSelf, Field<UILabel>(top, "_NoticeBoard").text));
+		// 10020 cleared: the map's reload (quest/reload) takes it in, and the home page shown again starts the ticker.
+		me.Quests.Single(q => (long)q["mst_id"] == 10020)["cleared"] = true;
+		QuestsJobTests.ToWorld("m_ScenarioButtonPrefab(Clone)");
+		StartHarness.Tap("tap AdvanceMapView OnButton_QuestReload");
+		Assert.True(StartHarness.Settled(() => PlayerManager.IsStageCleared(10020)));
+		StartHarness.Tap("tap MyRoomTop OnHomeClick");
+		// notice_board's operator notice (category 1) scrolls on the top board; the middle board (2) has none and hides its mask.
 		Assert.True(StartHarness.Settled(() => Field<GameObject>(top, "_Anchor").activeSelf));
 		Assert.Equal(MenuGameData.GetInstance().ElectricNoticeMessages.Single(m => m.category == 1).text, Field<UILabel>(top, "_NoticeBoard").text);
 		Assert.False(Field<GameObject>(Field<ElectricNoticeBoard>(ticker, "_Center_Board"), "_Anchor").activeSelf);
@@ -72,7 +82,7 @@ public class HomeScreensTests
 		h.Home("Uta", s =>
 		{
 			h.Server.Jobs(s).Workers.Add((long)s.Units[0]["id"]);
-			h.Server.Jobs(s).WorkSince = GameServer.Server.After(-3600 - 60);
+			h.Server.Jobs(s).WorkSince = GameServer.Server.After(-60);	// a run: a minute (jobs.json's work rule)
 		});
 		var mark = GameObject.Find("Button_Troops").transform.Find("WorkRewardMark").gameObject;
 		Assert.True(StartHarness.Settled(() => mark.activeSelf));
