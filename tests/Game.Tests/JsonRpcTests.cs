@@ -178,22 +178,4 @@ public class JsonRpcTests : IDisposable
 		Assert.Equal(3, Player.user.level);
 		Assert.Equal(12, rpc.LastActivity);
 	}
-
-	// Selling refused (res) or a failed transfer (10000): the code reaches the caller and the units are kept.
-	[Theory]
-	[InlineData(200, 2)]
-	[InlineData(404, 10000)]
-	public void RefusedUnitSaleKeepsTheBarracks(int status, int error)
-	{
-		using Responder server = new Responder(status == 200
-			? Sealed("{\"res\":" + error + ",\"errmsg\":\"no\",\"user\":{\"id\":1},\"equipments\":{\"weapons\":[],\"cloths\":[]}}")
-			: Reply(status, ""));
-		LogIn(server);
-		RuleHarness.Owned(new Unit { id = 1, mst_id = 101 }, new Unit { id = 2, mst_id = 101 }, new Unit { id = 3, mst_id = 102 });
-		int got = -1;
-		JsonRpcPacket packet = Player.UnitSale(new long[] { 2 }, r => Assert.Fail("success"), e => got = e);
-		Assert.True(RuleHarness.Pump(() => packet.isDone));
-		Assert.Equal(error, got);
-		Assert.Equal(new long[] { 1, 2, 3 }, Array.ConvertAll(Player.units, u => u.id));
-	}
 }

@@ -67,7 +67,7 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		h.Home("Yui", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
+		var p = h.Home("Yui", s => unit = Id(s.AddUnit(h.Server.Data, 9, 1)));
 		long zec = Player.user.zec;
 		UnitList();
 		Row<UnitListContent>(unit).SendMessage("OnContentSelectClick");
@@ -76,9 +76,20 @@ public class UnitsJobTests
 		var page = Find<UnitSellingListView>();
 		Assert.Equal("100", Field<UILabel>(page, "_SellValue").text);
 		// unit/sale: the page's sell button, then the confirmation's OK.
-		StartHarness.Tap("tap UnitSellingListView OnSellClick");
-		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
-		StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		void Sell()
+		{
+			StartHarness.Tap("tap UnitSellingListView OnSellClick");
+			Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
+			StartHarness.Tap("tap MessageDialog(Clone) OnClickOKButton");
+		}
+		// Refused while the unit is protected elsewhere since the login (411): the error word, the unit and money kept.
+		p.Unit(unit)["protect"] = 1L;
+		Sell();
+		Assert.Equal("お気に入りに設定したものは売却できません。", Dialog("MessageDialogSimple(Clone)"));
+		Assert.True(Player.SearchUnit(unit) != null && Player.user.zec == zec);
+		StartHarness.Tap("tap MessageDialogSimple(Clone) OnClickOKButton");
+		p.Unit(unit)["protect"] = 0L;
+		Sell();
 		Assert.True(StartHarness.Settled(() => Player.SearchUnit(unit) == null && Player.user.zec == zec + 100));
 		// The result's OK leads back to the unit list.
 		Assert.True(StartHarness.Opened("MessageDialog(Clone)"));
