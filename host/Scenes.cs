@@ -38,13 +38,14 @@ public static class Scenes
 		});
 		EngineHost.RegisterScene("HomeMenu", () =>
 		{
+			// The menu's data first: its Start fills the friends, units and items that the first page's InitializePage reads.
+			Root("MenuGameData", typeof(MenuGameData));
 			HomeMenu.Build();
 			// The manager carries the native web view, and its panel prefab (header, footers, the loading cover) opens over the page.
 			Set(Root("WebViewManager", typeof(WebViewManager), typeof(WebViewObject)).GetComponent<WebViewManager>(), "_WebViewPrefab", HomeMenu.Asset("WebViewPanel", typeof(WebViewPanel)));
 			Units();
 			// The pages pose units (troops' top page, previews) from the factory's pose template.
 			Set(UnityEngine.Object.FindObjectOfType(typeof(UnitFactory)), "unitPoseTemplate", HomeMenu.Asset("UnitPose", typeof(UnitControllerPose)));
-			Root("MenuGameData", typeof(MenuGameData));
 			// The tutorial's script (src/Resources/Tutorial/TutorialData), one step: the home menu reached with the first stage cleared.
 			Set(Root("TutorialController", typeof(TutorialController)).GetComponent<TutorialController>(), "m_TutorialData", Resources.Load("Tutorial/TutorialData"));
 			Common();

@@ -52,14 +52,26 @@ public class StartTests
 		Assert.Equal("Aoi", Player.name);
 	}
 
-	// A saved player's start from the title: auth/login, the master data decoded into the tables, the home page with
-	// the player's data.
+	// A saved player's start from the title: auth/login, the master data decoded into the tables, the saved tutorial
+	// flags read back, the home page with the player's data and friend count.
 	[Fact]
 	public void SavedPlayerLogsInToTheHomePage()
 	{
 		using var h = new StartHarness();
 		var before = MstUnit.instance;
-		GameServer.Player me = h.Home("Mio");
+		GameServer.Player aki = h.SignUp("Aki");
+		var log = new System.Collections.Generic.List<string>();
+		EngineHost.LogHandler = (t, s) => log.Add(s);
+		GameServer.Player me = h.Home("Mio", p =>
+		{
+			Befriend(p, aki);
+			// The flags the sign-up saved on the install, read afresh as at a new launch.
+			TutorialController.SetTutorialFlag("SaveFlag0", 1);
+			typeof(TutorialController).GetField("m_TutorialFlag", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		});
+		EngineHost.LogHandler = null;
+		Assert.DoesNotContain(log, l => l.StartsWith("ExceptionTrap"));
+		Assert.Equal(1, TutorialController.GetTutorialFlag("SaveFlag0"));
 		Assert.Equal(me.LoggedInAt, JsonRpc.instance.LoggedInAt);
 		Assert.NotSame(before, MstUnit.instance);
 		Assert.Equal(h.Server.Data.Table("mst_units").Count, MstUnit.instance.list.Count);
@@ -69,7 +81,7 @@ public class StartTests
 		Assert.Equal(("Mio", me.Units.Count), (Player.name, Player.units.Length));
 		var home = Find<BBSListView>();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(home, "_PlayerName").text == "Mio"));
-		Assert.Equal(Player.cuid.ToString(), Field<UILabel>(home, "_PlayerID").text);
+		Assert.Equal((Player.cuid.ToString(), "1"), (Field<UILabel>(home, "_PlayerID").text, Field<UILabel>(home, "_FriendCount").text));
 		// The main header's values: the player's rank.
 		var header = Find<MyRoomTop>().GetComponentsInChildren<HeaderBaseControl>().Single();
 		Assert.True(StartHarness.Until(() => Field<UILabel>(header, "_Rank").text == Player.user.level.ToString()));
