@@ -32,7 +32,6 @@ public class UIGrid : MonoBehaviour
 
 public class UITable : MonoBehaviour
 {
-	public bool hideInactive = true;
 	public bool repositionNow = false;
 
 	void Start() { Reposition(); }
@@ -53,7 +52,7 @@ public class UITable : MonoBehaviour
 		for (int i = 0; i < t.childCount; ++i)
 		{
 			Transform c = t.GetChild(i);
-			if (hideInactive && !c.gameObject.activeSelf) continue;
+			if (!c.gameObject.activeSelf) continue;
 			Bounds b;
 			if (!NGUIMath.RelativeWidgetBounds(c, c, out b)) b = new Bounds();
 			Vector3 s = c.localScale;

@@ -3,17 +3,13 @@ using UnityEngine;
 
 public static class VelnelinHandler
 {
-	public static bool BannerOpen { get; private set; }
-
 	public static void OpenBanner(float x, int y)
 	{
-		BannerOpen = true;
 		Debug.Log("Velnelin: OpenBanner " + x + "," + y);
 	}
 
 	public static void CloseBanner()
 	{
-		BannerOpen = false;
 	}
 
 	public static Vector2 GetBannerSize()
