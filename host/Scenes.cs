@@ -158,8 +158,9 @@ public static class Scenes
 			EngineHost.MapHost(host, authority);
 	}
 
-	// A map scene: the Map with its camera path (two points along z), the start at the origin, the enemies' place
-	// (UnitPosition 1) 12 ahead and the goal (a trigger zone) 30 ahead; the defense gates at the goal and the start.
+	// A map scene: the Map with its camera path (two points along z), the start at the origin, the enemies' places
+	// (UnitPosition 1, and 2 to 5 beside it: a VS team's five slots) 12 ahead and the goal (a trigger zone) 30 ahead;
+	// the defense gates at the goal and the start.
 	static void Map()
 	{
 		var map = Root("Map", typeof(Map));
@@ -176,9 +177,12 @@ public static class Scenes
 		// A defense map's two gates (breakable): the enemies' far off, which the player's units break, and the player's own at the start.
 		Part(map.GetComponent<Map>(), "playerDestinationForLineDefense", typeof(BoxCollider), typeof(BreakableObject)).transform.localPosition = new Vector3(0f, 0f, 30f);
 		Part(map.GetComponent<Map>(), "enemyDestination", typeof(BoxCollider), typeof(BreakableObject));
-		var place = Child(map, "UnitPosition1", typeof(UnitPosition));
-		place.GetComponent<UnitPosition>().id = 1;
-		place.transform.localPosition = new Vector3(0f, 0f, 12f);
+		for (int id = 1; id <= 5; id++)
+		{
+			var place = Child(map, "UnitPosition" + id, typeof(UnitPosition));
+			place.GetComponent<UnitPosition>().id = id;
+			place.transform.localPosition = new Vector3((id % 2 == 0 ? 2f : -2f) * (id / 2), 0f, 12f);
+		}
 	}
 
 	// The objects the first scene holds that live on across scenes (DontDestroyOnLoad in their Awake).
