@@ -84,8 +84,8 @@ public class BattleTests
 	{
 		using var h = new StartHarness();
 		h.SignUp("Aki");
-		h.Home("Kai");
-		// eventbattle/start: the opponent's party as the enemies.
+		h.Home("Kai", p => p.AddUnit(h.Server.Data, 1, 1));
+		// eventbattle/start: the opponent's party as the enemies (Kai's アルス beats them).
 		Fight(QuestsJobTests.EventSortie);
 		Assert.Equal(30001, Map.instance.gameInfo.stageId);
 		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
@@ -125,13 +125,12 @@ public class BattleTests
 	public void WonMatchingBattleIsCountedOnTheList()
 	{
 		using var h = new StartHarness();
-		h.SignUp("Aki");
+		GameServer.Player aki = h.SignUp("Aki");
 		h.Home("Kai", p => p.AddUnit(h.Server.Data, 1, 1));
-		// matchingbattle/start: Aki's party as the enemies.
+		// matchingbattle/start: Aki's party as the enemies, beaten.
 		Fight(QuestsJobTests.MatchingSortie);
 		Assert.Equal(60001, Map.instance.gameInfo.stageId);
-		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Beaten(aki);
 		// matchingbattle/finish: the win on the list (matchingbattle) and in the day's count.
 		Won();
 		Home();
@@ -160,8 +159,7 @@ public class BattleTests
 		int exp = Player.user.exp;
 		Fight(() => Start("Map00001"));
 		Assert.Equal(50001, Map.instance.gameInfo.stageId);
-		Assert.NotEmpty(Map.instance.gameInfo.vsenemies);
-		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Beaten(aki);
 		Won();
 		Home();
 		Assert.True(Page("Friends"));
@@ -257,6 +255,13 @@ public class BattleTests
 		ContinueDialog dialog = null;
 		Assert.True(StartHarness.Until(() => (dialog = (ContinueDialog)UnityEngine.Object.FindObjectOfType(typeof(ContinueDialog))) != null && dialog.GetPrice() is > 0 and < 999999999));
 		return dialog;
+	}
+
+	// A VS battle won against the opponent's party: the enemy side's units are the party's.
+	static void Beaten(GameServer.Player opponent)
+	{
+		Assert.True(StartHarness.Until(() => GameController.instance.state == GameController.State.Victory));
+		Assert.Equal(opponent.Units.Where(u => (long)u["party_id"] != 0).Select(u => (long)u["id"]), Map.instance.enemyUnits.Select(u => (long)u.enemyId));
 	}
 
 	// The battle's result: its finish call answered, the tap to the result screen.
