@@ -11,6 +11,14 @@ namespace GameServer
 		public long EventId;
 		public HashSet<long> Viewers = new HashSet<long>(), Rewarded = new HashSet<long>();
 		public Dictionary<long, long> Damage = new Dictionary<long, long>();
+
+		// The boss loses the damage (at most its hp left), counted as the player's.
+		public void Hit(long playerId, long damage)
+		{
+			damage = Math.Max(0, Math.Min(Server.L(Row["hp"]), damage));
+			Row["hp"] = Server.L(Row["hp"]) - damage;
+			Damage[playerId] = Damage.GetValueOrDefault(playerId) + damage;
+		}
 	}
 
 	public partial class Server
@@ -329,11 +337,10 @@ namespace GameServer
 				b.RaidId = L(raid.Row["id"]);
 				b.Helpers = helpers;
 				Take(p, item, item > 0 ? 1 : 0);
+				long itemDamage = item > 0 ? Data.Int("mst_items", item, "param3") : 0L;
 				if (item > 0)
 				{
-					long hurt = Math.Min(L(raid.Row["hp"]), Data.Int("mst_items", item, "param3"));
-					raid.Row["hp"] = L(raid.Row["hp"]) - hurt;
-					raid.Damage[p.Id] = raid.Damage.GetValueOrDefault(p.Id) + hurt;
+					raid.Hit(p.Id, itemDamage);
 				}
 				List<object> help = new List<object>();
 				foreach (KeyValuePair<long, long> d in raid.Damage)
@@ -347,7 +354,7 @@ namespace GameServer
 					}
 				}
 				return Row("units", UnitRows(p, b.Units), "friends", helpers.ConvertAll(it => (object)Profile(it, false)), "treasures", new List<object>(),
-					"active_point", p.User["active_point"], "raid_stage", raid.Row, "help_users", help, "item_damage", item > 0 ? Data.Int("mst_items", item, "param3") : 0L,
+					"active_point", p.User["active_point"], "raid_stage", raid.Row, "help_users", help, "item_damage", itemDamage,
 					"party_skill", PartySkill(p), "quest_code", b.Code);
 			});
 			Add("raid/finish", true, c =>
@@ -362,9 +369,7 @@ namespace GameServer
 					return Err(ErrBattle);
 				}
 				Dictionary<string, object> hit = Map(MasterData.FromJson(c.Arg("raid")));
-				long damage = Math.Max(0, Math.Min(L(raid.Row["hp"]), L(hit.GetValueOrDefault("begin_hp")) - L(hit.GetValueOrDefault("finish_hp"))));
-				raid.Row["hp"] = L(raid.Row["hp"]) - damage;
-				raid.Damage[p.Id] = raid.Damage.GetValueOrDefault(p.Id) + damage;
+				raid.Hit(p.Id, L(hit.GetValueOrDefault("begin_hp")) - L(hit.GetValueOrDefault("finish_hp")));
 				return Row("user", p.User, "units", UnitRows(p, b.Units), "rewards", new List<object>(), "exp", exp, "gold", gold, "my_respect_point", 0L, "friend_respect_point", 0L);
 			});
 			Add("raid/reward", true, c =>
