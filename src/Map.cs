@@ -759,6 +759,11 @@ public class Map : MonoBehaviour
 						if (eu.boss)
 						{
 							boss = uc;
+							// A raid's boss enters the battle with the raid's hp left.
+							if (gameInfo.raidStage != null)
+							{
+								uc.InitHP(gameInfo.raidStage.hp);
+							}
 						}
 						groupUnits.Add(uc);
 						unitList.Add(new EnemyListData { id = uc.enemyId, timePivot = eu.timePivot, pivotThreshold = eu.pivotThreshold, pivotOption = eu.pivotOption, waitTime = eu.waitTime, unit = uc });
