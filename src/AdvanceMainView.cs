@@ -356,6 +356,7 @@ public class AdvanceMainView : SubPageContent
             }
             else if(0 < PlayerUtils.ServerTimeSpan(param.startAt, now) && PlayerUtils.ServerTimeSpan(param.endAt, now) < 0)    //開催中のスペシャルミッション
             {
+                isNew = true;
                 foreach( var cell in m_ButtonsList )
                 {
                     if(cell.GetComponent<AdvanceSpecialButton>() == null )
@@ -397,6 +398,7 @@ public class AdvanceMainView : SubPageContent
                 continue;
             }
 
+            isNew = true;
             foreach (var cell in m_ButtonsList)
             {
                 if (cell.GetComponent<AdvanceEventButton>() == null)
