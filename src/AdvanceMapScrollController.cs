@@ -41,8 +41,8 @@ public class AdvanceMapScrollController : MonoBehaviour {
       // does not re-enter this handler.
       mIgnoreCallbacks = true;
       // A missing scrollbar counts as 0 on its axis.
-      float x = (_SideScrollBar == null) ? 0f : _SideScrollBar.value;
-      float y = (_BottomScrollBar == null) ? 0f : _BottomScrollBar.value;
+      float x = (_BottomScrollBar == null) ? 0f : _BottomScrollBar.value;
+      float y = (_SideScrollBar == null) ? 0f : _SideScrollBar.value;
       SetDragAmount(x, y);
       // Momentum and spring motion are cleared so they do not move the view away from the position
       // just set from the bars.
