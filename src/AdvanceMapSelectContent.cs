@@ -320,10 +320,12 @@ public class AdvanceMapSelectContent : SubPageContent
                 print("Player.raidstages : " + Player.raidstages.Length);
                 print("raidId : " + raidId);
                 raidStage = System.Array.Find(Player.raidstages, (RaidStage it) => { return it.id == raidId; });
-                // Find returns null when no raid matches raidId, so raidStage.restart_at assumes
-                // the raid is present.
-                restart_at = raidStage.restart_at;
-                print("raidStage.restart_at : " + raidStage.restart_at);
+                // Find returns null when no raid matches raidId, and restart_at then stays empty.
+                if (raidStage != null)
+                {
+                    restart_at = raidStage.restart_at;
+                    print("raidStage.restart_at : " + raidStage.restart_at);
+                }
             }
             {
                 int consumePoint = _ActiveCost.GetActivePoint();
