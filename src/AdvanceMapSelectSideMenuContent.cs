@@ -2213,7 +2213,7 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		if (MenuGameData.GetInstance().PickupFriendlyForces.Count == 0)
 		{
 			Debug.LogWarning("フレンドリストが無いので選択不可");
-			return false;
+			return true;
 		}
 		
 		int		nowCount = MenuGameData.GetInstance()._NowSelectFriendQuest.Count;
@@ -2286,18 +2286,17 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		int 	maxCandi = fr.Count;
 		for (int i = 0; i < remain; i++)
 		{
-			// Picks random candidates with a bounded probe loop. The duplicate check does not read
-			// the candidates array, and the wrap uses modulo remain, so the results stay within
-			// 0..remain-1 and may repeat.
+			// Picks random candidates with a bounded probe loop. A pick already chosen moves to
+			// the next index, wrapping modulo maxCandi, so the results do not repeat.
 			int		temp = Random.Range(0, maxCandi); //整数0以上、maxCandi未満を返す。
 			for (int j = 0; j < maxCandi; j++)
 			{
 				bool	exist = true;
-				foreach (int data in candidates)
+				for (int k = 0; k < i; k++)
 				{
-					if (j == temp)
+					if (candidates[k] == temp)
 					{
-						temp = (temp + 1) % remain;
+						temp = (temp + 1) % maxCandi;
 						exist = false;
 						break;
 					}
