@@ -306,8 +306,11 @@ public class AdvanceMapSelectView : SubPageContent
       // This looks up the raid selected in MenuGameData. Its restart_at decides which cost view is
       // shown below.
       raidStage = System.Array.Find<RaidStage>(Player.raidstages, (System.Predicate<RaidStage>) (it => it.id == selectRaid));
-      str = raidStage.restart_at;
-      UnityEngine.MonoBehaviour.print((object) ("raidStage.restart_at : " + raidStage.restart_at));
+      if (raidStage != null)
+      {
+        str = raidStage.restart_at;
+        UnityEngine.MonoBehaviour.print((object) ("raidStage.restart_at : " + raidStage.restart_at));
+      }
     }
     int activePoint = this._ActiveCost.GetActivePoint();
     this._CostViewParent.SetActive(false);
