@@ -271,6 +271,22 @@ public class AdvancePartySelectView : SubPageContent
 		MenuGameData.GetInstance().SelectParty = currentIndex + 1;
 		// The slots must be read from the newly shown party before the cost is added up.
 		InitListToPartyFolder();
+		// Working friend picks follow the newly shown party's friend slots.
+		_WorkFriendSelectData.Clear();
+		for(int i = 0; i < m_FriendlyForceIDs.Length; ++i)
+		{
+			foreach(FriendQuest friend in MenuGameData.GetInstance().PickupFriendlyForces)
+			{
+				if(m_FriendlyForceIDs[i] != 0 && friend.id == m_FriendlyForceIDs[i])
+				{
+					MenuGameData.QuestFriendSelect newData = new MenuGameData.QuestFriendSelect();
+					newData.FriendQuestData = friend;
+					newData.IconIndex = i;
+					_WorkFriendSelectData.Add(newData);
+					break;
+				}
+			}
+		}
 		UpdatePartyFolderParameter();
 
 		_PartyNumber.text = "" + (currentIndex + 1);
@@ -631,6 +647,8 @@ public class AdvancePartySelectView : SubPageContent
 				}
 			}
 
+		}
+
 			// The snapshot replaces the history units. It must hold at least m_UnitIDs.Length
 			// entries.
 			if(m_Partytmp.Count > 0)
@@ -676,7 +694,6 @@ public class AdvancePartySelectView : SubPageContent
 					}
 				}
 			}
-		}
 
 		
 	}
@@ -840,9 +857,8 @@ public class AdvancePartySelectView : SubPageContent
 					UnloadIcon( m_UnitIDs.Length + i ) ;
 
 					// UnloadIcon has already removed the pick for this slot. Any other pick for
-					// the same friend is then removed here. Removing an item inside a foreach over
-					// the same list throws if the loop continues afterwards.
-					foreach(MenuGameData.QuestFriendSelect data in _WorkFriendSelectData)
+					// the same friend is then removed here, over a copy of the list.
+					foreach(MenuGameData.QuestFriendSelect data in _WorkFriendSelectData.ToArray())
 					{
 						if(data.FriendQuestData.id == friend.id)
 						{
@@ -1228,7 +1244,11 @@ public class AdvancePartySelectView : SubPageContent
 				m_UnitsCameraListView.ContentUpdate();
 
 			}, (int error_code)=>{
-				m_UnitsCameraListView.ContentUpdate();
+				// 装備をサーバーの状態に同期し直す
+				Player.GetUserInfo( user_res => {
+					MenuGameData.GetInstance().SyncPlayerData();
+					m_UnitsCameraListView.ContentUpdate();
+				}, (string error) => { } ) ;
 			} ) ;
 		}
 		
