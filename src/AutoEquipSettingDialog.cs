@@ -128,7 +128,7 @@ public class AutoEquipSettingDialog : PopupDialogBase
 	public static bool GetGenderLimit()
 	{
 		// インスタンスがない場合.
-		if( instance == null )	return false;
+		if( s_instance == null )	return false;
 
 		return instance._GenderLimit;
 	}
@@ -139,7 +139,7 @@ public class AutoEquipSettingDialog : PopupDialogBase
 	public static UnitEquipmentManager.AutoEquipParam GetReasonable()
 	{
 		// インスタンスがない場合.
-		if( instance == null )	return UnitEquipmentManager.AutoEquipParam.None;
+		if( s_instance == null )	return UnitEquipmentManager.AutoEquipParam.None;
 
 		return instance._Reasonable;
 	}
@@ -150,7 +150,7 @@ public class AutoEquipSettingDialog : PopupDialogBase
 	public static bool GetEquipTargetNoEquipOnly()
 	{
 		// インスタンスがない場合.
-		if( instance == null )	return true;
+		if( s_instance == null )	return true;
 
 		return instance._EquipTargetNoEquipOnly;
 	}
