@@ -150,6 +150,7 @@ public class AutoTapSwitch : MonoBehaviour
         }
         else
         {
+            _SwitchUI.gameObject.SetActive(true);
             _SwitchUI.SwitchChange(_IsUse);
         }
 
