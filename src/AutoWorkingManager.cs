@@ -76,6 +76,8 @@ public class AutoWorkingManager : MonoBehaviour {
 
 	IEnumerator CheckerRetake(){
 		DateTime now = DateTime.UtcNow.Add(new TimeSpan(9,0,0));
+		//残り時間が無い(おつかい中でない)ときは待つものが無いので終了
+		if (string.IsNullOrEmpty(GetTimeLeft)) yield break;
 		TimeSpan duration = DateTime.Parse(GetTimeLeft) - now;
 		float second = duration.Seconds;
 		second += ( duration.Minutes * 60 );
