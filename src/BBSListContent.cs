@@ -86,7 +86,7 @@ public class BBSListContent : CameraListViewContent
 			}
 			
 			// プロフィールボタン
-			_ProfileButton.SetActive(bbs.uid != Player.user.id);
+			_ProfileButton.SetActive(Player.user == null || bbs.uid != Player.user.id);
 			
 			// アイコン
 			string faceIconName = ResourceNames.UnitIcon(bbs.leader_user_unit);
