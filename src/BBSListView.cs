@@ -390,6 +390,12 @@ public class BBSListView : SubPageContent
             IconManager.GetInstance().LoadIcon(ResourceNames.UnitIcon(partyUnits[3].mst_id), string.Empty, OnLoadIcon4);
             _PickUpUnitIDs.Add(partyUnits[3].id);
         }
+        
+        if (partyUnits.Count > 4)
+        {
+            IconManager.GetInstance().LoadIcon(ResourceNames.UnitIcon(partyUnits[4].mst_id), string.Empty, OnLoadIcon5);
+            _PickUpUnitIDs.Add(partyUnits[4].id);
+        }
 	
 		OpenWebViewUpdateNews();  
 	}
