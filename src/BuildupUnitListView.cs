@@ -377,10 +377,10 @@ public class BuildupUnitListView : SubPageContent
 		List<Unit> orderUnits = UnitListOrderManager.CreateUnits(_SortMaskUnit, _SortOrder, _SortType);
 
 
-		MenuGameData.GetInstance().InitUnitSortList(orderUnits.ToArray(), null);
-
 		//生成ユニットリストから強化可能ユニットのリストを構築
 		List<Unit> buildupUnits = UnitManager.GetDispenseBuildupImpossibleUnits(orderUnits);
+
+		MenuGameData.GetInstance().InitUnitSortList(buildupUnits.ToArray(), null);
 
 
 		print("buildupUnits : " + buildupUnits.Count);
