@@ -32,6 +32,20 @@ public class CardEffectView : MonoBehaviour {
 	private GameObject _Owner;
 	//レア度ごとのカードフレームデータ
 	private GameObject[] _UICardDataGo = new GameObject[8];
+	//アンカーの基準座標
+	private Vector3 _AnchorBasePosition;
+	private bool _AnchorBaseSaved = false;
+
+	/// -------------------------------------------------------------
+	/// アンカーに座標補正値を適用する
+	/// -------------------------------------------------------------
+	private void ApplyCardCompensation(Vector3 cardCompensation) {
+		if (!_AnchorBaseSaved) {
+			_AnchorBasePosition = _Anchor.transform.position;
+			_AnchorBaseSaved = true;
+		}
+		_Anchor.transform.position = _AnchorBasePosition + cardCompensation;
+	}
 
 	/// -------------------------------------------------------------
 	/// カード演出開始（キャラクター）
@@ -45,9 +59,9 @@ public class CardEffectView : MonoBehaviour {
 		_Owner = owner;
 		// Cleared so a texture from an earlier card is not kept while the new one loads.
 		_CardData = null;
-		// The offset is added, not assigned, so each call moves the anchor further from its
-		// earlier position.
-		_Anchor.transform.position += cardCompensation;
+		// The offset is applied to the anchor's original position, so repeated calls do not
+		// move the anchor further each time.
+		ApplyCardCompensation( cardCompensation );
 		SetEffectSettings( effectType );
 		// Rarity is clamped to 1..8 so the index rarity - 1 stays inside the eight frame slots;
 		// for example rarity 0 uses slot 0 and rarity 12 uses slot 7.
@@ -70,7 +84,7 @@ public class CardEffectView : MonoBehaviour {
 		//オーナー
 		_Owner = owner;
 		_CardData = null;
-		_Anchor.transform.position += cardCompensation;
+		ApplyCardCompensation( cardCompensation );
 		SetEffectSettings( effectType );
 		SetCardFrame( Mathf.Max( 1, Mathf.Min( (int)mstAvatar.rarity, 8 ) ) );
 
@@ -89,7 +103,7 @@ public class CardEffectView : MonoBehaviour {
 		//オーナー
 		_Owner = owner;
 		_CardData = null;
-		_Anchor.transform.position += cardCompensation;
+		ApplyCardCompensation( cardCompensation );
 		SetEffectSettings( effectType );
 		SetCardFrame( Mathf.Max( 1, Mathf.Min( (int)mstWeapon.rarity, 8 ) ) );
 
