@@ -319,6 +319,15 @@ public class CommandModeController : MonoBehaviour
 		int index = castIcon.IndexOf(icon);
 		// Throws if icon is not in the hand, because IndexOf returns -1.
 		castIcon.RemoveAt(index);
+		if (index == _TargetIndex)
+		{
+			_TargetIndex = -1;
+			_TargetDelta = 0f;
+		}
+		else if (index < _TargetIndex)
+		{
+			_TargetIndex--;
+		}
 		Object.Destroy(icon.gameObject);
 		FillCard(false);
 	}
@@ -362,6 +371,15 @@ public class CommandModeController : MonoBehaviour
 		}
 		int index = castIcon.IndexOf(icon);
 		castIcon.RemoveAt(index);
+		if (index == _TargetIndex)
+		{
+			_TargetIndex = -1;
+			_TargetDelta = 0f;
+		}
+		else if (index < _TargetIndex)
+		{
+			_TargetIndex--;
+		}
 		Object.Destroy(icon.gameObject);
 		FillCard(false);
 	}
