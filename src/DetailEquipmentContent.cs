@@ -47,6 +47,10 @@ public class DetailEquipmentContent : MonoBehaviour {
 		Debug.Log("Awake");
 	}
 	
+	void OnDestroy() {
+		Destroy();
+	}
+
 	void Destroy() {
 
 		Debug.Log("Destroy");

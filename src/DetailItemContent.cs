@@ -24,6 +24,10 @@ public class DetailItemContent : MonoBehaviour {
 	void Awake() {
 		Debug.Log("Awake");
 	}
+
+	void OnDestroy() {
+		Destroy();
+	}
 	
 	void Destroy() {
 
