@@ -39,6 +39,10 @@ public class DetailUnitContent : MonoBehaviour {
 		Debug.Log("Awake");
 	}
 	
+	void OnDestroy() {
+		Destroy();
+	}
+
 	void Destroy() {
 
 		Debug.Log("Destroy");
