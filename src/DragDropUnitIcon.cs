@@ -471,7 +471,25 @@ public class DragDropUnitIcon : UIDragDropItem
 	}
 	public void GameCancel()
 	{
-		if ( pressState ) ReturnToTable();
+		if ( pressState )
+		{
+			s_NowDragging = false;
+			nowDragging = false;
+			s_InGarbageBox = false;
+			if (mButton != null)
+			{
+				mButton.isEnabled = true;
+			}
+			else if (mCollider != null)
+			{
+				mCollider.enabled = true;
+			}
+			else if (mCollider2D != null)
+			{
+				mCollider2D.enabled = true;
+			}
+			ReturnToTable();
+		}
 		CommandModeController.instance.HideUnitStatusWindow ();
 		Camera.main.cullingMask &= ~2048;
 		pressState = false;
