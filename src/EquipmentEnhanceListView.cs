@@ -158,7 +158,7 @@ public class EquipmentEnhanceListView : SubPageContent {
 
 
 		// 素材選択リストから、選択されている素材を取得
-		long[] select_ids = MenuGameData.GetInstance().SelectionWeapons.Selects();
+		long[] select_ids = (MenuGameData.GetInstance().ForcusWeaponID > 0) ? MenuGameData.GetInstance().SelectionWeapons.Selects() : MenuGameData.GetInstance().SelectionCloths.Selects();
 		// With nothing selected a dialog is shown and the pickup list is left untouched.
 		if (select_ids.Length == 0) {
 			string _select_msg = "対象が選択されていません。";
@@ -171,11 +171,11 @@ public class EquipmentEnhanceListView : SubPageContent {
 		// 素材選択リストから、アイテムデータを取得
 		List<EquipmentListItem> result = new List<EquipmentListItem>();
 		EquipmentListItem[] all = MenuGameData.GetInstance().EquipmentListItems;
-		// Items are matched by weaponID only, so selected cloth IDs never match here; result keeps
+		// Items are matched by weaponID or clothID; result keeps
 		// the order of select_ids, and an ID with no matching item is dropped.
 		foreach (long select_id in select_ids) { 
 			foreach (EquipmentListItem item in all) {
-				if(item.weaponID == select_id) {
+				if(item.weaponID == select_id || item.clothID == select_id) {
 					result.Add(item);
 					break;
 				}
@@ -441,16 +441,19 @@ public class EquipmentEnhanceListView : SubPageContent {
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance().ForcusClothID);
 
 		int level = 0;
+		int rarity = 0;
 		if (targetWeaepon != null) {
 			level = targetWeaepon.level;
+			rarity = MstWeapon.instance.Search(targetWeaepon.mst_id).rarity;
 		} else if (targetCloth != null) {
 			level = targetCloth.level;
+			rarity = MstAvatar.instance.Search(targetCloth.mst_id).rarity;
 		}
 
-		// Only the experience table decides "max" here; the rarity-based cap used by the gauge is
-		// not checked before moving on.
+		// Both the experience table and the rarity-based cap used by the gauge decide "max" here.
 		MstEquipmentLevelExp.Param next_lvl = MstEquipmentLevelExp.instance.Search (level + 1);
-		if (next_lvl == null) {
+		MstEquipmentLevel.Param lvl_param = MstEquipmentLevel.instance.Search(rarity);
+		if (next_lvl == null || (lvl_param != null && lvl_param.maxLevel <= level)) {
 
 			int messageID = 10500;	// 装備強化の最大レベル
 			string title = string.Empty;
