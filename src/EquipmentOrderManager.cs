@@ -1568,10 +1568,10 @@ public class EquipmentOrderManager
             // whose rarity has no table entry is left out of the result entirely, not kept.
             MstEquipmentLevel.Param eParam = MstEquipmentLevel.instance.Search (start.rarity);
             if (eParam != null) {
-                // An item is dropped only when its level minus one equals the max level recorded
-                // for its rarity. For example, with maxLevel 10 an item at level 11 is left out,
-                // and one at level 10 is kept.
-                if (eParam.maxLevel == start.level-1) {
+                // An item is dropped only when its level equals the max level recorded
+                // for its rarity. For example, with maxLevel 10 an item at level 10 is left out,
+                // and one at level 9 is kept.
+                if (eParam.maxLevel == start.level) {
                     continue;
                 }
                 listupDammy.Add (start);
