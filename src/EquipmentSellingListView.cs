@@ -193,13 +193,13 @@ public class EquipmentSellingListView : SubPageContent
 			if ( 0 < item.weaponID ) {
 				var weapon = Player.SearchWeapon( item.weaponID );
 				int mst_id = weapon.mst_id;
-				// Only a rarity above 2 ends the scan early, so an equipped item listed after the
-				// first rare one is never seen and the in-use confirmation is skipped.
+				// The scan ends early only once both a rarity above 2 and an equipped item have
+				// been seen, so the in-use confirmation is not skipped.
 				if ( 0 < weapon.unit_id ) is_equiped = true;
 				MstWeapon.Param param = MstWeapon.instance.Search( mst_id );
 				if ( 2 < param.rarity ) {
 					messageId = 10009;
-					break;
+					if ( is_equiped ) break;
 				}
 			}
 			else {
@@ -209,7 +209,7 @@ public class EquipmentSellingListView : SubPageContent
 				MstAvatar.Param param = MstAvatar.instance.Search( mst_id );
 				if ( 2 < param.rarity ) {
 					messageId = 10009;
-					break;
+					if ( is_equiped ) break;
 				}
 			}
 		}
