@@ -39,11 +39,11 @@ public class FPSCalculator : MonoBehaviour
             count++;
         }
 
-        // The label shows the sum of five one-second rates, truncated, not their average; for
-        // example five samples of 60 show 300.
+        // The label shows the average of five one-second rates, truncated; for
+        // example five samples of 60 show 60.
         if (count >= 5)
         {
-            _Label.text = ((int)totalFrameRate).ToString();
+            _Label.text = ((int)(totalFrameRate / count)).ToString();
             totalFrameRate = 0;
             count = 0;
         }
