@@ -198,7 +198,8 @@ public class FriendProfileView : SubPageContent
                     foreach (var cloth in forcusProfile.leader_unit.cloths)
                     {
                         MstAvatar.Param innerState = MstAvatar.instance.Search(cloth == null ? 0 : cloth.mst_id);
-                        avatar.Add(innerState, cloth.level);
+                        if (cloth != null)
+                            avatar.Add(innerState, cloth.level);
                     }
                 }
 
