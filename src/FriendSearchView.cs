@@ -197,16 +197,16 @@ public class FriendSearchView : SubPageContent
         if (!string.IsNullOrEmpty(dialog.UIInput.value))
         {
             print("Input.value : " + dialog.UIInput.value);
-            // The input is parsed as an int and zero-padded to ten digits, so 123 becomes
-            // 0000000123; non-numeric text makes int.Parse throw.
-            dialog.UIInput.value = string.Format("{0, 8:D10}", int.Parse(dialog.UIInput.value));
+            // The input is parsed as an Int64 and zero-padded to ten digits, so 123 becomes
+            // 0000000123; non-numeric text makes Int64.Parse throw.
+            dialog.UIInput.value = string.Format("{0, 8:D10}", Int64.Parse(dialog.UIInput.value));
         }
 
         // Only ten-character values are searched; a number too long after padding is rejected as
         // an invalid ID.
         if (dialog.UIInput.value.ToString().Length == 10)
         {
-            PostFriendSearch(int.Parse(dialog.UIInput.value));
+            PostFriendSearch(Int64.Parse(dialog.UIInput.value));
         }
         else
         {
