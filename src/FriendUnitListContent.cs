@@ -209,9 +209,12 @@ public class FriendUnitListContent : CameraListViewContent
             }
             // Clears the effects before the update, so a reused row shows no stale aura.
             EffectInit();
-            Friend friend = AdvancePartySelectView.FriendQuestToFriend(friendQuest);
-            EffectUpdate(friend);
-            StageLimitMask_Update(friend);
+            if (friendUnit != null)
+            {
+                Friend friend = AdvancePartySelectView.FriendQuestToFriend(friendQuest);
+                EffectUpdate(friend);
+                StageLimitMask_Update(friend);
+            }
         }
     }
 
