@@ -206,6 +206,7 @@ public class GachaResultEffectView : MonoBehaviour {
 		
 		if(nextState == State.Initialize) {
 			_WaitCount = 0;
+			_IsResourceLoaded = false;
 			_Filterboard.alpha = 1f;
 			_Filterboard.gameObject.SetActive(true);
 			
