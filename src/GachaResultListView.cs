@@ -395,7 +395,7 @@ public class GachaResultListView : MonoBehaviour {
         // belongs to is gone.
         if (_LoadModelCallBack != null)
         {
-            StopCoroutine(_LoadModelCallBack);
+            UnitFactory.instance.StopCoroutine(_LoadModelCallBack);
             _LoadModelCallBack = null;
         }
 
