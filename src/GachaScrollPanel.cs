@@ -338,6 +338,8 @@ public class GachaScrollPanel : MonoBehaviour {
 				UpdateGaugeParameter(res);
 
 				UpdateGachaList(res.gacha_list);
+
+				RebindActiveElement();
 				
 				StartEffect();
 
@@ -462,6 +464,23 @@ public class GachaScrollPanel : MonoBehaviour {
 			
 			print("+-+-+-+-+- BeforeGauge : " + _BeforeGaugePer + " / AfterGauge : " + _AfterGaugePer);
 		}
+	}
+
+	/// <summary>
+	/// A rebuild replaces the banners, so the active one is looked up again by group. Without it
+	/// no further draw of that lottery is offered.
+	/// </summary>
+	private void RebindActiveElement()
+	{
+		foreach (GachaListElement element in _GachaListElements)
+		{
+			if (element.GroupID == _ActiveGachaList.group_id)
+			{
+				_ActiveGachaListElement = element;
+				return;
+			}
+		}
+		_IsOneMore = false;
 	}
 
 	/// <summary>
@@ -768,6 +787,8 @@ public class GachaScrollPanel : MonoBehaviour {
 
 		_GachaEffectView.SetGaugeParameter(_AfterGaugePer-100f, _AfterGaugePer-100f, (_ActiveGachaList.gauge_max > 0));
 		_GachaEffectView.Load(results, gameObject, 1, rarities.MaxRarity, rarities.Ball, rarities.Kanatoko, rarities.Bg);
+
+		WaitingAnimation.instance.EndFade();
 	}
 
 	/// <summary>
