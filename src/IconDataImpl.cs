@@ -123,7 +123,11 @@ public class IconDataImpl
 	{
 		if (this.CheckUpdateData())
 		{
-			// The old material is only dropped, not destroyed here.
+			// The old material is destroyed before being dropped.
+			if (this.mCacheMaterial != null)
+			{
+				UnityEngine.Object.Destroy(this.mCacheMaterial);
+			}
 			this.mCacheMaterial = null;
 		}
 		if (this.mCacheMaterial == null)
