@@ -31,6 +31,7 @@ public class ItemUseManager
 				itemData.SetUseStone(Player.user.vel, 0);
 			} else {
 				itemData.SetUseItem(item.amount, item.amount);
+				itemData.SetUseItemID(item.mst_item_id);
 				// Stones are counted in whole units through integer division, so 89 stones cover
 				// only 2 units.
 				if ((itemData.UseItemCount + (Player.user.vel / needJewel)) >= unitCount) {
