@@ -117,14 +117,14 @@ public class LoadingController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With tips showing, it only moves on from Waiting to LoadEnd and then waits for a tap.
+	/// With tips showing, it moves on from Waiting, or from None after LoadMap, to LoadEnd and then waits for a tap.
 	/// Without tips it finishes at once.
 	/// </summary>
 	public void EndLoading()
 	{
 		if(_Tips.activeInHierarchy)
 		{
-			if (_Phase == _PhaseDef.Waiting)
+			if (_Phase == _PhaseDef.Waiting || _Phase == _PhaseDef.None)
 			{	_Phase = _PhaseDef.LoadEnd;	}
 			else
 				return;
