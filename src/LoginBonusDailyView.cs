@@ -53,10 +53,10 @@ public class LoginBonusDailyView : MonoBehaviour
 		int start_day = 1 + (((total_day - 1) / 9) * 9);
 
 		// Past the end of the master list, the start wraps; with 20 entries, a start of 28 becomes
-		// 8. An exact multiple gives 0.
+		// 8. An exact multiple gives the last entry.
 		if (start_day > total_data_count)
 		{
-			start_day %= total_data_count;
+			start_day = ((start_day - 1) % total_data_count) + 1;
 		}
 		List<MstLoginBonus.Param> bonus_list = new List<MstLoginBonus.Param>();
 		for (int index = 0; index < 9; index++)
