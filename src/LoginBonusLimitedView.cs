@@ -68,6 +68,7 @@ public class LoginBonusLimitedView : MonoBehaviour
 
 		MstLoginSpecialBonusList.Param specialInfo =
 			MstLoginSpecialBonusList.instance.Search(loginSpecialBonusID);
+		if (specialInfo == null) { return; }
 
 		// Collects the first reward of each bonus group under the same special bonus, in master
 		// list order; position in rewardlist is day minus one.
