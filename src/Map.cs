@@ -872,10 +872,10 @@ public class Map : MonoBehaviour
 		else
 		{
 			mstStage = StageLoader.mstStage;
-			// The map id is offset by the map order, but the master map lookup uses the stage's
-			// base map id.
+			// The map id is offset by the map order, and the master map lookup uses that offset
+			// map id.
 			mstMapId = mstStage.mapId + StageLoader.mapOrder;
-			mstMap = MstMap.instance.Search(StageLoader.mstStage.mapId);
+			mstMap = MstMap.instance.Search(mstMapId);
 			if (mstMap == null)
 			{
 				return false;
