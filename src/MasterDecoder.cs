@@ -375,6 +375,20 @@ public class MasterDecoder : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Reads from the stream until the buffer is full.
+	/// </summary>
+	private static void ReadAll(Stream s, byte[] buf)
+	{
+		int off = 0;
+		while (off < buf.Length)
+		{
+			int n = s.Read(buf, off, buf.Length - off);
+			if (n <= 0) throw new EndOfStreamException();
+			off += n;
+		}
+	}
+
+	/// <summary>
 	/// Unpacks the zip into m_MasterSrc on the calling thread, then starts the threaded decode; an
 	/// unpack error is recorded and reported after the workers finish.
 	/// </summary>
@@ -405,13 +419,12 @@ public class MasterDecoder : MonoBehaviour
 				if ( 0 == string.Compare(".iv", suffix) )
 				{
 					readinfo.iv = new byte[e.UncompressedSize];
-					// Relies on one Read filling the whole buffer; the return value is not
-					// checked.
-					zi.Read(readinfo.iv, 0, readinfo.iv.Length);
+					// Reads repeatedly until the whole buffer is filled.
+					ReadAll(zi, readinfo.iv);
 				}else
 				{
 					readinfo.data = new byte[e.UncompressedSize];
-					zi.Read(readinfo.data, 0, readinfo.data.Length);
+					ReadAll(zi, readinfo.data);
 				}
 			}
 		}
