@@ -96,7 +96,7 @@ public class MasteryGauge : MonoBehaviour
     // アニメーションの結果の条件を元計算して設定
     void ProcResultAnimation()
     {
-        if (_NowMastery < _SurplusTargetMastery)
+        if (_NowMastery < _SurplusTargetMastery && (_IsPermitRankUp || _NowMastery < 100))
         {
             // Fill is capped at 100 per step, so targets above 100 move through several rank-ups.
             float _overmasterytarget = (_SurplusTargetMastery > 100) ? 100 : _SurplusTargetMastery;
