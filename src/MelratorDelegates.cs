@@ -128,8 +128,11 @@ public class MelratorDelegates : MonoBehaviour {
 		m_SumDT = 0;
 
 		string melratorRequestToken;
-		if( m_Logined )
+		if( m_Logined ){
 			Melrator.GetRequestToken(out melratorRequestToken);
+			if( string.IsNullOrEmpty (melratorRequestToken) == false )
+				m_melratorRequestToken = melratorRequestToken;
+		}
 	}
 
 	// JsonRpc keeps its queue running while this is true. Every SDK call here returns at once (or runs on
