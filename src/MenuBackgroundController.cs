@@ -369,7 +369,7 @@ public class MenuBackgroundController : MonoBehaviour {
 		{
 			if(m_Model.GetFadeSwitch())
 			{
-				m_Model.SetScroll(0.0f, max, true);
+				m_Model.SetScroll(m_CurrentModelBarrackID, max, true);
 			}
 			else
 			{
