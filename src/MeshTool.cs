@@ -906,7 +906,7 @@ public static Mesh CopyMeshWithCompositeMaterial_SeparateCharacterBody(
 			int	index		=	builder.dstSubmeshRevMap[i];
 			// The suffix after "CharacterBody" in the material name is parsed as the slot number.
 			// A name with no number, or a non-numeric one, falls back to slot 0.
-			string	val		=	srcmaterials[index].name.Substring( "CharacterBody".Length );
+			string	val		=	srcmaterials[index].name.Length < "CharacterBody".Length ? "" : srcmaterials[index].name.Substring( "CharacterBody".Length );
 
 			int	type;
 			if( !int.TryParse( val, out type ) )
