@@ -21,11 +21,10 @@ public class MessageManager
 	/// <returns>置換後文字列。</returns>
 	public static string ReplaceTemplate(string message, Dictionary<string, string> templateValues)
 	{
-		// With no values, the message is returned as is, and escaped "\n" sequences are not
-		// converted either.
+		// With no values, only escaped "\n" sequences are converted.
 		if(templateValues == null || templateValues.Count == 0)
 		{
-			return message;
+			return (message == null) ? message : message.Replace("\\n", "\n");
 		}
 		
 		// テンプレート置換
