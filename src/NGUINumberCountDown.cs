@@ -29,6 +29,7 @@ public class NGUINumberCountDown : NGUINumberCounter
 	protected float _EndTime;
 	protected bool _IsActive;
 	protected int _BeforeFrameRestTime;
+	private float _StopTime;
 	/// <summary>
 	/// Timeout fires 0.1 s before the exact end, so the display never shows one extra second.
 	/// </summary>
@@ -110,6 +111,7 @@ public class NGUINumberCountDown : NGUINumberCounter
 	private void TimeOut()
 	{
 		_IsActive = false;
+		_StopTime = UnityEngine.Time.time;
 		if (_MessageReceiver) _MessageReceiver.SendMessage("OnMessage_TimeOut");
 	}
 
@@ -123,16 +125,16 @@ public class NGUINumberCountDown : NGUINumberCounter
 
 	public void RestartCountDown()
 	{
+		// _EndTime is moved forward by the time spent stopped, so that time does not count.
+		if (_IsActive == false) _EndTime += UnityEngine.Time.time - _StopTime;
 		_IsActive = true;
-		// _EndTime is unchanged here, since now plus the remaining time equals the old end, so
-		// time that passed while stopped still counts.
-		_EndTime = UnityEngine.Time.time + GetRemainingTime();
 
 		if (_MessageReceiver) _MessageReceiver.SendMessage("OnMessage_RestartCountDown");
 	}
 
 	public void StopCountDown()
 	{
+		if (_IsActive == true) _StopTime = UnityEngine.Time.time;
 		_IsActive = false;
 
 		if (_MessageReceiver) _MessageReceiver.SendMessage("OnMessage_StopCountDown");
