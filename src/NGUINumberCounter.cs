@@ -217,7 +217,7 @@ public class NGUINumberCounter : MonoBehaviour
 			else
 			{
 				// 上位桁の0を表示しない場合は無効のまま
-				if(_DispFrontNumberZero == false && number_temp == 0 && dispNumber == 0)
+				if(_DispFrontNumberZero == false && number_temp == 0 && dispNumber == 0 && i < _TotalDigit - _DecimalPoint - 1)
 				{
 					_NumberSprites[i].SetActive(false);
 				}
