@@ -27,9 +27,8 @@ public class PartyScrollListElement : InfiniteScrollNode
 			icon.Init(owner, index , _object); index ++;
 		}
 
-		// The tutorial tag component is removed on every element; isFirstElement is not consulted
-		// here.
-		if(_TutorialTag != null){
+		// The tutorial tag component is removed on every element except the first one.
+		if(_TutorialTag != null && !isFirstElement){
 			Destroy(_TutorialTag.GetComponent<TutorialTag>());
 		}
 
