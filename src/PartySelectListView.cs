@@ -520,6 +520,7 @@ public class PartySelectListView : SubPageContent {
                 }
                 MenuGameData.GetInstance().SelectionUnits.Select(m_UnitIDs[count]);
             }
+        }
 
 			// When returning from the unit detail view, the own slots captured before leaving
 			// replace the history. m_Partytmp must hold at least one entry per own slot.
@@ -565,7 +566,6 @@ public class PartySelectListView : SubPageContent {
 		            }
 		        }
             }
-        }
 
         //unit
         for (int count = 0; count < m_UnitIDs.Length; count++)
@@ -899,7 +899,7 @@ public class PartySelectListView : SubPageContent {
                 if( m_FriendlyForceIDs[count] != 0 && m_FriendlyForceIDs[count] == friend.id )
                 {
                     UnloadIcon( m_UnitIDs.Length + count );
-                    foreach( MenuGameData.QuestFriendSelect tmp in _WorkFriendSelectData)
+                    foreach( MenuGameData.QuestFriendSelect tmp in _WorkFriendSelectData.ToArray())
                     {
                         if( tmp.FriendQuestData.id == friend.id )
                         {
@@ -927,6 +927,7 @@ public class PartySelectListView : SubPageContent {
                     int index = m_UnitIDs.Length + count;
 
                     _UnitIcons[index].IconData = m_EmptyFriendIcon;
+                    _UnitHPIndicators[index].SetFriend(FriendQuestToFriend(friend));
 
                     IconManager.GetInstance().LoadIcon(ResourceNames.UnitIcon(friend.leader_unit.mst_id), "friend", m_OnLoadCallbacks[index] );
                     _UnitIcons[index].SetEject(true);
