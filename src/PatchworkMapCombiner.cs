@@ -72,6 +72,7 @@ public class VertexBuilder
 
     List<List<int>> dstSubmesh = new List<List<int>>();
     List<int> dstSubmeshRevMap = new List<int>();
+    int dstVertexCount = 0;
 
     for (int submesh = 0; submesh < src.subMeshCount; ++submesh)
     {
@@ -107,8 +108,8 @@ public class VertexBuilder
         {
           // The new index is the slot the vertex is about to take. If the first part added 40
           // vertices, the next unseen vertex gets 40.
-          dstSubmesh[smid].Add(dstVertices.Count);
-          dstVtxMap.Add(indices[i], dstVertices.Count);
+          dstSubmesh[smid].Add(dstVertexCount);
+          dstVtxMap.Add(indices[i], dstVertexCount++);
           
           if (dstVertices != null) dstVertices.Add(srcVertices[indices[i]]);
           if (dstNormals != null) dstNormals.Add(srcNormals[indices[i]]);
