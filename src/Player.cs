@@ -297,14 +297,17 @@ public static class Player
     public static int GetUnitTroopsNum()
     {
         // Counts units in any party, meaning party_id is not 0, and skips fairies. A unit whose
-        // master entry is missing makes param null here, unlike GetUnitBilletNum, which guards
-        // against it.
+        // master entry is missing is skipped, as in GetUnitBilletNum.
         int ret = 0;
         foreach (var it in units)
         {
             if (it.party_id != 0)
             {
                 var param = MstUnit.instance.Search(it.mst_id);
+                if(param == null)
+                {
+                    continue;
+                }
                 
                 //精霊は数に加算しない
                 if(param.type == UnitType.Fairy)
@@ -735,8 +738,10 @@ public static class Player
             (JsonRpc.EquipmentProtectRes res) => {
                 if (res.res == 0) {
 					// The protect state comes back as a whole new equipment set. These arrays are
-					// not re-sorted here.
+					// re-sorted here for the binary-search lookups.
 					m_equipments = res.equipments;
+					System.Array.Sort(m_equipments.weapons);
+					System.Array.Sort(m_equipments.cloths);
                     onSuccess(res);
                 } else {
                     onError(res.res);
@@ -1055,8 +1060,9 @@ public static class Player
                     Debug.Log("QuestReload-1");
                     m_user = res.user;
                     // The reply replaces the whole quest list. Unlike GetQuestInfo, nothing is
-                    // merged or sorted here.
+                    // merged here, but the list is sorted so that SearchQuest works.
                     m_quests = res.stages;
+                    System.Array.Sort(m_quests);
                     onSuccess(res);
                 } else {
                     onError(res.res + ": " + res.errmsg);
@@ -2098,9 +2104,10 @@ public static class Player
         return JsonRpc.instance.Item(
             (JsonRpc.ItemRes res) => {
                 if (res.res == 0) {
-                    // The item list is not sorted here, unlike every other place that assigns
+                    // The item list is sorted here, like every other place that assigns
                     // m_items.
                     m_items = res.item_list;
+                    System.Array.Sort(m_items);
 
                     onSuccess(res);
                 } else {
@@ -2180,14 +2187,13 @@ public static class Player
 
         return JsonRpc.instance.UnitRecovery(items, vels,
             (JsonRpc.UnitRecoveryRes res) => {
-                // State is overwritten from the reply before the result code is checked, so an
-                // error reply still replaces user, units and items.
-                m_user = res.user;
-                m_units = res.units;
-                m_items = res.items;
-                System.Array.Sort(m_items);
-                    
+                // State is taken from the reply only when the result code is 0.
                 if (res.res == 0) {
+                    m_user = res.user;
+                    m_units = res.units;
+                    m_items = res.items;
+                    System.Array.Sort(m_units);
+                    System.Array.Sort(m_items);
                     onSuccess(res);
                 } else {
                     onError(res.res);
@@ -2207,11 +2213,11 @@ public static class Player
 
         return JsonRpc.instance.UserRecovery(currencyType,
             (JsonRpc.UserRecoveryRes res) => {
-                // Same as UnitRecovery: the user and items are taken even when res is not 0.
-                m_user = res.user;
-                m_items = res.items;
-                System.Array.Sort(m_items);
+                // Same as UnitRecovery: the user and items are taken only when res is 0.
                 if (res.res == 0) {
+                    m_user = res.user;
+                    m_items = res.items;
+                    System.Array.Sort(m_items);
                     onSuccess(res);
                 } else {
                     onError(res.res);
@@ -3200,6 +3206,8 @@ public static class Player
                 if (res.res == 0) {
                     m_user  = res.user;
                     m_units = res.units;
+                    DoneGetUserInfo();
+                    System.Array.Sort(m_units);
 
                     onSuccess(res);
                 } else {

@@ -75,8 +75,8 @@ namespace GameServer
 			});
 			Add("unit/recovery", true, c =>
 			{
-				// Full HP: the units in items with one item 5 each, those in vels for 30 vel each. The client takes
-				// user, units and items from any reply, error or not.
+				// Full HP: the units in items with one item 5 each, those in vels for 30 vel each. User, units and
+				// items come back with any reply, error or not.
 				Player p = c.Player;
 				List<Dictionary<string, object>> byItem = Owned(p, c.Longs("items")), byVel = Owned(p, c.Longs("vels"));
 				long code = byItem == null || byVel == null || byItem.Count + byVel.Count == 0 ? ErrTarget
