@@ -125,10 +125,10 @@ public class PopupDialogBase : MonoBehaviour {
 
 
 
-		// Motionless skips every tween and counts as opened at once, so the background stays at
-		// alpha 0.
+		// Motionless skips every tween and counts as opened at once, so the background is set
+		// straight to the filter alpha.
 		if (_MotionType == MotionType.Motionless) {
-			_Background.alpha = 0f;
+			_Background.alpha = _BGFilterAlpha;
 			OnOpened();
 		}
 		else {
