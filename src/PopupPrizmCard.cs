@@ -53,7 +53,7 @@ public class PopupPrizmCard : PrizmCardControl {
         // the popup opens.
         _FrameCount = 0;
         if (_BGBacklight != null) {
-            _BGBacklight.gameObject.SetActive(false);
+            _BGBacklight.gameObject.SetActive(true);
             _BGBacklight.alpha = 1.0f;
         }
 
