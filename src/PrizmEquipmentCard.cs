@@ -58,6 +58,9 @@ public class PrizmEquipmentCard : MonoBehaviour {
     private void OnLoadWeaponModel(WeaponController wc)
     {
         if ( wc != null ) {
+            if(_Model != null) {
+                Destroy(_Model);
+            }
             _Model = wc.gameObject;
             _Model.transform.parent = _Pivot.transform;
             _Model.transform.localPosition = Vector3.zero;
