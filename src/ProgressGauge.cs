@@ -136,4 +136,9 @@ public class ProgressGauge : MonoBehaviour {
             m_ProgressBar.alpha = m_ProgressAlpha;
         }
     }
+
+    void OnDestroy() {
+        if (m_SleepLock != null) m_SleepLock.Dispose();
+        m_SleepLock = null;
+    }
 } // end of class
