@@ -887,7 +887,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		// Respect points are appended only for helpers who are in the player's friend list. Index
 		// i matches the slot that shows that helper's name.
-		for(int ii = _friendlist.Length, i = 0; i < ii; i++) {
+		for(int ii = Mathf.Min(_friendlist.Length, m_StageFriends.Length), i = 0; i < ii; i++) {
 			foreach(Friend user in Player.friends) {
 				if(user.id == _friendlist[i].id) {
 					Debug.Log("unid=" + user.id + " | frind=" + _friendlist[i].id + " | index=" + i);
