@@ -132,7 +132,7 @@ public class RaidRewardDialog : MonoBehaviour {
 			_Elea_AutoTapOFF.SetActive(false);
 			if ((AutoTapSwitch.Instance != null) && (AutoTapSwitch.Instance.GetAutoTapUse() == true))
 			{
-	            _Elea_AutoTapOFF.SetActive(false);
+	            _Elea_AutoTapOFF.SetActive(true);
 			}
 		}
 

@@ -117,7 +117,7 @@ public class RewardDialog : MonoBehaviour
 		_Elea_AutoTapOFF.SetActive(false);
 		if (AutoTapSwitch.Instance != null && AutoTapSwitch.Instance.GetAutoTapUse())
 		{
-			_Elea_AutoTapOFF.SetActive(false);
+			_Elea_AutoTapOFF.SetActive(true);
 		}
 	}
 
