@@ -58,6 +58,10 @@ public class SNSShare : MonoBehaviour
     {
         string texture_url = string.Empty;
         texture_url = Application.persistentDataPath + "/screenShot.png";
+        if (System.IO.File.Exists(texture_url))
+        {
+            System.IO.File.Delete(texture_url);
+        }
 
         //シェアボタン非表示
         _SNSButton.SetActive(false);
