@@ -173,7 +173,7 @@ public class SceneFade : MonoBehaviour
         if( _AsyncOp!=null )
         {
             Debug.LogError( "複数のシーン読み込みが起ころうとしてます。scene[ "+sceneName+" ]" );
-            yield return null;
+            yield break;
         }
 
         Debug.Log( "SceneLoadAsync: "+sceneName );
