@@ -562,7 +562,7 @@ public class ScrollList : MonoBehaviour
 
         // Keep the target inside the shortened list. _Scrolling makes the remaining elements slide
         // into the freed slot.
-        _ScrollTargetPosition       = Mathf.Clamp(_ScrollTargetPosition, 0.0f, _ScrollListElements.Count - 1);
+        _ScrollTargetPosition       = Mathf.Clamp(_ScrollTargetPosition, 0.0f, Mathf.Max(0.0f, _ScrollListElements.Count - 1));
         _Scrolling                  = true;
     }
 
