@@ -131,7 +131,7 @@ public class SimpleExpContent : MonoBehaviour {
             // Percent of the current level. Example: exp 30 of 120 needed gives 25.
             beforeLevelExp = (int)(parse * 100);
         }
-        int afterLevelExp = 0;
+        int afterLevelExp = (after.level - before.level) * 100;
         if (afExp != 0)
         {
             float tmpA = after.exp;
@@ -160,11 +160,14 @@ public class SimpleExpContent : MonoBehaviour {
 
         //Update_LevelMaxInfo
         Unit befUnit = Player.SearchUnit(before.unitID);
+        if (befUnit == null)
+        {
+            return;
+        }
         MstUnit.Param mstuniBef = MstUnit.instance.Search(befUnit.mst_id);
         MstUnitLevel.Param beflevelmax = MstUnitLevel.instance.Search(mstuniBef.rarity);
-        // Passes before.level + 1, not before.level, so the max check on open compares the next
-        // level.
-        int nowlv = befoLevel;
+        // Passes before.level so the max check on open compares the current level.
+        int nowlv = before.level;
         int maxlevel = UnitManager.GetMaxLevel(mstuniBef.rarity);
         int limitlevel = beflevelmax.limitBreak;
         Update_LevelMaxInfo(nowlv, maxlevel, limitlevel,false);
