@@ -99,7 +99,12 @@ public class SplineTest : MonoBehaviour
 		// The mesh is neither saved with the scene nor shown in the hierarchy.
 		mesh.hideFlags = HideFlags.HideAndDontSave;
 
+		Mesh oldMesh = m_MeshFilter.sharedMesh;
 		m_MeshFilter.sharedMesh = mesh;
+		if (oldMesh != null && oldMesh != mesh && oldMesh.hideFlags == HideFlags.HideAndDontSave)
+		{
+			if (Application.isPlaying) Destroy(oldMesh); else DestroyImmediate(oldMesh);
+		}
 	}
 	
 	// Use this for initialization
