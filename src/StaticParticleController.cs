@@ -19,6 +19,7 @@ public class StaticParticleController : MonoBehaviour
 	#region private variable 
 	private float _StartTimeSec = 0f;
 	private State _State = State.None;
+	private bool _LoopSuspended = false;
 	#endregion private variable
 
 	#region public method
@@ -45,6 +46,7 @@ public class StaticParticleController : MonoBehaviour
 		_StartTimeSec = Time.time;
 		_State = State.Play;
 		gameObject.SetActive(true);
+		this.RestoreLoop();
 	}
 
 	public void SpawnPosition(Vector3 position)
@@ -53,11 +55,22 @@ public class StaticParticleController : MonoBehaviour
 		_StartTimeSec = Time.time;
 		_State = State.Play;
 		gameObject.SetActive(true);
+		this.RestoreLoop();
 	}
 
 	public ParticleSystem GetParticleSystem()
 	{
 		return _ParticleSystem ? _ParticleSystem : this.GetComponentInChildren<ParticleSystem>();
+	}
+
+	private void RestoreLoop()
+	{
+		if (!_LoopSuspended) {
+			return;
+		}
+		_LoopSuspended = false;
+		Loop = true;
+		this.GetParticleSystem().Play();
 	}
 	#endregion
 
@@ -68,6 +81,7 @@ public class StaticParticleController : MonoBehaviour
 		// finish; a non-looping one is hidden. Either way it stops tracking until the next spawn.
 		if (_State == State.Play && (Time.time - _StartTimeSec) >= _LifeTimeSec) {
 			if (Loop) {
+				_LoopSuspended = true;
 				Loop = false;
 			} else {
 				gameObject.SetActive(false);
