@@ -136,7 +136,7 @@ public class SupporterPopup : MonoBehaviour
         if (m_Helper.damage >= 0)
         {
         }
-        else
+        else if (voice != null)
         {
             List<string> voices = new List<string>();
             string str = string.Empty;
