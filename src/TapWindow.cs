@@ -46,7 +46,8 @@ public class TapWindow : MonoBehaviour
 	void Update () 
 	{
 		// A window that has not been opened, or has been closed, is destroyed one frame later.
-		if( !m_IsOpen) ReleaseInstance();
+		if( !m_IsOpen && _Instance == gameObject) ReleaseInstance();
+		else if( !m_IsOpen) Destroy(gameObject);
 	}	
 	
 	//インスタンス
