@@ -111,7 +111,7 @@ public class TreasureBoxController : MonoBehaviour
 			return;
 		
 		// A box spawns only once every unit in the group is dead.
-		if (i.unitList.Find(u => !u.isDead) == null)
+		if ((i.treasure != null) && (i.unitList.Find(u => !u.isDead) == null))
 		{
 			Vector3 p = GameController.instance.centerUnit.GetNavigationPoint(treasureDistance);
 			Quaternion q;
