@@ -149,9 +149,9 @@ public class TroopsListView : SubPageContent
 
         //----フィルタがかかってる表示
         GameOption gameOptions = GameOptionManager.GetGameOption();
-        // GameOptionManager.GetGameOption() is dereferenced here without the null check used
-        // above. This path assumes an option object exists.
-        if (gameOptions.CheckSortMask(_SortMaskUnit) == true)
+        // GameOptionManager.GetGameOption() may be null here, as above. Without an option
+        // object the cover stays hidden.
+        if (gameOptions != null && gameOptions.CheckSortMask(_SortMaskUnit) == true)
         {
             _SortButtonCover.SetActive(true);
         }
@@ -855,7 +855,7 @@ public class TroopsListView : SubPageContent
             }
 
             // 売却するキャラにお気に入りが含まれていないかチェック
-            foreach (long unitId in MenuGameData.GetInstance().SelectionUnits.Selects())
+            foreach (long unitId in unitList)
             {
                 Unit unit = Player.SearchUnit(unitId);
 
@@ -975,8 +975,8 @@ public class TroopsListView : SubPageContent
             }
 
 
-			// Attached locally before any server call. When online, a later failure only redraws
-			// and does not roll this back.
+			// Attached locally before any server call. When online, a later failure reloads the
+			// player's data from the server before redrawing.
 			UnitEquipmentManager.EquipmentAttachUnit(unitKey, weapon, head, upper, downer);
 
             bool isNoEquip = true;
@@ -1060,11 +1060,18 @@ public class TroopsListView : SubPageContent
                 },
                 delegate(int error_code)
                 {
-                    ResetList();
-                    RefleshUnitSortList();
-                    m_UnitsCameraListView.ContentUpdate();
-                    m_BilletsCameraListView.ContentUpdate();
-                    ResetButtons();
+                    // 装備をサーバーの状態に同期し直す
+                    Player.GetUserInfo(
+                        user_res =>
+                        {
+                            MenuGameData.GetInstance().SyncPlayerData();
+                            ResetList();
+                            RefleshUnitSortList();
+                            m_UnitsCameraListView.ContentUpdate();
+                            m_BilletsCameraListView.ContentUpdate();
+                            ResetButtons();
+                        },
+                        (string error) => { });
 
                     return;
                 });
