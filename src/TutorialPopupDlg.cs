@@ -177,9 +177,9 @@ public class TutorialPopupDlg : MonoBehaviour
 		// 画像用のキャラが出た順にセレクトされた画像を差し替えていく
 		if (m_Step < m_Texts.Length)
 		{
-			// Captions are applied in reverse, so when several are crossed in one frame the
-			// earliest in the text is written last and stays shown.
-			for (int i = m_Tag[m_Step].position.Length - 1; i >= 0; i--)	// 後ろから調べて一番最後に出てきたものにするため
+			// Captions are applied in text order, so when several are crossed in one frame the
+			// latest in the text is written last and stays shown.
+			for (int i = 0; i < m_Tag[m_Step].position.Length; i++)	// 前から順に適用して一番最後に出てきたものにするため
 			{
 				if (m_Progress < m_Tag[m_Step].position[i] && m_Tag[m_Step].position[i] <= m_BottomTalkMessage.progress)
 				{

@@ -205,9 +205,9 @@ public class TutorialPopupDlgWithCursor : MonoBehaviour
 		// 画像用のキャラが出た順にセレクトされた画像を差し替えていく
 		if (m_Step < m_Texts.Length)
 		{
-			// Captions are written from the back, so when several tags are crossed at once the
-			// earliest one in the text is the one left showing.
-			for (int i = m_Tag[m_Step].position.Length - 1; i >= 0; i--)	// 後ろから調べて一番最後に出てきたものにするため
+			// Captions are written in text order, so when several tags are crossed at once the
+			// latest one in the text is the one left showing.
+			for (int i = 0; i < m_Tag[m_Step].position.Length; i++)	// 前から順に適用して一番最後に出てきたものにするため
 			{
 				// Fires tags passed since the previous frame; m_Progress starts at -1 so position
 				// 0 counts.
