@@ -16,13 +16,13 @@ public class TweenChildrenColor : UITweener
 	{
 		get
 		{
-			// The getter reads the first widget, then light, then material; an empty array throws
-			// here.
-			if ( mWidgets != null ) return mWidgets[0].color;
+			// The getter reads the first widget, then light, then material; empty arrays are
+			// skipped.
+			if ( mWidgets != null && mWidgets.Length > 0 ) return mWidgets[0].color;
 
-			if ( mLights != null ) return mLights[0].color;
+			if ( mLights != null && mLights.Length > 0 ) return mLights[0].color;
 
-			if ( mMats != null ) return mMats[0].color;
+			if ( mMats != null && mMats.Length > 0 ) return mMats[0].color;
 			return Color.black;
 
 		}
