@@ -17,7 +17,7 @@ public class TweenChildrenColorProperty : UITweener
 		{
 			// Reads the named property from the first material only; the property name must
 			// already be set.
-			if ( mMats != null ) return mMats[0].GetColor( property );
+			if ( mMats != null && mMats.Length > 0 ) return mMats[0].GetColor( property );
 			return Color.black;
 
 		}
@@ -35,6 +35,11 @@ public class TweenChildrenColorProperty : UITweener
 	/// Materials are gathered before base.Start so the tween has its targets when it runs.
 	/// </summary>
 	protected override void Start() {
+		GatherMaterials();
+		base.Start();
+	}
+
+	private void GatherMaterials() {
 		Renderer[] renderers = GetComponentsInChildren< Renderer >();
 
 		if ( renderers != null ) {
@@ -43,7 +48,6 @@ public class TweenChildrenColorProperty : UITweener
 				mMats[ i ] = renderers[ i ].material;
 			}
 		}
-		base.Start();
 	}
 
 	override protected void OnUpdate (float factor, bool isFinished) { color = Color.Lerp(from, to, factor); }
@@ -55,6 +59,7 @@ public class TweenChildrenColorProperty : UITweener
 	static public TweenChildrenColorProperty Begin (GameObject go, float duration, Color color)
 	{
 		TweenChildrenColorProperty comp = UITweener.Begin< TweenChildrenColorProperty >( go, duration );
+		if ( comp.mMats == null ) comp.GatherMaterials();
 		comp.from = comp.color;
 		comp.to   = color;
 
