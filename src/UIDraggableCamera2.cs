@@ -74,6 +74,7 @@ public class UIDraggableCamera2 : MonoBehaviour
 					vMin = Vector3.Min( vWorldCorners[i], vMin );
 				}
 			}
+			if (vMin.x > vMax.x) return new Bounds(trans.position, Vector3.zero);
 			// Built at min with zero size and then grown, so the bounds span exactly min to max.
 			Bounds bounds = new Bounds(vMin, Vector3.zero);
 			bounds.Encapsulate(vMax);
@@ -194,7 +195,8 @@ public class UIDraggableCamera2 : MonoBehaviour
 			mIgnoreCallbacks = true;
 			// Example: content 1000 high, view 200: view at the bottom gives 1, at the top 0, and
 			// bar size 0.2.
-			verticalScrollBar.value = 1f - (resultMax - resultSize) / ((boundsMaxY - boundsMinY) - resultSize);
+			if ((boundsMaxY - boundsMinY) > resultSize)
+				verticalScrollBar.value = 1f - (resultMax - resultSize) / ((boundsMaxY - boundsMinY) - resultSize);
 			var sc = verticalScrollBar as UIScrollBar;
 			if (sc != null) sc.barSize = resultSize / (boundsMaxY - boundsMinY);
 			mIgnoreCallbacks = false;
