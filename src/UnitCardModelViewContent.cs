@@ -72,8 +72,11 @@ public class UnitCardModelViewContent : SubPageContent {
 			if (masterUnit.cloths != null) {
 				foreach (long clothID in masterUnit.cloths) {
 					Cloth cloth = Player.SearchCloth(clothID);
+					if (cloth == null) {
+						continue;
+					}
 					MstAvatar.Param mstAvater = MstAvatar.instance.Search(cloth == null ? 0 : cloth.mst_id);
-					// If SearchCloth returns null, cloth.level is still read here.
+					// A cloth that SearchCloth cannot find is skipped before its level is read.
 					avatar.Add(mstAvater, cloth.level);
 				}
 			}
