@@ -1177,6 +1177,8 @@ public class UnitController : UnitControllerBase, IDamageable
 				{
 					// Suicide is dealt as damage equal to current hp with no source and no popup.
 					Damage(null, hp, false, false, false, false, false);
+					FixUnity5NavMeshAgent();
+					return ;
 				}
 				attackTarget = SearchAttackTarget(false);
 				if (flag && attackableTime < Time.time)
@@ -1643,26 +1645,38 @@ public class UnitController : UnitControllerBase, IDamageable
         
 		if (buffs.Count > 0)
 		{
-			// If removal took out the visible effect, the first remaining buff is shown again so
-			// that one effect stays on screen.
-			if (!buffs.Exists(buff => buff.effect.gameObject.activeInHierarchy))
+			// If removal took out the visible effect, the first remaining buff with an effect is
+			// shown again so that one effect stays on screen.
+			if (!buffs.Exists(buff => buff.effect != null && buff.effect.gameObject.activeInHierarchy))
 			{
-				buffs[0].effect.SetActive(true);
+				BuffData shown = buffs.Find(buff => buff.effect != null);
+				if (shown != null)
+					shown.effect.SetActive(true);
 			}
 		}
 		// Once each whole second of game time, the visible buff effect moves on to the next buff
 		// in the list, wrapping from the end back to the start.
 		if ((int)Time.time != (int)(Time.time - Time.deltaTime) && buffs.Count > 1)
 		{
-			int i = buffs.FindIndex(buff => buff.effect.gameObject.activeInHierarchy);
+			int i = buffs.FindIndex(buff => buff.effect != null && buff.effect.gameObject.activeInHierarchy);
 			if (i >= 0)
 			{
 				buffs[i].effect.gameObject.SetActive(false);
-				buffs[(i + 1) % buffs.Count].effect.gameObject.SetActive(true);
+				for (int k = 1; k <= buffs.Count; k++)
+				{
+					BuffData next = buffs[(i + k) % buffs.Count];
+					if (next.effect != null)
+					{
+						next.effect.gameObject.SetActive(true);
+						break;
+					}
+				}
 			}
 			else
 			{
-				buffs[0].effect.SetActive(true);
+				BuffData shown = buffs.Find(buff => buff.effect != null);
+				if (shown != null)
+					shown.effect.SetActive(true);
 			}
 		}
 	}
