@@ -353,6 +353,7 @@ public class UnitControllerBase : MonoBehaviour
 		mstWeapon = src.mstWeapon;
 		mstSkillAttack = src.mstSkillAttack;
 		mstUnitAi = src.mstUnitAi;
+		useSubWeapon = src.useSubWeapon;
 		tags = src.tags;
 		tagEffects = src.tagEffects;
 		attackRange = src.attackRange;
