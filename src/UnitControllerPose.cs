@@ -114,7 +114,7 @@ public class UnitControllerPose : UnitControllerBase
 			{
 				head.transform.parent = t;
 				head.transform.localPosition = Vector3.zero;
-				head.transform.rotation = Quaternion.identity;
+				head.transform.localRotation = Quaternion.identity;
 			}
 			else
 			{
