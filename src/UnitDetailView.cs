@@ -187,7 +187,8 @@ public class UnitDetailView : SubPageContent
         /// 装備アイコン
         _EquipmentIcons.Initialize(unit);
 
-        _ThisMoniker = thisMoniker;
+        if (thisMoniker != null)
+            _ThisMoniker = thisMoniker;
 
 
         /// 着せ替え選択リストのコピーを貼り付け
@@ -804,6 +805,7 @@ public class UnitDetailView : SubPageContent
                     avatar.Add(defUnit.innerUpper, 1, AvatarType.Upper);
                     avatar.Add(defUnit.innerDowner, 1, AvatarType.Downer);
                 }
+                if (unit.cloths != null)
                 foreach (long cloth_id in unit.cloths)
                 {
                     Cloth cloth = Player.SearchCloth(cloth_id);
