@@ -1105,5 +1105,8 @@ public class UnitEnhanceListView : SubPageContent
 		_BilletsCameraListView.ContentUpdate();
 
 		_EquipmentsCameraListView.ContentUpdate();
+
+        //上部情報の再計算とUI表示
+        RecalcInformationView();
     }
 }
