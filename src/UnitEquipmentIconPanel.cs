@@ -190,18 +190,18 @@ public class UnitEquipmentIconPanel : MonoBehaviour
 		{
 			_UpperIcon.IconData = _EmptyUpperIconData;
 			// Upper marks sit at 10 to 12, lower at 13 to 15 and head at 16 to 18, offset by 0 to
-			// 2 from ToRangeMarksType. The armour read for each slot is not that slot's own field.
-			_UpperIcon.IconData.RangeIndex = 10 + ToRangeMarksType( unit_mst.headArmor );
+			// 2 from ToRangeMarksType. Each slot reads its own armour field.
+			_UpperIcon.IconData.RangeIndex = 10 + ToRangeMarksType( unit_mst.upperArmor );
 		}
 		if( _DownerID == 0 )
 		{
 			_DownerIcon.IconData = _EmptyDownerIconData;
-			_DownerIcon.IconData.RangeIndex = 13 + ToRangeMarksType( unit_mst.upperArmor );
+			_DownerIcon.IconData.RangeIndex = 13 + ToRangeMarksType( unit_mst.downerArmor );
 		}
 		if( _HeadID == 0 )
 		{
 			_HeadIcon.IconData = _EmptyHeadIconData;
-			_HeadIcon.IconData.RangeIndex = 16 + ToRangeMarksType( unit_mst.downerArmor );
+			_HeadIcon.IconData.RangeIndex = 16 + ToRangeMarksType( unit_mst.headArmor );
 		}
 	}//public void Initialize( Unit unit )
 
