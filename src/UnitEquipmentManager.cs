@@ -855,7 +855,7 @@ public class UnitEquipmentManager {
             return 0;
         } 
         // マッチする武器であれば優先する
-        else if(mstWeapon.bestMuchWeaponId == defaultAvatar.bestMuchWeaponId)
+        else if(defaultAvatar.bestMuchWeaponId > 0 && mstWeapon.bestMuchWeaponId == defaultAvatar.bestMuchWeaponId)
         {
             Debug.LogWarning("マッチングアバター(weapon):name="+mstWeapon.name);
             return 1;
