@@ -44,30 +44,31 @@ public class UnitEvolutionMaterialView : SubPageContent
 
 		if (!Player.offline) {
 			Debug.Log("DBGLG: online " + MstUnitEvolution.instance.list.Count);
+			_MstUnitEvolution = null;
 			foreach (MstUnitEvolution.Param param in MstUnitEvolution.instance.list) {
 				if (param.mstUnitId == unit.mst_id) {
 
-					// Each item id above 0 adds a slider, and sliderCount takes the highest set
-					// slot, so a gap leaves fewer items added than sliders counted.
+					// Each item id above 0 adds a slider, and sliderCount counts the set slots,
+					// so a gap leaves as many sliders as items added.
 					if (param.mstItemId1 > 0) {
 						SetSliderItem(param.mstItemId1);
-						sliderCount = 1;
+						sliderCount++;
 					}
 					if (param.mstItemId2 > 0) {
 						SetSliderItem(param.mstItemId2);
-						sliderCount = 2;
+						sliderCount++;
 					}
 					if (param.mstItemId3 > 0) {
 						SetSliderItem(param.mstItemId3);
-						sliderCount = 3;
+						sliderCount++;
 					}
 					if (param.mstItemId4 > 0) {
 						SetSliderItem(param.mstItemId4);
-						sliderCount = 4;
+						sliderCount++;
 					}
 					if (param.mstItemId5 > 0) {
 						SetSliderItem(param.mstItemId5);
-						sliderCount = 5;
+						sliderCount++;
 					}
 
 					// Kept so the rest of the page works from the evolution row that matched the
@@ -79,7 +80,7 @@ public class UnitEvolutionMaterialView : SubPageContent
 			}
 			_SliderCameraListView.ResetScrollArea(sliderCount);
 			Debug.Log("DBGLG: contentCount : " + sliderCount);
-			Debug.Log("DBGLG: MstUnitEvolution : " + _MstUnitEvolution.id);
+			Debug.Log("DBGLG: MstUnitEvolution : " + (_MstUnitEvolution != null ? _MstUnitEvolution.id.ToString() : "none"));
 		} else {
 			// オフライン用ユニットのBaseId取得
 			Debug.Log("DBGLG: offline " + MstUnitEvolution.instance.list.Count);
@@ -89,23 +90,23 @@ public class UnitEvolutionMaterialView : SubPageContent
 			foreach (MstUnitEvolution.Param param in MstUnitEvolution.instance.list) {
 				if (param.mstItemId1 > 0) {
 					SetSliderItem(param.mstItemId1);
-					sliderCount = 1;
+					sliderCount++;
 				}
 				if (param.mstItemId2 > 0) {
 					SetSliderItem(param.mstItemId2);
-					sliderCount = 2;
+					sliderCount++;
 				}
 				if (param.mstItemId3 > 0) {
 					SetSliderItem(param.mstItemId3);
-					sliderCount = 3;
+					sliderCount++;
 				}
 				if (param.mstItemId4 > 0) {
 					SetSliderItem(param.mstItemId4);
-					sliderCount = 4;
+					sliderCount++;
 				}
 				if (param.mstItemId5 > 0) {
 					SetSliderItem(param.mstItemId5);
-					sliderCount = 5;
+					sliderCount++;
 				}
 
 				_MstUnitEvolution = param;
