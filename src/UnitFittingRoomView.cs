@@ -1417,9 +1417,10 @@ public class UnitFittingRoomView : SubPageContent
 		// 装備部位
 		foreach (long id in MenuGameData.GetInstance().SelectionCloths.Selects() )
 		{
-			// This loop dereferences c and avatarParam with no null check. Every selected cloth id
-			// must resolve to a cloth with an avatar master entry.
+			// This loop skips ids with no cloth and dereferences avatarParam with no null check.
+			// Every cloth that is found must have an avatar master entry.
 			Cloth c = Player.SearchCloth(id);
+			if (c == null) continue;
 			MstAvatar.Param avatarParam = MstAvatar.instance.Search(c.mst_id);
 
 			switch( avatarParam.avatarType )
@@ -1611,6 +1612,7 @@ public class UnitFittingRoomView : SubPageContent
 			Debug.Log("id=" + targetUnit.cloths[i]);
 		}
 
+		RefleshEmptyStatus();
 		Init();
 	}
 
@@ -1657,6 +1659,7 @@ public class UnitFittingRoomView : SubPageContent
 			MenuGameData.GetInstance().SelectionCloths.Select(targetUnit.cloths[i]);
 		}
 
+		RefleshEmptyStatus();
 		Init();
 	}
 
@@ -1748,9 +1751,13 @@ public class UnitFittingRoomView : SubPageContent
 			case UnitFittingRoomView.AVATARFLAG.WEAPON:
 				foreach (long id in MenuGameData.GetInstance().SelectionWeapons.Selects() )
 				{
-					// Only the first selected weapon is used. A missing weapon throws here.
-					masterID = Player.SearchWeapon(id).mst_id;
-					IsWeapon = true;
+					// Only the first selected weapon is used. A missing weapon leaves masterID at 0.
+					Weapon selectedWeapon = Player.SearchWeapon(id);
+					if (selectedWeapon != null)
+					{
+						masterID = selectedWeapon.mst_id;
+						IsWeapon = true;
+					}
 					
 					break;
 				}
