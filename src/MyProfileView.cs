@@ -107,6 +107,7 @@ public class MyProfileView : SubPageContent
 				foreach(long avatar_id in unit.cloths){
 					
 					Cloth cloth = Player.SearchCloth( avatar_id );
+					if( cloth == null ) continue;
 					MstAvatar.Param avatarParam = MstAvatar.instance.Search( cloth == null ? 0 : cloth.mst_id );
 					avatar.Add( avatarParam, cloth.level );
 				}

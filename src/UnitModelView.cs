@@ -135,9 +135,9 @@ public class UnitModelView : MonoBehaviour
 					for( int i = 0; i < unit.cloths.Length; ++i )
 					{
 						Cloth c = Player.SearchCloth(unit.cloths[i]);
+						if( c == null ) continue;
 						MstAvatar.Param amParam = MstAvatar.instance.Search(c != null ? c.mst_id : 0);
-						// c.level is read even when SearchCloth returned null, so every id in
-						// unit.cloths must exist on the player.
+						// Ids in unit.cloths that the player does not own are skipped.
 						avatar.Add(amParam, c.level);
 					}
 				}
