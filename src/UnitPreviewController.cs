@@ -251,6 +251,7 @@ public class UnitPreviewController : MonoBehaviour
 		UnitFactory.instance.CreateUnitForPreview(selectedUnit, Vector3.zero, Quaternion.identity, true, null, avatar, (UnitController uc) => {
 			if (uc != null)
 			{
+				Destroy(unit);
 				unit = uc.gameObject;
 
 				// モーション追加
