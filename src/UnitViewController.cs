@@ -191,11 +191,11 @@ public class UnitViewController : MonoBehaviour
 	
 	private void Update(){
 		if (_IsScreenLock){
-			// The model view is checked even when the card is hidden, so any loaded model view
+			// The model view is checked only when the card is hidden, so only the visible view
 			// clears the lock.
 			if (_CardView.gameObject.activeSelf && _CardView.IsLoaded){
 				_IsScreenLock		= false;
-			}else if(_ModelView.IsLoaded){
+			}else if(!_CardView.gameObject.activeSelf && _ModelView.IsLoaded){
 				_IsScreenLock		= false;
 			}
 		}
