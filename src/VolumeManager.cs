@@ -55,8 +55,8 @@ public class VolumeManager
 
     public int GetValue( float floatVolume )
     {
-        // Truncates toward zero and does not add the minimum back, so it is not the inverse of
-        // GetSliderValue unless the minimum is 0.
-        return (int)( floatVolume * (_MaxVolume - _MinVolume) );
+        // Truncates toward zero before adding the minimum back, so it is the inverse of
+        // GetSliderValue up to truncation.
+        return (int)( floatVolume * (_MaxVolume - _MinVolume) ) + _MinVolume;
     }
 }
