@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// 武器の制御
@@ -281,9 +282,9 @@ public class WeaponController : MonoBehaviour
             case SkillTarget.DistanceAlly:
             {
                 float distance;
-                // paramOption must be a number here. Convert.ToSingle uses the current culture and
+                // paramOption must be a number here. Convert.ToSingle uses the invariant culture and
                 // throws FormatException on non-numeric text; a null string gives 0.
-                distance = System.Convert.ToSingle(paramOption);
+                distance = System.Convert.ToSingle(paramOption, CultureInfo.InvariantCulture);
 
                 targets.AddRange(GameController.instance.GetNeighborUnits(owner.cachedTransform.position, distance, !owner.isEnemy));
             }
@@ -292,7 +293,7 @@ public class WeaponController : MonoBehaviour
             case SkillTarget.DistanceEnemy:
             {
                 float distance;
-                distance = System.Convert.ToSingle(paramOption);
+                distance = System.Convert.ToSingle(paramOption, CultureInfo.InvariantCulture);
 
                 targets.AddRange(GameController.instance.GetNeighborUnits(owner.cachedTransform.position, distance, owner.isEnemy));
             }
@@ -393,7 +394,7 @@ public class WeaponController : MonoBehaviour
                 }
                 else
                 {
-                    buffTime = System.Convert.ToSingle(mstSkill.param4);
+                    buffTime = System.Convert.ToSingle(mstSkill.param4, CultureInfo.InvariantCulture);
 
                     buffLife = BuffLife.Time;
                 }
@@ -401,7 +402,7 @@ public class WeaponController : MonoBehaviour
                 // A trailing % marks a rate. "20%" gives 20 with isRate true, and "20" gives 20
                 // with isRate false. Replace removes every %, not only the last one.
                 bool isRate = mstSkill.param5.EndsWith("%");
-                float buffRate = System.Convert.ToSingle(mstSkill.param5.Replace("%", string.Empty));
+                float buffRate = System.Convert.ToSingle(mstSkill.param5.Replace("%", string.Empty), CultureInfo.InvariantCulture);
 
                 foreach (UnitController unit in targets)
                 {
@@ -433,7 +434,7 @@ public class WeaponController : MonoBehaviour
                 // The amount is parsed before the targets, so a malformed amount throws even when
                 // targeting would have failed.
                 bool healRate = mstSkill.param3.EndsWith("%");
-                float healValue = System.Convert.ToSingle(mstSkill.param3.Replace("%", string.Empty));
+                float healValue = System.Convert.ToSingle(mstSkill.param3.Replace("%", string.Empty), CultureInfo.InvariantCulture);
 
                 List<UnitController> targets;
 
@@ -489,7 +490,7 @@ public class WeaponController : MonoBehaviour
                 }
 
                 bool healRate = mstSkill.param2.EndsWith("%");
-                float healValue = System.Convert.ToSingle(mstSkill.param2.Replace("%", string.Empty));
+                float healValue = System.Convert.ToSingle(mstSkill.param2.Replace("%", string.Empty), CultureInfo.InvariantCulture);
 
                 // 10000 serves as no limit for AllAlly and AllEnemy. Any other SkillTarget leaves
                 // destinationBase null, and nothing is repaired.
@@ -526,7 +527,7 @@ public class WeaponController : MonoBehaviour
                         break;
 
                     case SkillTarget.DistanceAlly:
-                        distance = System.Convert.ToSingle(mstSkill.param2);
+                        distance = System.Convert.ToSingle(mstSkill.param2, CultureInfo.InvariantCulture);
 
                         if (owner.isEnemy)
                         {
@@ -540,7 +541,7 @@ public class WeaponController : MonoBehaviour
                         break;
 
                     case SkillTarget.DistanceEnemy:
-                        distance = System.Convert.ToSingle(mstSkill.param2);
+                        distance = System.Convert.ToSingle(mstSkill.param2, CultureInfo.InvariantCulture);
 
                         if (owner.isEnemy)
                         {
