@@ -199,7 +199,7 @@ public class WebViewManager : MonoBehaviour
 	{
 		print("OnOpenBackPage");
 
-		if (_WebViewUrl.Count < 1)
+		if (_WebViewUrl.Count < 2)
         {
             print("---");
             return;
