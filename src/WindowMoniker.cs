@@ -45,11 +45,11 @@ public class WinMoniker
     }
     
     /// <summary>
-    /// Returns true when Group is nonzero, so a moniker just cleared gives false.
+    /// Returns true when Group is zero, so a moniker just cleared gives true.
     /// </summary>
     public bool IsClear()
     {
-        return !( Group == 0 );
+        return ( Group == 0 );
     }
 
 	public void DebugLog()
