@@ -43,6 +43,21 @@ public class SocialJobTests
 	}
 
 	[Fact]
+	public void FriendIdAboveIntRangeIsSearched()
+	{
+		using var h = new StartHarness();
+		Home(h, "Mio", "Aki");
+		Friends("tap FriendMenuView OnFriendSearchClick", "FriendsSearch");
+		StartHarness.Tap("tap _ButtonID");
+		Assert.True(StartHarness.Opened("_FriendSearchPrefab(Clone)"));
+		// Ten digits past int's range are a valid id: friend/search answers that nobody has it.
+		StartHarness.Tap("type _FriendSearchPrefab(Clone) 3000000000");
+		StartHarness.Tap("tap _FriendSearchPrefab(Clone) OnInputSearchClicked");
+		var dialog = Find<FriendIDSearchDialog>();
+		Assert.True(StartHarness.Settled(() => Field<UILabel>(dialog, "_Comment").text == "該当するユーザーはいませんでした"));
+	}
+
+	[Fact]
 	public void EmptyFriendIdIsRefused()
 	{
 		using var h = new StartHarness();
