@@ -36,10 +36,10 @@ public class ActiveCostIndicator : ActivePointIndicator
 		// raised to that difficulty's floor, so party 8 with a floor of 10 shows 10.
 		switch( MenuGameData.GetInstance().SelectDifficulty )
 		{
-		case 2:
+		case (int)StageDifficulty.VeryHard:
 			result = Mathf.Max( result,mstStage.veryHardLeastCost );
 			break;
-		case 1:
+		case (int)StageDifficulty.Hard:
 			result = Mathf.Max( result,mstStage.hardLeastCost );
 			break;
 		default:
@@ -77,10 +77,10 @@ public class ActiveCostIndicator : ActivePointIndicator
 		int leastCost;
 		switch( MenuGameData.GetInstance().SelectDifficulty )
 		{
-		case 2:
+		case (int)StageDifficulty.VeryHard:
 			leastCost = mstStage.veryHardLeastCost;
 			break;
-		case 1:
+		case (int)StageDifficulty.Hard:
 			leastCost = mstStage.hardLeastCost;
 			break;
 		default:

@@ -48,9 +48,9 @@ public class AdvanceMapScrollController : MonoBehaviour {
       // just set from the bars.
       mMomentum = Vector2.zero;
       mScroll = 0f;
-      SpringPosition component = GetComponent<SpringPosition>();
-      if (component != null) {
-        component.enabled = false;
+      SpringPosition springPosition = GetComponent<SpringPosition>();
+      if (springPosition != null) {
+        springPosition.enabled = false;
       }
       mIgnoreCallbacks = false;
     }

@@ -101,7 +101,7 @@ public class AdvanceMapSelectContent : SubPageContent
 		if(MenuGameData.GetInstance().TeamHistoris.ContainsKey(m_TeamType))
 		{
 			// A stored index outside the record range falls back to the first record.
-			var index = (int)MenuGameData.GetInstance().TeamHistoris[m_TeamType].index;
+			var index = MenuGameData.GetInstance().TeamHistoris[m_TeamType].index;
 			if( index < 0 || MenuGameData.GetInstance().TeamHistoris[m_TeamType].records.Count <= index)
 			{
 				index = 0;
@@ -123,7 +123,7 @@ public class AdvanceMapSelectContent : SubPageContent
 				}
 			}
 			//パーティ名インデックス代入
-			_TeamLabel.text = ((int)MenuGameData.GetInstance().TeamHistoris[m_TeamType].index+1).ToString() + "/" + MenuGameData.GetInstance().TeamHistoris[m_TeamType].records.Count.ToString();
+			_TeamLabel.text = (MenuGameData.GetInstance().TeamHistoris[m_TeamType].index+1).ToString() + "/" + MenuGameData.GetInstance().TeamHistoris[m_TeamType].records.Count.ToString();
 			//一つでも登録されていたらセレクトを表示
 			_TeamSelect.SetActive(true);
 		}

@@ -39,8 +39,8 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 	CurrencyType _CurrencyType = CurrencyType.Item;
 	CurrencyType _TimeCurrencyType = CurrencyType.Item;
 
-	static List<int> g_Tmp = new List<int>();
-	static List<int> g_TmpLevel = new List<int>();
+	static List<int> g_ClothIds = new List<int>();
+	static List<int> g_ClothLevels = new List<int>();
 
 	public override void BeginPageIn(WinMoniker thisMoniker) 
 	{
@@ -205,15 +205,15 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 				{
 					FriendUnit	unit = friendData.leader_unit;
 					
-					// g_Tmp and g_TmpLevel are static buffers shared by every call, so they must
+					// g_ClothIds and g_ClothLevels are static buffers shared by every call, so they must
 					// be cleared before each friend. Each cloth adds one entry to both lists,
 					// keeping the ids and levels index-aligned for GetCost.
-					g_Tmp.Clear();
-					g_TmpLevel.Clear();
+					g_ClothIds.Clear();
+					g_ClothLevels.Clear();
 					foreach (FriendCloth cloth in unit.cloths)
 					{
-						g_Tmp.Add(cloth.mst_id);
-						g_TmpLevel.Add(cloth.level);
+						g_ClothIds.Add(cloth.mst_id);
+						g_ClothLevels.Add(cloth.level);
 					}
 					int		equip_weapon_id;
 					// A leader without a weapon is costed with weapon id 0 and level 0.
@@ -224,7 +224,7 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 					// add to the total. Example: starter units costing 12 and 8 plus one
 					// friend_flag 0 leader costing 10 give 30; if that leader has friend_flag 1
 					// the total is 20.
-					totalCost += (friendData.friend_flag != 1) ? UnitManager.GetCost(unit.mst_id, equip_weapon_id, equip_weapon_level, g_Tmp, g_TmpLevel) : 0;
+					totalCost += (friendData.friend_flag != 1) ? UnitManager.GetCost(unit.mst_id, equip_weapon_id, equip_weapon_level, g_ClothIds, g_ClothLevels) : 0;
 				}
 			}
 		}
@@ -309,7 +309,7 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 			{
 				MstItem.Param		param = MstItem.instance.Search(item.mst_item_id);
 				// An item whose master entry is missing is skipped rather than compared.
-				if (param != null && param.type == ItemType.Event && param.param == (int)mstEvent.id && 0 < item.amount)
+				if (param != null && param.type == ItemType.Event && param.param == mstEvent.id && 0 < item.amount)
 				{
 					return item;
 				}
@@ -1102,10 +1102,10 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 			RaidStage data = System.Array.Find(Player.raidstages, it => it.id == raidId);
 			if (data != null)
 			{
-				System.DateTimeOffset		tm = System.DateTimeOffset.UtcNow;
+				System.DateTimeOffset		now = System.DateTimeOffset.UtcNow;
 				// ServerTimeSpan is negated so that a restart time still in the future comes out
 				// positive.
-				double						interval = -PlayerUtils.ServerTimeSpan(data.restart_at, tm);
+				double						interval = -PlayerUtils.ServerTimeSpan(data.restart_at, now);
 				
 				if (0.0 < interval)
 				{
@@ -1285,12 +1285,12 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 				messageID = 10012;
 
 				// Shortfall shown to the player. Example: needing 5 stones with 3 held shows 2.
-				int	value = (int)(useItem.UseStoneCount - useItem.BeforeStone);
+				int	velShortage = useItem.UseStoneCount - useItem.BeforeStone;
 				
 				int	messageID2 = 10012;
 				
 				Dictionary<string, string> data = new Dictionary<string, string>();
-				data.Add ("VelShortage", value.ToString());
+				data.Add ("VelShortage", velShortage.ToString());
 				    
 				string	msg = MessageManager.GetMessage(messageID2, data);
 				MessageDialogSimple.Open(MessageManager.GetTitle(messageID), msg, 0.15f, gameObject, "OnPurchaseCoin", "OnPurchaseCancel");
@@ -1365,13 +1365,13 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		//=== クエストの難易度
 		switch (MenuGameData.GetInstance().SelectDifficulty)
 		{
-		case 2:	//VERY HARD
+		case (int)StageDifficulty.VeryHard:	//VERY HARD
 			gameInfo.difficulty = StageDifficulty.VeryHard;
 			// The party cost is raised to the stage's least cost for the chosen difficulty.
 			// Example: party 18 with leastCost 25 checks against 25.
 			unitsCost = Mathf.Max(unitsCost, mstStage.veryHardLeastCost);
 			break;
-		case 1:	//HARD
+		case (int)StageDifficulty.Hard:	//HARD
 			gameInfo.difficulty = StageDifficulty.Hard;
 			unitsCost = Mathf.Max(unitsCost, mstStage.hardLeastCost);
 			break;
@@ -1489,19 +1489,19 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 				Debug.Log("StartersFriendID="+id);
 				// Only friends present in both StartersFriendIDs and _NowSelectFriendQuest are
 				// sent.
-				foreach (MenuGameData.QuestFriendSelect dammy in MenuGameData.GetInstance()._NowSelectFriendQuest)
+				foreach (MenuGameData.QuestFriendSelect selected in MenuGameData.GetInstance()._NowSelectFriendQuest)
 				{
-					Debug.Log("SelectFriendID="+dammy.FriendQuestData.id);
-					if (id == dammy.FriendQuestData.id)
+					Debug.Log("SelectFriendID="+selected.FriendQuestData.id);
+					if (id == selected.FriendQuestData.id)
 					{				
-						Friend		friend = AdvancePartySelectView.FriendQuestToFriend(dammy.FriendQuestData);
+						Friend		friend = AdvancePartySelectView.FriendQuestToFriend(selected.FriendQuestData);
 						if (friend == null)
 						{
 							Debug.LogError("friend not found.:" + id);
 							yield break; //エラー発生
 						} 
 						friends.Add(friend);
-						Debug.Log("友軍:id[ " + dammy.FriendQuestData.leader_unit.id + " ] name[ " + MstUnit.instance.Search(dammy.FriendQuestData.leader_unit.mst_id).name + " ]");
+						Debug.Log("友軍:id[ " + selected.FriendQuestData.leader_unit.id + " ] name[ " + MstUnit.instance.Search(selected.FriendQuestData.leader_unit.mst_id).name + " ]");
 						break;
 					}
 				}
@@ -2224,7 +2224,7 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		/**
 		 * 現在選択されている友軍は除外しておく
 		 */
-		List<FriendQuest>	fr = new List<FriendQuest>();
+		List<FriendQuest>	candidateFriends = new List<FriendQuest>();
 		foreach (FriendQuest data in MenuGameData.GetInstance().PickupFriendlyForces)
 		{
 			bool	skip = false;
@@ -2234,9 +2234,9 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 				continue; //存在しないので無視
 			//=ステージ制限の確認=
 			//ステージマスター
-			MstStage.Param	mstmStage = MstStage.instance.Search(MenuGameData.GetInstance().SelectStage);
+			MstStage.Param	mstStage = MstStage.instance.Search(MenuGameData.GetInstance().SelectStage);
 			long[] limitCheck = new long[]{data.id}; //単体のIDに対応する為に配列にしておく。
-			List<string> limitList = StageRegulationPartyFriendCheck(mstmStage, limitCheck);
+			List<string> limitList = StageRegulationPartyFriendCheck(mstStage, limitCheck);
 			//制限リストに存在するなら
 			if(0 < limitList.Count)
 			{
@@ -2245,9 +2245,9 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 			}
 
 			//選択リストに入っているなら次へ
-			foreach (MenuGameData.QuestFriendSelect dammy in MenuGameData.GetInstance()._NowSelectFriendQuest)
+			foreach (MenuGameData.QuestFriendSelect selected in MenuGameData.GetInstance()._NowSelectFriendQuest)
 			{
-				if (dammy.FriendQuestData.id == data.id)
+				if (selected.FriendQuestData.id == data.id)
 				{
 					skip = true;
 					break;
@@ -2255,26 +2255,26 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 			}
 			if (skip) continue;
 
-			fr.Add(data);
+			candidateFriends.Add(data);
 		}
 		
 		int		remain = limit - nowCount;
 		if (remain <= 0) return true;
 
 		//リストにいるフレンドの数が空きマス一に対し足りない分だけ詰める
-		if (fr.Count <= remain)
+		if (candidateFriends.Count <= remain)
 		{
-			foreach (FriendQuest data in fr)
+			foreach (FriendQuest data in candidateFriends)
 			{
-				MenuGameData.QuestFriendSelect	temp = new MenuGameData.QuestFriendSelect();
-				temp.FriendQuestData = data; //フレンド情報
+				MenuGameData.QuestFriendSelect	selection = new MenuGameData.QuestFriendSelect();
+				selection.FriendQuestData = data; //フレンド情報
 				int id = MenuGameData.GetInstance()._NowSelectFriendQuest.Count;					//空いている場所
-				temp.IconIndex = id;//フレンド枠(アイコン)に表示する。
+				selection.IconIndex = id;//フレンド枠(アイコン)に表示する。
 				MenuGameData.GetInstance().StartersFriendIDs[id] = data.id; //フレンドIDの代入
-				MenuGameData.GetInstance()._NowSelectFriendQuest.Add(temp);
+				MenuGameData.GetInstance()._NowSelectFriendQuest.Add(selection);
 			}
 			
-			fr.Clear();
+			candidateFriends.Clear();
 			return true;
 		}
 
@@ -2283,51 +2283,51 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		 */
 		int[]	candidates = new int[remain];
 		
-		int 	maxCandi = fr.Count;
+		int 	maxCandi = candidateFriends.Count;
 		for (int i = 0; i < remain; i++)
 		{
 			// Picks random candidates with a bounded probe loop. A pick already chosen moves to
 			// the next index, wrapping modulo maxCandi, so the results do not repeat.
-			int		temp = Random.Range(0, maxCandi); //整数0以上、maxCandi未満を返す。
+			int		pick = Random.Range(0, maxCandi); //整数0以上、maxCandi未満を返す。
 			for (int j = 0; j < maxCandi; j++)
 			{
-				bool	exist = true;
+				bool	unique = true;
 				for (int k = 0; k < i; k++)
 				{
-					if (candidates[k] == temp)
+					if (candidates[k] == pick)
 					{
-						temp = (temp + 1) % maxCandi;
-						exist = false;
+						pick = (pick + 1) % maxCandi;
+						unique = false;
 						break;
 					}
 				}
-				if (false == exist)
+				if (false == unique)
 					continue; //もう一回回す
 				break;
 			}
 			
-			candidates[i] = temp;
+			candidates[i] = pick;
 		}
 		
 		//選出された候補者をフレンド枠に参加させる
 		{
-			FriendQuest[]			data = fr.ToArray();
+			FriendQuest[]			data = candidateFriends.ToArray();
 			foreach (int id in candidates)
 			{
 				FriendQuest			friend = data[id];
 				
 				{
-					MenuGameData.QuestFriendSelect		temp = new MenuGameData.QuestFriendSelect();
-					temp.FriendQuestData = friend; //フレンド情報を確定
+					MenuGameData.QuestFriendSelect		selection = new MenuGameData.QuestFriendSelect();
+					selection.FriendQuestData = friend; //フレンド情報を確定
 					int idx = MenuGameData.GetInstance()._NowSelectFriendQuest.Count;					//目的の場所を検索
-					temp.IconIndex = idx;
+					selection.IconIndex = idx;
 					MenuGameData.GetInstance().StartersFriendIDs[idx] = friend.id;//フレンドIDを格納
-					MenuGameData.GetInstance()._NowSelectFriendQuest.Add(temp);	//現在選択されているリストに追加
+					MenuGameData.GetInstance()._NowSelectFriendQuest.Add(selection);	//現在選択されているリストに追加
 				}
 			}
 		}
 		
-		fr.Clear();
+		candidateFriends.Clear();
 		return true;
 	}
 
@@ -2434,7 +2434,7 @@ public class AdvanceMapSelectSideMenuContent : SubPageContent
 		int	itemAmount = 0;
 		foreach (Itemlist item in Player.items)
 		{
-			if (item.mst_item_id == 5)
+			if (item.mst_item_id == UseItemData.MstUnitRecoveryItemID)
 			{
 				itemAmount = item.amount;
 				break;

@@ -62,7 +62,7 @@ public class AdvanceMapSelectView : SubPageContent
     // further down. A stage with a different team type resets the party choice to 0.
     if (stage != null && MstStageManager.GetTeamType(stage) != this.m_TeamType)
       MenuGameData.GetInstance().SelectParty = 0;
-    UnityEngine.MonoBehaviour.print((object) ("MenuGameData.GetInstance().SelectParty : " + (object) MenuGameData.GetInstance().SelectParty));
+    UnityEngine.MonoBehaviour.print("MenuGameData.GetInstance().SelectParty : " + MenuGameData.GetInstance().SelectParty);
     // SelectParty is 1-based and the scroll list is 0-based. After the reset above, this passes
     // -1.
     this._PartyScrollPanel.CreateElements(this.gameObject, MenuGameData.GetInstance().SelectParty - 1, true);
@@ -72,7 +72,7 @@ public class AdvanceMapSelectView : SubPageContent
     // Only the first inventory entry with item id 5 counts. If there is none, the count stays 0.
     foreach (Itemlist player_item in Player.items)
     {
-      if (player_item.mst_item_id == 5)
+      if (player_item.mst_item_id == UseItemData.MstUnitRecoveryItemID)
       {
         this._RecoveryItemCount = player_item.amount;
         break;
@@ -80,12 +80,11 @@ public class AdvanceMapSelectView : SubPageContent
     }
     // Without a recovery icon the method returns here, so the zero-item checkbox reset below is
     // skipped too.
-    if (!((UnityEngine.Object) this._RecoveryIcon != (UnityEngine.Object) null))
+    if (this._RecoveryIcon == null)
       return;
     // At 100 or more the icon uses the normal colour, at 1 to 99 the low colour, and at 0 the none
     // colour.
-    int num1 = 100;
-    if (this._RecoveryItemCount >= num1)
+    if (this._RecoveryItemCount >= 100)
       this._RecoveryIcon.color = this._RecoveryIconColorNormal;
     else if (this._RecoveryItemCount == 0)
     {
@@ -114,7 +113,7 @@ public class AdvanceMapSelectView : SubPageContent
 
   private void OnChangeCurrent(UnityEngine.GameObject obj)
   {
-    UnityEngine.MonoBehaviour.print((object) "OnChangeCurrent Owner");
+    UnityEngine.MonoBehaviour.print("OnChangeCurrent Owner");
     int index = this._PartyScrollPanel.ScrollList.GetCurrentIndex();
     // The list index is stored 1-based, so index 0 becomes party 1.
     MenuGameData.GetInstance().SelectParty = index + 1;
@@ -134,14 +133,14 @@ public class AdvanceMapSelectView : SubPageContent
       MenuGameData.GetInstance().StartersUnitIDs[index] = 0L;
     if (MenuGameData.GetInstance().TeamHistoris.ContainsKey(this.m_TeamType))
     {
-      int index1 = MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].index;
+      int recordIndex = MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].index;
       // An index outside the record list falls back to the first record.
-      if (index1 < 0 || MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].records.Count <= index1)
-        index1 = 0;
-      for (int index2 = 0; index2 < MenuGameData.GetInstance().StartersUnitIDs.Length; ++index2)
+      if (recordIndex < 0 || MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].records.Count <= recordIndex)
+        recordIndex = 0;
+      for (int slot = 0; slot < MenuGameData.GetInstance().StartersUnitIDs.Length; ++slot)
       {
         // Each record's unit list is read with the same slot count as StartersUnitIDs.
-        long num = MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].records[index1].units[index2];
+        long savedUnitID = MenuGameData.GetInstance().TeamHistoris[this.m_TeamType].records[recordIndex].units[slot];
         using (List<long>.Enumerator enumerator = MenuGameData.GetInstance().UnitIDs.GetEnumerator())
         {
           while (enumerator.MoveNext())
@@ -149,8 +148,8 @@ public class AdvanceMapSelectView : SubPageContent
             long current = enumerator.Current;
             // A saved unit is kept only if it is still in UnitIDs and the player still owns it.
             // Otherwise its slot is 0.
-            if (current == num)
-              MenuGameData.GetInstance().StartersUnitIDs[index2] = Player.SearchUnit((int) num) == null ? 0L : num;
+            if (current == savedUnitID)
+              MenuGameData.GetInstance().StartersUnitIDs[slot] = Player.SearchUnit((int) savedUnitID) == null ? 0L : savedUnitID;
           }
         }
       }
@@ -163,7 +162,7 @@ public class AdvanceMapSelectView : SubPageContent
 
   private void Init()
   {
-    UnityEngine.MonoBehaviour.print((object) "********** Init");
+    UnityEngine.MonoBehaviour.print("********** Init");
     int selectStage = MenuGameData.GetInstance().SelectStage;
     MstStage.Param stage = MstStage.instance.Search(selectStage);
     this._MaxPlayerUnit = MstStageManager.GetMaxPlayerUnit(stage);
@@ -205,23 +204,23 @@ public class AdvanceMapSelectView : SubPageContent
     }
     // This relies on StartersUnitIDs already being filled by TeamInit.
     this.ViewControl_Maptype(stageMap.mapType);
-    ((UnityEngine.Component) this._FriendAutoSeletctBalloon).gameObject.SetActive(false);
-    ((UnityEngine.Component) this._RecoveryAutoSelectBalloon).gameObject.SetActive(false);
+    this._FriendAutoSeletctBalloon.gameObject.SetActive(false);
+    this._RecoveryAutoSelectBalloon.gameObject.SetActive(false);
     // This also rewrites _MaxPlayerUnit, _MaxFriendUnit and m_TeamType from the same stage, so the
     // values do not change.
-    bool value1 = this.CheckFriendAutoSelect(stage);
+    bool friendAutoSelectOffered = this.CheckFriendAutoSelect(stage);
     bool friendUnitAutoSelect = GameOptionManager.GetGameOption()._FriendUnitAutoSelect;
-    ((UnityEngine.Component) this._FriendAutoSelectCheckBox).gameObject.SetActive(value1);
+    this._FriendAutoSelectCheckBox.gameObject.SetActive(friendAutoSelectOffered);
     // The stored option is applied even when the checkbox is hidden.
     this._FriendAutoSelectCheckBox.SetCheckBoxParam(friendUnitAutoSelect);
     if (this.CheckRecoveryAutoSelect(stage))
     {
       bool recoveryAutoUse = GameOptionManager.GetGameOption()._RecoveryAutoUse;
-      ((UnityEngine.Component) this._RecoveryAutoSelectCheckBox).gameObject.SetActive(true);
+      this._RecoveryAutoSelectCheckBox.gameObject.SetActive(true);
       this._RecoveryAutoSelectCheckBox.SetCheckBoxParam(recoveryAutoUse);
     }
     else
-      ((UnityEngine.Component) this._RecoveryAutoSelectCheckBox).gameObject.SetActive(false);
+      this._RecoveryAutoSelectCheckBox.gameObject.SetActive(false);
   }
 
   private void SetPartyRank(bool isTeam)
@@ -229,18 +228,18 @@ public class AdvanceMapSelectView : SubPageContent
     if (isTeam)
     {
       List<Unit> unitList = new List<Unit>();
-      foreach (long num in MenuGameData.GetInstance().StartersUnitIDs)
+      foreach (long starterID in MenuGameData.GetInstance().StartersUnitIDs)
       {
         // Unit ids are narrowed to int for the lookup. Empty slots (0) and unowned units are
         // skipped.
-        int unitID = (int) num;
+        int unitID = (int) starterID;
         Unit unit = Player.SearchUnit(unitID);
         if (unit != null)
           unitList.Add(unit);
       }
-      foreach (long num in MenuGameData.GetInstance().StartersFriendIDs)
+      foreach (long starterFriendID in MenuGameData.GetInstance().StartersFriendIDs)
       {
-        int friendId = (int) num;
+        int friendId = (int) starterFriendID;
         using (List<FriendQuest>.Enumerator enumerator = MenuGameData.GetInstance().PickupFriendlyForces.GetEnumerator())
         {
           while (enumerator.MoveNext())
@@ -277,7 +276,7 @@ public class AdvanceMapSelectView : SubPageContent
 
   public void OnUnitIconLongPress(UnitIcon icon)
   {
-    UnityEngine.MonoBehaviour.print((object) "******** OnUnitIconLongPress");
+    UnityEngine.MonoBehaviour.print("******** OnUnitIconLongPress");
     if (icon.UnitData == null)
       return;
     MenuGameData.GetInstance().FocusUnitID = icon.UnitData.id;
@@ -292,24 +291,24 @@ public class AdvanceMapSelectView : SubPageContent
 
   private void ViewControl_Maptype(MapType tmpMapType)
   {
-    List<Unit> recoveryTargetUnits = UnitManager.GetRecoveryTargetUnits(new List<long>((IEnumerable<long>) MenuGameData.GetInstance().StartersUnitIDs));
+    List<Unit> recoveryTargetUnits = UnitManager.GetRecoveryTargetUnits(new List<long>(MenuGameData.GetInstance().StartersUnitIDs));
     // The party recovery panel considers only the selected starters.
     this._PartyRecovery.SetActive(recoveryTargetUnits.Count > 0);
     this._UnitRecoveryButton.SetActive(false);
-    RaidStage raidStage = (RaidStage) null;
+    RaidStage raidStage = null;
     long selectRaid = MenuGameData.GetInstance().SelectRaid;
-    string str = string.Empty;
+    string restartAt = string.Empty;
     if (selectRaid > 0L && Player.raidstages != null && Player.raidstages.Length > 0)
     {
-      UnityEngine.MonoBehaviour.print((object) ("Player.raidstages : " + (object) Player.raidstages.Length));
-      UnityEngine.MonoBehaviour.print((object) ("raidId : " + (object) selectRaid));
+      UnityEngine.MonoBehaviour.print("Player.raidstages : " + Player.raidstages.Length);
+      UnityEngine.MonoBehaviour.print("raidId : " + selectRaid);
       // This looks up the raid selected in MenuGameData. Its restart_at decides which cost view is
       // shown below.
-      raidStage = System.Array.Find<RaidStage>(Player.raidstages, (System.Predicate<RaidStage>) (it => it.id == selectRaid));
+      raidStage = System.Array.Find<RaidStage>(Player.raidstages, it => it.id == selectRaid);
       if (raidStage != null)
       {
-        str = raidStage.restart_at;
-        UnityEngine.MonoBehaviour.print((object) ("raidStage.restart_at : " + raidStage.restart_at));
+        restartAt = raidStage.restart_at;
+        UnityEngine.MonoBehaviour.print("raidStage.restart_at : " + raidStage.restart_at);
       }
     }
     int activePoint = this._ActiveCost.GetActivePoint();
@@ -322,7 +321,7 @@ public class AdvanceMapSelectView : SubPageContent
       case MapType.TeamBattle:
         // A non-empty restart_at other than the all-zero timestamp shows the normal cost view.
         // Otherwise the free cost view is shown.
-        if (!string.IsNullOrEmpty(str) && string.Compare("0000-00-00 00:00:00", str) != 0)
+        if (!string.IsNullOrEmpty(restartAt) && string.Compare("0000-00-00 00:00:00", restartAt) != 0)
         {
           this._CostViewParent.SetActive(true);
           break;
@@ -333,7 +332,7 @@ public class AdvanceMapSelectView : SubPageContent
       case MapType.TowerDefense:
         // Defence maps check every unit in UnitIDs, not just the starters, to decide whether to
         // show the unit recovery button.
-        recoveryTargetUnits = UnitManager.GetRecoveryTargetUnits(new List<long>((IEnumerable<long>) MenuGameData.GetInstance().UnitIDs));
+        recoveryTargetUnits = UnitManager.GetRecoveryTargetUnits(new List<long>(MenuGameData.GetInstance().UnitIDs));
         this._UnitRecoveryButton.SetActive(recoveryTargetUnits.Count > 0);
         break;
       // Movie maps show neither cost view.
@@ -347,8 +346,8 @@ public class AdvanceMapSelectView : SubPageContent
 
   private void DefenseUnitsView()
   {
-    int num1 = 0;
-    int num2 = 0;
+    int unitCount = 0;
+    int summonCount = 0;
     foreach (Unit unit in Player.units)
     {
       // Only units assigned to a party are counted. Units with no master entry, materials and
@@ -361,10 +360,10 @@ public class AdvanceMapSelectView : SubPageContent
           switch (mstUnit.type)
           {
             case UnitType.Unit:
-              ++num1;
+              ++unitCount;
               continue;
             case UnitType.Summon:
-              ++num2;
+              ++summonCount;
               continue;
             case UnitType.Material:
             case UnitType.Fairy:
@@ -375,21 +374,19 @@ public class AdvanceMapSelectView : SubPageContent
         }
       }
     }
-    this._PartyLabel.text = num1.ToString() + "ユニット";
-    this._SummonLabel.text = num2.ToString() + "ユニット";
+    this._PartyLabel.text = unitCount.ToString() + "ユニット";
+    this._SummonLabel.text = summonCount.ToString() + "ユニット";
   }
 
   private bool CheckFriendAutoSelect(MstStage.Param mstStage)
   {
-    int selectStage = MenuGameData.GetInstance().SelectStage;
     this._MaxPlayerUnit = MstStageManager.GetMaxPlayerUnit(mstStage);
     this._MaxFriendUnit = MstStageManager.GetMaxFriendUnit(mstStage);
     this.m_TeamType = MstStageManager.GetTeamType(mstStage);
     MstMap.Param stageMap = GameInfo.StageMainMap(mstStage);
-    bool flag = false;
+    bool offered = false;
     // Auto-select is offered only when the player has at least 15 friends.
-    int num = 15;
-    if (Player.friends.Length < num)
+    if (Player.friends.Length < 15)
       return false;
     switch (stageMap.mapType)
     {
@@ -403,27 +400,27 @@ public class AdvanceMapSelectView : SubPageContent
         // Party-sortie maps offer it only if the stage allows at least one friend unit.
         if (this._MaxFriendUnit > 0)
         {
-          flag = true;
-          UnityEngine.Debug.Log((object) "フレンドを使えるステージです");
+          offered = true;
+          UnityEngine.Debug.Log("フレンドを使えるステージです");
           break;
         }
         break;
       default:
-        flag = false;
+        offered = false;
         break;
     }
-    return flag;
+    return offered;
   }
 
   public void OnButtonCheckBox_FriendAutoSelect()
   {
-    UnityEngine.Debug.Log((object) "OnButtonCheckBox_FriendAutoSelect");
+    UnityEngine.Debug.Log("OnButtonCheckBox_FriendAutoSelect");
     bool friendUnitAutoSelect = GameOptionManager.GetGameOption()._FriendUnitAutoSelect;
-    bool flag = !friendUnitAutoSelect;
-    GameOptionManager.GetGameOption().SetFriendUnitAutoSelect(flag);
-    this._FriendAutoSelectCheckBox.SetCheckBoxParam(flag);
-    ((UnityEngine.Component) this._RecoveryAutoSelectBalloon).gameObject.SetActive(false);
-    if (flag)
+    bool autoSelect = !friendUnitAutoSelect;
+    GameOptionManager.GetGameOption().SetFriendUnitAutoSelect(autoSelect);
+    this._FriendAutoSelectCheckBox.SetCheckBoxParam(autoSelect);
+    this._RecoveryAutoSelectBalloon.gameObject.SetActive(false);
+    if (autoSelect)
       this._FriendAutoSeletctBalloon.Init("[000000]【[0000FF]有効[000000]】");
     else
       this._FriendAutoSeletctBalloon.Init("[000000]【[FF0000]無効[000000]】");
@@ -431,7 +428,6 @@ public class AdvanceMapSelectView : SubPageContent
 
   public bool CheckRecoveryAutoSelect(MstStage.Param mstStage)
   {
-    int selectStage = MenuGameData.GetInstance().SelectStage;
     this._MaxPlayerUnit = MstStageManager.GetMaxPlayerUnit(mstStage);
     this._MaxFriendUnit = MstStageManager.GetMaxFriendUnit(mstStage);
     this.m_TeamType = MstStageManager.GetTeamType(mstStage);
@@ -445,23 +441,23 @@ public class AdvanceMapSelectView : SubPageContent
 
   public void OnButtonCheckBox_RecoveryAutoSelect()
   {
-    UnityEngine.Debug.Log((object) "OnButtonCheckBox_RecoveryAutoSelect");
+    UnityEngine.Debug.Log("OnButtonCheckBox_RecoveryAutoSelect");
     bool recoveryAutoUse = GameOptionManager.GetGameOption()._RecoveryAutoUse;
-    bool flag = !recoveryAutoUse;
+    bool autoUse = !recoveryAutoUse;
     // With zero items the toggle always ends up off, whatever its previous state.
     if (this._RecoveryItemCount == 0)
     {
       GameOptionManager.GetGameOption().SetRecoveryAutoUse(false);
-      flag = false;
+      autoUse = false;
     }
     else
-      GameOptionManager.GetGameOption().SetRecoveryAutoUse(flag);
-    this._RecoveryAutoSelectCheckBox.SetCheckBoxParam(flag);
-    ((UnityEngine.Component) this._FriendAutoSeletctBalloon).gameObject.SetActive(false);
+      GameOptionManager.GetGameOption().SetRecoveryAutoUse(autoUse);
+    this._RecoveryAutoSelectCheckBox.SetCheckBoxParam(autoUse);
+    this._FriendAutoSeletctBalloon.gameObject.SetActive(false);
     // The balloon shows the remaining item count in both states.
-    if (flag)
-      this._RecoveryAutoSelectBalloon.Init("[000000]【[0000FF]有効[000000]】\n残：" + (object) this._RecoveryItemCount);
+    if (autoUse)
+      this._RecoveryAutoSelectBalloon.Init("[000000]【[0000FF]有効[000000]】\n残：" + this._RecoveryItemCount);
     else
-      this._RecoveryAutoSelectBalloon.Init("[000000]【[FF0000]無効[000000]】\n残：" + (object) this._RecoveryItemCount);
+      this._RecoveryAutoSelectBalloon.Init("[000000]【[FF0000]無効[000000]】\n残：" + this._RecoveryItemCount);
   }
 }

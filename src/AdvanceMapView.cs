@@ -305,21 +305,21 @@ public class AdvanceMapView : SubPageContent
 
 	public void OnWorldPrevPrevClick()
 	{
-		int num = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+		int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		// A negative index (world not in the normal list) leaves the focus unchanged.
-		if (num == 0)
+		if (worldIndex == 0)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
 			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[MenuGameData.GetInstance().NormalWorlds.Length - 1];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
-		else if (0 < num)
+		else if (0 < worldIndex)
 		{
 			// Jumps back five worlds, stopping at the first. From the first world it wraps to the
 			// last.
-			num = Mathf.Max(0, num - 5);
+			worldIndex = Mathf.Max(0, worldIndex - 5);
 			MenuGameData.GetInstance().SelectEvent = 0;
-			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[num];
+			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[worldIndex];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
 		SetWorld();
@@ -327,21 +327,21 @@ public class AdvanceMapView : SubPageContent
 
 	public void OnWorldNextNextClick()
 	{
-		int num = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+		int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		// A not-found index (-1) falls through both branches, so the focus is left unchanged.
-		if (MenuGameData.GetInstance().NormalWorlds.Length - 1 <= num)
+		if (MenuGameData.GetInstance().NormalWorlds.Length - 1 <= worldIndex)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
 			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[0];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
-		else if (0 <= num)
+		else if (0 <= worldIndex)
 		{
 			// Jumps forward five worlds, stopping at the last. From the last world it wraps to the
 			// first.
-			num = Mathf.Min(MenuGameData.GetInstance().NormalWorlds.Length - 1, num + 5);
+			worldIndex = Mathf.Min(MenuGameData.GetInstance().NormalWorlds.Length - 1, worldIndex + 5);
 			MenuGameData.GetInstance().SelectEvent = 0;
-			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[num];
+			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[worldIndex];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
 		SetWorld();
@@ -349,17 +349,17 @@ public class AdvanceMapView : SubPageContent
 
 	public void OnWorldPrevClick()
 	{
-		int num = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
-		if (num == 0)
+		int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+		if (worldIndex == 0)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
 			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[MenuGameData.GetInstance().NormalWorlds.Length - 1];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
-		else if (0 < num)
+		else if (0 < worldIndex)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
-			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[num - 1];
+			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[worldIndex - 1];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
 		SetWorld();
@@ -367,17 +367,17 @@ public class AdvanceMapView : SubPageContent
 
 	public void OnWorldNextClick()
 	{
-		int num = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
-		if (MenuGameData.GetInstance().NormalWorlds.Length - 1 <= num)
+		int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+		if (MenuGameData.GetInstance().NormalWorlds.Length - 1 <= worldIndex)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
 			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[0];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
-		else if (0 <= num)
+		else if (0 <= worldIndex)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
-			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[num + 1];
+			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[worldIndex + 1];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 		}
 		SetWorld();
@@ -415,29 +415,29 @@ public class AdvanceMapView : SubPageContent
 
 	private void SetWorld()
 	{
-		int num = MenuGameData.GetInstance().NormalWorlds.Length;
-		m_PrevButton.SetActive(1 < num);
-		m_PrevPrevButton.SetActive(1 < num);
-		m_IndicatorPanel.SetActive(1 < num);
-		m_NextButton.SetActive(1 < num);
-		m_NextNextButton.SetActive(1 < num);
+		int worldCount = MenuGameData.GetInstance().NormalWorlds.Length;
+		m_PrevButton.SetActive(1 < worldCount);
+		m_PrevPrevButton.SetActive(1 < worldCount);
+		m_IndicatorPanel.SetActive(1 < worldCount);
+		m_NextButton.SetActive(1 < worldCount);
+		m_NextNextButton.SetActive(1 < worldCount);
 		WorldItem forcusWorld = MenuGameData.GetInstance().ForcusWorld;
 		_VSHeader.Disabled();
 		_OccupationHeader.Disabled();
-		List<MstStage.Param> list = MstStage.instance.list.FindAll((MstStage.Param it) => it.worldId == forcusWorld.mst_id);
+		List<MstStage.Param> stages = MstStage.instance.list.FindAll((MstStage.Param it) => it.worldId == forcusWorld.mst_id);
 		int stageEventId = 0;
-		int num2 = 0;
-		foreach (MstStage.Param item in list)
+		int raidEventId = 0;
+		foreach (MstStage.Param stage in stages)
 		{
-			// If several stages carry a raid event id, the last one in list order decides num2,
+			// If several stages carry a raid event id, the last one in list order decides raidEventId,
 			// which is the event id used for the boss button and the alive query.
-			if (0 < item.mstRaidEventId)
+			if (0 < stage.mstRaidEventId)
 			{
-				stageEventId = item.mstRaidEventId;
-				MstEvent.Param param = MstEvent.instance.list.Find((MstEvent.Param it) => it.mstRaidEventId == stageEventId);
-				if (param != null)
+				stageEventId = stage.mstRaidEventId;
+				MstEvent.Param raidEvent = MstEvent.instance.list.Find((MstEvent.Param it) => it.mstRaidEventId == stageEventId);
+				if (raidEvent != null)
 				{
-					num2 = param.id;
+					raidEventId = raidEvent.id;
 				}
 			}
 		}
@@ -446,35 +446,35 @@ public class AdvanceMapView : SubPageContent
 		m_WorldStarPanel.SetActive(false);
 		if (forcusWorld.worldType == WorldType.Normal)
 		{
-			int num3 = 0;
-			int num4 = 0;
-			foreach (MstStage.Param item2 in list)
+			int clearedStars = 0;
+			int maxStars = 0;
+			foreach (MstStage.Param stage in stages)
 			{
-				MstMap.Param map = GameInfo.StageMainMap(item2);
+				MstMap.Param map = GameInfo.StageMainMap(stage);
 				if (map != null && map.mapType != MapType.Movie)
 				{
-					num4 += 3;
+					maxStars += 3;
 				}
 			}
 			foreach (Quest quest in Player.quests)
 			{
-				MstStage.Param param2 = MstStage.instance.Search(quest.mst_id);
-				if (param2 != null && param2.worldId == forcusWorld.mst_id)
+				MstStage.Param questStage = MstStage.instance.Search(quest.mst_id);
+				if (questStage != null && questStage.worldId == forcusWorld.mst_id)
 				{
-					MstMap.Param param3 = GameInfo.StageMainMap(param2);
-					if (param3 != null && param3.mapType != MapType.Movie)
+					MstMap.Param questMap = GameInfo.StageMainMap(questStage);
+					if (questMap != null && questMap.mapType != MapType.Movie)
 					{
 						if (quest.normal_status == StageStatus.Cleard)
 						{
-							num3++;
+							clearedStars++;
 						}
 						if (quest.hard_status == StageStatus.Cleard)
 						{
-							num3++;
+							clearedStars++;
 						}
 						if (quest.veryhard_status == StageStatus.Cleard)
 						{
-							num3++;
+							clearedStars++;
 						}
 					}
 				}
@@ -483,24 +483,24 @@ public class AdvanceMapView : SubPageContent
 			m_WorldStarPanel.SetActive(true);
 			// When the world has no non-movie stages, the progress bar and level label keep
 			// whatever values they had from the previous world.
-			if (0 < num4)
+			if (0 < maxStars)
 			{
-				// Each non-movie stage gives three stars, one per difficulty, so num4 is the
+				// Each non-movie stage gives three stars, one per difficulty, so maxStars is the
 				// maximum number of stars. Progress is scaled to 0..300, so 6 of 9 stars gives
 				// 200.
-				int num5 = num3 * 300 / num4;
-				_ProgressBar.SetProgressFlag(num5);
-				m_AchievementLevel.text = num5.ToString();
+				int progress = clearedStars * 300 / maxStars;
+				_ProgressBar.SetProgressFlag(progress);
+				m_AchievementLevel.text = progress.ToString();
 			}
 			// The max marker is shown only when every star is cleared. With zero stages, 0 >= 0
 			// shows it as well.
-			m_WorldStarBarMax.gameObject.SetActive(num3 >= num4);
-			int num6 = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
-			string text = num.ToString();
+			m_WorldStarBarMax.gameObject.SetActive(clearedStars >= maxStars);
+			int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+			string worldCountText = worldCount.ToString();
 			// The current index is zero-padded to the digit count of the total. For example, world
 			// 3 of 12 reads "03/12".
-			string text2 = string.Format("{0:D" + text.Length + "}", num6 + 1);
-			m_WorldIndicator.text = text2 + "/" + text;
+			string indexText = string.Format("{0:D" + worldCountText.Length + "}", worldIndex + 1);
+			m_WorldIndicator.text = indexText + "/" + worldCountText;
 		}
 		else if (forcusWorld.worldType == WorldType.SpecialMission)
 		{
@@ -523,12 +523,12 @@ public class AdvanceMapView : SubPageContent
 		else
 		{
 			m_EventStageButtonHighlight.EnableHighlight();
-			// Event worlds need SelectEvent to match an MstEvent entry. param4 is used without a
+			// Event worlds need SelectEvent to match an MstEvent entry. selectedEvent is used without a
 			// null check.
-			MstEvent.Param param4 = MstEvent.instance.Search(MenuGameData.GetInstance().SelectEvent);
-			m_MapSelectName.text = param4.name;
-			m_EventBossButton.SetActive(0 < num2);
-			Player.GetEventAlive(num2, delegate(JsonRpc.EventRes res)
+			MstEvent.Param selectedEvent = MstEvent.instance.Search(MenuGameData.GetInstance().SelectEvent);
+			m_MapSelectName.text = selectedEvent.name;
+			m_EventBossButton.SetActive(0 < raidEventId);
+			Player.GetEventAlive(raidEventId, delegate(JsonRpc.EventRes res)
 			{
 				if (res != null)
 				{
@@ -547,7 +547,7 @@ public class AdvanceMapView : SubPageContent
 
 	private void MapInit()
 	{
-		int num = -1;
+		int nextWorldId = -1;
 		StageGraphRoot stageGraphRoot = null;
 		WorldItem forcusWorld = MenuGameData.GetInstance().ForcusWorld;
 		// Capture battle stages are requested in parallel with the map setup. The reply is not
@@ -589,28 +589,28 @@ public class AdvanceMapView : SubPageContent
 		// visited world. The history entry is then set to true, which stops it repeating.
 		if (!MenuGameData.GetInstance().WorldHistoris.ContainsKey(m_CurrentID) || !MenuGameData.GetInstance().WorldHistoris[m_CurrentID])
 		{
-			int num2 = 0;
+			int openedWorldCount = 0;
 			foreach (Quest quest in Player.quests)
 			{
-				MstStage.Param param2 = MstStage.instance.Search(quest.mst_id);
-				if (param2 == null)
+				MstStage.Param questStage = MstStage.instance.Search(quest.mst_id);
+				if (questStage == null)
 				{
 					continue;
 				}
-				MstStage.Param param3 = MstStage.instance.Search(param2.requireStage);
-				if (param3 != null && m_CurrentID == param3.worldId && param2.worldId != param3.worldId && (!MenuGameData.GetInstance().WorldHistoris.ContainsKey(param2.worldId) || !MenuGameData.GetInstance().WorldHistoris[param2.worldId]))
+				MstStage.Param requiredStage = MstStage.instance.Search(questStage.requireStage);
+				if (requiredStage != null && m_CurrentID == requiredStage.worldId && questStage.worldId != requiredStage.worldId && (!MenuGameData.GetInstance().WorldHistoris.ContainsKey(questStage.worldId) || !MenuGameData.GetInstance().WorldHistoris[questStage.worldId]))
 				{
-					num2++;
-					MstWorld.Param param4 = MstWorld.instance.Search(param2.worldId);
+					openedWorldCount++;
+					MstWorld.Param openedWorld = MstWorld.instance.Search(questStage.worldId);
 					// Auto-advance to the newly opened world happens only from a Normal world to a
 					// Normal world. If several qualify, the last one found wins.
-					if (param4 != null && param4.worldType == WorldType.Normal && MenuGameData.GetInstance().ForcusWorld.worldType == WorldType.Normal)
+					if (openedWorld != null && openedWorld.worldType == WorldType.Normal && MenuGameData.GetInstance().ForcusWorld.worldType == WorldType.Normal)
 					{
-						num = param2.worldId;
+						nextWorldId = questStage.worldId;
 					}
 				}
 			}
-			if (0 < num2)
+			if (0 < openedWorldCount)
 			{
 				MenuGameData.GetInstance().PushWorldHistory(m_CurrentID, cleard: true);
 				Object.Instantiate(m_WorldClearEffectPrefab);
@@ -618,27 +618,27 @@ public class AdvanceMapView : SubPageContent
 		}
 		if (MenuGameData.GetInstance().StageHistoris.ContainsKey(m_CurrentID))
 		{
-			int num3 = MenuGameData.GetInstance().StageHistoris[m_CurrentID];
+			int stageHistory = MenuGameData.GetInstance().StageHistoris[m_CurrentID];
 			// A negative stage history value marks an unseen new stage. The value is stored back
 			// as its absolute value so the effect plays only once.
-			if (num3 < 0)
+			if (stageHistory < 0)
 			{
-				MenuGameData.GetInstance().PushStageHistory(m_CurrentID, Mathf.Abs(num3));
+				MenuGameData.GetInstance().PushStageHistory(m_CurrentID, Mathf.Abs(stageHistory));
 				Object.Instantiate(m_NewStageEffectPrefab);
 			}
 		}
 		TutorialController.instance.EventFire("AdvanceMapView/MapInit");
 		// Any auto-advance is run last, after effects and the tutorial event, because SetWorld
 		// starts another map load.
-		if (0 > num)
+		if (0 > nextWorldId)
 		{
 			return;
 		}
-		int num4 = MenuGameData.GetInstance().SearchNormalWorld(num);
-		if (0 <= num4)
+		int nextWorldIndex = MenuGameData.GetInstance().SearchNormalWorld(nextWorldId);
+		if (0 <= nextWorldIndex)
 		{
 			MenuGameData.GetInstance().SelectEvent = 0;
-			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[num4];
+			MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().NormalWorlds[nextWorldIndex];
 			MenuGameData.GetInstance().PushLocalLastNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
 			SetWorld();
 		}
@@ -646,7 +646,7 @@ public class AdvanceMapView : SubPageContent
 
 	private void Update()
 	{
-		bool flag;
+		bool loading;
 		// Idle state, with no map pending: the mask fades out at twice per second, and the
 		// background parallax follows the scroll position.
 		if (m_NextID == -1 && m_NextPrefab == null)
@@ -657,22 +657,22 @@ public class AdvanceMapView : SubPageContent
 				Vector3 localPosition = m_ScrollRoot.transform.localPosition;
 				// The divisor is never below 1000, so small maps barely move the background. The
 				// offset is then clamped to the range -1..1.
-				float num = (0f - localPosition.x) / Mathf.Max(1000f, m_CurrentStageGraphRoot.ScrollArea().width);
-				float num2 = (0f - m_ScrollRoot.transform.localPosition.y) / Mathf.Max(1000f, m_CurrentStageGraphRoot.ScrollArea().height);
-				num = Mathf.Max(-1f, Mathf.Min(num, 1f));
-				num2 = Mathf.Max(-1f, Mathf.Min(num2, 1f));
-				m_Background.SetOffset(new Vector2(num, num2));
+				float offsetX = (0f - localPosition.x) / Mathf.Max(1000f, m_CurrentStageGraphRoot.ScrollArea().width);
+				float offsetY = (0f - m_ScrollRoot.transform.localPosition.y) / Mathf.Max(1000f, m_CurrentStageGraphRoot.ScrollArea().height);
+				offsetX = Mathf.Max(-1f, Mathf.Min(offsetX, 1f));
+				offsetY = Mathf.Max(-1f, Mathf.Min(offsetY, 1f));
+				m_Background.SetOffset(new Vector2(offsetX, offsetY));
 			}
 			else
 			{
 				m_Background.SetOffset(new Vector2(0f, 0f));
 			}
-			flag = false;
+			loading = false;
 		}
 		else
 		{
 			m_MaskLevel = Mathf.Min(m_MaskLevel + Time.deltaTime * 2f, 1f);
-			flag = true;
+			loading = true;
 			// The old model is swapped only once the mask fully covers the view (level 1), so the
 			// replacement is never seen happening.
 			if (m_MaskLevel == 1f && m_NextPrefab != null)
@@ -683,10 +683,10 @@ public class AdvanceMapView : SubPageContent
 				}
 				// NextMap state is promoted before MapInit, because MapInit reads m_CurrentWorld
 				// and m_CurrentEvent.
-				GameObject gameObject = Util.Instantiate(m_NextPrefab, m_ScrollRoot.gameObject.transform);
-				StageGraphRoot component = gameObject.GetComponent<StageGraphRoot>();
-				component.ResetButton();
-				m_CurrentModel = gameObject;
+				GameObject model = Util.Instantiate(m_NextPrefab, m_ScrollRoot.gameObject.transform);
+				StageGraphRoot stageGraphRoot = model.GetComponent<StageGraphRoot>();
+				stageGraphRoot.ResetButton();
+				m_CurrentModel = model;
 				m_CurrentWorld = m_NextWorld;
 				m_CurrentEvent = m_NextEvent;
 				m_NextWorld = null;
@@ -695,20 +695,20 @@ public class AdvanceMapView : SubPageContent
 				MapInit();
 			}
 		}
-		float num3 = m_MaskLevel;
-		if (flag)
+		float fadeLevel = m_MaskLevel;
+		if (loading)
 		{
 			// While loading, the fade slides in linearly at double the rate. While idle, the level
 			// is raised to the fourth power so it eases out. Either way it moves by up to 640
 			// units.
-			num3 *= 2f;
+			fadeLevel *= 2f;
 		}
 		else
 		{
-			num3 *= num3;
-			num3 *= num3;
+			fadeLevel *= fadeLevel;
+			fadeLevel *= fadeLevel;
 		}
-		m_FadePivot.transform.localPosition = new Vector3(num3 * 640f, 0f, 0f);
+		m_FadePivot.transform.localPosition = new Vector3(fadeLevel * 640f, 0f, 0f);
 		if (m_MaskLevel == 0f)
 		{
 			m_WaitLevel = Mathf.Max(0f, m_WaitLevel - Time.deltaTime * 2f);
@@ -724,19 +724,19 @@ public class AdvanceMapView : SubPageContent
 
 	private void Load(int id)
 	{
-		string text = ResourceNames.StageSelect(id);
-		text += GetWorldSplitName(id);
-		Debug.Log("PrefabName=" + text);
-		AssetBundleController.instance.LoadAsset(text, false, delegate(Object o)
+		string prefabName = ResourceNames.StageSelect(id);
+		prefabName += GetWorldSplitName(id);
+		Debug.Log("PrefabName=" + prefabName);
+		AssetBundleController.instance.LoadAsset(prefabName, false, delegate(Object o)
 		{
-			GameObject gameObject = o as GameObject;
+			GameObject prefab = o as GameObject;
 			// Only the most recently requested id is accepted. If a newer id was requested while
 			// this load ran, this result is dropped and the newer id is loaded instead.
 			if (m_NextID == id)
 			{
 				m_NextID = -1;
 				m_CurrentID = id;
-				m_NextPrefab = gameObject;
+				m_NextPrefab = prefab;
 			}
 			else if (m_NextID != -1)
 			{
@@ -785,7 +785,7 @@ public class AdvanceMapView : SubPageContent
 		MenuGameData.GetInstance().SelectRaid = 0L;
 		MenuGameData.GetInstance().SelectWorld = param.worldId;
 		MenuGameData.GetInstance().SelectStage = param.id;
-		int num = 0;
+		int difficulty = 0;
 		foreach (Quest quest in Player.quests)
 		{
 			// Difficulty is taken from the highest tier whose status is non-zero. Only the first
@@ -794,16 +794,16 @@ public class AdvanceMapView : SubPageContent
 			{
 				if (quest.veryhard_status != 0)
 				{
-					num = 2;
+					difficulty = (int) StageDifficulty.VeryHard;
 				}
 				else if (quest.hard_status != 0)
 				{
-					num = 1;
+					difficulty = (int) StageDifficulty.Hard;
 				}
 				break;
 			}
 		}
-		MenuGameData.GetInstance().SelectDifficulty = num;
+		MenuGameData.GetInstance().SelectDifficulty = difficulty;
 		_SEAudioClip.Play();
 		m_MyRoomTop.OnAdvanceMapSelectClick();
 		m_BossButton.SetActive(false);
@@ -830,30 +830,30 @@ public class AdvanceMapView : SubPageContent
 		MenuGameData.GetInstance().SelectRaid = sender.raidstage.id;
 		MenuGameData.GetInstance().SelectWorld = param.worldId;
 		MenuGameData.GetInstance().SelectStage = param.id;
-		int num = 0;
+		int difficulty = 0;
 		foreach (Quest quest in Player.quests)
 		{
 			if (quest.mst_id == param.id)
 			{
 				if (quest.veryhard_status != 0)
 				{
-					num = 2;
+					difficulty = (int) StageDifficulty.VeryHard;
 				}
 				else if (quest.hard_status != 0)
 				{
-					num = 1;
+					difficulty = (int) StageDifficulty.Hard;
 				}
 				break;
 			}
 		}
-		MenuGameData.GetInstance().SelectDifficulty = num;
+		MenuGameData.GetInstance().SelectDifficulty = difficulty;
 		m_MyRoomTop.OnAdvanceMapSelectClick();
 	}
 
 	public void OnButton_QuestReload()
 	{
-		int num = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
-		Player.QuestReload(WorldType.Normal, num, delegate
+		int worldIndex = MenuGameData.GetInstance().SearchNormalWorld(MenuGameData.GetInstance().ForcusWorld.mst_id);
+		Player.QuestReload(WorldType.Normal, worldIndex, delegate
 		{
 			SetWorld();
 		}, delegate
@@ -868,45 +868,45 @@ public class AdvanceMapView : SubPageContent
 	/// </summary>
 	private string GetWorldSplitName(int world_mstID)
 	{
-		List<MstStage.Param> list = MstStage.instance.list.FindAll((MstStage.Param it) => it.worldId == world_mstID);
-		bool flag = false;
-		foreach (MstStage.Param item in list)
+		List<MstStage.Param> stages = MstStage.instance.list.FindAll((MstStage.Param it) => it.worldId == world_mstID);
+		bool split = false;
+		foreach (MstStage.Param stage in stages)
 		{
-			if (item.worldDifficulty > 0)
+			if (stage.worldDifficulty > 0)
 			{
-				flag = true;
+				split = true;
 				Debug.Log("難度分割をされているワールドです:WorldID=" + world_mstID);
 				break;
 			}
 		}
-		if (!flag)
+		if (!split)
 		{
 			Debug.Log("難度分割をしていないワールドです:WorldID=" + world_mstID);
 			return string.Empty;
 		}
-		int worldId = 0;
+		int difficulty = 0;
 		if (MenuGameData.GetInstance().StageHistoris.ContainsKey(world_mstID))
 		{
 			// History values may be negative (new-stage marker), so the absolute value is used as
 			// the map id.
-			int key = Mathf.Abs(MenuGameData.GetInstance().StageHistoris[world_mstID]);
-			foreach (MstStage.Param item2 in list)
+			int mapId = Mathf.Abs(MenuGameData.GetInstance().StageHistoris[world_mstID]);
+			foreach (MstStage.Param stage in stages)
 			{
-				if (item2.mapId == key)
+				if (stage.mapId == mapId)
 				{
-					worldId = item2.worldDifficulty;
+					difficulty = stage.worldDifficulty;
 					break;
 				}
 			}
 		}
 		// When there is no history, or no stage matches, difficulty 1 is used, giving suffix "_0".
 		// Values outside 1..3 give no suffix.
-		if (worldId == 0)
+		if (difficulty == 0)
 		{
-			worldId = 1;
+			difficulty = 1;
 		}
-		Debug.Log("SplitDifficulty:" + worldId);
-		return worldId switch
+		Debug.Log("SplitDifficulty:" + difficulty);
+		return difficulty switch
 		{
 			1 => "_0", 
 			2 => "_1", 

@@ -245,11 +245,11 @@ public class AdvancePanelEventView : SubPageContent {
 
         // Index 1 with group 2 returns to the advance map, index 1 with group 8 to the VS event
         // screen; any other moniker goes to the advance top.
-        if (MenuGameData.GetInstance().PrevMoniker.Index == 1 && MenuGameData.GetInstance().PrevMoniker.Group == 2)
+        if (MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Advance && MenuGameData.GetInstance().PrevMoniker.Group == 2)
         {
             _MyRoomTop.OnAdvanceMapClick();
         }
-        else if (MenuGameData.GetInstance().PrevMoniker.Index == 1 && MenuGameData.GetInstance().PrevMoniker.Group == 8)
+        else if (MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Advance && MenuGameData.GetInstance().PrevMoniker.Group == 8)
         {
             _MyRoomTop.OnAdvanceEventVSClick();
         }

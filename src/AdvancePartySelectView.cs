@@ -678,15 +678,15 @@ public class AdvancePartySelectView : SubPageContent
 					continue;
 				}
 
-				int iconINdex = qfsDataList[index].IconIndex;
-				m_FriendlyForceIDs[iconINdex] = qfsDataList[index].FriendQuestData.id;
+				int iconIndex = qfsDataList[index].IconIndex;
+				m_FriendlyForceIDs[iconIndex] = qfsDataList[index].FriendQuestData.id;
 			}
 
 			for(int index=0; index<m_FriendlyForceIDs.Length; index++)
 			{
-				foreach(FriendQuest friendQuset in MenuGameData.GetInstance().PickupFriendlyForces)
+				foreach(FriendQuest friendQuest in MenuGameData.GetInstance().PickupFriendlyForces)
 				{
-					if(m_FriendlyForceIDs[index] == friendQuset.id)
+					if(m_FriendlyForceIDs[index] == friendQuest.id)
 					{
 						Debug.Log("FroceID:FriendID="+m_FriendlyForceIDs[index]+" |index="+index);
 						MenuGameData.GetInstance().SelectionFriendlyForces.Select(m_FriendlyForceIDs[index]);
@@ -1096,9 +1096,9 @@ public class AdvancePartySelectView : SubPageContent
 		}
 		
 		// Saved as the PartySelect settings, which BeginPageIn and UpdateFriendList read back.
-		GameOption.SortMenuType sortMenetype = GameOption.SortMenuType.PartySelect;
+		GameOption.SortMenuType sortMenuType = GameOption.SortMenuType.PartySelect;
 		GameOption gameOption2 = GameOptionManager.GetGameOption();
-		gameOption2.SetSortMenuData(sortMenetype, (int)_SortMaskUnit, (int)_SortOrder, (int)_SortType );
+		gameOption2.SetSortMenuData(sortMenuType, (int)_SortMaskUnit, (int)_SortOrder, (int)_SortType );
 
 
 		// 並び順選択解除.
@@ -1183,8 +1183,8 @@ public class AdvancePartySelectView : SubPageContent
 			// もしクロスタイプであれば、下の服はなしでつける
 			if(upperClothId > 0)
 			{
-				Cloth boddy = Player.SearchCloth(upperClothId);
-				MstAvatar.Param avatarMaster = MstAvatar.instance.Search(boddy.mst_id) ;
+				Cloth upperCloth = Player.SearchCloth(upperClothId);
+				MstAvatar.Param avatarMaster = MstAvatar.instance.Search(upperCloth.mst_id) ;
 				if(avatarMaster.avatarType == AvatarType.Whole)
 				{
 					downClothId = 0;
@@ -1235,8 +1235,8 @@ public class AdvancePartySelectView : SubPageContent
 					// slot, using their slot index.
 					for(int index = 0 ; index < m_UnitIDs.Length ; ++index ) {
 						if( m_UnitIDs[index] == selectionUnit ) {
-							Unit t = Player.SearchUnit( selectionUnit ) ;
-							int reasonable  = UnitManager.GetUnit_MapReasonable(t, MenuGameData.GetInstance().SelectStage);
+							Unit selectedUnit = Player.SearchUnit( selectionUnit ) ;
+							int reasonable  = UnitManager.GetUnit_MapReasonable(selectedUnit, MenuGameData.GetInstance().SelectStage);
 							_PartyScrollPanel.TerrainProperEffect(index,reasonable);						
 						}
 					}

@@ -182,8 +182,8 @@ public class AdvanceSpecialButton : MonoBehaviour
 			m_mstWorld != null)
 		{
 			this.m_TimeSpan = 0f;
-			System.DateTimeOffset now2 = System.DateTimeOffset.UtcNow;
-			double span = -PlayerUtils.ServerTimeSpan(this.m_mstWorld.endAt, now2);
+			System.DateTimeOffset utcNow = System.DateTimeOffset.UtcNow;
+			double span = -PlayerUtils.ServerTimeSpan(this.m_mstWorld.endAt, utcNow);
 			string timeText = Util.TimeToRemainingTime(span);
 			if (0.0 < span)
 			{

@@ -283,9 +283,9 @@ public class AssetBundleController : UnityEngine.MonoBehaviour
 
 		loadingAssets.Add(filename);
 		UnityEngine.Object asset = null;
-		ResourceRequest rr = Resources.LoadAsync (path);
-		yield return rr;
-        asset = rr.asset;
+		ResourceRequest request = Resources.LoadAsync (path);
+		yield return request;
+        asset = request.asset;
 		loadingAssets.Remove(filename);
 
 		IEnumerator e2;
@@ -476,9 +476,9 @@ public class AssetBundleController : UnityEngine.MonoBehaviour
 		loadedAssets.Clear();
 	}
 
-	public void OnApplicationPause(bool flag)
+	public void OnApplicationPause(bool paused)
 	{
-		if(flag)
+		if(paused)
 			return;
 		error_interval = 1;
 	}

@@ -69,9 +69,9 @@ public class AutoMoveButton : MonoBehaviour
 	}
 	//------------------------------------------------------------------
 	void Update(){
-		// The button only exists on map type 0 with a loaded map. It deactivates itself otherwise,
+		// The button only exists on a Normal map with a loaded map. It deactivates itself otherwise,
 		// and Update then stops running.
-		if (Map.instance.gameInfoMap == null || Map.instance.mapType != 0)
+		if (Map.instance.gameInfoMap == null || Map.instance.mapType != MapType.Normal)
 		{
 			this.gameObject.SetActive(false);
 			return;

@@ -166,10 +166,10 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)head.armorType)
 			&& (mstUnit.headArmor != head.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarAttackWeightPenalty;
 			}
 			// 装備のレアリティがユニットのレアリティを超えている場合、装備効果値を0.95倍.
-			if(mstUnit.rarity < head.rarity) val *= 0.95f;
+			if(mstUnit.rarity < head.rarity) val *= UnitManager.AvatarAttackRarityPenalty;
 			attack += Mathf.FloorToInt(val);
 		}
 		if(upper != null)
@@ -179,9 +179,9 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)upper.armorType)
 			&& (mstUnit.upperArmor != upper.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarAttackWeightPenalty;
 			}
-			if(mstUnit.rarity < upper.rarity)  val *= 0.95f;
+			if(mstUnit.rarity < upper.rarity)  val *= UnitManager.AvatarAttackRarityPenalty;
 			attack += Mathf.FloorToInt(val);
 		}
 		if(downer != null)
@@ -191,9 +191,9 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)downer.armorType)
 			&& (mstUnit.downerArmor != downer.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarAttackWeightPenalty;
 			}
-			if(mstUnit.rarity < downer.rarity)  val *= 0.95f;
+			if(mstUnit.rarity < downer.rarity)  val *= UnitManager.AvatarAttackRarityPenalty;
 			attack += Mathf.FloorToInt(val);
 		}
 		if(whole != null)
@@ -207,9 +207,9 @@ public class Avatar
 			&& (mstUnit.upperArmor != whole.armorType)
 			&& (mstUnit.downerArmor != whole.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarAttackWeightPenalty;
 			}
-			if(mstUnit.rarity < whole.rarity)  val *= 0.95f;
+			if(mstUnit.rarity < whole.rarity)  val *= UnitManager.AvatarAttackRarityPenalty;
 			attack += Mathf.FloorToInt(val);
 		}
 		
@@ -237,10 +237,10 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)head.armorType)
 			&& (mstUnit.headArmor != head.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarDefenceWeightPenalty;
 			}
 			// 装備のレアリティがユニットのレアリティを超えている場合、装備効果値を0.95倍.
-			if(mstUnit.rarity < head.rarity) val *= 0.95f;
+			if(mstUnit.rarity < head.rarity) val *= UnitManager.AvatarDefenceRarityPenalty;
 			defense += Mathf.FloorToInt(val);
 		}
 		if(upper != null)
@@ -251,9 +251,9 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)upper.armorType)
 			&& (mstUnit.upperArmor != upper.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarDefenceWeightPenalty;
 			}
-			if(mstUnit.rarity < upper.rarity)  val *= 0.95f;
+			if(mstUnit.rarity < upper.rarity)  val *= UnitManager.AvatarDefenceRarityPenalty;
 			defense += Mathf.FloorToInt(val);
 		}
 		if(downer != null)
@@ -264,9 +264,9 @@ public class Avatar
 			&& ((int)ArmorType.None < (int)downer.armorType)
 			&& (mstUnit.downerArmor != downer.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarDefenceWeightPenalty;
 			}
-			if(mstUnit.rarity < downer.rarity) val *= 0.95f;
+			if(mstUnit.rarity < downer.rarity) val *= UnitManager.AvatarDefenceRarityPenalty;
 			defense += Mathf.FloorToInt(val);
 		}
 		if(whole != null)
@@ -279,9 +279,9 @@ public class Avatar
 			&& (mstUnit.upperArmor != whole.armorType)
 			&& (mstUnit.downerArmor != whole.armorType))
 			{
-				val *= 0.95f;
+				val *= UnitManager.AvatarDefenceWeightPenalty;
 			}
-			if(mstUnit.rarity < whole.rarity) val *= 0.95f;
+			if(mstUnit.rarity < whole.rarity) val *= UnitManager.AvatarDefenceRarityPenalty;
 			defense += Mathf.FloorToInt(val);
 		}
 		

@@ -35,18 +35,18 @@ public class AvatarCheckbox : MonoBehaviour {
   public void UpdateState (MstUnit.Param mstUnit) {
     switch (avatar.avatarType) {
     case AvatarType.Head:
-      // A part can be chosen only when the unit's matching armour value is at least 2; a
+      // A part can be chosen only when the unit's matching armour value is at least Light; a
       // whole-body part needs both upper and lower.
-      isEnabled = 2 <= (int)mstUnit.headArmor;
+      isEnabled = (int)ArmorType.Light <= (int)mstUnit.headArmor;
       break;
     case AvatarType.Upper:
-      isEnabled = 2 <= (int)mstUnit.upperArmor;
+      isEnabled = (int)ArmorType.Light <= (int)mstUnit.upperArmor;
       break;
     case AvatarType.Downer:
-      isEnabled = 2 <= (int)mstUnit.downerArmor;
+      isEnabled = (int)ArmorType.Light <= (int)mstUnit.downerArmor;
       break;
     case AvatarType.Whole:
-      isEnabled = 2 <= (int)mstUnit.upperArmor && 2 <= (int)mstUnit.downerArmor;
+      isEnabled = (int)ArmorType.Light <= (int)mstUnit.upperArmor && (int)ArmorType.Light <= (int)mstUnit.downerArmor;
       break;
     }
 

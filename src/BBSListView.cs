@@ -64,7 +64,7 @@ public class BBSListView : SubPageContent
 
 	private float                           m_Now = -1.0f;              // フレーム経過時間算出用。常に現在時刻を取得します
 	private float                           m_TimeSpan = 0f;            // バナーなどをアップデートします
-	private float                           m_TimeSpan2 = 0f;            // バナーなどをアップデートします
+	private float                           m_RotationTimeSpan = 0f;     // バナーなどをアップデートします
 	private bool                            _InitBannerScroll = false;  // バナースクロール初期化フラグ
 
 	private string 							_RegisteredBBS = "コメントを入力してください";				// 登録した掲示板文字列
@@ -580,8 +580,7 @@ public class BBSListView : SubPageContent
 		
         if (Player.offline) {
 			Debug.Log("OFFLINE_MODE:ガチャバナー設定");
-            var num = MstGachaList.instance.list.Count;
-            var _list = new Gachalist[num];
+            var offlineGachaList = new Gachalist[MstGachaList.instance.list.Count];
             int i = 0;
             foreach (var mst in MstGachaList.instance.list) {
                 Gachalist gachalist = new Gachalist();
@@ -591,11 +590,11 @@ public class BBSListView : SubPageContent
                 gachalist.banner_visible = mst.bannerVisible;
                 gachalist.start_at = mst.startAt;
                 gachalist.end_at = mst.endAt;
-                _list[i] = gachalist;
+                offlineGachaList[i] = gachalist;
                 i++;
             }
             
-            SetGachaBannerData(_list);
+            SetGachaBannerData(offlineGachaList);
         } else {
             // The notice request is chained inside the gacha callback, so notices are fetched only
             // after the gacha list has arrived; each response runs BannerUpdate at once instead of
@@ -833,8 +832,8 @@ public class BBSListView : SubPageContent
 	{
 		var uiCenterOnChild = _BannerScrollRoot.GetComponent<UICenterOnChild>(); 
         if (uiCenterOnChild != null) {
-			GameObject obj1 = null;
-			GameObject obj2 = null;
+			GameObject nextBanner = null;
+			GameObject wrapBanner = null;
 			if( null != uiCenterOnChild.centeredObject ){
 				foreach (var it in _OpenNoticeBanner) {
 					Vector3 scroll_pos = uiCenterOnChild.centeredObject.transform.localPosition;
@@ -842,25 +841,25 @@ public class BBSListView : SubPageContent
 					// one; positions are set only as whole multiples of 540, which is what lets
 					// this float comparison match.
 					if (scroll_pos.x + 540 == it.gameObject.transform.localPosition.x ) {
-						obj1 = it.gameObject;
+						nextBanner = it.gameObject;
 					}
 				}
 				foreach (var it in _OpenGachaBanner) {
 					Vector3 scroll_pos = uiCenterOnChild.centeredObject.transform.localPosition;
 					if (scroll_pos.x + 540 == it.gameObject.transform.localPosition.x ) {
-						obj1 = it.gameObject;
+						nextBanner = it.gameObject;
 					}
 				}
 				foreach (var it in _OpenEventBanner) {
 					Vector3 scroll_pos = uiCenterOnChild.centeredObject.transform.localPosition;
 					if (scroll_pos.x + 540 == it.gameObject.transform.localPosition.x ) {
-						obj1 = it.gameObject;
+						nextBanner = it.gameObject;
 					}
 				}
 				foreach (var it in _ClosedEventBanner) {
 					Vector3 scroll_pos = uiCenterOnChild.centeredObject.transform.localPosition;
 					if (scroll_pos.x + 540 == it.gameObject.transform.localPosition.x ) {
-						obj1 = it.gameObject;
+						nextBanner = it.gameObject;
 					}
 				}
 			}
@@ -871,35 +870,35 @@ public class BBSListView : SubPageContent
 				// When nothing sits to the right, the banner at x = 0 is the fallback, so the
 				// rotation wraps back to the start of the strip.
 				if (left_scroll_pos.x == 0 ) {
-					obj2 = it.gameObject;
+					wrapBanner = it.gameObject;
 				}
 			}
 			foreach (var it in _OpenGachaBanner) {
 				Vector3 left_scroll_pos = it.gameObject.transform.localPosition;
 
 				if (left_scroll_pos.x == 0 ) {
-					obj2 = it.gameObject;
+					wrapBanner = it.gameObject;
 				}
 			}
 			foreach (var it in _OpenEventBanner) {
 				Vector3 left_scroll_pos = it.gameObject.transform.localPosition;
 
 				if (left_scroll_pos.x == 0 ) {
-					obj2 = it.gameObject;
+					wrapBanner = it.gameObject;
 				}
 			}
 			foreach (var it in _ClosedEventBanner) {
 				Vector3 left_scroll_pos = it.gameObject.transform.localPosition;
 
 				if (left_scroll_pos.x == 0 ) {
-					obj2 = it.gameObject;
+					wrapBanner = it.gameObject;
 				}
 			}
 			// The right-hand neighbour has priority over wrapping to the first banner.
-			if (null != obj1) {
-				uiCenterOnChild.CenterOn(obj1.transform);
-			} else if (null != obj2) {
-				uiCenterOnChild.CenterOn(obj2.transform);
+			if (null != nextBanner) {
+				uiCenterOnChild.CenterOn(nextBanner.transform);
+			} else if (null != wrapBanner) {
+				uiCenterOnChild.CenterOn(wrapBanner.transform);
 			}
         }
 	}
@@ -915,7 +914,7 @@ public class BBSListView : SubPageContent
 		// be large, only in the negative direction of a clock reset; realtimeSinceStartup is used
 		// so the timers keep running when the time scale changes.
 		m_TimeSpan += Mathf.Max(0.0f, now - m_Now);
-		m_TimeSpan2 += Mathf.Max(0.0f, now - m_Now);
+		m_RotationTimeSpan += Mathf.Max(0.0f, now - m_Now);
 		m_Now = now;
 		
 		// Any drag restarts both timers, so the strip neither refreshes nor rotates for a full
@@ -923,7 +922,7 @@ public class BBSListView : SubPageContent
 		if (m_UIScrollView.isDragging)		// NGUI標準のドラッグ中を調べる
 		{
 			m_TimeSpan = 0.0f;
-			m_TimeSpan2 = 0.0f;
+			m_RotationTimeSpan = 0.0f;
 		}
 		// Banner windows are re-checked once a second, so a banner appears or disappears within
 		// about a second of its start or end time.
@@ -932,8 +931,8 @@ public class BBSListView : SubPageContent
 			BannerUpdate();
 		}
 		// Auto rotation advances one banner every ROTATION_BANNER seconds.
-		if (ROTATION_BANNER <= m_TimeSpan2) {
-			m_TimeSpan2 = 0.0f;
+		if (ROTATION_BANNER <= m_RotationTimeSpan) {
+			m_RotationTimeSpan = 0.0f;
 			BannerScroll();
 		}
     }

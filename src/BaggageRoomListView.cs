@@ -196,13 +196,13 @@ public class BaggageRoomListView : SubPageContent
 			if(lists[i].active == false)
 				continue;
 
-			var list = lists[i].content.GetComponent<ItemStockListContent>();
-			if(list != null)
+			var content = lists[i].content.GetComponent<ItemStockListContent>();
+			if(content != null)
 			{
-				long id = MenuGameData.GetInstance().PresentIDs[list.Index];
+				long id = MenuGameData.GetInstance().PresentIDs[content.Index];
 				if(System.Array.Exists(ids, (long l) => l == id))
 				{
-					list.DelpthOffset(20);
+					content.DelpthOffset(20);
 					panels.Add(lists[i].content);
 				}
 			}
@@ -384,9 +384,9 @@ public class BaggageRoomListView : SubPageContent
 			if(_CameraListView.lists[i].active == false)
 				continue;
 			
-			var list = _CameraListView.lists[i].content.GetComponent<ItemStockListContent>();
+			var content = _CameraListView.lists[i].content.GetComponent<ItemStockListContent>();
 			
-			list.Unselect();
+			content.Unselect();
 		}
 	}
 	
@@ -404,9 +404,9 @@ public class BaggageRoomListView : SubPageContent
 			if(_CameraListView.lists[i].active == false)
 				continue;
 			
-			var list = _CameraListView.lists[i].content.GetComponent<ItemStockListContent>();
+			var content = _CameraListView.lists[i].content.GetComponent<ItemStockListContent>();
 			
-			list.Select();
+			content.Select();
 		}
 	}
 	

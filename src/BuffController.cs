@@ -22,7 +22,7 @@ public class BuffController : MonoBehaviour
 	List<PassiveSkillBuffData> m_PlayerBanner = new List<PassiveSkillBuffData>();
 	List<PassiveSkillBuffData> m_EnemyBanner = new List<PassiveSkillBuffData>();
 
-	List<UnitController> m_Tmp = new List<UnitController>();
+	List<UnitController> m_CasterList = new List<UnitController>();
 
 	public Transform frontPanel;
 	public GameObject m_PlayerBuffPopup;
@@ -192,9 +192,9 @@ public class BuffController : MonoBehaviour
 			// counting down its lifetime.
 			if (!psbd.caster.isDead)
 			{
-				m_Tmp.Clear();
-				m_Tmp.Add(psbd.caster);
-				CastBuffToUnitList(psbd, m_Tmp, null);
+				m_CasterList.Clear();
+				m_CasterList.Add(psbd.caster);
+				CastBuffToUnitList(psbd, m_CasterList, null);
 			}
 		}
 		else
@@ -417,7 +417,7 @@ public class BuffController : MonoBehaviour
 				if(1f <= m_PlayerBannerT)
 				{
 					m_PlayerBannerT = 0f;
-					var bannerObj = (GameObject)Instantiate(m_PlayerBuffPopup);
+					var bannerObj = Instantiate(m_PlayerBuffPopup);
 					bannerObj.transform.parent = frontPanel;
 					var banner = bannerObj.GetComponent<PassiveSkillBanner>();
 					banner.Init(m_PlayerBannerIndex, m_PlayerBanner[0]);
@@ -441,7 +441,7 @@ public class BuffController : MonoBehaviour
 				if(1f <= m_EnemyBannerT)
 				{
 					m_EnemyBannerT = 0f;
-					var bannerObj = (GameObject)Instantiate(m_EnemyBuffPopup);
+					var bannerObj = Instantiate(m_EnemyBuffPopup);
 					bannerObj.transform.parent = frontPanel;
 					var banner = bannerObj.GetComponent<PassiveSkillBanner>();
 					banner.Init(m_EnemyBannerIndex, m_EnemyBanner[0]);

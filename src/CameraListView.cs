@@ -176,7 +176,7 @@ public class CameraListView : MonoBehaviour
 
 						if (m_Stock.Count == 0)
 						{
-							obj = GameObject.Instantiate(m_PanelContentPrefb) as GameObject;
+							obj = GameObject.Instantiate(m_PanelContentPrefb);
 						}
 						else
 						{

@@ -161,15 +161,15 @@ public class CardEffectView : MonoBehaviour {
 			_UICardDataGo[rarity - 1] = Resources.Load(ResourceNames.CardFrame(rarity)) as GameObject;
 		}
 
-		UICardData fd = _UICardDataGo[rarity - 1].GetComponent<UICardData>();
+		UICardData frameData = _UICardDataGo[rarity - 1].GetComponent<UICardData>();
 
-		this._IcnPrizm.blockSize = fd.BlockSize;
+		this._IcnPrizm.blockSize = frameData.BlockSize;
 
 		if (mats.Length > 0) {
-			mats[0].SetTexture("_MainTex", fd.TextureBaseRGB);
-			mats[0].SetTexture("_MaskTex", fd.TextureBaseAAA);
-			mats[0].SetTexture("_PrizmTex", fd.TexturePrizm);
-			mats[0].SetTexture("_LookupTex", fd.TextureLockup);
+			mats[0].SetTexture("_MainTex", frameData.TextureBaseRGB);
+			mats[0].SetTexture("_MaskTex", frameData.TextureBaseAAA);
+			mats[0].SetTexture("_PrizmTex", frameData.TexturePrizm);
+			mats[0].SetTexture("_LookupTex", frameData.TextureLockup);
 		}
 		if (mats.Length > 1) {
 			// The picture slot is blanked until OnLoadCard supplies the card texture, so no
@@ -178,11 +178,11 @@ public class CardEffectView : MonoBehaviour {
 			mats[1].SetTexture("_MaskTex", null);
 		}
 		if (mats.Length > 2) {
-			mats[2].SetTexture("_MainTex", fd.TextureFrameRGB);
-			mats[2].SetTexture("_MaskTex", fd.TextureFrameAAA);
+			mats[2].SetTexture("_MainTex", frameData.TextureFrameRGB);
+			mats[2].SetTexture("_MaskTex", frameData.TextureFrameAAA);
 		}
 		if (mats.Length > 3) {
-			mats[3].SetTexture("_MainTex", fd.TextureReverse);
+			mats[3].SetTexture("_MainTex", frameData.TextureReverse);
 		}
 	}
 

@@ -67,35 +67,35 @@ public class ClearConditionProgressBar : MonoBehaviour
 			case WinningCondition.NPCTouchdown:
 			{
 				// Starts at the full distance so that with no living NPCs the bar stays at 1.
-				float num2 = distance;
+				float nearestDistance = distance;
 				foreach (UnitController npcUnit in Map.instance.npcUnits)
 				{
 					if (!npcUnit.isDead)
 					{
-						num2 = Mathf.Min(num2, (Map.instance.playerDestination.transform.position - npcUnit.cachedTransform.position).magnitude);
+						nearestDistance = Mathf.Min(nearestDistance, (Map.instance.playerDestination.transform.position - npcUnit.cachedTransform.position).magnitude);
 					}
 				}
-				slider.value = num2 / distance;
+				slider.value = nearestDistance / distance;
 				break;
 			}
 			case WinningCondition.TouchdownAfterWipeout:
 			case WinningCondition.NPCTouchdownAfterWipeout:
 			case WinningCondition.Wipeout:
 			{
-				float num = 0f;
-				float num3 = 0f;
+				float totalMaxHP = 0f;
+				float totalHP = 0f;
 				foreach (UnitController enemyUnit in Map.instance.enemyUnits)
 				{
 					// Only units with a positive enemyId count toward the HP totals.
 					if (0 < enemyUnit.enemyId)
 					{
-						num += (float)enemyUnit.maxHP;
-						num3 += (float)enemyUnit.hp;
+						totalMaxHP += enemyUnit.maxHP;
+						totalHP += enemyUnit.hp;
 					}
 				}
 				// Remaining share of total enemy HP: 300 of 1200 gives 0.25. The 1 floor keeps an
 				// empty enemy list at 0 instead of NaN.
-				slider.value = num3 / Mathf.Max(num, 1f);
+				slider.value = totalHP / Mathf.Max(totalMaxHP, 1f);
 				break;
 			}
 			}
@@ -114,17 +114,17 @@ public class ClearConditionProgressBar : MonoBehaviour
 		case MapType.TowerDefense:
 		case MapType.BattleRoyal:
 		{
-			float num4 = Map.instance.enemyUnitSource.Count;
-			foreach (UnitController item in Map.instance.enemyUnitSource)
+			float aliveCount = Map.instance.enemyUnitSource.Count;
+			foreach (UnitController enemyUnit in Map.instance.enemyUnitSource)
 			{
-				if (item.isDead)
+				if (enemyUnit.isDead)
 				{
-					num4 -= 1f;
+					aliveCount -= 1f;
 				}
 			}
 			// Share of enemies still alive: 3 dead of 10 gives 0.7. With no enemies it is 0 over
 			// 1.
-			slider.value = num4 / Mathf.Max(Map.instance.enemyUnitSource.Count, 1);
+			slider.value = aliveCount / Mathf.Max(Map.instance.enemyUnitSource.Count, 1);
 			break;
 		}
 		case MapType.Movie:
@@ -137,17 +137,17 @@ public class ClearConditionProgressBar : MonoBehaviour
 			{
 			case WinningCondition.Wipeout:
 			{
-				float num5 = 0f;
-				float num6 = 0f;
-				foreach (UnitController enemyUnit2 in Map.instance.enemyUnits)
+				float totalMaxHP = 0f;
+				float totalHP = 0f;
+				foreach (UnitController enemyUnit in Map.instance.enemyUnits)
 				{
-					if (0 < enemyUnit2.enemyId)
+					if (0 < enemyUnit.enemyId)
 					{
-						num5 += (float)enemyUnit2.maxHP;
-						num6 += (float)enemyUnit2.hp;
+						totalMaxHP += enemyUnit.maxHP;
+						totalHP += enemyUnit.hp;
 					}
 				}
-				slider.value = num6 / Mathf.Max(num5, 1f);
+				slider.value = totalHP / Mathf.Max(totalMaxHP, 1f);
 				break;
 			}
 			default:
@@ -164,17 +164,17 @@ public class ClearConditionProgressBar : MonoBehaviour
 			break;
 		case MapType.TeamBattle:
 		{
-			float num7 = 0f;
-			float num8 = 0f;
-			foreach (UnitController enemyUnit3 in Map.instance.enemyUnits)
+			float totalMaxHP = 0f;
+			float totalHP = 0f;
+			foreach (UnitController enemyUnit in Map.instance.enemyUnits)
 			{
-				if (0 < enemyUnit3.enemyId)
+				if (0 < enemyUnit.enemyId)
 				{
-					num7 += (float)enemyUnit3.maxHP;
-					num8 += (float)enemyUnit3.hp;
+					totalMaxHP += enemyUnit.maxHP;
+					totalHP += enemyUnit.hp;
 				}
 			}
-			slider.value = num8 / Mathf.Max(num7, 1f);
+			slider.value = totalHP / Mathf.Max(totalMaxHP, 1f);
 			break;
 		}
 		}

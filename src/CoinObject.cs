@@ -29,7 +29,7 @@ public class CoinObject : MonoBehaviour {
 		}
 		Destroy(gameObject);
 		if (getCoinLabel != null) {
-			GameObject label = (GameObject)Instantiate(getCoinLabel);
+			GameObject label = Instantiate(getCoinLabel);
 			label.GetComponentInChildren<UILabel>().text = coin.ToString();
 			label.GetComponent<UI3dPosition>().targetPosition = transform.position;
 			Transform trans = label.transform;

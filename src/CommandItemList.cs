@@ -34,41 +34,41 @@ public class CommandItemList : MonoBehaviour
 	{
 		for (int i = 0; i < visibleItemNum; i++)
 		{
-			GameObject gameObject = NGUITools.AddChild(base.gameObject, item);
-			UISprite component = gameObject.GetComponent<UISprite>();
-			UIDragObject component2 = gameObject.GetComponent<UIDragObject>();
-			component2.target = base.transform;
-			float num = (float)itemWidth * (float)visibleItemNum;
+			GameObject itemObject = NGUITools.AddChild(base.gameObject, item);
+			UISprite sprite = itemObject.GetComponent<UISprite>();
+			UIDragObject dragObject = itemObject.GetComponent<UIDragObject>();
+			dragObject.target = base.transform;
+			float rowWidth = (float)itemWidth * visibleItemNum;
 			// Offset of item i from the row centre: 5 items 100 wide give -200, -100, 0, 100, 200.
-			float num2 = ((float)i + 0.5f - 0.5f * (float)visibleItemNum) * (float)itemWidth;
+			float linearX = (i + 0.5f - 0.5f * visibleItemNum) * itemWidth;
 			// Half-width of the straight centre band; items inside it keep their linear x and y =
 			// 0.
-			float num3 = straightRate * (float)width * 0.5f;
+			float straightHalfWidth = straightRate * width * 0.5f;
 			float x;
 			float y;
-			if (num2 < 0f - num3)
+			if (linearX < 0f - straightHalfWidth)
 			{
 				// 0 at the band edge and 1 at the row's outer end; this is the parameter for the
 				// curves.
-				float time = (0f - num2 - num3) / (num * 0.5f - num3);
-				x = 0f - itemPositionX.Evaluate(time) * ((float)width * 0.5f - num3) - num3;
-				y = itemPositionY.Evaluate(time) * (float)height;
+				float time = (0f - linearX - straightHalfWidth) / (rowWidth * 0.5f - straightHalfWidth);
+				x = 0f - itemPositionX.Evaluate(time) * (width * 0.5f - straightHalfWidth) - straightHalfWidth;
+				y = itemPositionY.Evaluate(time) * height;
 				// Items further out get a lower depth, up to 10 less, so inner items draw on top.
-				component.depth = component.depth - Mathf.RoundToInt(time * 10f);
+				sprite.depth = sprite.depth - Mathf.RoundToInt(time * 10f);
 			}
-			else if (num3 < num2)
+			else if (straightHalfWidth < linearX)
 			{
-				float time2 = (num2 - num3) / (num * 0.5f - num3);
-				x = itemPositionX.Evaluate(time2) * ((float)width * 0.5f - num3) + num3;
-				y = itemPositionY.Evaluate(time2) * (float)height;
-				component.depth = component.depth - Mathf.RoundToInt(time2 * 10f);
+				float time = (linearX - straightHalfWidth) / (rowWidth * 0.5f - straightHalfWidth);
+				x = itemPositionX.Evaluate(time) * (width * 0.5f - straightHalfWidth) + straightHalfWidth;
+				y = itemPositionY.Evaluate(time) * height;
+				sprite.depth = sprite.depth - Mathf.RoundToInt(time * 10f);
 			}
 			else
 			{
-				x = num2;
+				x = linearX;
 				y = 0f;
 			}
-			gameObject.transform.localPosition = new Vector3(x, y, 0f);
+			itemObject.transform.localPosition = new Vector3(x, y, 0f);
 		}
 	}
 }

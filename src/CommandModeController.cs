@@ -134,9 +134,9 @@ public class CommandModeController : MonoBehaviour
 
 	private void FillCard(bool startup)
 	{
-		// Refills the hand to 5 cards (the literal matches MAX_ICON) from the front of the queue
-		// and stops early once the queue is empty.
-		while (castIcon.Count < 5)
+		// Refills the hand to MAX_ICON cards from the front of the queue and stops early once the
+		// queue is empty.
+		while (castIcon.Count < MAX_ICON)
 		{
 			if (waitUnits.Count <= 0)
 			{
@@ -144,14 +144,14 @@ public class CommandModeController : MonoBehaviour
 			}
 			UnitController data = waitUnits[0];
 			waitUnits.RemoveAt(0);
-			GameObject gameObject = Util.Instantiate(dropUnitIcon, unitsListRoot.transform);
-			DragDropUnitIcon component = gameObject.GetComponent<DragDropUnitIcon>();
-			component.Initialize(data);
+			GameObject iconObject = Util.Instantiate(dropUnitIcon, unitsListRoot.transform);
+			DragDropUnitIcon icon = iconObject.GetComponent<DragDropUnitIcon>();
+			icon.Initialize(data);
 			int count = castIcon.Count;
-			castIcon.Add(component);
+			castIcon.Add(icon);
 			// New cards start off to the left and slide into place through Update; at startup they
 			// are staggered 200 apart so they don't stack.
-			component.gameObject.transform.localPosition = new Vector3(count * (startup ? (-200) : 0) - 1000, 0f, 0f);
+			icon.gameObject.transform.localPosition = new Vector3(count * (startup ? (-200) : 0) - 1000, 0f, 0f);
 		}
 		// GetUnitCount reads this label back, so it has to hold a plain integer.
 		dropUnitCounter.text = (castIcon.Count + waitUnits.Count).ToString();
@@ -166,9 +166,9 @@ public class CommandModeController : MonoBehaviour
 		for (int i = 0; i < waitUnits.Count; i++)
 		{
 			int index = Random.Range(0, waitUnits.Count);
-			UnitController value = waitUnits[index];
+			UnitController swapped = waitUnits[index];
 			waitUnits[index] = waitUnits[i];
-			waitUnits[i] = value;
+			waitUnits[i] = swapped;
 		}
 		FillCard(true);
 		_bAutoSummon = GameOptionManager.GetGameOption()._AutoTapUse;
@@ -234,17 +234,17 @@ public class CommandModeController : MonoBehaviour
 
 	public void ToggleAutoSummon()
 	{
-		bool flag = false;
+		bool touching = false;
 		foreach (DragDropUnitIcon item in castIcon)
 		{
 			// Touching a card while toggling forces auto-summon off instead of turning it on.
 			if (item.nowPress || item.nowDragging)
 			{
-				flag = true;
+				touching = true;
 				break;
 			}
 		}
-		if (flag)
+		if (touching)
 		{
 			_bAutoSummon = false;
 		}
@@ -297,12 +297,12 @@ public class CommandModeController : MonoBehaviour
 		Time.timeScale = 1f;
 		if (!(Map.instance == null))
 		{
-			foreach (GameObject navmeshCollision2 in Map.instance.navmeshCollisions)
+			foreach (GameObject navmeshCollision in Map.instance.navmeshCollisions)
 			{
-				TweenColor tweenColor2 = navmeshCollision2.GetComponent<TweenColor>();
-				if (!(tweenColor2 == null))
+				TweenColor collisionTween = navmeshCollision.GetComponent<TweenColor>();
+				if (!(collisionTween == null))
 				{
-					tweenColor2.enabled = false;
+					collisionTween.enabled = false;
 				}
 			}
 		}
@@ -360,10 +360,10 @@ public class CommandModeController : MonoBehaviour
 			{
 				foreach (GameObject navmeshCollision in Map.instance.navmeshCollisions)
 				{
-					TweenColor component = navmeshCollision.GetComponent<TweenColor>();
-					if (!(component == null))
+					TweenColor collisionTween = navmeshCollision.GetComponent<TweenColor>();
+					if (!(collisionTween == null))
 					{
-						component.enabled = false;
+						collisionTween.enabled = false;
 					}
 				}
 			}
@@ -521,19 +521,19 @@ public class CommandModeController : MonoBehaviour
 				Vector3 localPosition = castIcon[j].gameObject.transform.localPosition;
 				// Card j rests at x = -100*j and moves a share of the gap each frame, snapping
 				// into place within 1 unit.
-				Vector3 vector = new Vector3(j * -100, 0f, 0f);
-				Vector3 vector2 = vector - localPosition;
-				float magnitude = vector2.magnitude;
+				Vector3 restPosition = new Vector3(j * -100, 0f, 0f);
+				Vector3 gap = restPosition - localPosition;
+				float magnitude = gap.magnitude;
 				if (magnitude < 1f)
 				{
 					castIcon[j].gameObject.transform.localPosition = new Vector3(j * -100, 0f, 0f);
 					continue;
 				}
-				Vector3 normalized = vector2.normalized;
+				Vector3 normalized = gap.normalized;
 				// The step grows with the gap: a 100 gap at 60 fps moves 25, capped so it never
 				// overshoots.
-				float num = Mathf.Min(magnitude / (100f + magnitude) * Time.deltaTime * 3000f, magnitude);
-				castIcon[j].gameObject.transform.localPosition = localPosition + normalized * num;
+				float step = Mathf.Min(magnitude / (100f + magnitude) * Time.deltaTime * 3000f, magnitude);
+				castIcon[j].gameObject.transform.localPosition = localPosition + normalized * step;
 			}
 		}
 		if (0 > _TargetIndex)
@@ -544,9 +544,9 @@ public class CommandModeController : MonoBehaviour
 		// x between the map bounds' screen positions.
 		if (75f <= _TargetDelta)
 		{
-			Vector2 vector3 = CameraController.instance.WorldToScreen(Map.instance._x_Max);
-			Vector2 vector4 = CameraController.instance.WorldToScreen(Map.instance._x_Min);
-			GameController.instance.DropUnit(castIcon[_TargetIndex].unit, new Vector2(Random.Range(vector4.x, vector3.x), 0f));
+			Vector2 maxScreenPosition = CameraController.instance.WorldToScreen(Map.instance._x_Max);
+			Vector2 minScreenPosition = CameraController.instance.WorldToScreen(Map.instance._x_Min);
+			GameController.instance.DropUnit(castIcon[_TargetIndex].unit, new Vector2(Random.Range(minScreenPosition.x, maxScreenPosition.x), 0f));
 			Object.Destroy(castIcon[_TargetIndex].gameObject);
 			// Removing the card shifts the later indices, so _TargetIndex is reset right after.
 			castIcon.RemoveAt(_TargetIndex);
@@ -575,8 +575,7 @@ public class CommandModeController : MonoBehaviour
 			return 0;
 		}
 		// Throws if the label holds anything other than an integer.
-		int result = int.Parse(text);
-		return result;
+		return int.Parse(text);
 	}
 
 	/// <summary>
@@ -594,8 +593,8 @@ public class CommandModeController : MonoBehaviour
 			}
 			if (StageLoader.gameInfo.questNormalStatus != StageStatus.Cleard && StageLoader.gameInfo.difficulty == StageDifficulty.Normal)
 			{
-				MstMap.Param param = MstMap.instance.Search(MstStage.instance.Search(StageLoader.gameInfo.stageId).mapId);
-				switch (param.mapType)
+				MstMap.Param map = MstMap.instance.Search(MstStage.instance.Search(StageLoader.gameInfo.stageId).mapId);
+				switch (map.mapType)
 				{
 				case MapType.NormalRaid:
 				case MapType.MultiRaid:
@@ -610,15 +609,15 @@ public class CommandModeController : MonoBehaviour
 				GameInfo gameInfo = Map.instance.gameInfo;
 				if (gameInfo != null)
 				{
-					foreach (Quest current in Player.quests)
+					foreach (Quest quest in Player.quests)
 					{
-						if (current.id == gameInfo.questId)
+						if (quest.id == gameInfo.questId)
 						{
-							if (gameInfo.questHardStatus == StageStatus.Cleard && current.hard_status != StageStatus.Cleard)
+							if (gameInfo.questHardStatus == StageStatus.Cleard && quest.hard_status != StageStatus.Cleard)
 							{
 								return false;
 							}
-							if (gameInfo.questVeryHardStatus == StageStatus.Cleard && current.veryhard_status != StageStatus.Cleard)
+							if (gameInfo.questVeryHardStatus == StageStatus.Cleard && quest.veryhard_status != StageStatus.Cleard)
 							{
 								return false;
 							}
@@ -633,13 +632,13 @@ public class CommandModeController : MonoBehaviour
 
 	private bool IsEventWorld(int stageID)
 	{
-		MstStage.Param param = MstStage.instance.Search(stageID);
-		MstWorld.Param param2 = MstWorld.instance.Search(param.worldId);
-		if (param2 == null)
+		MstStage.Param stage = MstStage.instance.Search(stageID);
+		MstWorld.Param world = MstWorld.instance.Search(stage.worldId);
+		if (world == null)
 		{
 			return false;
 		}
-		switch (param2.worldType)
+		switch (world.worldType)
 		{
 		case WorldType.SpecialMission:
 		case WorldType.EventWorld:

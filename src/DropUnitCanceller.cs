@@ -51,7 +51,7 @@ public class DropUnitCanceller : MonoBehaviour {
 
 			// With 5 or fewer units left, discarding is disabled by clearing the drag flag every
 			// frame, so the zone stays hidden.
-			int deployCount = 5;
+			int deployCount = CommandModeController.MAX_ICON;
 			
 			if( unitCount <= deployCount )
 				DragDropUnitIcon.s_NowDragging = false;

@@ -61,14 +61,14 @@ public class ElectricNoticeBoard : MonoBehaviour
 					bool isEffective = (_EffectiveCategories.BinarySearch(message.category) >= 0);
 
 					// 現在時刻と掲示時間
-					var isBeforeStartAt = PlayerUtils.ServerTimeSpan(message.start_at, now);
-					var isafterEndAt = PlayerUtils.ServerTimeSpan(message.end_at, now);
+					var sinceStartAt = PlayerUtils.ServerTimeSpan(message.start_at, now);
+					var sinceEndAt = PlayerUtils.ServerTimeSpan(message.end_at, now);
 
 					// 掲示時間が入っている
-					bool isPeroid = (0 <= isBeforeStartAt) && (0 >= isafterEndAt);
+					bool isPeriod = (0 <= sinceStartAt) && (0 >= sinceEndAt);
 
 					// 掲示できるか
-					if (isEffective && isPeroid)
+					if (isEffective && isPeriod)
 					{
 						noticeBoardMessages.Add(message);
 					}

@@ -282,26 +282,26 @@ public class EntryUnit
 		initPassiveSkill();
 	}
 
-	public EntryUnit(TeamBattleEnemy enemie,int _levelOffset, int _posision)
+	public EntryUnit(TeamBattleEnemy enemy,int _levelOffset, int _position)
 	{
 		type		= EntryUnit.ENTRYTYPE.ENEMY;
-		id			= enemie.id;
-		mst_id		= enemie.mst_id;
+		id			= enemy.id;
+		mst_id		= enemy.mst_id;
 		
 		//レベルとHPに関するパラメータの取得
-		PlayerUtils.UnitLevelCorrelatedParameters(mst_id,enemie.level+_levelOffset,true,out maxLevel,out limitBreakLevel,out maxHp,out level);
+		PlayerUtils.UnitLevelCorrelatedParameters(mst_id,enemy.level+_levelOffset,true,out maxLevel,out limitBreakLevel,out maxHp,out level);
 
 		// HP is taken from the team-battle data rather than maxHp, so a damaged enemy enters with
 		// its remaining HP.
-		hp			= enemie.hp;
+		hp			= enemy.hp;
 
 		List<BattleEnemyCloth> cloths = new List<BattleEnemyCloth>();
-		if(enemie.weapon != null)
+		if(enemy.weapon != null)
 		{
-			weapon_mst_id = enemie.weapon.mst_id;
-			weaponLevel = enemie.weapon.level;
+			weapon_mst_id = enemy.weapon.mst_id;
+			weaponLevel = enemy.weapon.level;
 		}
-		foreach(BattleEnemyCloth cloth in enemie.cloths)
+		foreach(BattleEnemyCloth cloth in enemy.cloths)
 		{
 			if(cloth.mst_id != 0)
 			{
@@ -318,12 +318,12 @@ public class EntryUnit
 
 		timePivot			= TimePivot.GameStart;
 		boss				= false;
-		// Slots go five to a row. For example, _posision 7 gives position 3 and Z offset 1, and
-		// _posision 4 gives position 5 and Z offset 0.
-		position			= (_posision % 5) + 1;
+		// Slots go five to a row. For example, _position 7 gives position 3 and Z offset 1, and
+		// _position 4 gives position 5 and Z offset 0.
+		position			= (_position % 5) + 1;
 		// The division is integer division, so the Z offset steps by 1 for each full group of
 		// five.
-		positionOffsetZ		= 1 * (_posision / 5);
+		positionOffsetZ		= 1 * (_position / 5);
 		initPassiveSkill();
 	}
 

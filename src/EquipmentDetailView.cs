@@ -270,7 +270,7 @@ public class EquipmentDetailView : SubPageContent
 			this._EquipmentModel.transform.localScale = Vector3.one;
 			this._EquipmentModel.transform.localRotation = Quaternion.identity;
 			
-			var ism = _EquipmentModel.GetComponent<ModelImageSetup>() as ModelImageSetup;
+			var ism = _EquipmentModel.GetComponent<ModelImageSetup>();
 			if(ism != null) {
 				// The camera depth from the model's setup is scaled by 825/640 and then by 1.25;
 				// e.g. depth 640 puts the camera at z = 1031.25.
@@ -293,7 +293,7 @@ public class EquipmentDetailView : SubPageContent
 			this._EquipmentModel.transform.localScale = Vector3.one;
 			this._EquipmentModel.transform.localRotation = Quaternion.identity;
 			
-			var ism = _EquipmentModel.GetComponent<ModelImageSetup>() as ModelImageSetup;
+			var ism = _EquipmentModel.GetComponent<ModelImageSetup>();
 			if(ism != null) {
 				_PreviewCamera.transform.localPosition = new Vector3(0,0,ism.m_CameraDepth*825f/640f*1.25f);
 				_Pivot.transform.localPosition = ism.m_TargetCenter;
@@ -318,20 +318,19 @@ public class EquipmentDetailView : SubPageContent
 			return;
 		}
 
-		// Despite its name, this flag is true when the item is NOT protected, and that is when
-		// selling is allowed.
-		bool isLock = false;
+		// This flag is true when the item is NOT protected, and that is when selling is allowed.
+		bool canSell = false;
 		Weapon weapon = Player.SearchWeapon (MenuGameData.GetInstance ().ForcusWeaponID);
 		Cloth cloth = Player.SearchCloth (MenuGameData.GetInstance ().ForcusClothID);
 		if (weapon != null) {
-			isLock = weapon.protect == 0;
+			canSell = weapon.protect == 0;
 		} else {
 			// Runs when no weapon is found and assumes the armour exists.
-			isLock = cloth.protect == 0;
+			canSell = cloth.protect == 0;
 		}
 
-		_ButtonSale.GetComponent<BoxCollider> ().enabled = isLock;
-		if (isLock) {
+		_ButtonSale.GetComponent<BoxCollider> ().enabled = canSell;
+		if (canSell) {
 			_ButtonSale.GetComponent<UIButton> ().state = UIButtonColor.State.Normal;
 		} else {
 			_ButtonSale.GetComponent<UIButton> ().state = UIButtonColor.State.Disabled;

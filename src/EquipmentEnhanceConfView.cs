@@ -124,22 +124,22 @@ public class EquipmentEnhanceConfView : SubPageContent
 	
 	void Update () 
 	{
-		Vector3 porsi = _CameraListView.transform.localPosition;
+		Vector3 position = _CameraListView.transform.localPosition;
 		// While the list sits off centre it is eased back to x = 0 each frame, and the list stays
 		// active.
-		if (porsi.x != 0f) {
+		if (position.x != 0f) {
 			_UIRoot.SetActive (true);
 			_CameraListView.gameObject.SetActive (true);
 
 			if (_PageSpring.Snapped == true) {
 				_PageSpring.Reset ();
 			}
-			porsi.x = _PageSpring.Update (0.0f, porsi.x, Time.deltaTime, false);
+			position.x = _PageSpring.Update (0.0f, position.x, Time.deltaTime, false);
 			
-			_CameraListView.transform.localPosition = porsi;
+			_CameraListView.transform.localPosition = position;
 
 			// This value is not used after it is computed.
-			porsi.x += 640f;
+			position.x += 640f;
 
 		}
 

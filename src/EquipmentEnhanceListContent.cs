@@ -241,9 +241,9 @@ public class EquipmentEnhanceListContent : EquipmentBaseContent {
 			level = cloth.level; 
 		}
 		
-		MstEquipmentLevel.Param raritu = MstEquipmentLevel.instance.Search(rarity);
+		MstEquipmentLevel.Param rarityLevel = MstEquipmentLevel.instance.Search(rarity);
 		// The rarity's level cap ends growth even when a next-level row exists.
-		if (raritu.maxLevel <= level)
+		if (rarityLevel.maxLevel <= level)
 		{
 			// 次のレベルのデータはないので最大
 			_ExpBar.SetGaugeParam(99f, 0f, true);
@@ -255,22 +255,20 @@ public class EquipmentEnhanceListContent : EquipmentBaseContent {
 
 		if (weapon != null)
 		{
-			int myLevel = weapon.level;
 			float weaponExp = weapon.exp;
 			float nextLevelExp = nextLevel.exp;
 
 			// Percent of the next level's requirement, truncated: 250 exp of 1000 needed gives 25.
-			int num = (int)(weaponExp / (nextLevelExp) * 100);
-			_ExpBar.SetGaugeParam(num, 0f, true);
+			int percent = (int)(weaponExp / (nextLevelExp) * 100);
+			_ExpBar.SetGaugeParam(percent, 0f, true);
 		}
 		else
 		{
-			int myLevel = cloth.level;
 			float clothExp = cloth.exp;
 			float nextLevelExp = nextLevel.exp;
 
-			int num = (int)(clothExp / (nextLevelExp) * 100);
-			_ExpBar.SetGaugeParam(num, 0f, true);
+			int percent = (int)(clothExp / (nextLevelExp) * 100);
+			_ExpBar.SetGaugeParam(percent, 0f, true);
 		}
 	}
 }

@@ -162,8 +162,7 @@ public class EquipmentEnhanceListView : SubPageContent {
 		// With nothing selected a dialog is shown and the pickup list is left untouched.
 		if (select_ids.Length == 0) {
 			string _select_msg = "対象が選択されていません。";
-			float _aspaect = 0.15f;
-			MessageDialogSimple.OpenOK ("エラー", _select_msg, _aspaect, null, string.Empty);
+			MessageDialogSimple.OpenOK ("エラー", _select_msg, 0.15f, null, string.Empty);
 			return;
 		}
 
@@ -251,7 +250,7 @@ public class EquipmentEnhanceListView : SubPageContent {
 	private List<EquipmentListItem> GetSelectEnhaceItemList(){
 
 		// 対象武器、対象防具の取得
-		Weapon targetWeaepon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID );
+		Weapon targetWeapon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID );
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance().ForcusClothID);
 
 		List<EquipmentListItem> result = new List<EquipmentListItem>();
@@ -259,7 +258,7 @@ public class EquipmentEnhanceListView : SubPageContent {
 		long[] select_ids = null;
 		// Which selection set is read follows the focused item: weapon selections for a weapon,
 		// cloth selections otherwise.
-		if (targetWeaepon != null) {
+		if (targetWeapon != null) {
 			select_ids = MenuGameData.GetInstance ().SelectionWeapons.Selects ();
 		} else if (targetCloth != null) {
 			select_ids = MenuGameData.GetInstance ().SelectionCloths.Selects ();
@@ -293,26 +292,26 @@ public class EquipmentEnhanceListView : SubPageContent {
 		MenuGameData.GetInstance().InitEquipmentList(null);
 		
 		// 対象武器、対象防具の取得
-		Weapon targetWeaepon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID );
+		Weapon targetWeapon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID );
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance().ForcusClothID);
 		
 		// 強化武器の抽出
-		if (targetWeaepon != null) {
+		if (targetWeapon != null) {
 			
-			MstWeapon.Param param = MstWeapon.instance.Search (targetWeaepon.mst_id);
-			Debug.Log ("weapon ID=" + targetWeaepon.id + ",MstID=" + targetWeaepon.mst_id + ",name=" + param.name);
+			MstWeapon.Param param = MstWeapon.instance.Search (targetWeapon.mst_id);
+			Debug.Log ("weapon ID=" + targetWeapon.id + ",MstID=" + targetWeapon.mst_id + ",name=" + param.name);
 
 
 			EquipmentListItem[] items = MenuGameData.GetInstance ().EquipmentListItems;
 			foreach (EquipmentListItem item in items) { 
 
 				// フォーカス中のものは含めない
-				if(item.weaponID == targetWeaepon.id){
+				if(item.weaponID == targetWeapon.id){
 					continue;
 				}
 
 				// マスタIDが違っていても外す
-				if( item.mst_id != targetWeaepon.mst_id){
+				if( item.mst_id != targetWeapon.mst_id){
 					continue;
 				}
 
@@ -364,7 +363,7 @@ public class EquipmentEnhanceListView : SubPageContent {
 		MasteryGauge gauge = _ExpGauge;
 
 		// 数値取得
-        Weapon targetWeaepon = Player.SearchWeapon(MenuGameData.GetInstance().ForcusWeaponID);
+        Weapon targetWeapon = Player.SearchWeapon(MenuGameData.GetInstance().ForcusWeaponID);
         Cloth targetCloth = Player.SearchCloth(MenuGameData.GetInstance().ForcusClothID);
 
         // 装備ゲージ
@@ -377,14 +376,14 @@ public class EquipmentEnhanceListView : SubPageContent {
 		int lvl = 0;
 		int exp = 0;
 		int rarity = 0;
-        if (targetWeaepon != null)
+        if (targetWeapon != null)
         {
-	        exp_param = MstEquipmentLevelExp.instance.Search(targetWeaepon.level);
-            next_exp_param = MstEquipmentLevelExp.instance.Search(targetWeaepon.level + 1);
-            lvl = targetWeaepon.level;
-            exp = targetWeaepon.exp;
+	        exp_param = MstEquipmentLevelExp.instance.Search(targetWeapon.level);
+            next_exp_param = MstEquipmentLevelExp.instance.Search(targetWeapon.level + 1);
+            lvl = targetWeapon.level;
+            exp = targetWeapon.exp;
 
-            MstWeapon.Param param = MstWeapon.instance.Search(targetWeaepon.mst_id);
+            MstWeapon.Param param = MstWeapon.instance.Search(targetWeapon.mst_id);
             rarity = param.rarity;
         }
         else if (targetCloth != null) 
@@ -437,14 +436,14 @@ public class EquipmentEnhanceListView : SubPageContent {
 	/// <summary> 強化対象選択ボタン </summary>
 	public void OnClick_ButtonEnhanceEntry(){
 
-		Weapon targetWeaepon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID);
+		Weapon targetWeapon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID);
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance().ForcusClothID);
 
 		int level = 0;
 		int rarity = 0;
-		if (targetWeaepon != null) {
-			level = targetWeaepon.level;
-			rarity = MstWeapon.instance.Search(targetWeaepon.mst_id).rarity;
+		if (targetWeapon != null) {
+			level = targetWeapon.level;
+			rarity = MstWeapon.instance.Search(targetWeapon.mst_id).rarity;
 		} else if (targetCloth != null) {
 			level = targetCloth.level;
 			rarity = MstAvatar.instance.Search(targetCloth.mst_id).rarity;

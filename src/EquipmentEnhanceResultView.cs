@@ -122,7 +122,7 @@ public class EquipmentEnhanceResultView : SubPageContent {
 		if (_EffectInstance == null) {
 			
 			// 生成
-			_EffectInstance = GameObject.Instantiate (_EnhanceEffectPrefab) as GameObject;
+			_EffectInstance = GameObject.Instantiate (_EnhanceEffectPrefab);
 			_EffectInstance.transform.localPosition = new Vector3 (100.0f, 0.0f, 0.0f);
 			_EffectInstance.SetActive (true);
 			
@@ -156,7 +156,7 @@ public class EquipmentEnhanceResultView : SubPageContent {
 		_EquipmentContent.SetContent_Base(wid, cid);
 		
 		// 装備ゲージ
-		Weapon targetWeaepon = Player.SearchWeapon (MenuGameData.GetInstance ().ForcusWeaponID);
+		Weapon targetWeapon = Player.SearchWeapon (MenuGameData.GetInstance ().ForcusWeaponID);
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance ().ForcusClothID);
 
 		// 強化前の経験値とレベルを取得
@@ -168,11 +168,11 @@ public class EquipmentEnhanceResultView : SubPageContent {
 		int level = 0;
 		int exp = 0;
 		int rarity = 0;
-		if (targetWeaepon != null) {
-			exp = targetWeaepon.exp;
-			level = targetWeaepon.level;
+		if (targetWeapon != null) {
+			exp = targetWeapon.exp;
+			level = targetWeapon.level;
 	
-			MstWeapon.Param lvl_param = MstWeapon.instance.Search (targetWeaepon.mst_id);
+			MstWeapon.Param lvl_param = MstWeapon.instance.Search (targetWeapon.mst_id);
 			rarity = lvl_param.rarity;
 		} else {
 			exp = targetCloth.exp;
@@ -232,7 +232,7 @@ public class EquipmentEnhanceResultView : SubPageContent {
 		panel.transform.localPosition = new Vector3 (0.0f, 0.0f, 0.0f);
 		
 		
-		Weapon targetWeaepon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID);
+		Weapon targetWeapon = Player.SearchWeapon (MenuGameData.GetInstance().ForcusWeaponID);
 		Cloth targetCloth = Player.SearchCloth (MenuGameData.GetInstance().ForcusClothID);
 
 		int nLevel = EquipmentEnhanceConfView.GetInstance.GetLevelOld ();
@@ -244,10 +244,10 @@ public class EquipmentEnhanceResultView : SubPageContent {
 		int nCostCur = 0;
 		int rarity = 0;
 		
-		if (targetWeaepon != null) {
+		if (targetWeapon != null) {
 			
 			// ベース武器のマスタ取得
-			MstWeapon.Param baseparam = MstWeapon.instance.Search (targetWeaepon.mst_id);
+			MstWeapon.Param baseparam = MstWeapon.instance.Search (targetWeapon.mst_id);
 			nAtkOld = EquipmentManager.GetWeaponAttack (baseparam, nLevel);
 			nAtkCur = EquipmentManager.GetWeaponAttack (baseparam, nLevel + level);
 			nDefOld = EquipmentManager.GetWeaponDefense (baseparam, nLevel);

@@ -485,20 +485,20 @@ public class EquipmentManager
 		}
 
 		//装備中の同シリーズを探索
-		foreach (int _val in _equipAvatarMstID)
+		foreach (int equippedMstID in _equipAvatarMstID)
 		{
 			//自分は検索しない
-			if (_val == cloth.mst_id)
+			if (equippedMstID == cloth.mst_id)
 			{
 				continue;
 			}
 
-			MstAvatar.Param tmp = MstAvatar.instance.Search(_val);
-			if (tmp == null)
+			MstAvatar.Param equippedParam = MstAvatar.instance.Search(equippedMstID);
+			if (equippedParam == null)
 			{
 				continue;
 			}
-			if (targetAvatarParam.seriesId == tmp.seriesId)
+			if (targetAvatarParam.seriesId == equippedParam.seriesId)
 			{
 				// Integer division rounds down, so a price of 1 gives 0.
 				return GetAvatarCost(cloth.mst_id, cloth.level) / 2;
@@ -530,7 +530,7 @@ public class EquipmentManager
 		// レアリティが異なる場合は補正
 		if(unitParam.rarity < avatarParam.rarity)
 		{
-			fCalcDefense *= 0.95f;
+			fCalcDefense *= UnitManager.AvatarDefenceRarityPenalty;
 		}
 
 		// 適正装備なら
@@ -539,7 +539,7 @@ public class EquipmentManager
 			return UnityEngine.Mathf.FloorToInt(fCalcDefense);
 		}
 
-		return UnityEngine.Mathf.FloorToInt(fCalcDefense * 0.95f);
+		return UnityEngine.Mathf.FloorToInt(fCalcDefense * UnitManager.AvatarDefenceWeightPenalty);
 	}
 
 	/// <summary>アバターの守備力が下がっているかどうかの判定を取得を取得 [ true = 守備力減少中 / false = 適正状態 ]</summary>
@@ -573,20 +573,20 @@ public class EquipmentManager
 			return false;
 		}
 
-		foreach (int _val in _equipAvatarMstID)
+		foreach (int equippedMstID in _equipAvatarMstID)
 		{
 			//自分は検索しない
-			if (_val == _targetAvatarMstID)
+			if (equippedMstID == _targetAvatarMstID)
 			{
 				continue;
 			}
 
-			MstAvatar.Param tmp = MstAvatar.instance.Search(_val);
-			if (tmp == null)
+			MstAvatar.Param equippedParam = MstAvatar.instance.Search(equippedMstID);
+			if (equippedParam == null)
 			{
 				continue;
 			}
-			if (targetParam.seriesId == tmp.seriesId)
+			if (targetParam.seriesId == equippedParam.seriesId)
 			{
 				return true;
 			}
@@ -616,7 +616,7 @@ public class EquipmentManager
 		// レアリティが異なる場合は補正
 		if(unitParam.rarity < avatarParam.rarity)
 		{
-			fPercent *= 0.95f;
+			fPercent *= UnitManager.AvatarDefenceRarityPenalty;
 		}
 
 		// 適正装備なら
@@ -625,7 +625,7 @@ public class EquipmentManager
 			return UnityEngine.Mathf.FloorToInt(fPercent);
 		}
 
-		return UnityEngine.Mathf.FloorToInt(fPercent * 0.95f);
+		return UnityEngine.Mathf.FloorToInt(fPercent * UnitManager.AvatarDefenceWeightPenalty);
 	}
 
 	/// <summary>レアリティを比較して攻撃率を算出</summary>
@@ -645,7 +645,7 @@ public class EquipmentManager
 		if (unitParam.rarity < weaponParam.rarity)
 		{
 			// floor(100 * 0.95) = 95. Only rarity matters for weapons; weapons have no fit check.
-			percent			= UnityEngine.Mathf.FloorToInt(percent * 0.95f);
+			percent			= UnityEngine.Mathf.FloorToInt(percent * UnitManager.WeaponAttackRarityPenalty);
 		}
 
 		return percent;

@@ -166,35 +166,35 @@ public class EquipmentOrderManager
 
         List<EquipmentListItem> listUpElementsCloth = new List<EquipmentListItem>();
         List<ArmorType> _armorTypeList = new List<ArmorType>();
-        List<AvatarType> _typeList2 = new List<AvatarType>();
+        List<AvatarType> _avatarTypeList = new List<AvatarType>();
         // ArmorType.Heavy is added once per selected part, so the armour array and the part array
         // keep the same length and line up index by index.
         if (mask == 0 || 0 != (mask & SortMaskEquip.Head))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Head);			// 頭
+            _avatarTypeList.Add (AvatarType.Head);			// 頭
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Upper))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Upper); 		// 身体
+            _avatarTypeList.Add (AvatarType.Upper); 		// 身体
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Downer))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Downer);				// 足
+            _avatarTypeList.Add (AvatarType.Downer);				// 足
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Whole))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Whole );			// 全身
+            _avatarTypeList.Add (AvatarType.Whole );			// 全身
         }
 
-        if (_typeList2.Count > 0)
+        if (_avatarTypeList.Count > 0)
         {
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray(),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
         }
 
@@ -205,7 +205,7 @@ public class EquipmentOrderManager
             listUpElementsWeapon = MenuGameData.GetInstance().CreateWeaponEquipmentList(_typeList.ToArray());
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray(),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
             listUpElementsWeapon = GetNonEquipItemList(listUpElementsWeapon.ToArray());
             listUpElementsCloth = GetNonEquipItemList(listUpElementsCloth.ToArray());
@@ -305,33 +305,33 @@ public class EquipmentOrderManager
 
         List<EquipmentListItem> listUpElementsCloth = new List<EquipmentListItem>();
         List<ArmorType> _armorTypeList = new List<ArmorType>();
-        List<AvatarType> _typeList2 = new List<AvatarType>();
+        List<AvatarType> _avatarTypeList = new List<AvatarType>();
         if (mask == 0 || 0 != (mask & SortMaskEquip.Head))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Head);			// 頭
+            _avatarTypeList.Add (AvatarType.Head);			// 頭
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Upper))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Upper); 		// 身体
+            _avatarTypeList.Add (AvatarType.Upper); 		// 身体
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Downer))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Downer);				// 足
+            _avatarTypeList.Add (AvatarType.Downer);				// 足
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Whole))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Whole );			// 全身
+            _avatarTypeList.Add (AvatarType.Whole );			// 全身
         }
 
-        if (_typeList2.Count > 0)
+        if (_avatarTypeList.Count > 0)
         {
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray (),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
         }
 
@@ -339,7 +339,7 @@ public class EquipmentOrderManager
             listUpElementsWeapon = MenuGameData.GetInstance().CreateWeaponEquipmentList(_typeList.ToArray());
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray(),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
             listUpElementsWeapon = GetNonEquipItemList(listUpElementsWeapon.ToArray());
             listUpElementsCloth = GetNonEquipItemList(listUpElementsCloth.ToArray());
@@ -359,8 +359,8 @@ public class EquipmentOrderManager
         /////////////////////////////////////////////////////////////////////////////////
         // 重複要素だけ抽出する場合
         if (flagOverlapOnly) {
-            List<EquipmentListItem> list1 = new List<EquipmentListItem>();
-            List<EquipmentListItem> list2 = new List<EquipmentListItem>();
+            List<EquipmentListItem> duplicateWeapons = new List<EquipmentListItem>();
+            List<EquipmentListItem> duplicateCloths = new List<EquipmentListItem>();
             foreach (EquipmentListItem start in listUpElementsWeapon) {
                 foreach (EquipmentListItem end in listUpElementsWeapon) {
                     // This skips comparing an item with itself. For that it relies on weaponID and
@@ -369,7 +369,7 @@ public class EquipmentOrderManager
                         continue;
                     }
                     if(start.mst_id == end.mst_id) {
-                        list1.Add (start);
+                        duplicateWeapons.Add (start);
                         break;
                     }
                 }
@@ -380,13 +380,13 @@ public class EquipmentOrderManager
                         continue;
                     }
                     if(start.mst_id == end.mst_id) {
-                        list2.Add (start);
+                        duplicateCloths.Add (start);
                         break;
                     }
                 }
             }
-            listUpElementsWeapon = list1;
-            listUpElementsCloth = list2;
+            listUpElementsWeapon = duplicateWeapons;
+            listUpElementsCloth = duplicateCloths;
         }
 
 
@@ -1489,33 +1489,33 @@ public class EquipmentOrderManager
 
         List<EquipmentListItem> listUpElementsCloth = new List<EquipmentListItem>();
         List<ArmorType> _armorTypeList = new List<ArmorType>();
-        List<AvatarType> _typeList2 = new List<AvatarType>();
+        List<AvatarType> _avatarTypeList = new List<AvatarType>();
         if (mask == 0 || 0 != (mask & SortMaskEquip.Head))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Head);           // 頭
+            _avatarTypeList.Add (AvatarType.Head);           // 頭
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Upper))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Upper);          // 身体
+            _avatarTypeList.Add (AvatarType.Upper);          // 身体
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Downer))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Downer);             // 足
+            _avatarTypeList.Add (AvatarType.Downer);             // 足
         }
         if (mask == 0 || 0 != (mask & SortMaskEquip.Whole))
         {
             _armorTypeList.Add (ArmorType.Heavy);
-            _typeList2.Add (AvatarType.Whole );         // 全身
+            _avatarTypeList.Add (AvatarType.Whole );         // 全身
         }
 
-        if (_typeList2.Count > 0)
+        if (_avatarTypeList.Count > 0)
         {
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray(),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
         }
 
@@ -1523,7 +1523,7 @@ public class EquipmentOrderManager
             listUpElementsWeapon = MenuGameData.GetInstance().CreateWeaponEquipmentList(_typeList.ToArray());
             listUpElementsCloth = MenuGameData.GetInstance().CreateClothEquipmentList(
                 _armorTypeList.ToArray(),
-                _typeList2.ToArray()
+                _avatarTypeList.ToArray()
             );
             listUpElementsWeapon = GetNonEquipItemList(listUpElementsWeapon.ToArray());
             listUpElementsCloth = GetNonEquipItemList(listUpElementsCloth.ToArray());
@@ -1562,7 +1562,7 @@ public class EquipmentOrderManager
 
 
         // レベルマックス判定
-        List<EquipmentListItem> listupDammy = new List<EquipmentListItem>();
+        List<EquipmentListItem> belowMaxLevel = new List<EquipmentListItem>();
         foreach (EquipmentListItem start in listUpElements) {
             // The level table is looked up by the item's rarity, not by its master id. An item
             // whose rarity has no table entry is left out of the result entirely, not kept.
@@ -1574,12 +1574,12 @@ public class EquipmentOrderManager
                 if (eParam.maxLevel == start.level) {
                     continue;
                 }
-                listupDammy.Add (start);
+                belowMaxLevel.Add (start);
             }
         }
-        Debug.Log("listUpElements :" + listUpElements.Count + ", listupDammy:" + listupDammy.Count);
+        Debug.Log("listUpElements :" + listUpElements.Count + ", listupDammy:" + belowMaxLevel.Count);
 
-        MenuGameData.GetInstance().InitEquipmentList(listupDammy.ToArray());
+        MenuGameData.GetInstance().InitEquipmentList(belowMaxLevel.ToArray());
     }
 
     /// <summary>

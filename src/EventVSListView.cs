@@ -458,8 +458,8 @@ public class EventVSListView : SubPageContent
 				// The scroll offset is normalised by the scroll area size with a floor of 1000.
 				// This keeps small maps from producing large parallax values and avoids dividing
 				// by zero. Example: x = -500 over width 800 gives 500/1000 = 0.5.
-				float offsetX = -localPosition.x / Mathf.Max(1000f, (float)this.m_CurrentStageGraphRoot.ScrollArea().width);
-				float offsetY = -this.m_ScrollRoot.transform.localPosition.y / Mathf.Max(1000f, (float)this.m_CurrentStageGraphRoot.ScrollArea().height);
+				float offsetX = -localPosition.x / Mathf.Max(1000f, this.m_CurrentStageGraphRoot.ScrollArea().width);
+				float offsetY = -this.m_ScrollRoot.transform.localPosition.y / Mathf.Max(1000f, this.m_CurrentStageGraphRoot.ScrollArea().height);
 				// The offset is clamped to [-1, 1] on both axes before it is passed to the
 				// background.
 				offsetX = Mathf.Max(-1f, Mathf.Min(offsetX, 1f));
@@ -487,8 +487,8 @@ public class EventVSListView : SubPageContent
 				}
 				// The swap must finish before MapInit, which reads m_CurrentModel, m_CurrentWorld
 				// and m_CurrentEvent.
-				GameObject gameObject = Util.Instantiate(this.m_NextPrefab, this.m_ScrollRoot.gameObject.transform);
-				this.m_CurrentModel = gameObject;
+				GameObject model = Util.Instantiate(this.m_NextPrefab, this.m_ScrollRoot.gameObject.transform);
+				this.m_CurrentModel = model;
 				this.m_CurrentWorld = this.m_NextWorld;
 				this.m_CurrentEvent = this.m_NextEvent;
 				this.m_NextWorld = null;
@@ -532,7 +532,7 @@ public class EventVSListView : SubPageContent
 	{
 		AssetBundleController.instance.LoadAsset(ResourceNames.StageSelect(id), false, delegate(UnityEngine.Object o)
 		{
-			GameObject gameObject = o as GameObject;
+			GameObject prefab = o as GameObject;
 			// Only the newest request is applied. If NextMap changed m_NextID while this asset
 			// loaded, the result is dropped and the latest id is loaded in its place, so rapid
 			// switching chains loads one at a time instead of running them in parallel.
@@ -540,7 +540,7 @@ public class EventVSListView : SubPageContent
 			{
 				this.m_NextID = -1;
 				this.m_CurrentID = id;
-				this.m_NextPrefab = gameObject;
+				this.m_NextPrefab = prefab;
 			}
 			else if (this.m_NextID != -1)
 			{
@@ -600,27 +600,27 @@ public class EventVSListView : SubPageContent
 			WaitingAnimation.instance.SetConnecting(false);
 			if (0 < qr.stages.Length)
 			{
-				MstStage.Param strParam = MstStage.instance.Search(qr.stages[0].mst_id);
-				MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().EventWorlds[MenuGameData.GetInstance().SearchEventWorld(strParam.worldId)];
-				MenuGameData.GetInstance().SelectTarget = (long)opponent.id;
+				MstStage.Param stageParam = MstStage.instance.Search(qr.stages[0].mst_id);
+				MenuGameData.GetInstance().ForcusWorld = MenuGameData.GetInstance().EventWorlds[MenuGameData.GetInstance().SearchEventWorld(stageParam.worldId)];
+				MenuGameData.GetInstance().SelectTarget = opponent.id;
 				MenuGameData.GetInstance().SelectRaid = 0L;
-				MenuGameData.GetInstance().SelectWorld = strParam.worldId;
-				MenuGameData.GetInstance().SelectStage = strParam.id;
+				MenuGameData.GetInstance().SelectWorld = stageParam.worldId;
+				MenuGameData.GetInstance().SelectStage = stageParam.id;
 				
 				// Difficulty is the highest one unlocked for this stage: 2 if very hard is open, 1
 				// if hard is open, and 0 otherwise or when the quest is not found.
 				int selectDifficulty = 0;
 				foreach (Quest quest in Player.quests)
 				{
-					if (quest.mst_id == strParam.id)
+					if (quest.mst_id == stageParam.id)
 					{
 						if (quest.veryhard_status != StageStatus.Close)
 							{
-								selectDifficulty = 2;
+								selectDifficulty = (int) StageDifficulty.VeryHard;
 							}
 						else if (quest.hard_status != StageStatus.Close)
 							{
-								selectDifficulty = 1;
+								selectDifficulty = (int) StageDifficulty.Hard;
 							}
 						break;
 					}
@@ -692,11 +692,11 @@ public class EventVSListView : SubPageContent
             {
                 if (quest.veryhard_status != StageStatus.Close)
                 {
-                    selectDifficulty = 2;
+                    selectDifficulty = (int) StageDifficulty.VeryHard;
                 }
                 else if (quest.hard_status != StageStatus.Close)
                 {
-                    selectDifficulty = 1;
+                    selectDifficulty = (int) StageDifficulty.Hard;
                 }
                 break;
             }
@@ -840,7 +840,7 @@ public class EventVSListView : SubPageContent
 	{
 		if ( _RewardDlgSimplePrefab != null ) 
 		{
-			GameObject go  = Instantiate(_RewardDlgSimplePrefab) as GameObject;
+			GameObject go  = Instantiate(_RewardDlgSimplePrefab);
 			RaidRewardDialog rewardDlg = go.GetComponent<RaidRewardDialog>();
 
 			rewardDlg.OpenResultEventBattle(res);
@@ -852,7 +852,7 @@ public class EventVSListView : SubPageContent
 
 		if ( _BonusEffectPrefab != null ) 
 		{
-			_TmpBonusPrefab = Instantiate(_BonusEffectPrefab) as GameObject;
+			_TmpBonusPrefab = Instantiate(_BonusEffectPrefab);
 		}
 
 		StartCoroutine(CloseDialogCheck());

@@ -43,9 +43,9 @@ public class EvolutionEmphaticContent : UnitBaseContent
         // visual card effect.
         _CardData = null;
         if (_IcnPrizm != null) {
-            MeshRenderer rnd = _IcnPrizm.gameObject.GetComponent<MeshRenderer>();
+            MeshRenderer meshRenderer = _IcnPrizm.gameObject.GetComponent<MeshRenderer>();
 
-            Material[] materials = rnd.materials;
+            Material[] materials = meshRenderer.materials;
             // カードの色
             int rarity = Mathf.Max(1, Mathf.Min(param.rarity, 8));
             if (_UICardDataGo[rarity - 1] == null) {

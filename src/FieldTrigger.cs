@@ -59,30 +59,30 @@ public class FieldTrigger : MonoBehaviour
 	public void Init()
 	{
 		// 音声が設定されているか
-		bool voice_disable = false;
-		if( fairyMessageData != null		){	voice_disable |= ( ! string.IsNullOrEmpty( fairyMessageData.voice)	);	}
-		if( leaderMessageData != null		){	voice_disable |= ( ! string.IsNullOrEmpty( leaderMessageData.voice)	);	}
+		bool has_voice = false;
+		if( fairyMessageData != null		){	has_voice |= ( ! string.IsNullOrEmpty( fairyMessageData.voice)	);	}
+		if( leaderMessageData != null		){	has_voice |= ( ! string.IsNullOrEmpty( leaderMessageData.voice)	);	}
 		if( npsMessageDatas   != null		)
 		{	foreach( var data in npsMessageDatas	)
-			{	voice_disable |= ( ! string.IsNullOrEmpty( data.voice)	);	}
+			{	has_voice |= ( ! string.IsNullOrEmpty( data.voice)	);	}
 		}
 
-		if( voice_disable == true ){
+		if( has_voice == true ){
 			// The null check keeps a second Init from adding a second audio child; voices are
 			// still added again each call.
 			if( unitAudio == null )
 			{
-				GameObject obj = new GameObject("AudioSource");
-				obj.transform.parent = this.transform;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localRotation = Quaternion.identity;
-				obj.transform.localScale = Vector3.one;
-				AudioSource source = obj.AddComponent<AudioSource>();
+				GameObject audioObject = new GameObject("AudioSource");
+				audioObject.transform.parent = this.transform;
+				audioObject.transform.localPosition = Vector3.zero;
+				audioObject.transform.localRotation = Quaternion.identity;
+				audioObject.transform.localScale = Vector3.one;
+				AudioSource source = audioObject.AddComponent<AudioSource>();
 				source.dopplerLevel = 0.0f;
 				source.rolloffMode = AudioRolloffMode.Linear;
 				source.minDistance = 10.0f;
 				source.maxDistance = 100.0f;
-				unitAudio = obj.AddComponent<UnitAudioSource>();
+				unitAudio = audioObject.AddComponent<UnitAudioSource>();
 			}
 			if( fairyMessageData != null
 			)		{	unitAudio.AddVoice( fairyMessageData.voice);	}
@@ -191,7 +191,7 @@ public class FieldTrigger : MonoBehaviour
 				if(popUpPrefab != null && !playedPopup)
 				{
 					playedPopup = true;
-					popUpInstance = GameObject.Instantiate(popUpPrefab) as GameObject;
+					popUpInstance = GameObject.Instantiate(popUpPrefab);
 				}
 			}
 
@@ -232,7 +232,7 @@ public class FieldTrigger : MonoBehaviour
                 if (popUpPrefab != null && !playedPopup)
                 {
                     playedPopup = true;
-                    popUpInstance = GameObject.Instantiate(popUpPrefab) as GameObject;
+                    popUpInstance = GameObject.Instantiate(popUpPrefab);
                 }
             }
 
