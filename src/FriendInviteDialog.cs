@@ -123,13 +123,12 @@ public class FriendInviteDialog : MonoBehaviour {
 
 					int _messageId = 10023;
 					string _messageTitle = MessageManager.GetTitle(_messageId);
-					int _fixedMessageId = _messageId;
 					Dictionary<string, string> _params = new Dictionary<string, string>();
 					// Dictionary.Add throws on a duplicate key; each key is added once to a new
 					// dictionary.
 					_params.Add("ItemName", res.invite_item.name);
 					_params.Add("Amount", res.invite_item.amount.ToString());
-					string _messageText = MessageManager.GetMessage(_fixedMessageId, _params);
+					string _messageText = MessageManager.GetMessage(_messageId, _params);
 
 					//結果ダイアログの表示
 					MessageDialogSimple.OpenOK(_messageTitle, 

@@ -113,9 +113,9 @@ public class FriendProfileView : SubPageContent
             if (_RankBar != null)
             {
                 int level = forcusProfile.level <= 0 ? 1 : forcusProfile.level;
-                float denom = (float)(forcusProfile.exp - MstUserLevelExp.instance.Search(level).exp);
-                float numer = (float)(MstUserLevelExp.instance.Search(level + 1).exp - MstUserLevelExp.instance.Search(level).exp);
-                _RankBar.fillAmount = numer <= 0.0f ? 0 : denom / numer;
+                float numerator = (float)(forcusProfile.exp - MstUserLevelExp.instance.Search(level).exp);
+                float denominator = (float)(MstUserLevelExp.instance.Search(level + 1).exp - MstUserLevelExp.instance.Search(level).exp);
+                _RankBar.fillAmount = denominator <= 0.0f ? 0 : numerator / denominator;
             }
 
             _UserCount.text = forcusProfile.friend_count.ToString();
@@ -491,8 +491,8 @@ public class FriendProfileView : SubPageContent
             return;
         }
 
-        String str = _InputBBS.label.text;
-        if (!String.IsNullOrEmpty(str) && (str != _RegisteredBBS))
+        String text = _InputBBS.label.text;
+        if (!String.IsNullOrEmpty(text) && (text != _RegisteredBBS))
         {
             MenuNetworkManager.PostWriteBBS(this.gameObject, _ForcusFriendID, _InputBBS.label.text, (JsonRpc.BbsWriteRes res) =>
             {

@@ -74,9 +74,9 @@ public class GachaAudioSource : MonoBehaviour {
 	{
 		// Each clip is cleared before the list is emptied; the components remain on the
 		// GameObject.
-		foreach( VoiceAudioClip audoClp in this._GachaVoices )
+		foreach( VoiceAudioClip audioClip in this._GachaVoices )
 		{
-			audoClp.Clear();
+			audioClip.Clear();
 		}
 		
 		this._GachaVoices.Clear();
@@ -99,12 +99,12 @@ public class GachaAudioSource : MonoBehaviour {
 	/// <param name="voiceID">Voice I.</param>
 	public void Play( string voiceID )
 	{
-		foreach( VoiceAudioClip audoClp in this._GachaVoices )
+		foreach( VoiceAudioClip audioClip in this._GachaVoices )
 		{
 			// Every clip with a matching name plays, so duplicate ids play together.
-			if( audoClp.m_ClipName == "Voice_" + voiceID )
+			if( audioClip.m_ClipName == "Voice_" + voiceID )
 			{
-				audoClp.Play();
+				audioClip.Play();
 			}
 		}
 	}

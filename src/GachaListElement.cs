@@ -149,10 +149,10 @@ public class GachaListElement : MonoBehaviour {
 		// to 0.3.
 		float gauge_max = gachaInfo.gauge_max > 0 ? gachaInfo.gauge_max : 1f;
 		if(_Slider1 != null) {
-			_Slider1.fillAmount = (float)(gauge_now / gauge_max);
+			_Slider1.fillAmount = gauge_now / gauge_max;
 		}
 		if(_Slider2 != null) {
-			_Slider2.fillAmount = (float)(gauge_now / gauge_max);
+			_Slider2.fillAmount = gauge_now / gauge_max;
 		}
 
 		//ガチャ名
@@ -203,10 +203,10 @@ public class GachaListElement : MonoBehaviour {
 	public void SetGaugeParameter(float gauge_now, float gauge_max) {
 		gauge_max = gauge_max > 0 ? gauge_max : 1;
 		if (_Slider1 != null) {
-			_Slider1.fillAmount = (float)(gauge_now / gauge_max);
+			_Slider1.fillAmount = gauge_now / gauge_max;
 		}
 		if (_Slider2 != null) {
-			_Slider2.fillAmount = (float)(gauge_now / gauge_max);
+			_Slider2.fillAmount = gauge_now / gauge_max;
 		}
 	}
 

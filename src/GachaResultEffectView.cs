@@ -103,7 +103,7 @@ public class GachaResultEffectView : MonoBehaviour {
 			_KanatokoObjects[i].SetActive(isActive);
 		}
 
-		((SkinnedMeshRenderer)_BoxBall.GetComponent<SkinnedMeshRenderer>()).material = GetCapsuleMaterial(capsuleRare);
+		_BoxBall.GetComponent<SkinnedMeshRenderer>().material = GetCapsuleMaterial(capsuleRare);
 
 		//Objectの生成は作りが違うので分ける
 		if (bgRare == EffectRarity.High){

@@ -110,7 +110,7 @@ public class GachaScrollPanel : MonoBehaviour {
 	
 	private void OnFadeFinished()
 	{
-		SoundManager.PlayBGM(0);
+		SoundManager.PlayBGM(SoundManager.BGM_NULL);
 
 		_Background.gameObject.SetActive(false);
 		_ViewCamera.gameObject.SetActive(false);
@@ -121,7 +121,7 @@ public class GachaScrollPanel : MonoBehaviour {
 		// still shown.
 		if(_GachaInstance == null)
 		{
-			_GachaInstance = (GameObject)(Instantiate(_GachaEffectPrefab));
+			_GachaInstance = Instantiate(_GachaEffectPrefab);
 			_GachaInstance.transform.localPosition = new Vector3(-500f, 0f, 0f);
 			_GachaEffectView = _GachaInstance.GetComponent<GachaResultEffectView>();
 			// Without an RPC instance no draw reached the server, so a fixed result list and a
@@ -648,15 +648,15 @@ public class GachaScrollPanel : MonoBehaviour {
 			_ActiveGachaList = info.LeftParam;
 
 			int id = 10035;
-			string keyValue = info.LeftParam.use_count.ToString();
-			string floorID = info.LeftParam.number_of_times.ToString();
+			string useCount = info.LeftParam.use_count.ToString();
+			string gachaCount = info.LeftParam.number_of_times.ToString();
 			string gachaName = info.LeftParam.name;
 
 			// 10035 : {UseCount}ベルを使用して、このガチャを{GachaCount}回引きますか？\n{GachaName}
 
 			Dictionary<string, string> Keybook = new Dictionary<string, string> {
-				{ "UseCount", keyValue },
-				{ "GachaCount", floorID },
+				{ "UseCount", useCount },
+				{ "GachaCount", gachaCount },
 				{ "GachaName", gachaName }
 			};
 
@@ -682,15 +682,15 @@ public class GachaScrollPanel : MonoBehaviour {
 			_ActiveGachaList = info.RightParam;
 
 			int id = 10035;
-			string keyValue = info.RightParam.use_count.ToString();
-			string floorID = info.RightParam.number_of_times.ToString();
+			string useCount = info.RightParam.use_count.ToString();
+			string gachaCount = info.RightParam.number_of_times.ToString();
 			string gachaName = info.RightParam.name;
 
 			// 10035 : {UseCount}ベルを使用して、このガチャを{GachaCount}回引きますか？\n{GachaName}
 		
 			Dictionary<string, string> Keybook = new Dictionary<string, string> {
-				{ "UseCount", keyValue },
-				{ "GachaCount", floorID },
+				{ "UseCount", useCount },
+				{ "GachaCount", gachaCount },
 				{ "GachaName", gachaName }
 			};
 			
@@ -798,7 +798,7 @@ public class GachaScrollPanel : MonoBehaviour {
 	{
 		print("OnBackPage");
 
-		SoundManager.PlayBGM(119);
+		SoundManager.PlayBGM(SoundManager.SOUND_ID_BGM.BGM_119);
 		WaitingAnimation.instance.EndFade();
 		
 		_MainScrollList.gameObject.SetActive(true);

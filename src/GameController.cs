@@ -1031,11 +1031,11 @@ public partial class GameController : MonoBehaviour
 					GameObject go;
 					if (skipClearCamera)
 					{
-						go = (GameObject)Instantiate(goalEffectSEPrefab);
+						go = Instantiate(goalEffectSEPrefab);
 					}
 					else
 					{
-						go = (GameObject)Instantiate(goalEffectPrefab);
+						go = Instantiate(goalEffectPrefab);
 					}
 					go.transform.localPosition = Map.instance.playerDestination.position;
 					go.transform.localRotation = Map.instance.playerDestination.rotation;
@@ -1054,7 +1054,7 @@ public partial class GameController : MonoBehaviour
 						&& !boss.isDead);
 		if (!skipClearCamera)
 		{
-			SoundManager.PlayBGM(0);
+			SoundManager.PlayBGM(SoundManager.BGM_NULL);
 		}
 		StageInterfaceController.instance.GameEnd(true, !skipClearCamera, skipClearCamera && Map.instance.mapType != MapType.Movie, retreat);
 
@@ -1189,7 +1189,7 @@ public partial class GameController : MonoBehaviour
 		}
 
 		// ゲームBGM
-		SoundManager.PlayBGM(119);
+		SoundManager.PlayBGM(SoundManager.BGM_RESULT);
 
 		// The saved state is dropped once the stage is cleared, so the continue save cannot be
 		// used again.
@@ -1443,9 +1443,7 @@ public partial class GameController : MonoBehaviour
 
 	IEnumerator VictoryResultEventbattle(JsonRpc.RaidFinishRes rres, JsonRpc.RaidRewardRes wres, JsonRpc.QuestFinishRes qres, JsonRpc.EventbattleFinishRes eres)
 	{
-		JsonRpc.EventbattleFinishRes tres = new JsonRpc.EventbattleFinishRes();
-		tres = eres;
-		return VictoryResult(tres);
+		return VictoryResult(eres);
 	}
 
 	IEnumerator VictoryResult(JsonRpc.RaidFinishRes rres, JsonRpc.RaidRewardRes wres, JsonRpc.QuestFinishRes qres, JsonRpc.FriendbattleFinishRes fres)
@@ -1547,7 +1545,7 @@ public partial class GameController : MonoBehaviour
 		state = State.Defeat;
 		battleLog.Add(BattleEvent.MapEnd(Map.instance.mstMapId));
 
-		SoundManager.PlayBGM(119);
+		SoundManager.PlayBGM(SoundManager.BGM_LOSE);
 
 		CeaseFire();
 		yield return new WaitForSeconds(0.01f);

@@ -207,7 +207,7 @@ public class GameInfo {
     static public MstMap.Param StageMainMap(MstStage.Param mstStage) {
         // Stays null when mstStage is null or mapNum is 0. If every map is a Movie map, the loop
         // ends on the first map and that Movie map is returned.
-        var mstMap = (MstMap.Param)null;
+        MstMap.Param mstMap = null;
 
         if (mstStage != null)
         {

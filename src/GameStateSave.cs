@@ -128,18 +128,18 @@ public static class GameStateSave
                 using (FileStream outFile = new FileStream(savePath, FileMode.Create, FileAccess.Write))
                 using (ICryptoTransform encryptor = aes.CreateEncryptor(key, iv))
                 using (var crypto = new CryptoStream(outFile, encryptor, CryptoStreamMode.Write)) //CryptoStream Write
-                using (BinaryWriter binForIn = new BinaryWriter(crypto))
+                using (BinaryWriter binForOut = new BinaryWriter(crypto))
                 {
-                    binForIn.Write(Rand);    // 暗号解読防止
-                    binForIn.Write(FootMark); // ヘッダゴミ箱. ローダがこれで、復号できているか判別する
-                    binForIn.Write(start_at);
+                    binForOut.Write(Rand);    // 暗号解読防止
+                    binForOut.Write(FootMark); // ヘッダゴミ箱. ローダがこれで、復号できているか判別する
+                    binForOut.Write(start_at);
 
                     System.Text.StringBuilder stbuf = new StringBuilder();
                     LitJson.JsonWriter writer = new JsonWriter(stbuf);
                     info.WriteObject( writer );
 
-                    binForIn.Write(stbuf.ToString());
-                    binForIn.Write(FootMark); // フッターゴミ箱. このゴミ箱が無い時は、セーブ失敗。
+                    binForOut.Write(stbuf.ToString());
+                    binForOut.Write(FootMark); // フッターゴミ箱. このゴミ箱が無い時は、セーブ失敗。
 
                     outFile.Flush();
 

@@ -60,8 +60,8 @@ public class HeaderBaseControl : SubPageContent
 				{
 					// Progress within the current level: with thresholds of 100 for this level and
 					// 250 for the next and 160 experience, the fill is 60 / 150 = 0.4.
-					float numerator = Player.user.exp - MstUserLevelExp.instance.Search((int)level).exp;
-					float denominator = MstUserLevelExp.instance.Search((int)level + 1).exp - MstUserLevelExp.instance.Search((int)level).exp;
+					float numerator = Player.user.exp - MstUserLevelExp.instance.Search(level).exp;
+					float denominator = MstUserLevelExp.instance.Search(level + 1).exp - MstUserLevelExp.instance.Search(level).exp;
 					// A zero or negative gap between levels gives an empty bar instead of a
 					// division by zero.
 					this._UserRankBar.fillAmount = (denominator <= 0.0f) ? 0.0f : (numerator / denominator);

@@ -132,10 +132,10 @@ public class IconManager : MonoBehaviour
 						(data.cache as IconDataImplBundle).SetIconSprite(iconsprite);
 						data.data = gameObject.AddComponent<UIIconData>();
 						data.data.IconData = data.cache;
-						foreach (IconData.OnLoadIcon onLoad1 in data.waitinglist) {
+						foreach (IconData.OnLoadIcon onLoad in data.waitinglist) {
 							try {
 								// デリゲートの呼び出し
-								onLoad1(new IconDataRef(data));
+								onLoad(new IconDataRef(data));
 							} catch (Exception e) {
 								Debug.LogException(e);
 							}
@@ -182,10 +182,10 @@ public class IconManager : MonoBehaviour
 						(data.cache as IconDataImplBundle).SetIconSprite(iconsprite);
 						data.data = gameObject.AddComponent<UIIconData>();
 						data.data.IconData = data.cache;
-						foreach (IconData.OnLoadIcon onLoad1 in data.waitinglist) {
+						foreach (IconData.OnLoadIcon onLoad in data.waitinglist) {
 							try {
 								// デリゲートの呼び出し
-								onLoad1 (new IconDataRef (data));
+								onLoad (new IconDataRef (data));
 							} catch (Exception e) {
 								Debug.LogException (e);
 							}

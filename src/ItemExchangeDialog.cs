@@ -66,7 +66,7 @@ public class ItemExchangeDialog : PopupDialogBase {
 		}
 		else if(param.subType == ItemSubType.Gold)
 		{
-			possession = possession = Player.user.zec;
+			possession = Player.user.zec;
 		}
 		else
 		{
@@ -113,7 +113,7 @@ public class ItemExchangeDialog : PopupDialogBase {
 		int min = (possession > 0)? 1: 0;
 		// Integer division gives the sets the player can afford, clamped to the remaining limit.
 		// E.g. possession 25, need 10, max 3 gives 2.
-		int step = (int)(possession / es.need_amount >= max? max: possession / es.need_amount);
+		int step = possession / es.need_amount >= max? max: possession / es.need_amount;
 		
 		//スライダー設定
 		_Slider.numberOfSteps = step;

@@ -128,11 +128,11 @@ public class ItemExchangeListContent : CameraListViewContent
 		string items_name = MstItemManager.GetItemName((RewardType)item.exchange_type, item.exchange_mst_id);
 		string nes_items_name = MstItemManager.GetItemName(RewardType.Item, item.need_mst_item_id);
 
-		// A max_set_num of -1 means the exchange has no limit. In that case restamount2 is
+		// A max_set_num of -1 means the exchange has no limit. In that case rest_amount is
 		// meaningless and is not shown.
 		bool is_no_maxlimit = (item.max_set_num == -1);
 		// Remaining exchanges. For example, a max of 5 with 3 already done leaves 2.
-		int 	restamount2 = item.max_set_num - item.set_num;
+		int 	rest_amount = item.max_set_num - item.set_num;
 		
 		//テキスト設定
 		_ItemName.text = item.title;//アイテム名
@@ -147,12 +147,12 @@ public class ItemExchangeListContent : CameraListViewContent
 		{
 			// The label reads as "remaining N times". It shows 0 or a negative number once the
 			// limit is reached.
-			_SurplusAmount.text = "残り" + restamount2.ToString() + "回";
+			_SurplusAmount.text = "残り" + rest_amount.ToString() + "回";
 		}
 
 		// The button stays enabled while the exchange is unlimited or at least one exchange
 		// remains. Otherwise it is masked.
-		var isPossible = is_no_maxlimit || restamount2 > 0;
+		var isPossible = is_no_maxlimit || rest_amount > 0;
 		if(isPossible) {
 			if(_State != null) {
 				_State.ChangeState(ButtonState.Enabled);

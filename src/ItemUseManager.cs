@@ -16,7 +16,7 @@ public class ItemUseManager
 
 		Itemlist item = null;
 		foreach (var i in Player.items) {
-			if (i.mst_item_id == 5) {
+			if (i.mst_item_id == UseItemData.MstUnitRecoveryItemID) {
 				item = i;
 				break;
 			}
@@ -36,10 +36,10 @@ public class ItemUseManager
 				// only 2 units.
 				if ((itemData.UseItemCount + (Player.user.vel / needJewel)) >= unitCount) {
 					//魔石込みで回復可能
-					itemData.SetUseStone(Player.user.vel, (unitCount - itemData.UseItemCount) * 30);
+					itemData.SetUseStone(Player.user.vel, (unitCount - itemData.UseItemCount) * needJewel);
 				} else {
 					//足りない
-					itemData.SetUseStone(Player.user.vel, (unitCount - itemData.UseItemCount) * 30);
+					itemData.SetUseStone(Player.user.vel, (unitCount - itemData.UseItemCount) * needJewel);
 					// The stone cost is still filled in on failure so the caller can show how much
 					// is needed.
 					itemData.Failure = true;
@@ -77,7 +77,7 @@ public class ItemUseManager
 		//アイテム所持確認
 		Itemlist item = null;
 		foreach (var i in Player.items) {
-			if (i.mst_item_id == 4) {
+			if (i.mst_item_id == UseItemData.MstActionRecoveryItemID) {
 				item = i;
 				break;
 			}
@@ -116,15 +116,15 @@ public class ItemUseManager
 		//アイテム所持確認
 		Itemlist item = null;
 		foreach (var i in Player.items) {
-			if (i.mst_item_id == 6) {
+			if (i.mst_item_id == UseItemData.MstTimeCrunchItemID) {
 				if (item == null) {
 					item = i;
 					itemData.nCurrecyType = CurrencyType.Item;
-				} else if (item.mst_item_id != 100000) {
+				} else if (item.mst_item_id != UseItemData.MstOneDayTimeCrunchItemID) {
 					item = i;
 					itemData.nCurrecyType = CurrencyType.Item;
 				}
-			} else if ((i.mst_item_id == 100000) && (i.amount > 0)) {
+			} else if ((i.mst_item_id == UseItemData.MstOneDayTimeCrunchItemID) && (i.amount > 0)) {
 				item = i;
 				itemData.nCurrecyType = CurrencyType.Ticket;
 			}

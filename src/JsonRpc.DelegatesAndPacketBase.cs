@@ -549,7 +549,7 @@ public abstract class JsonRpcPacket {
 		string _url = (!forceHTTP && https) ? url.Replace("http://","https://") : url;
 		if(auth) {
 			// シリアルカウンタで書き換え
-			string json2 = json.Replace("\"last_activity\":\"placeholder\"",_lastActivity);
+			string activityJson = json.Replace("\"last_activity\":\"placeholder\"",_lastActivity);
 			
 			// パケット暗号化鍵を作る
 			MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
@@ -557,10 +557,10 @@ public abstract class JsonRpcPacket {
 			string IVKey = JsonRpc.CreateIV();
 			headers["session_id"] = IVKey;
 			if(outputJson) {
-				Debug.Log(_url+":"+json2);
+				Debug.Log(_url+":"+activityJson);
 				Debug.Log("headers:"+JsonRpc.DumpDictionary(headers));
 			}
-			byte[] encrypted = JsonRpc.EncryptString(Encoding.UTF8.GetBytes(encryptKey), Encoding.UTF8.GetBytes(IVKey), json2);
+			byte[] encrypted = JsonRpc.EncryptString(Encoding.UTF8.GetBytes(encryptKey), Encoding.UTF8.GetBytes(IVKey), activityJson);
 			form.AddField("p", Convert.ToBase64String(encrypted));
 		} else {
 			if(outputJson) {

@@ -718,13 +718,13 @@ public partial class JsonRpc : MonoBehaviour
 	public static JsonRpc instance { get; private set; }
 
 	///Json json形式にして、int と long　の変更をする
-	private static ExporterFunc<float> ace;
-	private static ImporterFunc<double, float> acf;
-	private static ImporterFunc<double, string> acg;
-	private static ImporterFunc<int, long> ach;
-	private static ImporterFunc<int, bool> aci;
-	private static ImporterFunc<int, string> acj;
-	private static ImporterFunc<string, int> ack;
+	private static ExporterFunc<float> floatExporter;
+	private static ImporterFunc<double, float> doubleToFloat;
+	private static ImporterFunc<double, string> doubleToString;
+	private static ImporterFunc<int, long> intToLong;
+	private static ImporterFunc<int, bool> intToBool;
+	private static ImporterFunc<int, string> intToString;
+	private static ImporterFunc<string, int> stringToInt;
 
 	public static void InitJson()
 	{
@@ -732,29 +732,29 @@ public partial class JsonRpc : MonoBehaviour
 		// than one place. LitJson keeps the registered converters globally.
 		if (!initJsion) {
 			initJsion = true;
-			if (ace == null)
-				ace = (obj, writer) => { writer.Write(Convert.ToDouble(obj)); };
-			JsonMapper.RegisterExporter<float>(ace);
-			if (acf == null)
-				acf = input => Convert.ToSingle(input);
-			JsonMapper.RegisterImporter<double, float>(acf);
-			if (acg == null)
-				acg = input => Convert.ToString(input);
-			JsonMapper.RegisterImporter<double, string>(acg);
-			if (ach == null)
-				ach = input => Convert.ToInt64(input);
+			if (floatExporter == null)
+				floatExporter = (obj, writer) => { writer.Write(Convert.ToDouble(obj)); };
+			JsonMapper.RegisterExporter<float>(floatExporter);
+			if (doubleToFloat == null)
+				doubleToFloat = input => Convert.ToSingle(input);
+			JsonMapper.RegisterImporter<double, float>(doubleToFloat);
+			if (doubleToString == null)
+				doubleToString = input => Convert.ToString(input);
+			JsonMapper.RegisterImporter<double, string>(doubleToString);
+			if (intToLong == null)
+				intToLong = input => Convert.ToInt64(input);
 			// Each importer maps a number type that LitJson reads to a member type that differs
 			// from it. For example, an integer literal that fits in int can fill a long field.
-			JsonMapper.RegisterImporter<int, long>(ach);
-			if (aci == null)
-				aci = input => Convert.ToBoolean(input);
-			JsonMapper.RegisterImporter<int, bool>(aci);
-			if (acj == null)
-				acj = input => Convert.ToString(input);
-			JsonMapper.RegisterImporter<int, string>(acj);
-			if (ack == null)
-				ack = input => Convert.ToInt32(input);
-			JsonMapper.RegisterImporter<string, int>(ack);
+			JsonMapper.RegisterImporter<int, long>(intToLong);
+			if (intToBool == null)
+				intToBool = input => Convert.ToBoolean(input);
+			JsonMapper.RegisterImporter<int, bool>(intToBool);
+			if (intToString == null)
+				intToString = input => Convert.ToString(input);
+			JsonMapper.RegisterImporter<int, string>(intToString);
+			if (stringToInt == null)
+				stringToInt = input => Convert.ToInt32(input);
+			JsonMapper.RegisterImporter<string, int>(stringToInt);
 
 		}
 	}
@@ -984,11 +984,11 @@ public partial class JsonRpc : MonoBehaviour
 				// Fields from every matching record are joined with "; " in the order the
 				// dictionary yields them. A field name that appears in two matching records is
 				// sent twice.
-				foreach (string key0 in rec.fields.Keys) {
+				foreach (string fieldName in rec.fields.Keys) {
 					if (cookie.Length == 0) {
-						cookie = key0 + "=" + rec.fields [key0];
+						cookie = fieldName + "=" + rec.fields [fieldName];
 					} else {
-						cookie = cookie + "; " + key0 + "=" + rec.fields [key0];
+						cookie = cookie + "; " + fieldName + "=" + rec.fields [fieldName];
 					}
 				}
 			}
@@ -1056,11 +1056,11 @@ public partial class JsonRpc : MonoBehaviour
 			old_cookie.httponly = new_cookie.httponly;
 			// A field sent with an empty value removes the stored field. A non-empty value
 			// replaces it. Stored fields that the response does not mention are kept.
-			foreach (string key1 in new_cookie.fields.Keys) {
-				string val1 = new_cookie.fields [key1];
-				old_cookie.fields.Remove (key1);
-				if (val1.CompareTo (String.Empty) != 0) {
-					old_cookie.fields [key1] = val1;
+			foreach (string key in new_cookie.fields.Keys) {
+				string value = new_cookie.fields [key];
+				old_cookie.fields.Remove (key);
+				if (value.CompareTo (String.Empty) != 0) {
+					old_cookie.fields [key] = value;
 				}
 			}
 		} else {

@@ -67,7 +67,7 @@ public partial class JsonRpc:MonoBehaviour
         }
         return result;
     }
-	public static byte[] EncryptBytes( byte[] key, byte[] iv, byte[] str )
+	public static byte[] EncryptBytes( byte[] key, byte[] iv, byte[] data )
     {
         byte[] ret = new byte[0];
         using ( RijndaelManaged aes = new RijndaelManaged() )
@@ -76,7 +76,7 @@ public partial class JsonRpc:MonoBehaviour
             {
 				using ( CryptoStream cs = CreateWriteCryptoStream( key, iv, aes, ms ) )
                 {
-					byte[] before = str;
+					byte[] before = data;
 					cs.Write(before, 0, before.Length);
                 }
                 ret = ms.ToArray();
@@ -299,9 +299,9 @@ public partial class JsonRpc:MonoBehaviour
         }
     }
     
-    public void OnApplicationPause( bool flag )
+    public void OnApplicationPause( bool paused )
     {
-        if( flag == true ) return;
+        if( paused == true ) return;
         
         error_interval = 1;
     }

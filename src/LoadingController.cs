@@ -221,15 +221,15 @@ public class LoadingController : MonoBehaviour
 		//	モデルアニメ
 		if( m_Model != null)
 		{
-			Vector3	_angles = _ModelAnchor.transform.localPosition;
+			Vector3	_position = _ModelAnchor.transform.localPosition;
 			// The model slides left 0.5 units per second in unscaled time and wraps from -3 back
 			// to 3, one pass every 12 seconds.
-			_angles.x -= (1.00f/2.00f)*Time.unscaledDeltaTime;
+			_position.x -= (1.00f/2.00f)*Time.unscaledDeltaTime;
 			
-			if(_angles.x<-3.0f)
-			{	_angles.x = 3.0f;	}
+			if(_position.x<-3.0f)
+			{	_position.x = 3.0f;	}
 			
-			_ModelAnchor.transform.localPosition = _angles;
+			_ModelAnchor.transform.localPosition = _position;
 		}
 		
 		// The phase machine stays paused while tips are still being prepared.
@@ -295,8 +295,7 @@ public class LoadingController : MonoBehaviour
 		int _idx = UnityEngine.Random.Range(0, _list_last);
 		
 		//	NOTE	ランダム判定配列を使用して、ランダムしたTipsの情報を取得してくる
-		MstLoadingTip.Param	_select = _item[_idx];
-		_tips = _select;
+		_tips = _item[_idx];
 		_item.Clear();
 		return _tips;
 	}
@@ -455,7 +454,7 @@ public class LoadingController : MonoBehaviour
 		_ModelAnchor.transform.localRotation = Quaternion.Euler(0f,-90.0f,0f);
 		
 		
-		NGUITools.SetLayer( _model, 8);
+		NGUITools.SetLayer( _model, LayerSettings.GUI);
 		_model.transform.parent        = _ModelAnchor.transform;
 		_model.transform.localPosition = Vector3.zero;
 		_model.transform.localRotation = Quaternion.identity;
@@ -522,7 +521,7 @@ public class LoadingController : MonoBehaviour
 			GameObject.Destroy(col);
 		}
 
-		NGUITools.SetLayer( _model, 8);
+		NGUITools.SetLayer( _model, LayerSettings.GUI);
 		_model.transform.parent        = _HelperModelAnchor.transform;
 		_model.transform.localPosition = Vector3.zero;
 		_model.transform.localRotation = Quaternion.identity;

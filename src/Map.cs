@@ -194,7 +194,7 @@ public class Map : MonoBehaviour
 
 		MeshRenderer[] rArr = this.GetComponentsInChildren<MeshRenderer>();
 		// Layer 11 is treated as navmesh collision geometry.
-		navmeshCollisions = rArr.Where(r => r.gameObject.layer == 11).Select(r => r.gameObject).ToArray();
+		navmeshCollisions = rArr.Where(r => r.gameObject.layer == LayerSettings.RAYCAST_TARGET).Select(r => r.gameObject).ToArray();
 
 		// The walkable area is rebuilt as a mesh collider so IsNavmeshPos can raycast against it.
 		NavMeshTriangulation navMeshTriangulation = NavMesh.CalculateTriangulation();
@@ -205,7 +205,7 @@ public class Map : MonoBehaviour
 		GameObject navmeshColliderObj = new GameObject("NavMeshCollider");
 		// Layer 2 is Unity's Ignore Raycast layer. Physics.Raycast queries skip this collider, but
 		// its own Collider.Raycast still hits it.
-		navmeshColliderObj.layer = 2;
+		navmeshColliderObj.layer = LayerSettings.IGNORE_RAYCAST;
 		navmeshCollider = navmeshColliderObj.AddComponent<MeshCollider>();
 		navmeshCollider.sharedMesh = mesh;
 
@@ -810,19 +810,19 @@ public class Map : MonoBehaviour
 	/// </summary>
 	private void InitLoadObjCount()
 	{
-		int num = 0;
+		int count = 0;
 		if (gameInfo != null)
 		{
-			num += gameInfo.frontUnits.Length;
-			num += gameInfo.friendUnits.Length;
-			num += gameInfo.summonUnits.Length;
-			num += gameInfoMap.npcUnits.Length;
+			count += gameInfo.frontUnits.Length;
+			count += gameInfo.friendUnits.Length;
+			count += gameInfo.summonUnits.Length;
+			count += gameInfoMap.npcUnits.Length;
 			foreach (GameInfo.Group group in gameInfoMap.groups)
 			{
-				num += group.enemyUnits.Length;
+				count += group.enemyUnits.Length;
 			}
 		}
-		ProgressGauge.SInitCell(num);
+		ProgressGauge.SInitCell(count);
 	}
 
 	public bool InitShowInstances()
@@ -1125,33 +1125,33 @@ public class Map : MonoBehaviour
 			this.nearestPos = new Vector3[this.cameraPath.Length - 1];
 		}
 		int index = 0;
-		float num = float.MaxValue;
+		float nearestLength = float.MaxValue;
 		for (int i = 0; i < this.cameraPath.Length - 1; i++)
 		{
-			Vector3 position = this.cameraPath[i].position;
-			Vector3 position2 = this.cameraPath[i + 1].position;
-			Vector3 vector = position2 - position;
-			float magnitude = vector.magnitude;
-			vector /= magnitude;
+			Vector3 segmentStart = this.cameraPath[i].position;
+			Vector3 segmentEnd = this.cameraPath[i + 1].position;
+			Vector3 direction = segmentEnd - segmentStart;
+			float segmentLength = direction.magnitude;
+			direction /= segmentLength;
 			// The projection is clamped to the segment ends, so nearestPos[i] is the closest point
 			// on segment i and pathLength[i] is the distance to it.
-			float num2 = Vector3.Dot(pos - position, vector);
-			if (num2 < 0f)
+			float projection = Vector3.Dot(pos - segmentStart, direction);
+			if (projection < 0f)
 			{
-				this.nearestPos[i] = position;
+				this.nearestPos[i] = segmentStart;
 			}
-			else if (num2 > magnitude)
+			else if (projection > segmentLength)
 			{
-				this.nearestPos[i] = position2;
+				this.nearestPos[i] = segmentEnd;
 			}
 			else
 			{
-				this.nearestPos[i] = vector * num2 + position;
+				this.nearestPos[i] = direction * projection + segmentStart;
 			}
 			this.pathLength[i] = (this.nearestPos[i] - pos).magnitude;
-			if (this.pathLength[i] < num)
+			if (this.pathLength[i] < nearestLength)
 			{
-				num = this.pathLength[i];
+				nearestLength = this.pathLength[i];
 				index = i;
 			}
 		}

@@ -15,12 +15,12 @@ public class MaskUVAnimation : MonoBehaviour {
 	/// </summary>
 	private void LateUpdate () {
 		if (target == null) {
-			var wig = GetComponent<UIWidget>();
-			if (wig == null) {
+			var widget = GetComponent<UIWidget>();
+			if (widget == null) {
 				return;
 			}
-			var tex = wig.material.mainTexture;
-			var panel = wig.panel;
+			var tex = widget.material.mainTexture;
+			var panel = widget.panel;
 			if (panel == null) {
 				return;
 			}

@@ -444,7 +444,7 @@ public class MasterDecoder : MonoBehaviour
 	/// </summary>
 	private IEnumerator RetarderIOS()
 	{
-		float t1 = Time.realtimeSinceStartup;
+		float lastYieldTime = Time.realtimeSinceStartup;
 		foreach( MasterBinaryData readinfo in m_MasterSrc )
 		{
 			// A table missing its iv or its data is skipped without error.
@@ -460,10 +460,10 @@ public class MasterDecoder : MonoBehaviour
 					m_Err = e.ToString() + '\n' + e.StackTrace;
 				}
 			}
-			float t2 = Time.realtimeSinceStartup;
-			if ( 0.2f < t2 - t1 )
+			float now = Time.realtimeSinceStartup;
+			if ( 0.2f < now - lastYieldTime )
 			{
-				t1 = t2;
+				lastYieldTime = now;
 				yield return 0;
 			}
 		}

@@ -101,7 +101,7 @@ public class MasteryGauge : MonoBehaviour
             // Fill is capped at 100 per step, so targets above 100 move through several rank-ups.
             float _overmasterytarget = (_SurplusTargetMastery > 100) ? 100 : _SurplusTargetMastery;
             _NowMastery = MathUtil.LerpNearFix(_NowMastery, _overmasterytarget, Time.unscaledDeltaTime * _FillAmountSpeed, 0.2000f);
-            _GaugeUp.fillAmount = (float)_NowMastery / 100;
+            _GaugeUp.fillAmount = _NowMastery / 100;
         }
         else
         {

@@ -145,9 +145,9 @@ public class MelratorDelegates : MonoBehaviour {
 		yield return null;
 	}
 
-	public void OnApplicationPause( bool flag ){
+	public void OnApplicationPause( bool paused ){
 		// false means the app is resuming, so the hourly check runs only on resume.
-		if( false == flag )
+		if( false == paused )
 			TickTack();
 	}
 

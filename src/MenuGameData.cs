@@ -979,7 +979,7 @@ public class MenuGameData : MonoBehaviour {
 		m_UnitIDs.Clear ();
 		m_BilletIDs.Clear ();
 
-		System.Collections.Generic.List<long> toppingSummon = new System.Collections.Generic.List<long> ();
+		System.Collections.Generic.List<long> MaterialUnitIDs = new System.Collections.Generic.List<long> ();
 		System.Collections.Generic.List<long> MaterialBilletIDs = new System.Collections.Generic.List<long> ();
 		System.Collections.Generic.List<long> SummonUnitIDs = new System.Collections.Generic.List<long> ();
 		System.Collections.Generic.List<long> SummonBilletIDs = new System.Collections.Generic.List<long> ();
@@ -998,7 +998,7 @@ public class MenuGameData : MonoBehaviour {
 					} break;
 					case UnitType.Material:
 					{
-						toppingSummon.Add (unit.id);
+						MaterialUnitIDs.Add (unit.id);
 					} break;
 					case UnitType.Unit:
 					case UnitType.Summon:
@@ -1025,12 +1025,12 @@ public class MenuGameData : MonoBehaviour {
 				}
 			}
 		}
-		m_UnitIDs.AddRange (toppingSummon);
+		m_UnitIDs.AddRange (MaterialUnitIDs);
 		m_UnitIDs.AddRange (SummonUnitIDs);
 		m_BilletIDs.AddRange (MaterialBilletIDs);
 		m_BilletIDs.AddRange (SummonBilletIDs);
 		
-		toppingSummon.Clear ();
+		MaterialUnitIDs.Clear ();
 		MaterialBilletIDs.Clear ();
 		SummonUnitIDs.Clear ();
 		SummonBilletIDs.Clear ();
@@ -1087,10 +1087,7 @@ public class MenuGameData : MonoBehaviour {
 	
 	public void InitWeaponEquipmentList (WeaponType weaponType)
 	{
-		
-		System.Collections.Generic.List<EquipmentListItem> list = CreateWeaponEquipmentList (weaponType);
-		
-		m_EquipmentListItems = list.ToArray ();
+		m_EquipmentListItems = CreateWeaponEquipmentList (weaponType).ToArray ();
 	}
 
 	public System.Collections.Generic.List<EquipmentListItem> CreateClothEquipmentList (ArmorType[] armorTypes, AvatarType[] types)
@@ -1134,9 +1131,7 @@ public class MenuGameData : MonoBehaviour {
 	
 	public void InitUpperEquipmentList (long unitId)
 	{
-		System.Collections.Generic.List<EquipmentListItem> list = CreateUpperEquipmentList (unitId);
-		
-		m_EquipmentListItems = list.ToArray ();
+		m_EquipmentListItems = CreateUpperEquipmentList (unitId).ToArray ();
 	}
 	
 	public System.Collections.Generic.List<EquipmentListItem> CreateDownerEquipmentList (long unitId)
@@ -1153,9 +1148,7 @@ public class MenuGameData : MonoBehaviour {
 
 	public void InitDownerEquipmentList (long unitId)
 	{
-		System.Collections.Generic.List<EquipmentListItem> list = CreateDownerEquipmentList (unitId);
-		
-		m_EquipmentListItems = list.ToArray ();
+		m_EquipmentListItems = CreateDownerEquipmentList (unitId).ToArray ();
 	}
 	
 	public System.Collections.Generic.List<EquipmentListItem> CreateHeadEquipmentList (long unitId)
@@ -1169,9 +1162,7 @@ public class MenuGameData : MonoBehaviour {
 					
 	public void InitHeadEquipmentList (long unitId)
 	{
-		System.Collections.Generic.List<EquipmentListItem> list = CreateHeadEquipmentList (unitId);
-		
-		m_EquipmentListItems = list.ToArray ();
+		m_EquipmentListItems = CreateHeadEquipmentList (unitId).ToArray ();
 	}
 	
 	public void PushTeamHistoryIndex (int teamType, int index)

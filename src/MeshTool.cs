@@ -718,14 +718,14 @@ public static void CopyMeshWithCompositeMaterial(
 	// The colour array is padded to the vertex count with opaque white. This way the builder
 	// receives a full-length array even when src has fewer or no colours.
 	Color[]	cset	=	new Color[vertices.Length];
-	int	myce		=	0;
+	int	copyCount	=	0;
 	if( colors != null )
 	{
-		myce	=	Mathf.Min( colors.Length, vertices.Length );
+		copyCount	=	Mathf.Min( colors.Length, vertices.Length );
 	}
-	for( int i=0; i<myce; ++i )
+	for( int i=0; i<copyCount; ++i )
 	{	cset[i]	=	colors[i];}
-	for( int i=myce; i<vertices.Length; ++i )
+	for( int i=copyCount; i<vertices.Length; ++i )
 	{	cset[i]	=	new Color( 1.0f, 1.0f, 1.0f, 1.0f );
 	}
 	colors	=	cset;

@@ -6,17 +6,17 @@ public class MovieTextFilter
 	/// Only the "&lt;pcname&gt;" placeholder is replaced; the logged-in user's name wins over the
 	/// login start name, and text is returned unchanged when neither is available.
 	/// </summary>
-	public static string PreFilter(string str)
+	public static string PreFilter(string text)
 	{
         if ( Player.user != null)
         {
-            str = str.Replace("<pcname>", Player.user.name);
+            text = text.Replace("<pcname>", Player.user.name);
         }
         else if ( !string.IsNullOrEmpty(LoginController.startName))
         {
-            str = str.Replace("<pcname>", LoginController.startName);
+            text = text.Replace("<pcname>", LoginController.startName);
         }
 
-        return str;
+        return text;
 	}
 }

@@ -47,25 +47,21 @@ public class MstItemManager
 
 	public static MstWeapon.Param GetItemMstWeaponParam(int mstID)
 	{
-		var mst = MstWeapon.instance.Search(mstID);
-		return mst;
+		return MstWeapon.instance.Search(mstID);
 	}
 
 	public static MstAvatar.Param GetItemMstAvatarParam(int mstID)
 	{
-		var mst = MstAvatar.instance.Search(mstID);
-		return mst;
+		return MstAvatar.instance.Search(mstID);
 	}
 
 	public static MstUnit.Param GetItemMstUnitParam(int mstID)
 	{
-		var mst = MstUnit.instance.Search(mstID);
-		return mst;
+		return MstUnit.instance.Search(mstID);
 	}
 
 	public static MstItem.Param GetItemMstItemParam(int mstID)
 	{
-		var mst = MstItem.instance.Search(mstID);
-		return mst;
+		return MstItem.instance.Search(mstID);
 	}
 }

@@ -180,7 +180,7 @@ public class MstUnit : ScriptableObject
 			case "passiveSkill1": obj.passiveSkill1 = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "passiveSkill2": obj.passiveSkill2 = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "passiveSkill3": obj.passiveSkill3 = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "moveSpeed": obj.moveSpeed = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "moveSpeed": obj.moveSpeed = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
 			case "searchRange": obj.searchRange = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "size": obj.size = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "hp": obj.hp = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
@@ -194,8 +194,8 @@ public class MstUnit : ScriptableObject
 			case "rangeResist": obj.rangeResist = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "areaResist": obj.areaResist = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "ai": obj.ai = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "offset": obj.offset = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "withdrawTime": obj.withdrawTime = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "offset": obj.offset = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "withdrawTime": obj.withdrawTime = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
 			case "tag1": obj.tag1 = (UnitTag)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "tag2": obj.tag2 = (UnitTag)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "tag3": obj.tag3 = (UnitTag)MsgPack.ObjectPacker.ReadInt(packer, reader); break;

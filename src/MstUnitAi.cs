@@ -87,25 +87,25 @@ public class MstUnitAi : ScriptableObject
 			var tmp_key = MsgPack.ObjectPacker.ReadString(packer, reader);
 			switch(tmp_key){
 			case "id": obj.id = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "randomWalk": obj.randomWalk = (bool)MsgPack.ObjectPacker.ReadBool(packer, reader); break;
-			case "minRange": obj.minRange = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "moveLength": obj.moveLength = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "stopTime": obj.stopTime = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "notMoveTime": obj.notMoveTime = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "notAttackTime": obj.notAttackTime = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "escapeLength": obj.escapeLength = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "crossSpeed": obj.crossSpeed = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "crossLength": obj.crossLength = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "ignoreEnemy": obj.ignoreEnemy = (bool)MsgPack.ObjectPacker.ReadBool(packer, reader); break;
+			case "randomWalk": obj.randomWalk = MsgPack.ObjectPacker.ReadBool(packer, reader); break;
+			case "minRange": obj.minRange = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "moveLength": obj.moveLength = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "stopTime": obj.stopTime = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "notMoveTime": obj.notMoveTime = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "notAttackTime": obj.notAttackTime = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "escapeLength": obj.escapeLength = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "crossSpeed": obj.crossSpeed = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "crossLength": obj.crossLength = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "ignoreEnemy": obj.ignoreEnemy = MsgPack.ObjectPacker.ReadBool(packer, reader); break;
 			// Ints cast to enums are not range-checked.
 			case "targetPriority": obj.targetPriority = (TargetPriority)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "rollingAi": obj.rollingAi = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
-			case "ignoreSkillTarget": obj.ignoreSkillTarget = (bool)MsgPack.ObjectPacker.ReadBool(packer, reader); break;
-			case "skillProb": obj.skillProb = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "rollingAi": obj.rollingAi = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "ignoreSkillTarget": obj.ignoreSkillTarget = MsgPack.ObjectPacker.ReadBool(packer, reader); break;
+			case "skillProb": obj.skillProb = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
 			case "hateType1": obj.hateType1 = (HateType)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "hateThreshold1": obj.hateThreshold1 = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "hateThreshold1": obj.hateThreshold1 = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
 			case "hateType2": obj.hateType2 = (HateType)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
-			case "hateThreshold2": obj.hateThreshold2 = (float)MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
+			case "hateThreshold2": obj.hateThreshold2 = MsgPack.ObjectPacker.ReadFloat(packer, reader); break;
 			case "hateAction": obj.hateAction = (HateAction)MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			// Skips unknown keys so the reader stays in step with the rest of the map.
 			default: MsgPack.ObjectPacker.ReadString(packer, reader); break;

@@ -91,7 +91,7 @@ public class MstUnitEvolution : ScriptableObject
 			case "needPoint": obj.needPoint = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "specialEvolutionRate": obj.specialEvolutionRate = MsgPack.ObjectPacker.ReadInt(packer, reader); break;
 			case "description": obj.description = MsgPack.ObjectPacker.ReadString(packer, reader); break;
-			case "valid": obj.valid = (bool)MsgPack.ObjectPacker.ReadBool(packer, reader); break;
+			case "valid": obj.valid = MsgPack.ObjectPacker.ReadBool(packer, reader); break;
 			// Unknown keys are read and dropped to keep the stream position correct.
 			default: MsgPack.ObjectPacker.ReadString(packer, reader); break;
 			}
