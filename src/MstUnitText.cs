@@ -110,11 +110,7 @@ public class MstUnitText : ScriptableObject {
 		uint length = reader.Length;
 		for( uint index = 0; index < length; ++index )
 		{
-			string key;
-			{
-				var result = MsgPack.ObjectPacker.ReadString( packer, reader );
-				key = result;
-			}
+			string key = MsgPack.ObjectPacker.ReadString( packer, reader );
 			bool wasHit = false;
 			switch( key )
 			{

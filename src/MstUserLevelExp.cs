@@ -76,11 +76,7 @@ public class MstUserLevelExp : ScriptableObject {
 		uint length = reader.Length;
 		for( uint index = 0; index < length; ++index )
 		{
-			string key;
-			{
-				var result = MsgPack.ObjectPacker.ReadString( packer, reader );
-				key = result;
-			}
+			string key = MsgPack.ObjectPacker.ReadString( packer, reader );
 			bool wasHit = false;
 			switch( key )
 			{

@@ -49,11 +49,11 @@ public class MyProfileView : SubPageContent
 		if(_UserRankBar != null){
 			// Levels at or below zero are treated as 1 so the master lookup always has a valid
 			// row.
-			int power = Player.user.level <= 0 ? 1 : Player.user.level;
+			int level = Player.user.level <= 0 ? 1 : Player.user.level;
 			// Fill is progress within the current level, e.g. 150 exp against thresholds 100 and
 			// 200 gives 50/100 = 0.5; a zero span gives 0, avoiding a divide by zero.
-			float current = Player.user.exp - MstUserLevelExp.instance.Search(power).exp;
-			float max = MstUserLevelExp.instance.Search(power+1).exp - MstUserLevelExp.instance.Search(power).exp;
+			float current = Player.user.exp - MstUserLevelExp.instance.Search(level).exp;
+			float max = MstUserLevelExp.instance.Search(level+1).exp - MstUserLevelExp.instance.Search(level).exp;
 			_UserRankBar.fillAmount = max > 0 ? current/max : 0;
 
 		}
@@ -61,9 +61,9 @@ public class MyProfileView : SubPageContent
 		_UserID.text = Player.cuid.ToString();
 		_Lastupdate.text = PlayerUtils.DifferenceTimeString( Player.user.logged_in_at, DateTimeOffset.UtcNow );
 		// 所持上限
-		MstUserLevelExp.Param mult_param = MstUserLevelExp.instance.Search(Player.user.level);
+		MstUserLevelExp.Param levelParam = MstUserLevelExp.instance.Search(Player.user.level);
 		_FriendCount.text = MenuGameData.GetInstance().FriendIDs.Count.ToString();
-		_MaxFriendCount.text = mult_param.maxFriend.ToString();
+		_MaxFriendCount.text = levelParam.maxFriend.ToString();
 
 		//自己最高ランキング
 		if(_HighestRank!=null){

@@ -14,7 +14,7 @@ public class MyRoomInitializer : MonoBehaviour
         Time.timeScale = 1f;
         // vSync is turned off so the target frame rate of 30 takes effect.
         QualitySettings.vSyncCount = 0;
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = Player.DEFAULTFRAMERATE;
     }
 
     void Start()
@@ -22,7 +22,7 @@ public class MyRoomInitializer : MonoBehaviour
         SceneFade.instance.StartSceneWithFadeIn ();
         WaitingAnimation.instance.SetConnecting(true);
         UnitDatabase.Initialize(UpdateUnit);
-        SoundManager.PlayBGM(3);
+        SoundManager.PlayBGM(SoundManager.BGM_MENU);
     }
 
     private void UpdateUnit()

@@ -138,7 +138,7 @@ public class NGUINumberCounter : MonoBehaviour
 		UISprite uiSpriteNumber = spriteNumber.GetComponent<UISprite>();
 		uiSpriteNumber.spriteName = _AtlasBaseNumberName + number;
 
-		((GameObject)spriteNumber.transform.gameObject).SetActive(true);
+		spriteNumber.transform.gameObject.SetActive(true);
 	}
 	#endregion Protected Methods
 

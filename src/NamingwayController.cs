@@ -9,7 +9,7 @@ using static Avatar;
 public class NamingwayController : MonoBehaviour {
   void Start () {
     QualitySettings.vSyncCount = 0;
-    Application.targetFrameRate = 30;
+    Application.targetFrameRate = Player.DEFAULTFRAMERATE;
     SceneFade.instance.StartMask();
     StartCoroutine(Loading());
   }

@@ -13,7 +13,7 @@ public class OnCollisionEffect : MonoBehaviour {
 	/// <summary>
 	/// Defaults to layers 15 and 16.
 	/// </summary>
-	public LayerMask mask = (1 << 15) | (1 << 16);
+	public LayerMask mask = LayerSettings.PLAYER_UNIT_MASK | LayerSettings.ENEMY_UNIT_MASK;
 	public bool destroyOnCollision = false;
 	public Type type = Type.Parent;
 	public float collisionSpeed = 2.0f;

@@ -82,22 +82,22 @@ public class OptionSettingPanel : MonoBehaviour
         this.gameObject.SetActive(false);
     }
 
-    private void SetMuteBGM(bool f)
+    private void SetMuteBGM(bool mute)
     {
-        _EditOption.MuteBGM = f;
-        _MuteBGM.gameObject.SetActive(f);
+        _EditOption.MuteBGM = mute;
+        _MuteBGM.gameObject.SetActive(mute);
     }
     
-    private void SetMuteSE(bool f)
+    private void SetMuteSE(bool mute)
     {
-        _EditOption.MuteSE = f;
-        _MuteSE.gameObject.SetActive(f);
+        _EditOption.MuteSE = mute;
+        _MuteSE.gameObject.SetActive(mute);
     }
 
-    private void SetMuteVoice(bool f)
+    private void SetMuteVoice(bool mute)
     {
-        _EditOption.MuteVoice = f;
-        _MuteVoice.gameObject.SetActive(f);
+        _EditOption.MuteVoice = mute;
+        _MuteVoice.gameObject.SetActive(mute);
     }
 
     public void OnBGMMute()

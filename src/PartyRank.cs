@@ -28,7 +28,7 @@ public class PartyRank : MonoBehaviour
 	/// Pads the rank to three digits: SS (9) becomes "ui_r009" and SSS (10) becomes "ui_r010".
 	/// </summary>
 	private string GetSpriteName(int rankscore) {
-		return "ui_r"+ string.Format("{0:D3}",(int)rankscore);
+		return "ui_r"+ string.Format("{0:D3}",rankscore);
 	}
 
 	public Rank GetRank(Unit[] units)

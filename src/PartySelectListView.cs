@@ -224,8 +224,8 @@ public class PartySelectListView : SubPageContent {
 
         List<long> new_list = new List<long>();
 
-		List<long> m_summon = new List<long>();
-		List<long> m_material= new List<long>();
+		List<long> summons = new List<long>();
+		List<long> materials= new List<long>();
 
         foreach (long unitId in MenuGameData.GetInstance().UnitIDs)
         {
@@ -238,12 +238,12 @@ public class PartySelectListView : SubPageContent {
             }
             else if (param.type == UnitType.Summon)
             {
-                m_summon.Add(unit.id);
+                summons.Add(unit.id);
                 continue;
             }
             else if (param.type == UnitType.Material)
             {
-                m_material.Add(unit.id);
+                materials.Add(unit.id);
                 continue;
             }
             new_list.Add(unit.id);
@@ -251,8 +251,8 @@ public class PartySelectListView : SubPageContent {
 
 		// Normal units come first, then summons, then materials, each group keeping the sorted
 		// order. Fairies never appear in this list.
-		new_list.AddRange(m_summon);
-		new_list.AddRange(m_material);
+		new_list.AddRange(summons);
+		new_list.AddRange(materials);
 
         MenuGameData.GetInstance().InitPickupUnitList( new_list );
 
@@ -299,10 +299,10 @@ public class PartySelectListView : SubPageContent {
                     List<int> clothLvs = new List<int>();
                     if( friend.cloths != null )
                     {
-                        foreach( FriendCloth tmp in friend.cloths )
+                        foreach( FriendCloth cloth in friend.cloths )
                         {
-                            clothIDs.Add( tmp.mst_id );
-                            clothLvs.Add( tmp.level );
+                            clothIDs.Add( cloth.mst_id );
+                            clothLvs.Add( cloth.level );
                         }
                     }
                     int weaponID = friend.weapon == null ? 0 : friend.weapon.mst_id;
@@ -556,9 +556,9 @@ public class PartySelectListView : SubPageContent {
             // list view.
             for (int count = 0; count < m_FriendlyForceIDs.Length; count++)
             {
-		        foreach (FriendQuest frineds in MenuGameData.GetInstance().PickupFriendlyForces)
+		        foreach (FriendQuest friendlyForce in MenuGameData.GetInstance().PickupFriendlyForces)
 		        {
-		            if (m_FriendlyForceIDs[count] == frineds.id)
+		            if (m_FriendlyForceIDs[count] == friendlyForce.id)
 		            {
 		            	Debug.Log("FroceID:FriendID="+m_FriendlyForceIDs[count] + " |index=" + count);
 		                MenuGameData.GetInstance().SelectionFriendlyForces.Select(m_FriendlyForceIDs[count]);
@@ -738,12 +738,12 @@ public class PartySelectListView : SubPageContent {
 
             // The working pick for this friend slot is removed so decide and the next Init do not
             // bring it back.
-            foreach( MenuGameData.QuestFriendSelect tmp in _WorkFriendSelectData)
+            foreach( MenuGameData.QuestFriendSelect friendSelect in _WorkFriendSelectData)
             {
-                if( tmp.IconIndex == dataIndex )
+                if( friendSelect.IconIndex == dataIndex )
                 {
-			        Debug.Log("Select:Remove:ID=" + tmp.FriendQuestData.id + " |index=" + tmp.IconIndex);
-                    _WorkFriendSelectData.Remove( tmp );
+			        Debug.Log("Select:Remove:ID=" + friendSelect.FriendQuestData.id + " |index=" + friendSelect.IconIndex);
+                    _WorkFriendSelectData.Remove( friendSelect );
                     break;
                 }
             }
@@ -899,12 +899,12 @@ public class PartySelectListView : SubPageContent {
                 if( m_FriendlyForceIDs[count] != 0 && m_FriendlyForceIDs[count] == friend.id )
                 {
                     UnloadIcon( m_UnitIDs.Length + count );
-                    foreach( MenuGameData.QuestFriendSelect tmp in _WorkFriendSelectData.ToArray())
+                    foreach( MenuGameData.QuestFriendSelect friendSelect in _WorkFriendSelectData.ToArray())
                     {
-                        if( tmp.FriendQuestData.id == friend.id )
+                        if( friendSelect.FriendQuestData.id == friend.id )
                         {
-					        Debug.Log("Select:Remove:ID=" + tmp.FriendQuestData.id + " |index=" + tmp.IconIndex);
-                            _WorkFriendSelectData.Remove( tmp );
+					        Debug.Log("Select:Remove:ID=" + friendSelect.FriendQuestData.id + " |index=" + friendSelect.IconIndex);
+                            _WorkFriendSelectData.Remove( friendSelect );
                         }
                     }
                     break;
@@ -934,12 +934,12 @@ public class PartySelectListView : SubPageContent {
                     _UnitHPIndicators[index].gameObject.SetActive(true);
                     _UnitHPIndicatorBases[index].SetActive(true);
 
-                    MenuGameData.QuestFriendSelect tmp;
-                    tmp = new MenuGameData.QuestFriendSelect();
-                    tmp.FriendQuestData = friend;
-                    tmp.IconIndex = count;
-			        Debug.Log("Select:Add:ID=" + tmp.FriendQuestData.id + " |index=" + tmp.IconIndex);
-                    _WorkFriendSelectData.Add( tmp );
+                    MenuGameData.QuestFriendSelect friendSelect;
+                    friendSelect = new MenuGameData.QuestFriendSelect();
+                    friendSelect.FriendQuestData = friend;
+                    friendSelect.IconIndex = count;
+			        Debug.Log("Select:Add:ID=" + friendSelect.FriendQuestData.id + " |index=" + friendSelect.IconIndex);
+                    _WorkFriendSelectData.Add( friendSelect );
 
                     MenuGameData.GetInstance().SelectionFriendlyForces.Select( friend.id );
 
@@ -960,9 +960,9 @@ public class PartySelectListView : SubPageContent {
     {
         MonoBehaviour.print("OnPartyDecide");
 
-        foreach (MenuGameData.QuestFriendSelect tmp in _WorkFriendSelectData)
+        foreach (MenuGameData.QuestFriendSelect friendSelect in _WorkFriendSelectData)
         {
-		    Debug.Log("OnPartyDecide:ID=" + tmp.FriendQuestData.id + " |index=" + tmp.IconIndex);
+		    Debug.Log("OnPartyDecide:ID=" + friendSelect.FriendQuestData.id + " |index=" + friendSelect.IconIndex);
         }
         MenuGameData.GetInstance()._NowSelectFriendQuest.Clear();
         // This commits a copy, so later edits on this page do not change the stored picks until

@@ -48,8 +48,8 @@ public class PlayMovieButton : MonoBehaviour
         // Both branches pick CancelOnInput, so auto and manual playback behave the same.
         FullScreenMovieControlMode _mode = (_auto == true ) ? FullScreenMovieControlMode.CancelOnInput : FullScreenMovieControlMode.CancelOnInput;
         // パスを通して動画再生
-        string m_filepath = Application.temporaryCachePath + "/" + m_Movie;
+        string filepath = Application.temporaryCachePath + "/" + m_Movie;
         // 動画再生
-        Handheld.PlayFullScreenMovie(m_filepath, Color.black, _mode);
+        Handheld.PlayFullScreenMovie(filepath, Color.black, _mode);
         }
 }

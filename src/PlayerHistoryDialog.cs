@@ -33,7 +33,7 @@ public class PlayerHistoryDialog : MonoBehaviour {
 	/// </returns>
 	public static PlayerHistoryDialog CreateDialog()
 	{
-		GameObject Instance = GameObject.Instantiate(Resources.Load("Prefabs/RestoreDialog") as GameObject) as GameObject;
+		GameObject Instance = GameObject.Instantiate(Resources.Load("Prefabs/RestoreDialog") as GameObject);
 
 		return Instance.GetComponent<PlayerHistoryDialog>();
 	}
@@ -51,7 +51,7 @@ public class PlayerHistoryDialog : MonoBehaviour {
 		// default height. An empty array creates no panels.
 		for(int i=0; i < lists.Length; ++i)
 		{
-			GameObject instance = GameObject.Instantiate(m_HistoryPanelPrefab) as GameObject;
+			GameObject instance = GameObject.Instantiate(m_HistoryPanelPrefab);
 			instance.transform.parent = m_HistoryRoot.transform;
 			instance.transform.localPosition = new Vector3(0, createYPos, 0);
 			instance.transform.localRotation = Quaternion.identity;		// ポジション初期化

@@ -109,9 +109,9 @@ public static class PlayerUtils
 	/// <summary>
 	/// True for both an empty string and the all-zero placeholder time.
 	/// </summary>
-	public static  bool IsNullOrEmptyDateTime(string str)
+	public static  bool IsNullOrEmptyDateTime(string dateTime)
 	{
-		return string.IsNullOrEmpty(str) || (0 == string.Compare(ZeroTime, str));
+		return string.IsNullOrEmpty(dateTime) || (0 == string.Compare(ZeroTime, dateTime));
 	}
 	/// <summary>
 	/// 指定された時間から、今までの経過秒数を求める
@@ -144,25 +144,25 @@ public static class PlayerUtils
 		long day = hour / 24;
 
 		// 表示する文字列
-		string str = "0分前";
+		string text = "0分前";
 		
 		
 		// Anything over 99 days is capped at "99日前".
 		if (day >99) {
 			//「三桁目」
-			str = "99日前";
+			text = "99日前";
 		}
 		else if (day > 0) {
 			//日前
-			str = day.ToString().ToUpper()+"日前";
+			text = day.ToString().ToUpper()+"日前";
 		} else if (hour > 0) {
 			//時間前
-			str = hour.ToString().ToUpper()+"時間前";
+			text = hour.ToString().ToUpper()+"時間前";
 		} else if (minute >= 0) {
 			//分前
-			str = minute.ToString().ToUpper()+"分前";
+			text = minute.ToString().ToUpper()+"分前";
 		}
-		return str;
+		return text;
 	}
 	
 	/// <summary>

@@ -14,7 +14,7 @@ public class PopupDamageLabel : MonoBehaviour {
                     m_PlayerObj.SetActive(true);
                 }
             }
-            NGUITools.SetLayer(gameObject, 16);
+            NGUITools.SetLayer(gameObject, LayerSettings.ENEMY_UNIT);
         } else {
             m_Label.color = Color.red;
             if(m_EnemyObj != null) {
@@ -22,7 +22,7 @@ public class PopupDamageLabel : MonoBehaviour {
                     m_EnemyObj.SetActive(true);
                 }
             }
-            NGUITools.SetLayer(gameObject, 15);
+            NGUITools.SetLayer(gameObject, LayerSettings.PLAYER_UNIT);
         }
     }
 

@@ -469,8 +469,8 @@ public class PreResultInterfaceController : MonoBehaviour {
         }
         bool is_auto = _AutoTapSwitch.ConditionFor_IsAuto(false);
 
-        bool ud = GameOptionManager.GetGameOption()._AutoTapUse;
-        _AutoTapSwitch.SetAutoTapInit(ud, 2);
+        bool autoTapUse = GameOptionManager.GetGameOption()._AutoTapUse;
+        _AutoTapSwitch.SetAutoTapInit(autoTapUse, 2);
 
         bool is_view = _AutoTapSwitch.ConditionFor_IsView();
         _AutoTapSwitch.SetUI_IsView(is_view);

@@ -118,11 +118,11 @@ public class AdvanceBossListView : SubPageContent
     /// </summary>
     public void OnAClick(AdvanceBossListContent sender)
     {
-        BossSelectEvent par = new BossSelectEvent();
+        BossSelectEvent selectEvent = new BossSelectEvent();
         // sender.Index indexes Player.raidstages directly, so it must match the order the rows
         // were built in.
-        par.raidstage = Player.raidstages[sender.Index];
-        m_AdvanceMapView.OnBossButtonClick(par);
+        selectEvent.raidstage = Player.raidstages[sender.Index];
+        m_AdvanceMapView.OnBossButtonClick(selectEvent);
     }
 
     /// <summary>
@@ -186,7 +186,7 @@ public class AdvanceBossListView : SubPageContent
 						m_CameraListView.ResetScrollArea(Player.raidstages.Length);
 						m_BossEmpty.SetActive( Player.raidstages.Length==0 );
 						// 報酬モーダル表示
-						GameObject goParent = (GameObject)GameObject.Instantiate( m_RewardDlg );
+						GameObject goParent = GameObject.Instantiate( m_RewardDlg );
 						RaidRewardDialog raidDlg = goParent.GetComponent<RaidRewardDialog>();
 						print( "+++++ OpenResult ここでイベント情報を表示するか決める : " + MenuGameData.GetInstance().SelectEvent );
 						// Event info is shown in the dialog only when an event is selected.

@@ -75,44 +75,44 @@ public class RaidRewardDialog : MonoBehaviour {
 			AutoClose();
 		}
 
-		foreach(var temp in iconList)
+		foreach(var detail in iconList)
 		{
 			// Only one icon load is issued per frame, and only while the IconManager queue is
 			// empty. OnLoadIcon reads _RemoveDetail, so a second request in flight would overwrite
 			// which entry the callback uses for its friend or own colouring.
 			if(IconManager.GetInstance().QueueingCount > 0) return;
 
-			Debug.Log("ABType:"+temp.AbilityType+ " | ID:"+temp.targetid);
+			Debug.Log("ABType:"+detail.AbilityType+ " | ID:"+detail.targetid);
 
 			string address = string.Empty;
 
-			switch(temp.AbilityType)
+			switch(detail.AbilityType)
 			{
 			case EventAbilityType.Avatar:
-				address = ResourceNames.AvatarIcon(temp.targetid);
+				address = ResourceNames.AvatarIcon(detail.targetid);
 				// OnLoadIcon has no reference to the list entry, so this field records which entry
 				// the pending callback belongs to.
-				_RemoveDetail = temp;
+				_RemoveDetail = detail;
 				IconManager.GetInstance().LoadIcon(address,string.Empty,OnLoadIcon);
 				// Removing from the list being enumerated is allowed here only because the method
 				// returns straight away. Continuing the loop after a Remove would throw an
 				// InvalidOperationException.
-				iconList.Remove(temp); return;
+				iconList.Remove(detail); return;
 			case EventAbilityType.Unit:
-				address = ResourceNames.UnitIcon(temp.targetid);
-				_RemoveDetail = temp;
+				address = ResourceNames.UnitIcon(detail.targetid);
+				_RemoveDetail = detail;
 				IconManager.GetInstance().LoadIcon(address,string.Empty,OnLoadIcon);
-				iconList.Remove(temp); return;
+				iconList.Remove(detail); return;
 			case EventAbilityType.Weapon:
-				address = ResourceNames.WeaponIcon(temp.targetid);
-				_RemoveDetail = temp;
+				address = ResourceNames.WeaponIcon(detail.targetid);
+				_RemoveDetail = detail;
 				IconManager.GetInstance().LoadIcon(address,string.Empty,OnLoadIcon);
-				iconList.Remove(temp); return;
+				iconList.Remove(detail); return;
 			case EventAbilityType.None:
-				address = ResourceNames.ItemIcon(temp.targetid);
-				_RemoveDetail = temp;
+				address = ResourceNames.ItemIcon(detail.targetid);
+				_RemoveDetail = detail;
 				IconManager.GetInstance().LoadIcon(address,string.Empty,OnLoadIcon);
-				iconList.Remove(temp); return;
+				iconList.Remove(detail); return;
 			}
 		}
 
@@ -909,9 +909,9 @@ public class RaidRewardDialog : MonoBehaviour {
 						
 			foreach(var cloth in leaderUnit.cloths)
 			{
-				Cloth temp = Player.SearchCloth(cloth);
+				Cloth ownedCloth = Player.SearchCloth(cloth);
 				
-				MstAvatar.Param param = MstAvatar.instance.Search(temp.mst_id);
+				MstAvatar.Param param = MstAvatar.instance.Search(ownedCloth.mst_id);
 				
 				if(param == null) continue;
 				
@@ -921,11 +921,11 @@ public class RaidRewardDialog : MonoBehaviour {
 				{
 					if(avatarID == 0)
 					{
-						avatarID = temp.mst_id;
+						avatarID = ownedCloth.mst_id;
 					}
 					else
 					{
-						if(avatarID == temp.mst_id)
+						if(avatarID == ownedCloth.mst_id)
 						{
 							continue;
 						}
@@ -969,9 +969,9 @@ public class RaidRewardDialog : MonoBehaviour {
 
 			// A helper is checked only if it is also in the player's friend list. Other helpers
 			// are ignored.
-			foreach(var play in Player.friends)
+			foreach(var playerFriend in Player.friends)
 			{
-				if(friend.id == play.id)
+				if(friend.id == playerFriend.id)
 				{
 					friendLeaderUnit = friend.leader_unit;
 					break;
@@ -1168,7 +1168,7 @@ public class RaidRewardDialog : MonoBehaviour {
 
 			// Icons share a 600-unit width, with the step capped at 84. Example: 5 icons give 120,
 			// capped to 84, while 10 icons give a step of 60.
-			float addPosX = (totalWidth / (float)_IconListMax);
+			float addPosX = (totalWidth / _IconListMax);
 			
 			float iconWidth = 84.0f;
 

@@ -220,8 +220,8 @@ public class RenameDialog : PopupDialogBase {
         int DataMax = MstUserName.instance.list.Count;
         // The int Range upper bound is exclusive, so ids from 1 to Count-1 are drawn. The fallback
         // scan below covers the same range.
-        int num     = UnityEngine.Random.Range(1,DataMax);
-        MstUserName.Param param = MstUserName.instance.Search(num);
+        int randomId = UnityEngine.Random.Range(1,DataMax);
+        MstUserName.Param param = MstUserName.instance.Search(randomId);
 
         // 見つからなければ先頭から有効なデータを探す。
         if (param == null) 

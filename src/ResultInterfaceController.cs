@@ -132,7 +132,7 @@ public class ResultInterfaceController : MonoBehaviour
 	void Start() {
 		// vSync is turned off so that the 30 fps target takes effect.
 		QualitySettings.vSyncCount = 0;
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Player.DEFAULTFRAMERATE;
 
 		m_WaitingObject.SetActive(false);
 		m_GetPointDialog = null;
@@ -153,8 +153,8 @@ public class ResultInterfaceController : MonoBehaviour
 			//リザルト時の演出と同じタイミングで表示させることを考えると、リザルト画面で演出を
 			//始める方が表示させることが容易なので、リザルト側で演出を始めることにする
 			if(StageLoader.gameInfo.resultRaidRewardRes != null) {
-				GameObject rewardDlg = GameObject.Instantiate(m_RaidRewardDlg) as GameObject;
-				RaidRewardDialog dlg = rewardDlg.GetComponent<RaidRewardDialog>() as RaidRewardDialog;
+				GameObject rewardDlg = GameObject.Instantiate(m_RaidRewardDlg);
+				RaidRewardDialog dlg = rewardDlg.GetComponent<RaidRewardDialog>();
 				print("+++++ OpenResult ここでイベント情報を表示するか決める : " + MenuGameData.GetInstance().SelectEvent);
 				bool isEvent = (MenuGameData.GetInstance().SelectEvent > 0) ? true : false;// 0 すなわち仕様イベント無しならば false
 				dlg.OpenResult(StageLoader.gameInfo.resultRaidRewardRes, StageLoader.gameInfo.currentPartyCount, StageLoader.gameInfo.currentUnitCount, StageLoader.gameInfo, isEvent);
@@ -163,8 +163,8 @@ public class ResultInterfaceController : MonoBehaviour
 			// If both a raid reward and an event battle result exist, the event battle dialog is
 			// assigned last and becomes the one auto and OnGoTo act on.
 			if(StageLoader.gameInfo.resultEventBattleFinishRes != null) {
-				GameObject rewardDlg2 = GameObject.Instantiate(m_RaidRewardDlgSimple) as GameObject;
-				RaidRewardDialog dlg2 = rewardDlg2.GetComponent<RaidRewardDialog>() as RaidRewardDialog;
+				GameObject rewardDlg2 = GameObject.Instantiate(m_RaidRewardDlgSimple);
+				RaidRewardDialog dlg2 = rewardDlg2.GetComponent<RaidRewardDialog>();
 				Debug.Log("イベントバトルのダイアログ表示");
 				dlg2.OpenResultEventBattle(StageLoader.gameInfo.resultEventBattleFinishRes, StageLoader.gameInfo);
 				m_GetPointDialog = dlg2;
@@ -268,7 +268,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		// Free party slots are the fixed cap of 30 minus the current party count. A party of 27
 		// leaves 3.
-		int res_party_space = 30 - party_space;
+		int res_party_space = Player.MAXUNITS - party_space;
 
 		// Free storage is the level's maxUnit plus the player's additional_unit minus the units
 		// owned. For example, 100 + 20 - 115 gives 5.
@@ -325,7 +325,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		gameObject.SetActive(true);
 
-		int res_party_space = 30 - party_space;
+		int res_party_space = Player.MAXUNITS - party_space;
 		int res_unit_space = MstUserLevelExp.instance.Search(Player.user.level).maxUnit + Player.user.additional_unit - unit_space;
 
 		m_GetPointDialog = null;
@@ -391,7 +391,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		gameObject.SetActive(true);
 
-		int res_party_space = 30 - gameinfo.currentPartyCount;
+		int res_party_space = Player.MAXUNITS - gameinfo.currentPartyCount;
 		int res_unit_space = MstUserLevelExp.instance.Search(Player.user.level).maxUnit + Player.user.additional_unit - gameinfo.currentUnitCount;
 
 		if(res != null) {
@@ -448,7 +448,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		gameObject.SetActive(true);
 
-		int res_party_space = 30 - party_space;
+		int res_party_space = Player.MAXUNITS - party_space;
 		int res_unit_space = MstUserLevelExp.instance.Search(Player.user.level).maxUnit + Player.user.additional_unit - unit_space;
 
 		if(res != null) {
@@ -512,11 +512,11 @@ public class ResultInterfaceController : MonoBehaviour
 		if(sender != null) {
 			if(sender.sendToMailBox) {    // 所持しているユニットが限界以上の場合 メッセージ
 				if(_MaxMessage == null) {
-					_MaxMessage = GameObject.Instantiate(m_UnitMaxMessagePrefab) as GameObject;
+					_MaxMessage = GameObject.Instantiate(m_UnitMaxMessagePrefab);
 				}
 			} else if(sender.sendToBarrack) {    // パーティ上限の場合 メッセージ
 				if(_MaxMessage == null) {
-					_MaxMessage = GameObject.Instantiate(m_PartyMaxMessagePrefab) as GameObject;
+					_MaxMessage = GameObject.Instantiate(m_PartyMaxMessagePrefab);
 				}
 			}
 		}
@@ -887,7 +887,7 @@ public class ResultInterfaceController : MonoBehaviour
 
 		// Respect points are appended only for helpers who are in the player's friend list. Index
 		// i matches the slot that shows that helper's name.
-		for(int ii = Mathf.Min(_friendlist.Length, m_StageFriends.Length), i = 0; i < ii; i++) {
+		for(int friendCount = Mathf.Min(_friendlist.Length, m_StageFriends.Length), i = 0; i < friendCount; i++) {
 			foreach(Friend user in Player.friends) {
 				if(user.id == _friendlist[i].id) {
 					Debug.Log("unid=" + user.id + " | frind=" + _friendlist[i].id + " | index=" + i);
@@ -904,7 +904,6 @@ public class ResultInterfaceController : MonoBehaviour
 	/// </summary>
 	public void SetRewardIcons(Reward[] rewards, ref int res_party_space, ref int res_unit_space) {
 		// nullを含む配列に対して飛び飛びに初期化するのは難しいので、config,torpheaが0の報酬は除外しておく
-		// fix #5012
 		int rewardCount = 0;
 		foreach(var reward in rewards) {
 			// Gold entries with treasure -1 are skipped in both the count and the placement loop,
@@ -919,7 +918,6 @@ public class ResultInterfaceController : MonoBehaviour
 		int rewardIndex = 0;
 		foreach(var reward in rewards) {
 			// nullを含む配列に対して飛び飛びに初期化するのは難しいので、config,torpheaが0の報酬は除外しておく
-			// fix #5012
 			if(reward.type == RewardType.Gold && reward.treasure == -1) {
 				continue;
 			}
@@ -974,7 +972,6 @@ public class ResultInterfaceController : MonoBehaviour
 	/// </summary>
 	public void SetFirstRewardIcons(Reward[] rewards, ref int res_party_space, ref int res_unit_space) {
 		// nullを含む配列に対して飛び飛びに初期化するのは難しいので、config,torpheaが0の報酬は除外しておく
-		// fix #5012
 		int rewardCount = 0;
 		foreach(var reward in rewards) {
 			if(reward.type == RewardType.Gold && reward.treasure == -1) {
@@ -986,7 +983,6 @@ public class ResultInterfaceController : MonoBehaviour
 		int index = 0;
 		foreach(var reward in rewards) {
 			// nullを含む配列に対して飛び飛びに初期化するのは難しいので、config,torpheaが0の報酬は除外しておく
-			// fix #5012
 			if(reward.type == RewardType.Gold && reward.treasure == -1) {
 				continue;
 			}
@@ -1179,8 +1175,8 @@ public class ResultInterfaceController : MonoBehaviour
 			}
 		}
 
-		GameObject rewardDlg = GameObject.Instantiate(m_RaidRewardDlgSimple)as GameObject;
-		RaidRewardDialog dlg = rewardDlg.GetComponent<RaidRewardDialog>() as RaidRewardDialog;
+		GameObject rewardDlg = GameObject.Instantiate(m_RaidRewardDlgSimple);
+		RaidRewardDialog dlg = rewardDlg.GetComponent<RaidRewardDialog>();
 		dlg.OpenResultEventPoint(res, StageLoader.gameInfo);
 
 		// This links the dialog back to this controller by object and type name.

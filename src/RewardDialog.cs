@@ -181,20 +181,20 @@ public class RewardDialog : MonoBehaviour
 			Debug.Log("Reward");
 
 			// 開始ループ
-			foreach (Reward dammy in _Reward)
+			foreach (Reward reward in _Reward)
 			{
 				// A prefab without RewardContent stops the whole list and keeps the items already
 				// added.
-				GameObject tmp = (GameObject)Instantiate(_ContentPrefab);
-				if (tmp.GetComponent<RewardContent>() == null)
+				GameObject contentObject = Instantiate(_ContentPrefab);
+				if (contentObject.GetComponent<RewardContent>() == null)
 				{
-					Destroy(tmp);
+					Destroy(contentObject);
 					yield break;
 				}
-				tmp.transform.parent = _ContentParent.transform;
+				contentObject.transform.parent = _ContentParent.transform;
 
-				RewardContent tmpContent = tmp.GetComponent<RewardContent>();
-				tmpContent.Set_Reward(dammy);
+				RewardContent content = contentObject.GetComponent<RewardContent>();
+				content.Set_Reward(reward);
 				RewardDialog.instance.Reposition();
 
 				// One row is added per frame, and the grid is repositioned after each row.
@@ -209,37 +209,37 @@ public class RewardDialog : MonoBehaviour
 			bool isListFirst = true;
 
 			// 開始ループ
-			foreach (RewardDataTroopsWork dammy in _RewardWork)
+			foreach (RewardDataTroopsWork work in _RewardWork)
 			{
-				string workname = dammy.requestname;
+				string workname = work.requestname;
 				Debug.Log("Reward:workname=" + workname);
 
 				bool isFirst = true;
 
-				foreach (Reward tmpReward in dammy.reward)
+				foreach (Reward reward in work.reward)
 				{
-					GameObject tmp = (GameObject)Instantiate(_ContentPrefab);
-					if (tmp.GetComponent<RewardContent>() == null)
+					GameObject contentObject = Instantiate(_ContentPrefab);
+					if (contentObject.GetComponent<RewardContent>() == null)
 					{
-						Destroy(tmp);
+						Destroy(contentObject);
 						yield break;
 					}
-					tmp.transform.parent = _ContentParent.transform;
+					contentObject.transform.parent = _ContentParent.transform;
 
-					RewardContent tmpContent = tmp.GetComponent<RewardContent>();
+					RewardContent content = contentObject.GetComponent<RewardContent>();
 					if (isFirst)
 					{
-						tmpContent.Set_Reward(tmpReward, workname);
+						content.Set_Reward(reward, workname);
 						// ypos is lowered before placement, so each row sits one step under the
 						// previous one; the step is the title size for a group's first row and the
 						// plain size for the others.
-						ypos -= tmpContent._TitleEnableSize;
+						ypos -= content._TitleEnableSize;
 						isFirst = false;
 					}
 					else
 					{
-						tmpContent.Set_Reward(tmpReward);						
-						ypos -= tmpContent._TitleDisableSize;
+						content.Set_Reward(reward);						
+						ypos -= content._TitleDisableSize;
 					}
 
 					// The very first row of the whole list is pinned to 0, no matter which size
@@ -249,7 +249,7 @@ public class RewardDialog : MonoBehaviour
 						isListFirst = false;
 					}
 
-					tmpContent.transform.localPosition = new Vector3(0,ypos,0);
+					content.transform.localPosition = new Vector3(0,ypos,0);
 				}
 
 				// Without autoReposition the grid is switched off, so it cannot overwrite the

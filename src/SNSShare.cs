@@ -193,15 +193,13 @@ public class SNSShare : MonoBehaviour
         if (MstMessage.instance.Search(messageId) != null)
         {
             title = MstMessage.instance.Search(messageId).title;
-			int messageID = messageId;
-
 			Dictionary<string, string> replacement = new Dictionary<string, string>();
 
 			// Placeholders filled into the message template.
 			replacement.Add ( "UserID"  ,Player.user.id.ToString() );
 			replacement.Add ( "FriendCode", _FriendCode );
 	
-            msg = MessageManager.GetMessage( messageID,replacement);
+            msg = MessageManager.GetMessage( messageId,replacement);
         }
         else
         {

@@ -95,8 +95,8 @@ public static class SPlayerPrefs
 						throw new Exception();
 					}
 
-					int num = reader.ReadInt32( );
-					for( int i = 0; i < num; i++ ){
+					int count = reader.ReadInt32( );
+					for( int i = 0; i < count; i++ ){
 						string key = reader.ReadString( );
 						if( vals.ContainsKey( key ) ){
 							throw new Exception();

@@ -7,12 +7,12 @@ using UnityEngine;
 /// </summary>
 public class SleepLock : IDisposable
 {
-    private bool f = false;
+    private bool m_Held = false;
 
     public SleepLock()
     {
         ScreenCenter.IncSleepLock();
-        f = true;
+        m_Held = true;
     }
 
     /// <summary>
@@ -20,18 +20,18 @@ public class SleepLock : IDisposable
     /// </summary>
     ~SleepLock()
     {
-        if (f)
+        if (m_Held)
         {
-            f = false;
+            m_Held = false;
             ScreenCenter.RequestDecSleepLock();
         }
     }
 
     public void Dispose()
     {
-        if (f)
+        if (m_Held)
         {
-            f = false;
+            m_Held = false;
             ScreenCenter.DecSleepLock();
         }
     }
@@ -72,8 +72,8 @@ public static class ScreenCenter
     /// </summary>
     public static void FlashCounter()
     {
-        int x = Interlocked.Exchange(ref RequestDecSleepLockCount, 0);
-        for (int i = 0; i < x; ++i)
+        int requestCount = Interlocked.Exchange(ref RequestDecSleepLockCount, 0);
+        for (int i = 0; i < requestCount; ++i)
         {
             DecSleepLock();
         }

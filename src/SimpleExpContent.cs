@@ -125,24 +125,24 @@ public class SimpleExpContent : MonoBehaviour {
         // by zero.
         if (beExp != 0)
         {
-            float tmp = before.exp;
+            float exp = before.exp;
             float next = beExp;
-            float parse = tmp / next;
+            float ratio = exp / next;
             // Percent of the current level. Example: exp 30 of 120 needed gives 25.
-            beforeLevelExp = (int)(parse * 100);
+            beforeLevelExp = (int)(ratio * 100);
         }
         int afterLevelExp = (after.level - before.level) * 100;
         if (afExp != 0)
         {
-            float tmpA = after.exp;
+            float expA = after.exp;
             float nextA = afExp;
-            float parseA = tmpA / nextA;
-            Debug.Log("afterTmp=" + parseA);
-            parseA = parseA * 100;
+            float ratioA = expA / nextA;
+            Debug.Log("afterTmp=" + ratioA);
+            ratioA = ratioA * 100;
             // Each gained level adds a full 100. Example: before level 3, after level 5 with 50%
             // gives 2*100+50 = 250.
             afterLevelExp = (after.level - before.level) * 100;
-            afterLevelExp += (int)parseA;
+            afterLevelExp += (int)ratioA;
         }
 
         Debug.Log("Aexp=" + after.exp +",Bexp="+before.exp);

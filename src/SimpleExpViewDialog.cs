@@ -140,7 +140,7 @@ public class SimpleExpViewDialog : MonoBehaviour {
 		foreach(ExpWork workAfter in _Exp_After)
 		{	//経験値が変化したユニットの数だけループ
 
-			GameObject obj = (GameObject)Instantiate(_ContentPrefab);
+			GameObject obj = Instantiate(_ContentPrefab);
 			SimpleExpContent expContent = obj.GetComponent<SimpleExpContent>();
 
 			// A prefab without SimpleExpContent aborts the whole fill, so no reposition happens.

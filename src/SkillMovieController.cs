@@ -234,12 +234,12 @@ public class SkillMovieController : MonoBehaviour
 	{
 		// Adds layer 15 to whatever mask is current; later mask assignments in ___Play drop it
 		// again.
-		m_MovieCamera.GetComponent<Camera>().cullingMask = m_MovieCamera.GetComponent<Camera>().cullingMask | (1 << 15);
+		m_MovieCamera.GetComponent<Camera>().cullingMask = m_MovieCamera.GetComponent<Camera>().cullingMask | LayerSettings.PLAYER_UNIT_MASK;
 	}
 
 	public void VisibleEnemy()
 	{
-		m_MovieCamera.GetComponent<Camera>().cullingMask = m_MovieCamera.GetComponent<Camera>().cullingMask | (1 << 16);
+		m_MovieCamera.GetComponent<Camera>().cullingMask = m_MovieCamera.GetComponent<Camera>().cullingMask | LayerSettings.ENEMY_UNIT_MASK;
 	}
 
 

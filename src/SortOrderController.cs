@@ -133,7 +133,7 @@ public class SortOrderController : MonoBehaviour {
 				if (_SortWindow != null) {
 					Object.Destroy (_SortWindow);
 				}
-				_SortWindow = Instantiate (_PrefabSortWindow2) as GameObject;
+				_SortWindow = Instantiate (_PrefabSortWindow2);
 				_Window = _SortWindow.GetComponent<SortOrderPanel> ();
 				// A window with its own UIRoot stays unparented so NGUI scaling is not nested.
 				if (! _Window.gameObject.GetComponent<UIRoot> ()) {
@@ -161,7 +161,7 @@ public class SortOrderController : MonoBehaviour {
 				if (_SortWindow != null) {
 						Object.Destroy (_SortWindow);
 				}
-				_SortWindow = Instantiate (_PrefabSortWindow) as GameObject;
+				_SortWindow = Instantiate (_PrefabSortWindow);
 				_Window = _SortWindow.GetComponent<SortOrderPanel> ();
 				if (! _Window.gameObject.GetComponent<UIRoot> ()) {
 					_SortWindow.transform.parent = this.transform;
@@ -222,8 +222,8 @@ public class SortOrderController : MonoBehaviour {
 		if (sortMask != -1) {
 			foreach (var e in _list)
 			{
-				int a = (int)e.Type;
-				int result = sortMask & a;
+				int typeMask = (int)e.Type;
+				int result = sortMask & typeMask;
 				if (result != 0){
 					e.SetEnabled(true);
 				}
@@ -238,8 +238,8 @@ public class SortOrderController : MonoBehaviour {
 		if (sortMask != -1) {
 			foreach (var e in _list)
 			{
-				int a = (int)e.Type;
-				int result = sortMask & a;
+				int typeMask = (int)e.Type;
+				int result = sortMask & typeMask;
 				if (result != 0){
 					e.SetEnabled(true);
 				}
@@ -254,8 +254,8 @@ public class SortOrderController : MonoBehaviour {
 		if (sortMask != -1) {
 			foreach (var e in _list)
 			{
-				int a = (int)e.Type;
-				int result = sortMask & a;
+				int typeMask = (int)e.Type;
+				int result = sortMask & typeMask;
 				if (result != 0){
 					e.SetEnabled(true);
 				}
@@ -272,9 +272,9 @@ public class SortOrderController : MonoBehaviour {
 		if (sortOrder != -1) {
 			foreach (var e in _list)
 			{
-				int a = (int)e.Type;
+				int order = (int)e.Type;
 				e.SetEnabled(false);
-				if ( sortOrder == a ) {
+				if ( sortOrder == order ) {
 					e.SetEnabled(true);
 				}
 			}
@@ -285,9 +285,9 @@ public class SortOrderController : MonoBehaviour {
 		if (sortType != -1) {
 			foreach (var e in _list)
 			{
-				int a = (int)e.Type;
+				int type = (int)e.Type;
 				e.SetEnabled(false);
-				if (sortType == a)
+				if (sortType == type)
 				{
 					e.SetEnabled(true);
 				}

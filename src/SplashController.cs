@@ -99,7 +99,7 @@ public class SplashController : MonoBehaviour
 		LoginController.Init();
 		ErrorLog.SSetUrl(string.Empty);
 		QualitySettings.vSyncCount = 0;
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Player.DEFAULTFRAMERATE;
 		Time.timeScale = 1.0f;
 
 		TextAsset ver = Resources.Load(clientVersionFilePath) as TextAsset;
@@ -122,7 +122,7 @@ public class SplashController : MonoBehaviour
 			MenuGameData.GetInstance().Suicide();
 		}
 
-		SoundManager.PlayBGM(0);
+		SoundManager.PlayBGM(SoundManager.BGM_NULL);
 		
 		// Builds without server selection pick the server here; with selection, the debug panel
 		// buttons call OnServer1..4 instead.

@@ -15,19 +15,19 @@ public class SplineTest : MonoBehaviour
 	/// <param name="curve">SplineCurve</param>
 	private void UpdateMesh(SplineCurve curve)
 	{
-		int num = m_Points.Length;        //Control points Count
+		int pointCount = m_Points.Length;        //Control points Count
 		int tes = 10;          //Subdivision points Count
 		
 		float percent = 1f / tes;     //Subdivision parameters
 
 		//Vertices
-		Vector3[] v = new Vector3[num * (tes + 1) * 2];
+		Vector3[] v = new Vector3[pointCount * (tes + 1) * 2];
 
 		//UV
-		Vector2[] UV = new Vector2[num * (tes + 1) * 2];
+		Vector2[] UV = new Vector2[pointCount * (tes + 1) * 2];
 
 		//Triangles
-		int[] tris = new int[num * 6 * tes];
+		int[] tris = new int[pointCount * 6 * tes];
 
 		// V grows 0.01 per unit travelled, one texture repeat per 100 units. Each segment's first
 		// sample repeats the previous one's last and adds zero distance, so V stays continuous.
@@ -41,7 +41,7 @@ public class SplineTest : MonoBehaviour
 		Vector3 point,nextPoint,direction,cross;
 		int t;
 		//Loop each control point
-		for (i = 0; i < num - 1; i++)               
+		for (i = 0; i < pointCount - 1; i++)               
 		{
 			// Each segment owns 2*(tes+1) vertices, so triangles never span two segments.
 			vCount = i * (tes + 1) * 2;

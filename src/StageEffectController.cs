@@ -44,12 +44,12 @@ public class StageEffectController : MonoBehaviour
             instance = this;
         }
 
-        _Intensiveline_In = (GameObject)GameObject.Instantiate(Intensiveline_In);
+        _Intensiveline_In = GameObject.Instantiate(Intensiveline_In);
         if ( null != _Intensiveline_In)
         {
             _Intensiveline_In.active = false;
         }
-        _Intensiveline_Out = (GameObject)GameObject.Instantiate(Intensiveline_Out);
+        _Intensiveline_Out = GameObject.Instantiate(Intensiveline_Out);
         if( null != _Intensiveline_Out)
         {
             _Intensiveline_Out.active = false;
@@ -187,25 +187,25 @@ public class StageEffectController : MonoBehaviour
         Time.timeScale = SlowSpeed_1;
         Mathf.Clamp(Time.timeScale, 0.1f, 1f);
 
-        ParticleSystem ppp_In = null;
+        ParticleSystem particleIn = null;
         if ( null != _Intensiveline_In)
         {
-            ppp_In = _Intensiveline_In.GetComponentInChildren<ParticleSystem>();
+            particleIn = _Intensiveline_In.GetComponentInChildren<ParticleSystem>();
         }
-        if ( null != ppp_In)
+        if ( null != particleIn)
         {
-            ppp_In.time = 0;
+            particleIn.time = 0;
         }
 
-        ParticleSystem ppp_Out = null;
+        ParticleSystem particleOut = null;
         if (null != _Intensiveline_Out)
         {
-            ppp_Out = _Intensiveline_Out.GetComponentInChildren<ParticleSystem>();
+            particleOut = _Intensiveline_Out.GetComponentInChildren<ParticleSystem>();
         }
-        if ( null != ppp_Out)
+        if ( null != particleOut)
         {
-            ppp_Out.time = 0;
-            ppp_Out.gameObject.active = false;
+            particleOut.time = 0;
+            particleOut.gameObject.active = false;
         }
 
         // Play In
@@ -225,11 +225,11 @@ public class StageEffectController : MonoBehaviour
                 break;
             }
 
-            if ( null != ppp_In)
+            if ( null != particleIn)
             {
                 // Particles are stepped by hand on unscaled time so the lines move at full speed
                 // during slow motion.
-                ppp_In.Simulate(Time.unscaledDeltaTime, true, false);
+                particleIn.Simulate(Time.unscaledDeltaTime, true, false);
             }
 
             Clip_In.SampleAnimation(gameObject, fDelta);
@@ -257,9 +257,9 @@ public class StageEffectController : MonoBehaviour
             {
                 _Intensiveline_Out.active = true;
             }
-            if ( null != ppp_Out)
+            if ( null != particleOut)
             {
-                ppp_Out.gameObject.active = true;
+                particleOut.gameObject.active = true;
             }
             for (float fDelta = 0; fDelta < Clip_Out.length; fDelta += Time.unscaledDeltaTime * fCameraSpeed)
             {
@@ -268,13 +268,13 @@ public class StageEffectController : MonoBehaviour
                     break;
                 }
 
-                if (null != ppp_In)
+                if (null != particleIn)
                 {
-                    ppp_In.Simulate(Time.unscaledDeltaTime, true, false);
+                    particleIn.Simulate(Time.unscaledDeltaTime, true, false);
                 }
-                if (null != ppp_Out)
+                if (null != particleOut)
                 {
-                    ppp_Out.Simulate(Time.unscaledDeltaTime, true, false);
+                    particleOut.Simulate(Time.unscaledDeltaTime, true, false);
                 }
 
                 Clip_Out.SampleAnimation(gameObject, fDelta);

@@ -303,8 +303,8 @@ public class StageInterfaceController : MonoBehaviour
     public	void	InstantiateSkillButton(UnitController target)
     {
         GameObject go = Util.Instantiate(skillButton, mainPanel);
-        var obj = go.GetComponent<SkillButton>();
-        obj.Init( target );
+        var button = go.GetComponent<SkillButton>();
+        button.Init( target );
         FellowObject fellowObject = go.GetComponent<FellowObject>();
         fellowObject.target = target.cachedTransform;
     }
@@ -791,7 +791,7 @@ public class StageInterfaceController : MonoBehaviour
         Vector3 v = new Vector3(UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(-0.25f, 0.25f));
         // The popup is instantiated without a parent and positioned at the target's world position
         // plus up to 0.25 random offset per axis, so overlapping hits spread apart.
-        GameObject gob = UnityEngine.Object.Instantiate(popupDamageLabel) as GameObject;
+        GameObject gob = UnityEngine.Object.Instantiate(popupDamageLabel);
         gob.transform.localPosition = target.transform.position + v;
         PopupDamageLabel pdl = gob.GetComponent<PopupDamageLabel>();
         pdl.Init(damage, isEnemy, tagHit);
@@ -990,9 +990,9 @@ public class StageInterfaceController : MonoBehaviour
     void Update()
     {
         //リザルトの表示できるはずのない状態の時に表示中なら事故だからTrue
-        bool _IsVictoryOrDefeat = GameController.instance.state == GameController.State.Defeat || GameController.instance.state == GameController.State.Victory;
+        bool isVictoryOrDefeat = GameController.instance.state == GameController.State.Defeat || GameController.instance.state == GameController.State.Victory;
         // Fairy messages are hidden whenever the game is in victory or defeat.
-        fairyRoot.SetActive(!_IsVictoryOrDefeat);
+        fairyRoot.SetActive(!isVictoryOrDefeat);
 
         // ゲーム中でないならキープ。
         if(GameController.instance.state != GameController.State.InGame ||
@@ -1108,7 +1108,7 @@ public class StageInterfaceController : MonoBehaviour
         {
             leaderSkillButton.SetActive (false);
         }
-        else if (_IsVictoryOrDefeat)	// リザルトの表示できるはずのない状態
+        else if (isVictoryOrDefeat)	// リザルトの表示できるはずのない状態
         {
             leaderSkillButton.SetActive (false);
         }
@@ -1312,11 +1312,11 @@ public class StageInterfaceController : MonoBehaviour
         GameObject obj;
         if(!uc.isEnemy)
         {
-            obj = UnityEngine.Object.Instantiate( UnitDeadPrefab ) as GameObject;
+            obj = UnityEngine.Object.Instantiate( UnitDeadPrefab );
         }
         else
         {
-            obj = UnityEngine.Object.Instantiate( EnemyDeadPrefab ) as GameObject;
+            obj = UnityEngine.Object.Instantiate( EnemyDeadPrefab );
         }
 
         // Setting parent directly keeps world position; the banner lands under the top front

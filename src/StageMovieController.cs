@@ -499,7 +499,7 @@ public class StageMovieController : MonoBehaviour
 
 		// Events run on a clone of the movie. Paths it animates and edits made during play leave
 		// the source asset untouched.
-		StageMovie demo = (UnityEngine.Object.Instantiate(_demo.gameObject) as GameObject).GetComponent<StageMovie>();
+		StageMovie demo = UnityEngine.Object.Instantiate(_demo.gameObject).GetComponent<StageMovie>();
 		if (m_DebugPlaying) {
 			StageMovie[] targets = demo.gameObject.GetComponentsInChildren<StageMovie>();
 			for (int i = 0; i < targets.Length; ++i) {
@@ -550,7 +550,7 @@ public class StageMovieController : MonoBehaviour
 			// The fairy is copied, not moved, so the real one keeps its state. Its animations and
 			// particles get real-time drivers because time is stopped.
 			GameObject go = ModelTool.CopyModel(GameController.instance.fairy.gameObject);
-			NGUITools.SetLayer(go, 0);
+			NGUITools.SetLayer(go, LayerSettings.DEFAULT);
 			go.transform.parent = m_ObjectRoot.transform;
 			go.transform.localPosition = GameController.instance.fairy.gameObject.transform.position;
 			go.transform.localRotation = GameController.instance.fairy.gameObject.transform.rotation;
@@ -578,10 +578,10 @@ public class StageMovieController : MonoBehaviour
 		m_PrefabBag.Clear();
 		// Every unit on both sides is copied. The copies start hidden and are grouped by enemy,
 		// NPC or player, checked in that order.
-		List<UnitController> tmp = new List<UnitController>();
-		tmp.AddRange(GameController.instance.GetUnits(true));
-		tmp.AddRange(GameController.instance.GetUnits(false));
-		foreach (UnitController uc in tmp) {
+		List<UnitController> units = new List<UnitController>();
+		units.AddRange(GameController.instance.GetUnits(true));
+		units.AddRange(GameController.instance.GetUnits(false));
+		foreach (UnitController uc in units) {
 			UnitBag ub = new UnitBag();
 			ub.unit = uc;
 			ub.obj = ModelTool.CopyModel(uc.gameObject);
@@ -594,7 +594,7 @@ public class StageMovieController : MonoBehaviour
 					break;
 				}
 			}
-			NGUITools.SetLayer(ub.obj, 0);
+			NGUITools.SetLayer(ub.obj, LayerSettings.DEFAULT);
 			ub.obj.transform.parent = m_ObjectRoot.transform;
 			ub.obj.transform.localPosition = uc.gameObject.transform.position;
 			ub.obj.transform.localRotation = uc.gameObject.transform.rotation;
@@ -804,7 +804,7 @@ public class StageMovieController : MonoBehaviour
 	/// Shows or hides all copies in one group at once. Shown units restart on their idle motion.
 	/// For the Fairy target it also turns tracing of the leader on or off.
 	/// </summary>
-	private IEnumerator FuncVisible(MovieEvent ev, bool v)
+	private IEnumerator FuncVisible(MovieEvent ev, bool visible)
 	{
 		List<UnitBag> unitBag;
 		switch (ev.visibleTarget) {
@@ -823,7 +823,7 @@ public class StageMovieController : MonoBehaviour
 		}
 		for (int i = 0, end = unitBag.Count; i < end; ++i) {
 			UnitBag ub = unitBag[i];
-			if (v) {
+			if (visible) {
 				ub.obj.SetActive(true);
 				foreach (RealTimeAnimation anim in ub.obj.GetComponentsInChildren<RealTimeAnimation>()) {
 					anim.CrossFade(Util.ClipName(ub.unit.normalMotion.idle), 0.0f);
@@ -834,7 +834,7 @@ public class StageMovieController : MonoBehaviour
 		}
 
 		if (ev.visibleTarget == MovieEvent.VisibleTarget.Fairy && m_Fairy != null) {
-			if (v) {
+			if (visible) {
 				m_Fairy.gameObject.SetActive(true);
 				m_Fairy.trace = true;
 			} else {
@@ -922,7 +922,7 @@ public class StageMovieController : MonoBehaviour
 		} else if (Map.instance != null && Map.instance.mstStage != null) {
 			SoundManager.PlayBGM(Map.instance.mstStage.bgmId);
 		} else {
-			SoundManager.PlayBGM(0);
+			SoundManager.PlayBGM(SoundManager.BGM_NULL);
 		}
 		yield return null;
 	}
@@ -954,7 +954,7 @@ public class StageMovieController : MonoBehaviour
 	private IEnumerator FuncPrefabCreate(MovieEvent ev)
 	{
 		if(ev.prefab != null) {
-			GameObject go = UnityEngine.Object.Instantiate(ev.prefab) as GameObject;
+			GameObject go = UnityEngine.Object.Instantiate(ev.prefab);
 			if(go != null) {
 				m_PrefabBag.Add(go);
 				StageMovieTag smt = go.AddComponent<StageMovieTag>();
@@ -1935,8 +1935,8 @@ public class StageMovieController : MonoBehaviour
         if (_AutoTapSwitch == null) { return; }
         _AutoTapSwitch.ConditionFor_IsAuto(true);
         
-        GameOption _GameOption = GameOptionManager.GetGameOption();
-        bool isAutoTapUse = _GameOption._AutoTapUse;
+        GameOption gameOption = GameOptionManager.GetGameOption();
+        bool isAutoTapUse = gameOption._AutoTapUse;
         _AutoTapSwitch.SetAutoTapInit(isAutoTapUse, 2);
 
         bool isView = _AutoTapSwitch.ConditionFor_IsView();
@@ -1951,9 +1951,9 @@ public class StageMovieController : MonoBehaviour
     private void OnClickAutoTap()
     {
         bool isAutoTapUse = _AutoTapSwitch.GetAutoTapUse();
-        GameOption _GameOption = GameOptionManager.GetGameOption();
+        GameOption gameOption = GameOptionManager.GetGameOption();
         {
-            _GameOption._AutoTapUse = isAutoTapUse;
+            gameOption._AutoTapUse = isAutoTapUse;
             GameOptionManager.instance.SaveData();
         }
     }
@@ -1961,8 +1961,8 @@ public class StageMovieController : MonoBehaviour
     private void AutoTapOFF()
     {
         if (_AutoTapSwitch.IsView == false) { return; }
-        GameOption _GameOption = GameOptionManager.GetGameOption();
-        _GameOption._AutoTapUse = false;
+        GameOption gameOption = GameOptionManager.GetGameOption();
+        gameOption._AutoTapUse = false;
         GameOptionManager.instance.SaveData();
     }
 }

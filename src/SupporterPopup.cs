@@ -30,9 +30,9 @@ public class SupporterPopup : MonoBehaviour
         return m_IconLoading || m_ModelLoading;
     }
 
-    public void SetEnable(bool f)
+    public void SetEnable(bool enable)
     {
-        m_Enable = f;
+        m_Enable = enable;
     }
 
     public bool GetEnable()
@@ -139,7 +139,7 @@ public class SupporterPopup : MonoBehaviour
         else if (voice != null)
         {
             List<string> voices = new List<string>();
-            string str = string.Empty;
+            string voiceName = string.Empty;
             if (!string.IsNullOrEmpty(voice.voiceSortieA))
             {
                 voices.Add(voice.voiceSortieA);
@@ -158,15 +158,15 @@ public class SupporterPopup : MonoBehaviour
             {
                 Debug.Log("Count:" + voices.Count + "|" + param.name);
 
-                int num = UnityEngine.Random.Range(0, voices.Count);
-                str = voices[num];
+                int voiceIndex = UnityEngine.Random.Range(0, voices.Count);
+                voiceName = voices[voiceIndex];
 
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(voiceName))
                 {
-                    m_VoiceClip.m_ClipName = "Voice_" + str;
+                    m_VoiceClip.m_ClipName = "Voice_" + voiceName;
                     m_VoiceClip.PreLoad();
 
-                    Debug.Log("voicename:"+str);
+                    Debug.Log("voicename:"+voiceName);
                 }
             }
             voices.Clear();

@@ -54,7 +54,7 @@ public class TapWindow : MonoBehaviour
 	public static TapWindow CreateInstance(string prefabName) 
 	{
 		// Replaces _Instance without destroying any earlier one.
-		_Instance = Instantiate( (GameObject)Resources.Load(prefabName) ) as GameObject;
+		_Instance = Instantiate( (GameObject)Resources.Load(prefabName) );
 		return _Instance.GetComponent<TapWindow>();
 	}
 	
@@ -129,8 +129,8 @@ public class TapWindow : MonoBehaviour
 		int nHeight = m_BaseLabel.height;
 
 		
-		nWidth += (int)(32);
-		nHeight += (int)(14);
+		nWidth += 32;
+		nHeight += 14;
 
 		m_BaseWindow.width = nWidth;
 		m_BaseWindow.height = nHeight;

@@ -9,8 +9,7 @@ public class TempSavaDataManager
 	public static string NowDate()
 	{
 		DateTime nowDateTime = DateTime.UtcNow.Add(new TimeSpan(9, 0, 0));
-		string now = nowDateTime.ToString("yyyy-MM-dd HH:mm:ss");
-		return now;
+		return nowDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 	}
 
 	public static bool CheckNoticeBoardLastupdate(int elapsedMinutes)

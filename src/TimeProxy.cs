@@ -64,8 +64,8 @@ public class TimeProxy : MonoBehaviour {
 	private static void Spawn()
 	{
 		var go = new GameObject("_TimeProxy_");
-		var temptePrefab = go.AddComponent<TimeProxy>();
-		temptePrefab.GetInstanceBeforeStart();
+		var proxy = go.AddComponent<TimeProxy>();
+		proxy.GetInstanceBeforeStart();
 	}
 	
 	void OnDestroy()

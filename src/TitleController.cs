@@ -67,17 +67,17 @@ public class TitleController : MonoBehaviour {
     TextAsset txtStage = Resources.Load (buildStageFilePath) as TextAsset;
     // Version text is built as "ver <client> build <build> <stage>"; all three text assets must
     // exist in Resources or .text throws.
-    string stageName = "ver " + txtClient.text.Trim() + " build " + txtBuild.text.Trim() + " " + txtStage.text.Trim ();
-    ErrorLog.SSetVersion(stageName);
+    string versionText = "ver " + txtClient.text.Trim() + " build " + txtBuild.text.Trim() + " " + txtStage.text.Trim ();
+    ErrorLog.SSetVersion(versionText);
 
-    version.text = stageName;
+    version.text = versionText;
 
     BannerOpen();
 
     QualitySettings.vSyncCount = 0;
-    Application.targetFrameRate = 30;
+    Application.targetFrameRate = Player.DEFAULTFRAMERATE;
     SceneFade.instance.StartSceneWithFadeIn();
-    SoundManager.PlayBGM(1);
+    SoundManager.PlayBGM(SoundManager.BGM_OPENING);
   }
 
   public void OnDevelopmentServer1ButtonClicked () {
@@ -463,9 +463,9 @@ public class TitleController : MonoBehaviour {
   }
 
   public void BannerOpen() {
-    Vector2 a = VelnelinHandler.GetBannerSize();
+    Vector2 bannerSize = VelnelinHandler.GetBannerSize();
     // Centres the banner horizontally at the top of the screen.
-    VelnelinHandler.OpenBanner((Screen.width - a.x) / 2f, 0);
+    VelnelinHandler.OpenBanner((Screen.width - bannerSize.x) / 2f, 0);
   }
 
   public void OnButton_OfficialSite() {

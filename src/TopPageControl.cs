@@ -67,7 +67,7 @@ public class TopPageControl : WindowControl
         m_Background.SetScroll(0.0f,m_PagePivots.Length);// スクロール値を表示数にあわせて設定
         UpdateVisibleControl();
         m_Background.NextBackground(0);
-        SoundManager.PlayBGM(3);
+        SoundManager.PlayBGM(SoundManager.BGM_MENU);
     }
 
     public override bool isNeedToPageOut(WinMoniker thisMoniker, WinMoniker nextMoniker)
@@ -92,7 +92,7 @@ public class TopPageControl : WindowControl
 
         // バックグラウンド設定
         m_Background.NextBackground(0);
-        SoundManager.PlayBGM(3);
+        SoundManager.PlayBGM(SoundManager.BGM_MENU);
     }
 
     public override bool PageIn(float dt, WinMoniker thisMoniker, bool skipTransition)

@@ -61,7 +61,7 @@ public class TreasureBoxController : MonoBehaviour
 	{
 		if (mimic != null)
 		{
-			GameObject go = Instantiate(UnitParam.instance.mimicAppear) as GameObject;
+			GameObject go = Instantiate(UnitParam.instance.mimicAppear);
 			go.transform.parent = mimic.transform;
 			go.transform.localScale = Vector3.one;
 			go.transform.localPosition = Vector3.zero;
@@ -106,12 +106,12 @@ public class TreasureBoxController : MonoBehaviour
 			}
 		}
 		
-		TreasureInfo i = treasures.Find(t => t.unitList.Contains(unit));
-		if (i == null)
+		TreasureInfo info = treasures.Find(t => t.unitList.Contains(unit));
+		if (info == null)
 			return;
 		
 		// A box spawns only once every unit in the group is dead.
-		if ((i.treasure != null) && (i.unitList.Find(u => !u.isDead) == null))
+		if ((info.treasure != null) && (info.unitList.Find(u => !u.isDead) == null))
 		{
 			Vector3 p = GameController.instance.centerUnit.GetNavigationPoint(treasureDistance);
 			Quaternion q;
@@ -122,14 +122,14 @@ public class TreasureBoxController : MonoBehaviour
 			// The treasure's rarity indexes TreasureBox, so the array needs an entry for every
 			// rarity value.
 			GameObject go = Instantiate(
-				TreasureBox[i.treasure.rarity],
+				TreasureBox[info.treasure.rarity],
 				p, q) as GameObject;
 			TreasureBox box = go.GetComponent<TreasureBox> ();
-			box.treasure = i.treasure;
+			box.treasure = info.treasure;
 			
-			if (i.mimic != null)
+			if (info.mimic != null)
 			{
-				box.mimic = i.mimic;
+				box.mimic = info.mimic;
 			}
 		}
 	}

@@ -120,7 +120,7 @@ public class TroopsListView : SubPageContent
 
         //
         // ソート設定の読み込み
-        GameOption.SortMenuType soty_type = GameOption.SortMenuType.UnitList;
+        GameOption.SortMenuType sortMenuType = GameOption.SortMenuType.UnitList;
         // Defaults are restored first so that values from an earlier visit do not carry over when
         // no GameOption exists.
         _SortMaskUnit = SortMaskUnit.DefaultALL;
@@ -129,9 +129,9 @@ public class TroopsListView : SubPageContent
 
         if (GameOptionManager.GetGameOption() != null)
         {
-            _SortMaskUnit = (SortMaskUnit)GameOptionManager.GetGameOption().GetSortMask(soty_type);
-            _SortOrder = (SortOrder)GameOptionManager.GetGameOption().GetSortOrder(soty_type);
-            _SortType = (SortType)GameOptionManager.GetGameOption().GetSortType(soty_type);
+            _SortMaskUnit = (SortMaskUnit)GameOptionManager.GetGameOption().GetSortMask(sortMenuType);
+            _SortOrder = (SortOrder)GameOptionManager.GetGameOption().GetSortOrder(sortMenuType);
+            _SortType = (SortType)GameOptionManager.GetGameOption().GetSortType(sortMenuType);
         }
 
         // This rebuilds the sorted unit list and calls FinishRegroup, which already runs
@@ -547,10 +547,9 @@ public class TroopsListView : SubPageContent
         }
 
         //ソートの保存
-        GameOption.SortMenuType soty_type = GameOption.SortMenuType.UnitList;
-         GameOption gameOptions2 = GameOptionManager.GetGameOption();
+        GameOption.SortMenuType sortMenuType = GameOption.SortMenuType.UnitList;
         // Saved under SortMenuType.UnitList, the same key BeginPageIn reads back.
-        gameOptions2.SetSortMenuData(soty_type, (int)_SortMaskUnit, (int)_SortOrder, (int)_SortType);
+        GameOptionManager.GetGameOption().SetSortMenuData(sortMenuType, (int)_SortMaskUnit, (int)_SortOrder, (int)_SortType);
 
         // メニューを閉じる
         order.ClosePanel();

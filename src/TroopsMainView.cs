@@ -244,9 +244,9 @@ public class TroopsMainView : SubPageContent
 		RaycastHit hit;
 		// The layer mask is a fixed bit set. Only hits on those layers count as taps on a unit or
 		// on the floor.
-		if(Physics.Raycast(ray, out hit, 1000f,8404992))
+		if(Physics.Raycast(ray, out hit, 1000f,LayerSettings.FIELD_MASK | LayerSettings.UNIT_WALK_MASK))
 		{
-			if(hit.collider.gameObject.layer == (int)LayerSettings.UNIT_WALK)
+			if(hit.collider.gameObject.layer == LayerSettings.UNIT_WALK)
 			{
 				//キャラクター選択
 				//チャプターメニューと同じものを使いたいので、判定をコードにしました。
@@ -453,15 +453,13 @@ public class TroopsMainView : SubPageContent
 		
 		int unitRootInstanceID = m_UnitRoot.GetInstanceID();
 		
-		foreach(UnitPost tmp in m_PartyUnits)
+		foreach(UnitPost up in m_PartyUnits)
 		{
 			if(0 == m_PartyUnits.Count || null == m_UnitRoot || m_UnitRoot.GetInstanceID() != unitRootInstanceID)
 			{
 				Resources.UnloadUnusedAssets();
 				yield break;
 			}
-			
-			UnitPost up = tmp;
 			
 			UnitFactory.instance.CreateUnitPose(up.mstUnitId, up.position, up.rotation, up.weapon, up.avatar, (uc) => { 
 					if(null != uc)

@@ -185,54 +185,54 @@ public class TroopsWorkPartySelect : SubPageContent
 		
 		MenuGameData.GetInstance().InitUnitSortList(unitLists.ToArray(), null);
 
-		List<long> rename = new List<long>();
-		Unit tmpUnit;
-		MstUnit.Param tmpUnitParam;
+		List<long> pickupUnitIDs = new List<long>();
+		Unit unit;
+		MstUnit.Param unitParam;
 		
 		// Fairy, Summon and Material units cannot be chosen for patrol. Search results are not
 		// null-checked, so every listed ID must resolve.
 		foreach(long unitID in MenuGameData.GetInstance().UnitIDs)
 		{
-			tmpUnit = Player.SearchUnit(unitID);
-			tmpUnitParam = MstUnit.instance.Search(tmpUnit.mst_id);
-			if(tmpUnitParam.type == UnitType.Fairy)
+			unit = Player.SearchUnit(unitID);
+			unitParam = MstUnit.instance.Search(unit.mst_id);
+			if(unitParam.type == UnitType.Fairy)
 			{
 				continue;
 			}
-			if(tmpUnitParam.type == UnitType.Summon)
-			{
-				continue;
-			}
-			
-			if(tmpUnitParam.type == UnitType.Material)
+			if(unitParam.type == UnitType.Summon)
 			{
 				continue;
 			}
 			
-			rename.Add(tmpUnit.id);
+			if(unitParam.type == UnitType.Material)
+			{
+				continue;
+			}
+			
+			pickupUnitIDs.Add(unit.id);
 		}
 		
 		foreach(long unitID in MenuGameData.GetInstance().BilletIDs)
 		{
-			tmpUnit = Player.SearchUnit(unitID);
-			tmpUnitParam = MstUnit.instance.Search(tmpUnit.mst_id);
-			if(tmpUnitParam.type == UnitType.Fairy)
+			unit = Player.SearchUnit(unitID);
+			unitParam = MstUnit.instance.Search(unit.mst_id);
+			if(unitParam.type == UnitType.Fairy)
 			{
 				continue;
 			}
-			if(tmpUnitParam.type == UnitType.Summon)
-			{
-				continue;
-			}
-			
-			if(tmpUnitParam.type == UnitType.Material)
+			if(unitParam.type == UnitType.Summon)
 			{
 				continue;
 			}
 			
-			rename.Add(tmpUnit.id);
+			if(unitParam.type == UnitType.Material)
+			{
+				continue;
+			}
+			
+			pickupUnitIDs.Add(unit.id);
 		}
-		MenuGameData.GetInstance().InitPickupUnitList(rename);
+		MenuGameData.GetInstance().InitPickupUnitList(pickupUnitIDs);
 		
 		_CameraListView.ResetScrollArea(MenuGameData.GetInstance().PickupUnitIDs.Count);
 		_CameraListView.ContentUpdate();

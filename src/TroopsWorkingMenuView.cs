@@ -437,13 +437,11 @@ public class TroopsWorkingMenuView : SubPageContent
 			}
 			else if(secondsSum < 10)
 			{
-				string work = text;
-				text = work + minutesSum + ":0" + secondsSum;
+				text = text + minutesSum + ":0" + secondsSum;
 			}
 			else
 			{
-				string work = text;
-				text = work + minutesSum + ":" + secondsSum;
+				text = text + minutesSum + ":" + secondsSum;
 			}
 		}
 
@@ -546,15 +544,15 @@ public class TroopsWorkingMenuView : SubPageContent
 			SetLabelPattern_Waiting();
 
 			//格納してるリストの期待の新星リストを生成
-			long[] array = new long[5];
+			long[] unitIDs = new long[5];
 			// This copies the first five slots, zeros included, so empty positions keep their
 			// place. PartyUnitID must hold at least five entries. memberId, by contrast, drops
 			// zeros.
-			for (int i = 0; i < array.Length; ++i)
+			for (int i = 0; i < unitIDs.Length; ++i)
 			{
-				array[i] = TroopsWorkPartySelect.PartyUnitID[i];
+				unitIDs[i] = TroopsWorkPartySelect.PartyUnitID[i];
 			}
-			TroopsWorkPartySelect.SetUnitSelectData(array);
+			TroopsWorkPartySelect.SetUnitSelectData(unitIDs);
 
 			UnitIconUpdate();
 
@@ -728,21 +726,21 @@ public class TroopsWorkingMenuView : SubPageContent
 			List<Reward> getReward = new List<Reward>();
 
 			RewardDialog.instance.Open("労働報酬");
-			foreach (AutoWorkRewardlist parse in res.work_reward)
+			foreach (AutoWorkRewardlist workReward in res.work_reward)
 			{
 				Debug.LogWarning
-					("依頼名:" + parse.requestname
-					 + "\n達成回数:" + parse.runcount
-					 + "\n1回辺りの経験値:" + parse.exp
-					 + "\n1回辺りのゴールド:" + parse.gold);
+					("依頼名:" + workReward.requestname
+					 + "\n達成回数:" + workReward.runcount
+					 + "\n1回辺りの経験値:" + workReward.exp
+					 + "\n1回辺りのゴールド:" + workReward.gold);
 
-				foreach (Reward reward in parse.rewards)
+				foreach (Reward reward in workReward.rewards)
 				{
 					if (reward.type == RewardType.Gold)
 					{
 						// This scales the response's reward objects in place, as in
 						// OpenRewardDialog. Those objects are not reused after this dialog.
-						reward.amount = parse.gold * reward.amount;
+						reward.amount = workReward.gold * reward.amount;
 					}
 					getReward.Add(reward);
 				}
@@ -1168,25 +1166,25 @@ public class TroopsWorkingMenuView : SubPageContent
 		// fetched.
 		JsonRpc.AutoworkGet_rewardRes res = _KeepRes;
 		List<RewardDataTroopsWork> getRewardTroopsWork = new List<RewardDataTroopsWork>();
-		foreach (AutoWorkRewardlist parse in res.work_reward)
+		foreach (AutoWorkRewardlist workReward in res.work_reward)
 		{
 			Debug.LogWarning
-				("依頼名:" + parse.requestname
-				 + "\n達成回数:" + parse.runcount
-				 + "\n1回辺りの経験値:" + parse.exp
-				 + "\n1回辺りのゴールド:" + parse.gold);
+				("依頼名:" + workReward.requestname
+				 + "\n達成回数:" + workReward.runcount
+				 + "\n1回辺りの経験値:" + workReward.exp
+				 + "\n1回辺りのゴールド:" + workReward.gold);
 
 			List<Reward> getReward = new List<Reward>();
 			RewardDataTroopsWork work = new RewardDataTroopsWork();
-			work.requestname = parse.requestname;
+			work.requestname = workReward.requestname;
 			work.reward = new List<Reward>();
-			foreach (Reward reward in parse.rewards)
+			foreach (Reward reward in workReward.rewards)
 			{
 				if (reward.type == RewardType.Gold)
 				{
 					// This multiplies the amount inside the held response in place. Each response
 					// must pass through here only once, or the gold compounds.
-					reward.amount = parse.gold * reward.amount;
+					reward.amount = workReward.gold * reward.amount;
 				}
 				work.reward.Add(reward);
 			}
@@ -1289,11 +1287,11 @@ public class TroopsWorkingMenuView : SubPageContent
 		url = "http://www.game.example/upload/image/banner_kishidanunei.png";
 
 
-		BannerList worker = new BannerList();
-		worker.img_url = url;
-		worker.detail_url = "http://www.game.example/ingame/help/009.aspx";
-		worker.name = "騎士団運営について";
-		_NoticeLinkBanner.Init(null, worker, gameObject, "OnNoticeLinkBannerClicked");
+		BannerList banner = new BannerList();
+		banner.img_url = url;
+		banner.detail_url = "http://www.game.example/ingame/help/009.aspx";
+		banner.name = "騎士団運営について";
+		_NoticeLinkBanner.Init(null, banner, gameObject, "OnNoticeLinkBannerClicked");
 
 	}
 
