@@ -328,12 +328,12 @@ public class TutorialController : MonoBehaviour
 	public static ActionCommand[] ParseSyntax(string cmd)
 	{
 		string[] cmds = cmd.Split(';');
-		List<ActionCommand> sas = new List<ActionCommand>();
+		List<ActionCommand> commands = new List<ActionCommand>();
 		foreach (string s in cmds)
 		{
-			sas.Add(ParseCommand(s));
+			commands.Add(ParseCommand(s));
 		}
-		return sas.ToArray();
+		return commands.ToArray();
 	}
 	
 	/// <summary>
@@ -451,7 +451,7 @@ public class TutorialController : MonoBehaviour
 				{
 					if (id == ML.mid)
 					{
-						v1 = ML.clear == 1 ? 1 : 0;
+						v1 = ML.clear == (int)libMission.Mission.Clear.Success ? 1 : 0;
 						break;
 					}
 				}
@@ -473,7 +473,7 @@ public class TutorialController : MonoBehaviour
 				MstMap.Param map = stage != null ? GameInfo.StageMainMap(stage) : null;
 				if (map != null && (map.mapType == MapType.Normal || map.mapType == MapType.BattleRoyal || map.mapType == MapType.Boss || map.mapType == MapType.Movie || map.mapType == MapType.NormalRaid || map.mapType == MapType.MultiRaid))
 				{
-					int minPlayerUnit = MstStageManager.GetMaxPlayerUnit(stage);
+					int maxPlayerUnit = MstStageManager.GetMaxPlayerUnit(stage);
 					int maxFriendUnit = MstStageManager.GetMaxFriendUnit(stage);
 					int teamType = MstStageManager.GetTeamType(stage);
 					if (MenuGameData.GetInstance().TeamHistoris.ContainsKey(teamType))
@@ -485,20 +485,20 @@ public class TutorialController : MonoBehaviour
 							idx = 0;
 						}
 						Unit leaderUnit = null;
-						// The leader is the first slot, among the first minPlayerUnit slots, that
+						// The leader is the first slot, among the first maxPlayerUnit slots, that
 						// resolves to an owned unit.
-						for (int i = 0; i < minPlayerUnit; ++i)
+						for (int i = 0; i < maxPlayerUnit; ++i)
 						{
 							leaderUnit = Player.SearchUnit(MenuGameData.GetInstance().TeamHistoris[teamType].records[idx].units[i]);
 							if (leaderUnit != null)
 							{
-								int a = 1, b, c, d;
-								// The third out parameter receives the level-scaled max HP into a.
-								// a starts at 1 only because it is passed in the first position.
-								PlayerUtils.UnitLevelCorrelatedParameters(leaderUnit.mst_id, leaderUnit.level, true, out b, out c, out a, out d);
+								int maxHp = 1, maxLevel, limitBreakLevel, clippedLevel;
+								// The third out parameter receives the level-scaled max HP into maxHp.
+								// maxHp starts at 1 only because it is declared first.
+								PlayerUtils.UnitLevelCorrelatedParameters(leaderUnit.mst_id, leaderUnit.level, true, out maxLevel, out limitBreakLevel, out maxHp, out clippedLevel);
 								// This is the current HP as a whole percentage of the max. For
 								// example, 450 of 600 gives 75.
-								v1 = Player.UnitHP(leaderUnit, a) * 100 / a;
+								v1 = Player.UnitHP(leaderUnit, maxHp) * 100 / maxHp;
 								break;
 							}
 						}
@@ -592,10 +592,10 @@ public class TutorialController : MonoBehaviour
 		
 		if (callbackTarget.CompareTo(string.Empty) != 0)
 		{
-			GameObject gosm = GameObject.Find(callbackTarget);
-			if (gosm != null)
+			GameObject go = GameObject.Find(callbackTarget);
+			if (go != null)
 			{
-				gosm.SendMessage(callbackMethod, callbackParam, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage(callbackMethod, callbackParam, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		yield break;
@@ -659,10 +659,10 @@ public class TutorialController : MonoBehaviour
 				}
 				else if (I.function.CompareTo("ScriptDisable") == 0)
 				{
-					GameObject gosm = GameObject.Find(I.param1);
-					if (gosm != null)
+					GameObject go = GameObject.Find(I.param1);
+					if (go != null)
 					{
-						Behaviour bhvr = gosm.GetComponent(I.param2) as Behaviour;
+						Behaviour bhvr = go.GetComponent(I.param2) as Behaviour;
 						if (bhvr != null)
 						{
 							bhvr.enabled = false;
@@ -782,7 +782,7 @@ public class TutorialController : MonoBehaviour
 						m_ScreenMask = null;
 					}
 					
-					GameObject instance = GameObject.Instantiate(m_TutorialPopupPrefb) as GameObject;
+					GameObject instance = GameObject.Instantiate(m_TutorialPopupPrefb);
 					
 					int offsetY;
 					// param2 serves as both the vertical offset and the "NoSkip" switch. "NoSkip"
@@ -803,7 +803,7 @@ public class TutorialController : MonoBehaviour
 						m_ScreenMask = null;
 					}
 	
-					GameObject instance = GameObject.Instantiate(m_TutorialPopupTPrefb) as GameObject;
+					GameObject instance = GameObject.Instantiate(m_TutorialPopupTPrefb);
 					
 					int offsetY;
 					if (!int.TryParse(I.param2, out offsetY))
@@ -830,10 +830,10 @@ public class TutorialController : MonoBehaviour
 		{
 			if (m_CallbackTarget[i].CompareTo(string.Empty) != 0)
 			{
-				GameObject gosm = GameObject.Find(m_CallbackTarget[i]);
-				if (gosm != null)
+				GameObject go = GameObject.Find(m_CallbackTarget[i]);
+				if (go != null)
 				{
-					gosm.SendMessage(m_CallbackMethod[i], m_CallbackParam[i], SendMessageOptions.DontRequireReceiver);
+					go.SendMessage(m_CallbackMethod[i], m_CallbackParam[i], SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
@@ -852,7 +852,7 @@ public class TutorialController : MonoBehaviour
 	{
 		if (m_ScreenMask == null)
 		{
-			m_ScreenMask = GameObject.Instantiate((GameObject)Resources.Load ("Prefabs/ScreenMask")) as GameObject;
+			m_ScreenMask = GameObject.Instantiate((GameObject)Resources.Load ("Prefabs/ScreenMask"));
 		}
 	}
 	
@@ -1012,7 +1012,7 @@ public class TutorialController : MonoBehaviour
 			TutorialTag tag = kvp.Value.gameObject.GetComponent<TutorialTag>();
 			if (tag != null && tag.ID.CompareTo(without) == 0)
 			{
-				GameObject go = GameObject.Instantiate(m_TutorialCursorPrefb) as GameObject;
+				GameObject go = GameObject.Instantiate(m_TutorialCursorPrefb);
 				TutorialCursor cursor = go.GetComponent<TutorialCursor>();
 				UIButton[] buttons = kvp.Value.gameObject.GetComponents<UIButton>();
 				foreach (UIButton btn in buttons)
@@ -1048,11 +1048,11 @@ public class TutorialController : MonoBehaviour
 				GameObject popup;
 				if (bottomAncher)
 				{
-					popup = GameObject.Instantiate(m_TutorialPopupWithCursorPrefb) as GameObject;
+					popup = GameObject.Instantiate(m_TutorialPopupWithCursorPrefb);
 				}
 				else
 				{
-					popup = GameObject.Instantiate(m_TutorialPopupTWithCursorPrefb) as GameObject;
+					popup = GameObject.Instantiate(m_TutorialPopupTWithCursorPrefb);
 				}
 				
 				int	offset_y;
@@ -1095,7 +1095,7 @@ public class TutorialController : MonoBehaviour
 			}
 			if (node != null && node.Id == without)
 			{
-				GameObject go = GameObject.Instantiate(m_TutorialCursorPrefb) as GameObject;
+				GameObject go = GameObject.Instantiate(m_TutorialCursorPrefb);
 				TutorialCursor cursor = go.GetComponent<TutorialCursor>();
 				UIButton[] buttons = kvp.Value.gameObject.GetComponents<UIButton>();
 				foreach (UIButton btn in buttons)
@@ -1133,11 +1133,11 @@ public class TutorialController : MonoBehaviour
 					GameObject popup;
 					if (bottomAncher)
 					{
-						popup = GameObject.Instantiate(m_TutorialPopupWithCursorPrefb) as GameObject;
+						popup = GameObject.Instantiate(m_TutorialPopupWithCursorPrefb);
 					}
 					else
 					{
-						popup = GameObject.Instantiate(m_TutorialPopupTWithCursorPrefb) as GameObject;
+						popup = GameObject.Instantiate(m_TutorialPopupTWithCursorPrefb);
 					}
 					
 					int	offset_y;

@@ -47,22 +47,22 @@ public class TutorialCursor : MonoBehaviour
 		}
 
 		// スクリーン座標↓変換
-		var vector3 = camera_r.WorldToViewportPoint(m_Hook.transform.position);
+		var viewportPoint = camera_r.WorldToViewportPoint(m_Hook.transform.position);
 
 		var center = new Vector3(0.5f, 0.5f, 0.0f);
 		// At the exact viewport centre the direction below would be a zero vector, so the point is
 		// nudged upward first.
-		if ((vector3 - center).magnitude < 0.01f)
+		if ((viewportPoint - center).magnitude < 0.01f)
 		{
 			// 上を指させたいので調整
-			vector3.y += 0.01f;
+			viewportPoint.y += 0.01f;
 		}
 
 		// テキストの向きを中心から外向きに調整
-		var lookAt = Vector3.Scale(vector3 - new Vector3(0.5f, 0.5f, 0.0f), new Vector3(2.0f, 2.0f, 1.0f)).normalized;
+		var lookAt = Vector3.Scale(viewportPoint - new Vector3(0.5f, 0.5f, 0.0f), new Vector3(2.0f, 2.0f, 1.0f)).normalized;
 
 		// 回転軸をボタン座標↓移動
-		m_Pivot.transform.position = m_PivotCamera.ViewportToWorldPoint(vector3);
+		m_Pivot.transform.position = m_PivotCamera.ViewportToWorldPoint(viewportPoint);
 		// 回転軸を回転
 		m_Pivot.transform.up = lookAt;
 	}

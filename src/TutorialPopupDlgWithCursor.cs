@@ -181,21 +181,21 @@ public class TutorialPopupDlgWithCursor : MonoBehaviour
 		}
 
 		// スクリーン座標↓変換
-		var vector3 = camera_r.WorldToViewportPoint(m_Hook.transform.position);
+		var viewportPoint = camera_r.WorldToViewportPoint(m_Hook.transform.position);
 
 		var center = new Vector3(0.5f, 0.5f, 0.0f);
 		// The centre gives a zero direction, so the point is moved up to point upward instead.
-		if ((vector3 - center).magnitude < 0.01f)
+		if ((viewportPoint - center).magnitude < 0.01f)
 		{
 			// 上を指させたいので調整
-			vector3.y += 0.01f;
+			viewportPoint.y += 0.01f;
 		}
 
 		// テキストの向きを中心から外向きに調整
-		var lookAt = Vector3.Scale(vector3 - new Vector3(0.5f, 0.5f, 0.0f), new Vector3(2.0f, 2.0f, 1.0f)).normalized;
+		var lookAt = Vector3.Scale(viewportPoint - new Vector3(0.5f, 0.5f, 0.0f), new Vector3(2.0f, 2.0f, 1.0f)).normalized;
 
 		// 回転軸をボタン座標↓移動
-		m_Pivot.transform.position = m_PivotCamera.ViewportToWorldPoint(vector3);
+		m_Pivot.transform.position = m_PivotCamera.ViewportToWorldPoint(viewportPoint);
 		// 回転軸を回転
 		m_Pivot.transform.up = lookAt;
 	}

@@ -133,12 +133,12 @@ public class UIIcon : UIWidget
 			} else if (mIconDataRef != null) {
 				tex = mIconDataRef.Data.TextureRGB;
 			}
-			int x11 = ( tex == null ? mWidth : tex.width );
-			int y11 = ( tex == null ? mHeight : tex.height );
+			int texWidth = ( tex == null ? mWidth : tex.width );
+			int texHeight = ( tex == null ? mHeight : tex.height );
 			// An odd texture size trims the far edge by one texel, e.g. a 65-pixel texture in a
 			// 66-wide widget loses 66/65 units.
-			if((x11 & 1) != 0) x1 -= 1.0f/x11 * (float)mWidth;
-			if((y11 & 1) != 0) y1 -= 1.0f/y11 * (float)mHeight;
+			if((texWidth & 1) != 0) x1 -= 1.0f/texWidth * (float)mWidth;
+			if((texHeight & 1) != 0) y1 -= 1.0f/texHeight * (float)mHeight;
 			
 			return new Vector4(
 				(mDrawRegion.x == 0f ? x0 : Mathf.Lerp(x0, x1, mDrawRegion.x)),

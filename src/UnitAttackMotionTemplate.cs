@@ -23,7 +23,6 @@ public class UnitAttackMotionTemplate : UnitMotionTemplate
 	public bool Check()
 	{
 		// This always passes, since the attack settings are not validated.
-		bool attackCheck = true;
-		return attackCheck;
+		return true;
 	}
 }

@@ -48,7 +48,7 @@ public class UnitCardModelViewContent : SubPageContent {
 			// マスターモードに入っているユニットの情報
 			//
 			int mstUnitID = (int)MenuGameData.GetInstance().ForcusMasterUnitID;
-			UnitFactory.instance.CreateUnitForPreview(mstUnitID, Vector3.zero, Quaternion.identity, true, (MstWeapon.Param)null, (Avatar)null, OnLoadModel);
+			UnitFactory.instance.CreateUnitForPreview(mstUnitID, Vector3.zero, Quaternion.identity, true, null, null, OnLoadModel);
 
 		}
 		else {
@@ -105,10 +105,10 @@ public class UnitCardModelViewContent : SubPageContent {
 	/// Vertical drag is ignored.
 	/// </summary>
 	void OnDrag(Vector2 delta) {
-		Vector3 euraler = m_ModelPivot.transform.localRotation.eulerAngles;
+		Vector3 euler = m_ModelPivot.transform.localRotation.eulerAngles;
 
-		euraler.y += -delta.x;
+		euler.y += -delta.x;
 
-		m_ModelPivot.transform.localRotation = Quaternion.Euler(euraler);
+		m_ModelPivot.transform.localRotation = Quaternion.Euler(euler);
 	}
 }

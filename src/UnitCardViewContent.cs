@@ -41,7 +41,7 @@ public class UnitCardViewContent : SubPageContent {
 		Material[]   materialArray = mr.materials;
 		// Rarity is clamped to 1..8 so it maps to one of the eight cached frame slots. For
 		// example, rarity 0 uses slot 0 and rarity 12 uses slot 7.
-		int iconCardDataNumber	  =  Mathf.Max(1, Mathf.Min((int)mstUnit.rarity, 8));
+		int iconCardDataNumber	  =  Mathf.Max(1, Mathf.Min(mstUnit.rarity, 8));
 		// Each frame prefab is loaded from Resources once per rarity slot and cached for later
 		// visits.
 		if (m_UICardDataGo[ (iconCardDataNumber -1 )] == null) {

@@ -384,11 +384,11 @@ public class UnitController : UnitControllerBase, IDamageable
 
 	public void LevelSet(int _lvl)
 	{
-		int _maxHP, attack_max, level_max, Atackval;
+		int _maxHP, limitBreakLevel, clippedLevel, maxLevel;
 
-		PlayerUtils.UnitLevelCorrelatedParameters( entryUnit.mst_id, _lvl, entryUnit.LevelClip, out Atackval, out attack_max, out _maxHP, out level_max);
+		PlayerUtils.UnitLevelCorrelatedParameters( entryUnit.mst_id, _lvl, entryUnit.LevelClip, out maxLevel, out limitBreakLevel, out _maxHP, out clippedLevel);
 
-		level = level_max;
+		level = clippedLevel;
 		maxHP = _maxHP;
 		maxKnockbackPoint =
 			PlayerUtils.LerpByLevel(mstUnit.kp, mstUnit.maxKp, _lvl, entryUnit.limitBreakLevel, entryUnit.LevelClip);
@@ -549,7 +549,7 @@ public class UnitController : UnitControllerBase, IDamageable
 			int end = (attackFrame.end != 0) ? attackFrame.end : attackFrame.start + (int)(UnitParam.instance.meleeHitSpan * 30f);
 			for (int frameCount = attackFrame.start ; frameCount <= end; ++frameCount)
 			{
-				attackState.time = (float)(frameCount / 30f);
+				attackState.time = frameCount / 30f;
 				anim.Sample();
 				SampleAttackMoveSample(clipName, attackAnimation.clipNull);
 
@@ -626,21 +626,21 @@ public class UnitController : UnitControllerBase, IDamageable
 		if (isEnemy)
 		{
 			// Layers 16 and 18 are the enemy body and weapon layers; 15 and 17 are the player's.
-			NGUITools.SetLayer(gameObject, 16);
-			hitCollision.gameObject.layer = 16;
+			NGUITools.SetLayer(gameObject, LayerSettings.ENEMY_UNIT);
+			hitCollision.gameObject.layer = LayerSettings.ENEMY_UNIT;
 			if (rightWeapon != null)
-				rightWeapon.layer = 18;
+				rightWeapon.layer = LayerSettings.ENEMY_ATTACK;
 			if (leftWeapon != null)
-				leftWeapon.layer = 18;
+				leftWeapon.layer = LayerSettings.ENEMY_ATTACK;
 		}
 		else
 		{
-			NGUITools.SetLayer(gameObject, 15);
-			hitCollision.gameObject.layer = 15;
+			NGUITools.SetLayer(gameObject, LayerSettings.PLAYER_UNIT);
+			hitCollision.gameObject.layer = LayerSettings.PLAYER_UNIT;
 			if (rightWeapon != null)
-				rightWeapon.layer = 17;
+				rightWeapon.layer = LayerSettings.PLAYER_ATTACK;
 			if (leftWeapon != null)
-				leftWeapon.layer = 17;
+				leftWeapon.layer = LayerSettings.PLAYER_ATTACK;
 		}
 		// Destination is set only while no complete path exists, so the agent has one.
 		if (agent.pathStatus != NavMeshPathStatus.PathComplete)
@@ -680,7 +680,7 @@ public class UnitController : UnitControllerBase, IDamageable
 			MstEquipmentLevel.Param equipmentLevel = MstEquipmentLevel.instance.Search(mstWeapon.rarity);
 			float weaponAttack = PlayerUtils.LerpByLevel(mstWeapon.attack, mstWeapon.maxAttack, _entryUnit.weaponLevel, equipmentLevel.maxLevel, true);
 			if (mstUnit.rarity < mstWeapon.rarity)
-				weaponAttack *= 0.95f; // エミット効率ペナルティー
+				weaponAttack *= UnitManager.WeaponAttackRarityPenalty; // エミット効率ペナルティー
 			baseAvatarAttack += Mathf.FloorToInt(weaponAttack);
 		}
 		if (_avatar != null)
@@ -716,7 +716,7 @@ public class UnitController : UnitControllerBase, IDamageable
 		if (_mstUnit.size != 100)
 			cachedTransform.localScale = new Vector3(_mstUnit.size * 0.01f, _mstUnit.size * 0.01f, _mstUnit.size * 0.01f);
 		if (_mstUnit.offset > 0)
-			currentNavmeshMask = 1 << 8;
+			currentNavmeshMask = LayerSettings.NAVMESH_AIR_MASK;
 
 		StageInterfaceController.instance.InstantiateHpBar(this);
 		StageInterfaceController.instance.InstantiateExclamation(this);
@@ -874,7 +874,7 @@ public class UnitController : UnitControllerBase, IDamageable
 		InitializeFinish();
 		EquipWeapon(_mstWeapon);
         
-		NGUITools.SetLayer(gameObject, 15);
+		NGUITools.SetLayer(gameObject, LayerSettings.PLAYER_UNIT);
 
 		if (null != rightWeapon)
 		{
@@ -938,18 +938,18 @@ public class UnitController : UnitControllerBase, IDamageable
 		int ret = 0;
 		// Navmesh layers 3..8 map to cost slots 0..5 (plain, wasteland, desert, water, bush, air);
 		// any other layer costs 0 and gets no buffs.
-		if (3 <= layer && layer <= 8) {
-			ret = navmeshLayerCost[layer - 3];
+		if (LayerSettings.NAVMESH_PLAIN <= layer && layer <= LayerSettings.NAVMESH_AIR) {
+			ret = navmeshLayerCost[layer - LayerSettings.NAVMESH_PLAIN];
 		}
 
 	    switch( layer )
 	    {
-	    case 3:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostPlain), BuffType.Plain ); break;
-	    case 4:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostWasteland), BuffType.Wasteland ); break;
-	    case 5:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostDesert), BuffType.Desert ); break;
-	    case 6:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostWater), BuffType.Water ); break;
-	    case 7:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostBush), BuffType.Bush ); break;
-	    case 8:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostAir), BuffType.Air ); break;
+	    case LayerSettings.NAVMESH_PLAIN:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostPlain), BuffType.Plain ); break;
+	    case LayerSettings.NAVMESH_WASTELAND:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostWasteland), BuffType.Wasteland ); break;
+	    case LayerSettings.NAVMESH_DESERT:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostDesert), BuffType.Desert ); break;
+	    case LayerSettings.NAVMESH_WATER:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostWater), BuffType.Water ); break;
+	    case LayerSettings.NAVMESH_BUSH:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostBush), BuffType.Bush ); break;
+	    case LayerSettings.NAVMESH_AIR:	ret = CalcBuffedParam( CalcPassiveBuffParam(ret, PassiveSkillType.BoostAir), BuffType.Air ); break;
 	    }
 	    return ret;
     }
@@ -959,7 +959,7 @@ public class UnitController : UnitControllerBase, IDamageable
 	{
 		// The lowest set layer from 3 up wins when a mask has several layers; a mask with none of
 		// 3..8 gives 0.
-		for (int layer = 3; layer <= 8; layer++)
+		for (int layer = LayerSettings.NAVMESH_PLAIN; layer <= LayerSettings.NAVMESH_AIR; layer++)
 		{
 			if ((mask & (1 << layer)) != 0)
 				return GetNavmeshLayerCost(layer);
@@ -1068,16 +1068,16 @@ public class UnitController : UnitControllerBase, IDamageable
 		// 背景の水たまりなどのバットステータス
 		{
             //水
-			bool flag = true;
+			bool suitableArea = true;
 			// Layer 8 (air) is left out here, so only ground layers can make a unit slow and
 			// sweat.
-			for (int layer = 3; layer <= 7; layer++)
+			for (int layer = LayerSettings.NAVMESH_PLAIN; layer <= LayerSettings.NAVMESH_BUSH; layer++)
 			{
 				// Standing on any ground layer whose buffed cost is below the suitable threshold
 				// marks the area as unsuitable.
 				if ((currentNavmeshMask & (1 << layer)) != 0 && GetNavmeshLayerCost(layer) < UnitParam.instance.suitableAreaThreshold)
 				{
-					flag = false;
+					suitableArea = false;
 				}
 			}
 
@@ -1085,7 +1085,7 @@ public class UnitController : UnitControllerBase, IDamageable
             // it.
             if (isJumping == false)
             {
-                if (flag)
+                if (suitableArea)
                 {
                     if (infoSweat != null)
                         infoSweat.SetActive(false);
@@ -1113,21 +1113,21 @@ public class UnitController : UnitControllerBase, IDamageable
 
 			// Layer 6 is water: every waterWaveInterval seconds a ray is cast down from 2 m above
 			// through 3 m on physics layer 4, and the wave effect is placed where it hits.
-			if ((currentNavmeshMask & (1 << 6)) != 0)
+			if ((currentNavmeshMask & LayerSettings.NAVMESH_WATER_MASK) != 0)
 			{
 				waterWaveCount -= Time.deltaTime;
 				if (waterWaveCount < 0)
 				{
 					waterWaveCount = UnitParam.instance.waterWaveInterval;
 					RaycastHit raycastHit;
-					if (Physics.Raycast(cachedTransform.position + new Vector3(0f, 2f, 0f), -Vector3.up, out raycastHit, 3f, 1 << 4))
+					if (Physics.Raycast(cachedTransform.position + new Vector3(0f, 2f, 0f), -Vector3.up, out raycastHit, 3f, LayerSettings.WATER_MASK))
 					{
 						GameObject go = Util.RootEffectInstantiate(UnitParam.instance.waterWaveEffect, cachedTransform);
 						go.transform.position = raycastHit.point;
 					}
 				}
 			}
-			else if (UnitParam.instance.bushEffect != null && (currentNavmeshMask & (1 << 7)) != 0 && state == State.Walk ){
+			else if (UnitParam.instance.bushEffect != null && (currentNavmeshMask & LayerSettings.NAVMESH_BUSH_MASK) != 0 && state == State.Walk ){
 				this.bushEffectCount -= Time.deltaTime;
 				if( this.bushEffectCount < 0 ){
 					this.bushEffectCount = UnitParam.instance.bushEffectInterval;
@@ -1147,7 +1147,7 @@ public class UnitController : UnitControllerBase, IDamageable
 		{
 			// The UI attack request is consumed on every Idle or Walk frame, so it lasts at most
 			// one frame.
-			bool flag = this.requestUIAttack;
+			bool uiAttackRequested = this.requestUIAttack;
 			requestUIAttack = false;
 			if (mstUnit.type == UnitType.Summon)
 			{
@@ -1181,7 +1181,7 @@ public class UnitController : UnitControllerBase, IDamageable
 					return ;
 				}
 				attackTarget = SearchAttackTarget(false);
-				if (flag && attackableTime < Time.time)
+				if (uiAttackRequested && attackableTime < Time.time)
 				{
 					attackTarget = SearchAttackTarget(false);
 					if (attackTarget == null)
@@ -1727,7 +1727,7 @@ public class UnitController : UnitControllerBase, IDamageable
 			return target.Raycast(center, range, out len);
 		// Units that cannot move only see targets inside their attack cone; mstAttack.angle is in
 		// degrees and the factor converts it to radians.
-		return target.Raycast(center, range, cachedTransform.forward, 0.017453292f * mstAttack.angle, out len);
+		return target.Raycast(center, range, cachedTransform.forward, Mathf.Deg2Rad * mstAttack.angle, out len);
 	}
     
 	private bool GotSeparated()
@@ -1853,7 +1853,7 @@ public class UnitController : UnitControllerBase, IDamageable
             }
             else
             {
-                if (staticObject.Raycast(cachedTransform.position, searchRange, cachedTransform.forward, 0.017453292f * mstAttack.angle, out len))
+                if (staticObject.Raycast(cachedTransform.position, searchRange, cachedTransform.forward, Mathf.Deg2Rad * mstAttack.angle, out len))
                 {
                     staticDistance = len;
                 }
@@ -1876,7 +1876,7 @@ public class UnitController : UnitControllerBase, IDamageable
         }
         else
         {
-            unit = GameController.instance.GetNearestUnit(center, searchRange, cachedTransform.forward, 0.017453292f * mstAttack.angle, isEnemy, mstUnitAi.targetPriority, out distance);
+            unit = GameController.instance.GetNearestUnit(center, searchRange, cachedTransform.forward, Mathf.Deg2Rad * mstAttack.angle, isEnemy, mstUnitAi.targetPriority, out distance);
         }
 		if (unit == null)
 		{
@@ -1925,16 +1925,16 @@ public class UnitController : UnitControllerBase, IDamageable
 	{
 		// The minimum range is the scaled agent radius for units faster than twice that radius;
 		// slower units use only the AI minRange.
-		float minAttackRnage = agent.radius * mstUnit.size * 0.01f;
-		if (minAttackRnage * 2f < mstUnit.moveSpeed)
-			minAttackRnage = Mathf.Max(minAttackRnage, mstUnitAi.minRange);
+		float minAttackRange = agent.radius * mstUnit.size * 0.01f;
+		if (minAttackRange * 2f < mstUnit.moveSpeed)
+			minAttackRange = Mathf.Max(minAttackRange, mstUnitAi.minRange);
 		else
-			minAttackRnage = mstUnitAi.minRange;
-		if (0f < minAttackRnage && isAutoMoveEnable && !isLeader)
+			minAttackRange = mstUnitAi.minRange;
+		if (0f < minAttackRange && isAutoMoveEnable && !isLeader)
 		{
 			Vector3 distanceVec = target.cachedTransform.position - cachedTransform.position;
 			distanceVec.y = 0f;
-			if (distanceVec.magnitude < minAttackRnage)
+			if (distanceVec.magnitude < minAttackRange)
 			{
 	            NavMeshHit hitInfo;
 	            // The unit backs off one unit away from the target; the escape happens only if the

@@ -209,7 +209,7 @@ public class UnitControllerPose : UnitControllerBase
 		// 少し広めにする
 		attackRange *= UnitParam.instance.attackRangeGuardBand;
 		// UIレイヤーにする
-		NGUITools.SetLayer(gameObject, 23);
+		NGUITools.SetLayer(gameObject, LayerSettings.UNIT_WALK);
 		// 影の親を設定
 		UnitShadow shadow = shadowRenderer.GetComponent<UnitShadow>();
 		// shadowRenderer is only set in InstantiateModel, so that must run first, as it does

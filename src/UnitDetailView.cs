@@ -174,7 +174,7 @@ public class UnitDetailView : SubPageContent
         }
 
         // 強化ボタン有効状態設定
-        _UnitEnhanceButton.GetComponentsInChildren<UIButton>(true)[0].isEnabled = (mUnit.type == 0||mUnit.type==UnitType.Summon);
+        _UnitEnhanceButton.GetComponentsInChildren<UIButton>(true)[0].isEnabled = (mUnit.type == UnitType.Unit||mUnit.type==UnitType.Summon);
         /// リーダー設定ボタンの有効状態設定
         _SetLeaderButton.GetComponentsInChildren<UIButton>(true)[0].isEnabled = (mUnit.type == UnitType.Unit);
 
@@ -225,7 +225,7 @@ public class UnitDetailView : SubPageContent
     public override void EndPageIn(WinMoniker thisMoniker)
     {
         // ユニット詳細入場
-        if (MenuGameData.GetInstance().TroopsEnhanceSelect == 0)
+        if (MenuGameData.GetInstance().TroopsEnhanceSelect == TroopsEnhanceListMode.Units)
         {
             _MenuBackground.NextNormalType();
         }
@@ -503,7 +503,7 @@ public class UnitDetailView : SubPageContent
         MstUnit.Param mUnit = MstUnit.instance.Search(unit.mst_id);
         Debug.Log("UnitName=" + mUnit.name);
         // Only type 0 units can become leader. This matches the enabled state set in BeginPageIn.
-        if (mUnit.type == 0)
+        if (mUnit.type == UnitType.Unit)
         {
             PostUnitLeader(MenuGameData.GetInstance().FocusUnitID);
         }

@@ -14,7 +14,7 @@ public class UnitEnhanceBilletListContent : BilletListContent {
         if (unit != null)
         {
             // Masks only when protect is 1; an unknown unit leaves the mask unchanged.
-            SetMaskFilter(unit.protect == 1);
+            SetMaskFilter(unit.protect == (int)ProtectedUnitOrEquipmentStateKind.Unit_Protected);
         }
     }
 }

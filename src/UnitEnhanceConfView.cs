@@ -88,7 +88,7 @@ public class UnitEnhanceConfView : SubPageContent
 		// サーバーチェック送信
 		PostUnitFusionCheck();
 		// 背景セット
-		_MenuBackground.NextBarrackType( 1 );
+		_MenuBackground.NextBarrackType( MenuBackgroundController.BarrackType.Personal );
 	}
 	public override void EndPageIn( WinMoniker thisMoniker )
 	{

@@ -278,13 +278,13 @@ public class UnitEnhanceListView : SubPageContent
             print("afterUnit_level : " + afterUnit_level);
 
             //% で計算して起きたほうがクライアント受け渡しに正確な値が得られでそう。
-            int parent1 = UnitManager.GetSurplusExpPercent(beforeUnit_exp, beforeUnit_level);
-            int parent2 = UnitManager.GetSurplusExpPercent(afterUnit_exp, afterUnit_level);
+            int beforePercent = UnitManager.GetSurplusExpPercent(beforeUnit_exp, beforeUnit_level);
+            int afterPercent = UnitManager.GetSurplusExpPercent(afterUnit_exp, afterUnit_level);
 
             // The second gauge value adds 100 per gained level, so a gain from 20% into 30% two
             // levels up gives 230. Before and after are the same state here, so the preview begins
             // with no gain.
-            _Panel.ExpBar.SetGaugeParam(parent1, parent2 + (afterUnit_level - beforeUnit_level) * 100, true);
+            _Panel.ExpBar.SetGaugeParam(beforePercent, afterPercent + (afterUnit_level - beforeUnit_level) * 100, true);
             _Panel.NextExp.text = openNextNeedExp.ToString();
         }
         _NowSelectCountBalloon.gameObject.SetActive(false);
@@ -719,7 +719,7 @@ public class UnitEnhanceListView : SubPageContent
 
         // Back goes to the build-up list only when the previous page was Troops index 31.
         // Otherwise the base unit is refocused and its detail view opens.
-        if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, 31))
+        if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, (int)TroopsMenu.SpSkill))
         {
             _MyRoomTop.OnTroopsBuildupUnitsListClick();
         }
@@ -884,10 +884,7 @@ public class UnitEnhanceListView : SubPageContent
         }
 
         //ソート項目をPlayerPref
-        GameOption.SortMenuType sortMenu = GameOption.SortMenuType.UnitEnhanceUnit;
-
-        GameOption option2 = GameOptionManager.GetGameOption();
-        option2.SetSortMenuData(sortMenu, (int)_SortMaskUnit, (int)_SortUnitOrder, (int)_SortUnitType);
+        GameOptionManager.GetGameOption().SetSortMenuData(GameOption.SortMenuType.UnitEnhanceUnit, (int)_SortMaskUnit, (int)_SortUnitOrder, (int)_SortUnitType);
 
         //Order閉じる
         order.ClosePanel();
@@ -999,12 +996,12 @@ public class UnitEnhanceListView : SubPageContent
             {
                 targetRarity = 2;
             }
-            TroopsEnhanceListMode tmp = MenuGameData.GetInstance().TroopsEnhanceSelect;
+            TroopsEnhanceListMode listMode = MenuGameData.GetInstance().TroopsEnhanceSelect;
 
             //一括選択で選ぶ件数の上限
             int maxCount = 74;
 
-            switch (tmp)
+            switch (listMode)
             {
                 case TroopsEnhanceListMode.Units:
                     foreach (var unitID in MenuGameData.GetInstance().UnitIDs)

@@ -96,7 +96,7 @@ public class UnitEnhanceResultView : SubPageContent
 	{
 		if (_EffectInstance == null)
 		{
-			_EffectInstance = GameObject.Instantiate(_EnhanceEffectPrefab) as GameObject;
+			_EffectInstance = GameObject.Instantiate(_EnhanceEffectPrefab);
 			_EffectInstance.transform.localPosition = new Vector3(100f, 0f, 0f);
 			_EffectInstance.SetActive(true);
 

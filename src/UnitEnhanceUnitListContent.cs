@@ -14,7 +14,7 @@ public class UnitEnhanceUnitListContent : UnitListContent {
         if (unit != null)
         {
             // Masks only when protect is 1.
-            SetMaskFilter(unit.protect == 1);
+            SetMaskFilter(unit.protect == (int)ProtectedUnitOrEquipmentStateKind.Unit_Protected);
         }
     }
 }

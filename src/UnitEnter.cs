@@ -78,7 +78,7 @@ public class UnitEnter : MonoBehaviour
 
         label.text = target.mstUnit.title + "\n" + target.mstUnit.name;
 
-        string str = string.Empty;
+        string words = string.Empty;
 
         // Only the player's leader uses the player's entry words; a friend uses their comment;
         // anything else, or empty text, falls back to the sortie line.
@@ -86,7 +86,7 @@ public class UnitEnter : MonoBehaviour
         {
             if (Player.user.leader_unit_id == target.entryUnit.id)
             {
-                str = Player.user.entry_words;
+                words = Player.user.entry_words;
             }
         }
         else if (target.entryUnit.type == EntryUnit.ENTRYTYPE.FRIEND)
@@ -94,20 +94,20 @@ public class UnitEnter : MonoBehaviour
             Friend friend = Player.SearchFriend(target.entryUnit.id);
             if (friend != null)
             {
-                str = friend.comment;
+                words = friend.comment;
             }
         }
-        if (string.IsNullOrEmpty(str))
+        if (string.IsNullOrEmpty(words))
         {
             MstUnitText.Param text = MstUnitText.instance.Search(target.mstUnit.id);
             if (text != null)
             {
-                str = text.sortie;
+                words = text.sortie;
             }
         }
         message.Reset();
-        message.text = str;
-        if (string.IsNullOrEmpty(str))
+        message.text = words;
+        if (string.IsNullOrEmpty(words))
             messageParent.SetActive(false);
         else
             messageParent.SetActive(true);
@@ -120,7 +120,7 @@ public class UnitEnter : MonoBehaviour
         instance.transform.localScale    = Vector3.one;
 
         // Puts the clone on layer 8 so the cut-in camera can render it.
-        NGUITools.SetLayer(instance, 8);
+        NGUITools.SetLayer(instance, LayerSettings.GUI);
 
         Animation anime = instance.GetComponentInChildren<Animation>();
         if (anime == null)

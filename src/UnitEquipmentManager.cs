@@ -36,14 +36,14 @@ public class UnitEquipmentManager {
                         float value = PlayerUtils.LerpByLevel( wpParam.attack, wpParam.maxAttack, wp.level, lvParam.limitBreak,true );
                         // 違う武器を持たせる場合は少し下方修正する
                         if( param.rarity < wpParam.rarity ) {
-                            value *= 0.95f;
+                            value *= UnitManager.WeaponAttackRarityPenalty;
                         }
                         
                         // Testing best_id == 0 lets the first candidate win even when its score
                         // floors to 0.
-                        if (best_id == 0 || (int)Mathf.FloorToInt(value) > best_value) {
+                        if (best_id == 0 || Mathf.FloorToInt(value) > best_value) {
                             best_id = wp.id;
-                            best_value = (int)Mathf.FloorToInt(value);
+                            best_value = Mathf.FloorToInt(value);
                         }
                     }
                 }
@@ -76,7 +76,7 @@ public class UnitEquipmentManager {
                 }
                 
                 // Head items are matched by the raw value 0 rather than a named AvatarType.
-                if( avParam.avatarType == 0 ) {
+                if( avParam.avatarType == AvatarType.Head ) {
                     if( cloth.unit_id < 0 || cloth.unit_id == unit.id ) {
                         MstEquipmentLevel.Param lvParam = MstEquipmentLevel.instance.Search( avParam.rarity );
 
@@ -93,17 +93,17 @@ public class UnitEquipmentManager {
                         // with the rarity penalty the total is 0.95 × 0.95 ≈ 0.9025, so 100
                         // becomes 90 after flooring.
                         if( 1 < (int)param.headArmor && 1 < (int)avParam.armorType && param.headArmor != avParam.armorType ) {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceWeightPenalty;
                         }
                         // 違うアバターを持たせる場合は少し下方修正する
                         if (param.rarity < avParam.rarity)
                         {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceRarityPenalty;
                         }
                         
-                        if (best_id == 0 || (int)Mathf.FloorToInt(value) > best_value) {
+                        if (best_id == 0 || Mathf.FloorToInt(value) > best_value) {
                             best_id = cloth.id;
-                            best_value = (int)Mathf.FloorToInt(value);
+                            best_value = Mathf.FloorToInt(value);
                         }
                     }
                 }
@@ -157,18 +157,18 @@ public class UnitEquipmentManager {
 
                         if (1 < (int)param.upperArmor && 1 < (int)avParam.armorType && param.upperArmor != avParam.armorType)
                         {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceWeightPenalty;
                         }
                         // 違うアバターを持たせる場合は少し下方修正する
                         if (param.rarity < avParam.rarity)
                         {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceRarityPenalty;
                         }
 
-                        if (best_id == 0 || (int) Mathf.FloorToInt(value) > best_value)
+                        if (best_id == 0 || Mathf.FloorToInt(value) > best_value)
                         {
                             best_id = cloth.id;
-                            best_value = (int) Mathf.FloorToInt(value);
+                            best_value = Mathf.FloorToInt(value);
                         }
                     }
                 }
@@ -220,18 +220,18 @@ public class UnitEquipmentManager {
 
                         if (1 < (int)param.downerArmor && 1 < (int)avParam.armorType && param.downerArmor != avParam.armorType)
                         {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceWeightPenalty;
                         }
                         // 違うアバターを持たせる場合は少し下方修正する
                         if (param.rarity < avParam.rarity)
                         {
-                            value *= 0.95f;
+                            value *= UnitManager.AvatarDefenceRarityPenalty;
                         }
 
-                        if (best_id == 0 || (int) Mathf.FloorToInt(value) > best_value)
+                        if (best_id == 0 || Mathf.FloorToInt(value) > best_value)
                         {
                             best_id = cloth.id;
-                            best_value = (int) Mathf.FloorToInt(value);
+                            best_value = Mathf.FloorToInt(value);
                         }
                     }
                 }
@@ -293,7 +293,7 @@ public class UnitEquipmentManager {
 
             // 違う装備を持たせる場合は少し下方修正する（シリーズ無視：スキルで補正可能）
             if( unitMst.rarity < mstWeapon.rarity ) {
-                lvValue *= 0.95f;
+                lvValue *= UnitManager.WeaponAttackRarityPenalty;
             }
 
             if (_autoParam != AutoEquipParam.None)
@@ -382,11 +382,11 @@ public class UnitEquipmentManager {
             // The armour mismatch penalty compares against the unit's head armour type. For the
             // other slots, this comparison differs per slot.
             if( 1 < (int)unitMst.headArmor && 1 < (int)avatarMst.armorType && unitMst.headArmor != avatarMst.armorType ) {
-                value *= 0.95f;
+                value *= UnitManager.AvatarDefenceWeightPenalty;
             }
             // 違うアバターを持たせる場合は少し下方修正する
             if( unitMst.rarity < avatarMst.rarity ) {
-                value *= 0.95f;
+                value *= UnitManager.AvatarDefenceRarityPenalty;
             }
 
             // 基本値のポイントに比べて、プラス値は小さくする
@@ -484,11 +484,11 @@ public class UnitEquipmentManager {
             float lvValue = PlayerUtils.LerpByLevel( avatarMst.defense, avatarMst.maxDefense,cloth.level, lvParam.limitBreak,true );
 
             if( 1 < (int)unitMst.upperArmor && 1 < (int)avatarMst.armorType && unitMst.upperArmor != avatarMst.armorType ) {
-                lvValue *= 0.95f;
+                lvValue *= UnitManager.AvatarDefenceWeightPenalty;
             }
             // 違うアバターを持たせる場合は少し下方修正する
             if( unitMst.rarity < avatarMst.rarity ) {
-                lvValue *= 0.95f;
+                lvValue *= UnitManager.AvatarDefenceRarityPenalty;
             }
 
             // 基本値のポイントに比べて、プラス値は小さくする
@@ -581,11 +581,11 @@ public class UnitEquipmentManager {
             float lvValue = PlayerUtils.LerpByLevel( avatarMst.defense, avatarMst.maxDefense,cloth.level, lvParam.limitBreak,true );
 
             if( 1 < (int)unitMst.downerArmor && 1 < (int)avatarMst.armorType && unitMst.downerArmor != avatarMst.armorType ) {
-                lvValue *= 0.95f;
+                lvValue *= UnitManager.AvatarDefenceWeightPenalty;
             }
             // 違うアバターを持たせる場合は少し下方修正する
             if( unitMst.rarity < avatarMst.rarity ) {
-                lvValue *= 0.95f;
+                lvValue *= UnitManager.AvatarDefenceRarityPenalty;
             }
 
             // 基本値のポイントに比べて、プラス値は小さくする
@@ -1085,11 +1085,11 @@ public class UnitEquipmentManager {
         int value = GetAvatarParam(avatarMst, autoParam);
 
         if( 1 < (int)unitMst.headArmor && 1 < (int)avatarMst.armorType && unitMst.headArmor != avatarMst.armorType ) {
-            lvValue *= 0.95f;
+            lvValue *= UnitManager.AvatarDefenceWeightPenalty;
         }
         // 違うアバターを持たせる場合は少し下方修正する
         if( unitMst.rarity < avatarMst.rarity ) {
-            lvValue *= 0.95f;
+            lvValue *= UnitManager.AvatarDefenceRarityPenalty;
         }
 
         // 基本値のポイントに比べて、プラス値は小さくする

@@ -59,7 +59,7 @@ public class UnitEvolutionConfContent : MonoBehaviour {
 			if( i < materials.Count ) {
 				if (materials[i].Amount > 0) {
 
-					_MaterialIcons[materialIconNum].Open((int)materials[i].MstItemID, materials[i].Amount);
+					_MaterialIcons[materialIconNum].Open(materials[i].MstItemID, materials[i].Amount);
 					materialIconNum++;
 				}
 			}

@@ -103,18 +103,18 @@ public class UnitEvolutionListView : SubPageContent
 		print("base unit : " + _u.mst_id + ",hp : " + _u.hp);
 
 		//強化配列を取得するためにいろいろ
-		long[] _array1 = MenuGameData.GetInstance().SelectionUnits.Selects();
-		long[] _array2 = MenuGameData.GetInstance().SelectionBillets.Selects();
+		long[] selectedUnitIDs = MenuGameData.GetInstance().SelectionUnits.Selects();
+		long[] selectedBilletIDs = MenuGameData.GetInstance().SelectionBillets.Selects();
 
-		print("ary1:" + _array1.Length);
-		print("ary2:" + _array2.Length);
+		print("ary1:" + selectedUnitIDs.Length);
+		print("ary2:" + selectedBilletIDs.Length);
 
 		// Units come first, then billets; for example, 2 units plus 1 billet gives length 3, with
 		// the billet at index 2.
-		long[] _mergedUnitArray = new long[_array1.Length + _array2.Length];
+		long[] _mergedUnitArray = new long[selectedUnitIDs.Length + selectedBilletIDs.Length];
 		
-		System.Array.Copy(_array1, _mergedUnitArray, _array1.Length);
-		System.Array.Copy(_array2, 0, _mergedUnitArray, _array1.Length, _array2.Length);
+		System.Array.Copy(selectedUnitIDs, _mergedUnitArray, selectedUnitIDs.Length);
+		System.Array.Copy(selectedBilletIDs, 0, _mergedUnitArray, selectedUnitIDs.Length, selectedBilletIDs.Length);
 		
 		foreach (var item in _mergedUnitArray) {
 			print ("mergedUnitArray:" + item);

@@ -77,7 +77,7 @@ public class UnitEvolutionResultView : SubPageContent
 		// effects or cues.
 		if (_EffectInstance==null)
 		{
-			_EffectInstance = GameObject.Instantiate(_EnhanceEffectPrefab) as GameObject;
+			_EffectInstance = GameObject.Instantiate(_EnhanceEffectPrefab);
 			_EffectInstance.transform.localPosition = new Vector3(100f, 0f, 0f);
 			_EffectInstance.SetActive(true);
 			MstUnit.Param param = MstUnit.instance.Search(_MstUnitID);
@@ -136,8 +136,7 @@ public class UnitEvolutionResultView : SubPageContent
 	public void SetResult(Unit unit, int isSuccess, string baloonComment)
 	{
 		// 対象ユニットのID
-		Unit beforeUnit = unit;
-		_MstUnitID = beforeUnit.mst_id;
+		_MstUnitID = unit.mst_id;
                 _Success = isSuccess;
             // Values outside 0–2 leave the balloon and label as they were.
             if (isSuccess == 2)

@@ -98,14 +98,14 @@ public class UnitFactory : MonoBehaviour
 
 	IEnumerator _CreateUnit(EntryUnit entryUnit, Vector3 position, Quaternion rotation, UnitControllerBase.Side side, MstWeapon.Param weapon, Avatar avatar, int option, Action<UnitController, int> onComplete)
 	{
-		MstUnit.Param massunit = MstUnit.instance.Search(entryUnit.mst_id);
-		if(massunit == null){
+		MstUnit.Param mstUnit = MstUnit.instance.Search(entryUnit.mst_id);
+		if(mstUnit == null){
 			if(onComplete != null){ onComplete(null, option); }
 			yield break;
 		}
 		// A model of 0 means the unit uses its own master id as its model id. For example, a model
 		// of 0 with mst_id 120 looks up model 120.
-		int loadModelId = massunit.model != 0 ? massunit.model : entryUnit.mst_id;
+		int loadModelId = mstUnit.model != 0 ? mstUnit.model : entryUnit.mst_id;
 		// Array.Find returns null when nothing matches, and that null leads to the failure
 		// callback below.
 		UnitDatabase.Unit unit = Array.Find(UnitDatabase.instance.unit, u => (u.id == loadModelId));
@@ -116,10 +116,10 @@ public class UnitFactory : MonoBehaviour
 		MstWeapon.Param loadWeapon = weapon;
 		bool subWeaponDraw = false;
 		if(loadWeapon == null){
-			MstWeapon.Param subWeapon = MstWeapon.instance.Search(massunit.subweapon);
+			MstWeapon.Param subWeapon = MstWeapon.instance.Search(mstUnit.subweapon);
 			// The side weapon is drawn only if the normal, attack and skill side poses all exist
 			// and all share the weapon type of the side weapon master. If any of them differs, the
-			// main weapon in massunit.weapon is loaded instead.
+			// main weapon in mstUnit.weapon is loaded instead.
 			if(subWeapon != null &&
 				unit.subWeaponNormal != null &&
 				unit.subWeaponAttack != null &&
@@ -135,9 +135,9 @@ public class UnitFactory : MonoBehaviour
 			}
 		}
 		// This is reached when the side weapon was rejected or when no weapon was passed in. It
-		// may still stay null if massunit.weapon matches nothing, and then no weapon is loaded.
+		// may still stay null if mstUnit.weapon matches nothing, and then no weapon is loaded.
 		if(loadWeapon == null){
-			loadWeapon = MstWeapon.instance.Search(massunit.weapon);
+			loadWeapon = MstWeapon.instance.Search(mstUnit.weapon);
 		}
 
 		UnitController ucon = null;
@@ -215,9 +215,9 @@ public class UnitFactory : MonoBehaviour
 		if(unitRes != null){
 			// The unit is built from unitTemplate and placed under the map. The loaded unitRes is
 			// passed to Initialize as data and is not instantiated here.
-			var unitResIt = (GameObject)Instantiate(unitTemplate, position, rotation);
-			unitResIt.transform.parent = Map.instance.transform;
-			ucon = unitResIt.GetComponent<UnitController>();
+			var unitInstance = (GameObject)Instantiate(unitTemplate, position, rotation);
+			unitInstance.transform.parent = Map.instance.transform;
+			ucon = unitInstance.GetComponent<UnitController>();
 
 			WeaponController wc = null;
 			if(weaponRes2 != null){
@@ -241,7 +241,7 @@ public class UnitFactory : MonoBehaviour
 				}
 			}
 
-			ucon.Initialize(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), entryUnit, unit, massunit, subWeaponDraw, loadWeapon, avatar, side);
+			ucon.Initialize(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), entryUnit, unit, mstUnit, subWeaponDraw, loadWeapon, avatar, side);
 		}
 		// onComplete is always called once. Its first argument is null when the master data, the
 		// database entry or the body model is missing.
@@ -280,12 +280,12 @@ public class UnitFactory : MonoBehaviour
 	}
 	IEnumerator _CreateUnitForPreview(int mstUnitId, Vector3 position, Quaternion rotation, bool forceMainWeapon, MstWeapon.Param weapon, Avatar avatar, Action<UnitController> onComplete)
 	{
-		MstUnit.Param massunit = MstUnit.instance.Search(mstUnitId);
-		if(massunit == null){
+		MstUnit.Param mstUnit = MstUnit.instance.Search(mstUnitId);
+		if(mstUnit == null){
 			if(onComplete != null){ onComplete(null); }
 			yield break;
 		}
-		int loadModelId = massunit.model != 0 ? massunit.model : mstUnitId;
+		int loadModelId = mstUnit.model != 0 ? mstUnit.model : mstUnitId;
 		UnitDatabase.Unit unit = Array.Find(UnitDatabase.instance.unit, u => (u.id == loadModelId));
 		if(unit == null){
 			if(onComplete != null){ onComplete(null); }
@@ -294,7 +294,7 @@ public class UnitFactory : MonoBehaviour
 		MstWeapon.Param loadWeapon = weapon;
 		bool subWeaponDraw = false;
 		if(loadWeapon == null){
-			MstWeapon.Param subWeapon = MstWeapon.instance.Search(massunit.subweapon);
+			MstWeapon.Param subWeapon = MstWeapon.instance.Search(mstUnit.subweapon);
 			// forceMainWeapon turns off the side weapon choice. Otherwise this is the same test as
 			// in _CreateUnit.
 			if(!forceMainWeapon && subWeapon != null && 
@@ -312,7 +312,7 @@ public class UnitFactory : MonoBehaviour
 			}
 		}
 		if(loadWeapon == null){
-			loadWeapon = MstWeapon.instance.Search(massunit.weapon);
+			loadWeapon = MstWeapon.instance.Search(mstUnit.weapon);
 		}
 
 		UnitController ucon = null;
@@ -382,9 +382,9 @@ public class UnitFactory : MonoBehaviour
 		
 		//各種初期化
 		if(unitRes != null){
-			var unitResIt = (GameObject)Instantiate(unitTemplate, position, rotation);
+			var unitInstance = (GameObject)Instantiate(unitTemplate, position, rotation);
 			// The preview unit is not placed under the map, so it stays at the scene root.
-			ucon = unitResIt.GetComponent<UnitController>();
+			ucon = unitInstance.GetComponent<UnitController>();
 
 			WeaponController wc = null;
 			if(weaponRes2 != null){
@@ -405,7 +405,7 @@ public class UnitFactory : MonoBehaviour
 				}
 			}
 
-			ucon.InitializeForPreview(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), unit, massunit, subWeaponDraw, loadWeapon);
+			ucon.InitializeForPreview(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), unit, mstUnit, subWeaponDraw, loadWeapon);
 		}
 		if(onComplete != null){ onComplete(ucon); }
 	}
@@ -429,7 +429,7 @@ public class UnitFactory : MonoBehaviour
 				return null;
 			});
 			if(weapon != null){
-				GameObject go = GameObject.Instantiate(weapon) as GameObject;
+				GameObject go = GameObject.Instantiate(weapon);
 				wc = go.GetComponent<WeaponController>();
 				// The preview weapon is created with no owning unit.
 				wc.owner = null;
@@ -485,7 +485,7 @@ public class UnitFactory : MonoBehaviour
 			// If the item names a mannequin, the item is built onto that body. Otherwise a bare
 			// "model" object with a new MeshLink holds it.
 			if(mannequin != null) {
-				go = GameObject.Instantiate(mannequin) as GameObject;
+				go = GameObject.Instantiate(mannequin);
 				ml = go.GetComponent<MeshLink>();
 				Debug.Log("GetComponent<MeshLink>()");
 			}else{
@@ -505,7 +505,7 @@ public class UnitFactory : MonoBehaviour
 			//新スタイル
 			if(emr.m_SingleMesh != null)
 			{
-				var head = (GameObject)GameObject.Instantiate(emr.m_SingleMesh);
+				var head = GameObject.Instantiate(emr.m_SingleMesh);
 				// A head item is attached at the "head_item" child when that child exists. Every
 				// other item, and any head without that child, is attached to the root.
 				var t = Util.FindInChildren(go.transform, mstAvatar.avatarType == AvatarType.Head ? "head_item" : "");
@@ -549,12 +549,12 @@ public class UnitFactory : MonoBehaviour
 	}
 	IEnumerator _CreateUnitPose(int mstUnitId, Vector3 position, Quaternion rotation, MstWeapon.Param weapon, Avatar avatar, Action<UnitControllerPose> onComplete)
 	{
-		MstUnit.Param massunit = MstUnit.instance.Search(mstUnitId);
-		if(massunit == null){
+		MstUnit.Param mstUnit = MstUnit.instance.Search(mstUnitId);
+		if(mstUnit == null){
 			if(onComplete != null){ onComplete(null); }
 			yield break;
 		}
-		int loadModelId = massunit.model != 0 ? massunit.model : mstUnitId;
+		int loadModelId = mstUnit.model != 0 ? mstUnit.model : mstUnitId;
 		if(UnitDatabase.instance == null){
 			if(onComplete != null){ onComplete(null); }
 			yield break;
@@ -567,7 +567,7 @@ public class UnitFactory : MonoBehaviour
 		MstWeapon.Param loadWeapon = weapon;
 		bool subWeaponDraw = false;
 		if(loadWeapon == null){
-			MstWeapon.Param subWeapon = MstWeapon.instance.Search(massunit.subweapon);
+			MstWeapon.Param subWeapon = MstWeapon.instance.Search(mstUnit.subweapon);
 			if(subWeapon != null && 
 				unit.subWeaponNormal != null &&
 				unit.subWeaponAttack != null &&
@@ -583,7 +583,7 @@ public class UnitFactory : MonoBehaviour
 			}
 		}
 		if(loadWeapon == null){
-			loadWeapon = MstWeapon.instance.Search(massunit.weapon);
+			loadWeapon = MstWeapon.instance.Search(mstUnit.weapon);
 		}
 
 		UnitControllerPose ucon = null;
@@ -652,8 +652,8 @@ public class UnitFactory : MonoBehaviour
 		if(unitRes != null){
 			// The pose unit is created at the origin and moved only after Initialize. Initialize
 			// then works with a neutral transform.
-			var unitResIt = (GameObject)Instantiate(unitPoseTemplate, Vector3.zero, Quaternion.identity);
-			ucon = unitResIt.GetComponent<UnitControllerPose>();
+			var unitInstance = (GameObject)Instantiate(unitPoseTemplate, Vector3.zero, Quaternion.identity);
+			ucon = unitInstance.GetComponent<UnitControllerPose>();
 
 			WeaponController wc = null;
 			if(weaponRes2 != null){
@@ -674,9 +674,9 @@ public class UnitFactory : MonoBehaviour
 				}
 			}
 
-			ucon.Initialize(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), unit, massunit, subWeaponDraw, loadWeapon, avatar);
-			unitResIt.transform.position = position;
-			unitResIt.transform.rotation = rotation;
+			ucon.Initialize(unitRes, weaponRes, weaponRes2, head, avatarList.ToArray(), unit, mstUnit, subWeaponDraw, loadWeapon, avatar);
+			unitInstance.transform.position = position;
+			unitInstance.transform.rotation = rotation;
 		}
 		if(onComplete != null){ onComplete(ucon); }
 	}

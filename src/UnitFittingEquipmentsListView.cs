@@ -155,7 +155,7 @@ public class UnitFittingEquipmentsListView : SubPageContent
 								// 0.
 								case AvatarType.Head:
 									// 飾りは変わらない
-									if (setupavatarParam.avatarType != 0)
+									if (setupavatarParam.avatarType != AvatarType.Head)
 										avatarClothIDs.Add(clothID);
 									break;
 								

@@ -297,17 +297,17 @@ public class UnitFittingRoomContent : SubPageContent {
 	private bool DefDownCheck(Unit unit ,Cloth cloth)
 	{
 		MstUnit.Param	mstUnit = MstUnit.instance.Search(unit.mst_id);
-		MstAvatar.Param	mstAaatar = MstAvatar.instance.Search(cloth.mst_id);
+		MstAvatar.Param	mstAvatar = MstAvatar.instance.Search(cloth.mst_id);
 
 		// Missing master data is logged and reported as no drop.
-		if(mstUnit == null || mstAaatar == null)
+		if(mstUnit == null || mstAvatar == null)
 		{
 			Debug.Log("マスターデータ情報がない:UnitMasterID[ " + unit.mst_id + " ]  AvaterMasterID[ " + cloth.mst_id + " ]");
 			return false;
 		}
 
 		// A cloth of higher rarity than the unit counts as a defense drop.
-		if (mstUnit.rarity < mstAaatar.rarity)
+		if (mstUnit.rarity < mstAvatar.rarity)
 		{
 			return true;
 		}
@@ -1051,7 +1051,7 @@ public class UnitFittingRoomContent : SubPageContent {
 
 		// Only the last selected weapon counts; 0 means no weapon is selected.
 		foreach (long instanceID in MenuGameData.GetInstance().SelectionWeapons.Selects()) {
-			weapon = (long)instanceID;
+			weapon = instanceID;
 		}
 		
 		long[] cloths = MenuGameData.GetInstance().SelectionCloths.Selects();
@@ -1390,7 +1390,7 @@ public class UnitFittingRoomContent : SubPageContent {
 	{
 		// A previous page index of 1 goes back to the advance screen; any other index goes to the
 		// troops screen.
-		if (MenuGameData.GetInstance().PrevMoniker.Index == 1) {
+		if (MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Advance) {
 			
 			m_MyRoomTop.OnAdvanceClick();
 			

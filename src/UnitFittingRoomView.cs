@@ -719,7 +719,7 @@ public class UnitFittingRoomView : SubPageContent
 		List<Cloth> clothes = new List<Cloth>();
 		List<long> clothIDs = new List<long>();
 		List<int> clothLvs = new List<int>();
-		int weaponID = 0;
+		int weaponMstID = 0;
 		int weaponLv = 0;
 
 		if(_SelectIconType == AVATARFLAG.WEAPON)
@@ -730,7 +730,7 @@ public class UnitFittingRoomView : SubPageContent
 				Weapon weapon = Player.SearchWeapon(id);
 				if (weapon != null)
 				{
-					weaponID = weapon.mst_id;
+					weaponMstID = weapon.mst_id;
 					weaponLv = weapon.level;
 				}
 			}
@@ -769,7 +769,7 @@ public class UnitFittingRoomView : SubPageContent
 				Weapon weapon = Player.SearchWeapon(id);
 				if (weapon != null)
 				{
-					weaponID = weapon.mst_id;
+					weaponMstID = weapon.mst_id;
 					weaponLv = weapon.level;
 				}
 			}
@@ -788,10 +788,10 @@ public class UnitFittingRoomView : SubPageContent
 		
 		_UnitBaseParams.Attack.SetFluctuation(
 			UnitManager.GetAttack(unit.mst_id, unit.level, 0, 0, new List<Cloth>()),
-			UnitManager.GetAttack(unit.mst_id, unit.level, weaponID, weaponLv, clothes), false);
+			UnitManager.GetAttack(unit.mst_id, unit.level, weaponMstID, weaponLv, clothes), false);
 		_UnitBaseParams.Defense.SetFluctuation(
 			UnitManager.GetDefense(unit.mst_id, 0, new List<Cloth>()),
-			UnitManager.GetDefense(unit.mst_id, weaponID, clothes), false);
+			UnitManager.GetDefense(unit.mst_id, weaponMstID, clothes), false);
 		// HP takes no equipment, so both sides get the same value and no change is shown.
 		_UnitBaseParams.HP.SetFluctuation(
 			UnitManager.GetMaxHp(unit.mst_id, unit.level),
@@ -799,7 +799,7 @@ public class UnitFittingRoomView : SubPageContent
 		// The final true passes a different flag for cost than for every other stat.
 		_UnitBaseParams.Cost.SetFluctuation(
 			UnitManager.GetCost(unit.mst_id, 0, 0, new List<Cloth>(), new List<int>()),
-			UnitManager.GetCost(unit.mst_id, weaponID, weaponLv, clothes, clothLvs), true);
+			UnitManager.GetCost(unit.mst_id, weaponMstID, weaponLv, clothes, clothLvs), true);
 
 		_UnitResistParams.MeleeResist.SetFluctuation(
 			 UnitManager.GetMeleeResist(unit.mst_id, new List<long>()),
@@ -812,22 +812,22 @@ public class UnitFittingRoomView : SubPageContent
 			 UnitManager.GetRangeResist(unit.mst_id, clothIDs), false);
 		_UnitResistParams.Plain.SetFluctuation(
 			UnitManager.GetPlain(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetPlain(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetPlain(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Wasteland.SetFluctuation(
 			UnitManager.GetWasteland(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetWasteland(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetWasteland(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Desert.SetFluctuation(
 			UnitManager.GetDesert(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetDesert(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetDesert(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Water.SetFluctuation(
 			UnitManager.GetWater(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetWater(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetWater(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Bush.SetFluctuation(
 			UnitManager.GetBush(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetBush(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetBush(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Air.SetFluctuation(
 			UnitManager.GetAir(unit.mst_id, 0, new List<long>()),
-			UnitManager.GetAir(unit.mst_id, weaponID, clothIDs), false);
+			UnitManager.GetAir(unit.mst_id, weaponMstID, clothIDs), false);
 	}
 
 	/// <summary>
@@ -1666,7 +1666,7 @@ public class UnitFittingRoomView : SubPageContent
 	public void OnBackHomeClicked()
 	{
 		// PrevMoniker.Index 1 returns to the advance page and any other index returns to troops.
-		if (MenuGameData.GetInstance().PrevMoniker.Index == 1)
+		if (MenuGameData.GetInstance().PrevMoniker.Index == (int)MonikerIndex.Advance)
 			m_MyRoomTop.OnAdvanceClick();
 		else
 			m_MyRoomTop.OnTroopsClick();
@@ -1864,15 +1864,15 @@ public class UnitFittingRoomView : SubPageContent
 		Unit unit = Player.SearchUnit(equipUnitId);
 		
 		string propersGameObjectName = "TerrainProper";
-		string empropersGameObjectName = "TerrainProper_AuraMiniShine";
-		string prpropersGameObjectName = "TerrainProper_Aura";
+		string auraMiniShineGameObjectName = "TerrainProper_AuraMiniShine";
+		string auraGameObjectName = "TerrainProper_Aura";
 		// The aura object is always hidden, and only for plain.
-		_PlainEffect.GetGameObject(prpropersGameObjectName).SetActive( false );
+		_PlainEffect.GetGameObject(auraGameObjectName).SetActive( false );
 
 		
 		List<Cloth> clothes = new List<Cloth>();
 		List<long> clothIDs = new List<long>();
-		int weaponID = 0;
+		int weaponMstID = 0;
 		int weaponLv = 0;
 		
 		foreach (long id in MenuGameData.GetInstance().SelectionWeapons.Selects() )
@@ -1880,7 +1880,7 @@ public class UnitFittingRoomView : SubPageContent
 			Weapon weapon = Player.SearchWeapon(id);
 			if (weapon != null)
 			{
-				weaponID = weapon.mst_id;
+				weaponMstID = weapon.mst_id;
 				weaponLv = weapon.level;
 			}
 		}
@@ -1897,28 +1897,28 @@ public class UnitFittingRoomView : SubPageContent
 		
 		_UnitResistParams.Plain.SetFluctuation(
 						UnitManager.GetPlain(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetPlain(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetPlain(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Wasteland.SetFluctuation(
 						UnitManager.GetWasteland(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetWasteland(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetWasteland(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Desert.SetFluctuation(
 						UnitManager.GetDesert(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetDesert(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetDesert(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Water.SetFluctuation(
 						UnitManager.GetWater(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetWater(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetWater(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Bush.SetFluctuation(
 						UnitManager.GetBush(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetBush(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetBush(unit.mst_id, weaponMstID, clothIDs), false);
 		_UnitResistParams.Air.SetFluctuation(
 						UnitManager.GetAir(unit.mst_id, 0, new List<long>()),
-						UnitManager.GetAir(unit.mst_id, weaponID, clothIDs), false);
+						UnitManager.GetAir(unit.mst_id, weaponMstID, clothIDs), false);
 
 		//****** 適性のマークを表示
-		var terrainType = UnitManager.GetPlain(unit.mst_id, weaponID, clothIDs);
+		var terrainType = UnitManager.GetPlain(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_PlainEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_PlainEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_PlainEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		
 		// A result of 1 lights the mini-shine mark and -1 lights the plain mark. Both are cleared
 		// first so a mark from an earlier frame does not stay on.
@@ -1926,7 +1926,7 @@ public class UnitFittingRoomView : SubPageContent
 		{
 			//上がる
 		case 1:
-			_PlainEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_PlainEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -1934,15 +1934,15 @@ public class UnitFittingRoomView : SubPageContent
 			break;
 		}
 		
-		terrainType = UnitManager.GetWasteland(unit.mst_id, weaponID, clothIDs);
+		terrainType = UnitManager.GetWasteland(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_WasteLandEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_WasteLandEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_WasteLandEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		switch(UnitManager.Get_MapReasonableResult(terrainType))
 		{
 			//上がる
 		case 1:
-			_WasteLandEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_WasteLandEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -1950,15 +1950,15 @@ public class UnitFittingRoomView : SubPageContent
 			break;
 		}
 		
-		terrainType = UnitManager.GetDesert(unit.mst_id, weaponID, clothIDs);
+		terrainType = UnitManager.GetDesert(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_DesertEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_DesertEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_DesertEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		switch(UnitManager.Get_MapReasonableResult(terrainType))
 		{
 			//上がる
 		case 1:
-			_DesertEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_DesertEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -1967,15 +1967,15 @@ public class UnitFittingRoomView : SubPageContent
 		}
 		
 		
-		terrainType = UnitManager.GetWater(unit.mst_id, weaponID, clothIDs);
+		terrainType = UnitManager.GetWater(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_WaterEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_WaterEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_WaterEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		switch(UnitManager.Get_MapReasonableResult(terrainType))
 		{
 			//上がる
 		case 1:
-			_WaterEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_WaterEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -1984,15 +1984,15 @@ public class UnitFittingRoomView : SubPageContent
 		}
 		
 		
-		terrainType = UnitManager.GetBush(unit.mst_id, weaponID, clothIDs);
+		terrainType = UnitManager.GetBush(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_BushEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_BushEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_BushEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		switch(UnitManager.Get_MapReasonableResult(terrainType))
 		{
 			//上がる
 		case 1:
-			_BushEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_BushEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -2000,15 +2000,15 @@ public class UnitFittingRoomView : SubPageContent
 			break;
 		}
 		
-		terrainType = UnitManager.GetAir(unit.mst_id, weaponID, clothIDs);
+		terrainType = UnitManager.GetAir(unit.mst_id, weaponMstID, clothIDs);
 		//適性は全て上書きなので1をやめる
 		_AirEffect.GetGameObject(propersGameObjectName).SetActive(false);
-		_AirEffect.GetGameObject(empropersGameObjectName).SetActive(false);
+		_AirEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(false);
 		switch(UnitManager.Get_MapReasonableResult(terrainType))
 		{
 			//上がる
 		case 1:
-			_AirEffect.GetGameObject(empropersGameObjectName).SetActive(true);
+			_AirEffect.GetGameObject(auraMiniShineGameObjectName).SetActive(true);
 			break;
 			//下がる
 		case -1:
@@ -2022,7 +2022,7 @@ public class UnitFittingRoomView : SubPageContent
 	{
 		List<Cloth> clothes = new List<Cloth>();
 		List<int> clothIDs = new List<int>();
-		int weaponID = 0;
+		int weaponMstID = 0;
 		int weaponLv = 0;
 		
 		foreach (long id in MenuGameData.GetInstance().SelectionWeapons.Selects() )
@@ -2030,7 +2030,7 @@ public class UnitFittingRoomView : SubPageContent
 			Weapon weapon = Player.SearchWeapon(id);
 			if (weapon != null)
 			{
-				weaponID = weapon.mst_id;
+				weaponMstID = weapon.mst_id;
 				weaponLv = weapon.level;
 			}
 		}
@@ -2044,7 +2044,7 @@ public class UnitFittingRoomView : SubPageContent
 				clothIDs.Add(cloth.mst_id);
 			}
 		}
-		_UnderPanel.EffectUpdate(weaponID , clothIDs.ToArray());
+		_UnderPanel.EffectUpdate(weaponMstID , clothIDs.ToArray());
 	}
 	
 	/// <summary>
@@ -2066,7 +2066,7 @@ public class UnitFittingRoomView : SubPageContent
 		
 		List<Cloth> clothes = new List<Cloth>();
 		List<long> clothIDs = new List<long>();
-		int weaponID = 0;
+		int weaponMstID = 0;
 		int weaponLv = 0;
 		
 		foreach (long id in MenuGameData.GetInstance().SelectionWeapons.Selects() )
@@ -2074,7 +2074,7 @@ public class UnitFittingRoomView : SubPageContent
 			Weapon weapon = Player.SearchWeapon(id);
 			if (weapon != null)
 			{
-				weaponID = weapon.mst_id;
+				weaponMstID = weapon.mst_id;
 				weaponLv = weapon.level;
 			}
 		}
@@ -2090,7 +2090,7 @@ public class UnitFittingRoomView : SubPageContent
 		}
 		
 		//武器
-		if(	UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, weaponID) )
+		if(	UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, weaponMstID) )
 		{
 			return true;
 		}

@@ -48,28 +48,28 @@ public class UnitHPIndicator : MonoBehaviour
 		if (m_TimeSpan >= 1.000f && Player.initialized) {
 			m_TimeSpan = 0.0f;
 
-			int level = 1;
-			int hp = 1;
+			int currentHp = 1;
+			int maxHp = 1;
 			if (m_Unit != null) {
-				int a, c, d;
+				int maxLevel, limitBreakLevel, clippedLevel;
 
-				PlayerUtils.UnitLevelCorrelatedParameters(m_Unit.mst_id, m_Unit.level, true, out a, out c, out hp, out d);
-				level = Player.UnitHP(m_Unit, hp);
+				PlayerUtils.UnitLevelCorrelatedParameters(m_Unit.mst_id, m_Unit.level, true, out maxLevel, out limitBreakLevel, out maxHp, out clippedLevel);
+				currentHp = Player.UnitHP(m_Unit, maxHp);
 			}
 			else if (m_Friend != null) {
-				int a, b, e;
-				PlayerUtils.UnitLevelCorrelatedParameters(m_Friend.leader_unit.mst_id, m_Friend.leader_unit.level, true, out a, out b, out hp, out e);
+				int maxLevel, limitBreakLevel, clippedLevel;
+				PlayerUtils.UnitLevelCorrelatedParameters(m_Friend.leader_unit.mst_id, m_Friend.leader_unit.level, true, out maxLevel, out limitBreakLevel, out maxHp, out clippedLevel);
 
-				level = hp;
+				currentHp = maxHp;
 			}
 
 			if (m_LblHP != null) {
-				m_LblHP.text = level.ToString();
+				m_LblHP.text = currentHp.ToString();
 			}
 
 			if (m_LifeGauge != null) {
-				// Max(1, hp) keeps the divisor at least 1, so an hp of zero cannot divide by zero.
-				m_LifeGauge.fillAmount = (float)level / (float)Mathf.Max(1, hp);
+				// Max(1, maxHp) keeps the divisor at least 1, so an hp of zero cannot divide by zero.
+				m_LifeGauge.fillAmount = (float)currentHp / (float)Mathf.Max(1, maxHp);
 			}
 		}
 	}

@@ -318,9 +318,9 @@ public class UnitIcon : MonoBehaviour
 	public void TerrainProperEffect(int value)
 	{
 		string name = "TerrainProper";
-		string name2 = "TerrainProper_AuraMiniShine";
+		string auraMiniShineName = "TerrainProper_AuraMiniShine";
 		this._Effect.GetGameObject(name).SetActive(false);
-		this._Effect.GetGameObject(name2).SetActive(false);
+		this._Effect.GetGameObject(auraMiniShineName).SetActive(false);
 		// -1 and 1 each show one effect; any other result leaves both hidden.
 		switch (UnitManager.Get_MapReasonableResult(value))
 		{
@@ -328,7 +328,7 @@ public class UnitIcon : MonoBehaviour
 			this._Effect.GetGameObject(name).SetActive(true);
 			break;
 		case 1:
-			this._Effect.GetGameObject(name2).SetActive(true);
+			this._Effect.GetGameObject(auraMiniShineName).SetActive(true);
 			break;
 		}
 	}
@@ -352,10 +352,10 @@ public class UnitIcon : MonoBehaviour
 			return;
 		}
 		string name = "TerrainProper_Aura";
-		GameObject gameObject = this._Effect.GetGameObject(name);
-		if (gameObject != null)
+		GameObject auraObject = this._Effect.GetGameObject(name);
+		if (auraObject != null)
 		{
-			gameObject.SetActive(false);
+			auraObject.SetActive(false);
 		}
 		if (!UnitManager.IsLeaderUnit(unit))
 		{
@@ -364,9 +364,9 @@ public class UnitIcon : MonoBehaviour
 		int selectStage = MenuGameData.GetInstance().SelectStage;
 		List<Cloth> list = new List<Cloth>();
 		// Cloth IDs not found in the player's inventory are skipped.
-		foreach (long current in unit.cloths)
+		foreach (long clothId in unit.cloths)
 		{
-			Cloth cloth = Player.SearchCloth(current);
+			Cloth cloth = Player.SearchCloth(clothId);
 			if (cloth != null)
 			{
 				list.Add(cloth);
@@ -374,33 +374,33 @@ public class UnitIcon : MonoBehaviour
 		}
 		Weapon weapon = Player.SearchWeapon(unit.weapon);
 		// 0 is passed when no weapon is found.
-		int num = (weapon != null) ? weapon.mst_id : 0;
+		int weaponMstId = (weapon != null) ? weapon.mst_id : 0;
 		if (UnitManager.IsEventAbilityCheck(EventAbilityType.Unit, unit.mst_id, selectStage))
 		{
-			gameObject = this._Effect.GetGameObject(name);
-			if (gameObject != null)
+			auraObject = this._Effect.GetGameObject(name);
+			if (auraObject != null)
 			{
-				gameObject.SetActive(true);
+				auraObject.SetActive(true);
 			}
 		}
-		else if (UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, num, selectStage))
+		else if (UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, weaponMstId, selectStage))
 		{
-			gameObject = this._Effect.GetGameObject(name);
-			if (gameObject != null)
+			auraObject = this._Effect.GetGameObject(name);
+			if (auraObject != null)
 			{
-				gameObject.SetActive(true);
+				auraObject.SetActive(true);
 			}
 		}
 		else
 		{
-			foreach (Cloth current2 in list)
+			foreach (Cloth cloth in list)
 			{
-				if (UnitManager.IsEventAbilityCheck(EventAbilityType.Avatar, current2.mst_id, selectStage))
+				if (UnitManager.IsEventAbilityCheck(EventAbilityType.Avatar, cloth.mst_id, selectStage))
 				{
-					gameObject = this._Effect.GetGameObject(name);
-					if (gameObject != null)
+					auraObject = this._Effect.GetGameObject(name);
+					if (auraObject != null)
 					{
-						gameObject.SetActive(true);
+						auraObject.SetActive(true);
 					}
 					break;
 				}
@@ -416,16 +416,16 @@ public class UnitIcon : MonoBehaviour
 	{
 		FriendUnit leader_unit = friend.leader_unit;
 		List<Cloth> list = new List<Cloth>();
-		foreach (FriendCloth current in leader_unit.cloths)
+		foreach (FriendCloth friendCloth in leader_unit.cloths)
 		{
 			list.Add(new Cloth
 			{
-				mst_id = current.mst_id,
-				level = current.level
+				mst_id = friendCloth.mst_id,
+				level = friendCloth.level
 			});
 		}
 		MstUnit.Param param = MstUnit.instance.Search(leader_unit.mst_id);
-		int num = (leader_unit.weapon != null) ? leader_unit.weapon.mst_id : 0;
+		int weaponMstId = (leader_unit.weapon != null) ? leader_unit.weapon.mst_id : 0;
 		string name = "TerrainProper_Aura";
 		this._Effect.GetGameObject(name).SetActive(false);
 		int selectStage = MenuGameData.GetInstance().SelectStage;
@@ -433,15 +433,15 @@ public class UnitIcon : MonoBehaviour
 		{
 			this._Effect.GetGameObject(name).SetActive(true);
 		}
-		else if (UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, num, selectStage))
+		else if (UnitManager.IsEventAbilityCheck(EventAbilityType.Weapon, weaponMstId, selectStage))
 		{
 			this._Effect.GetGameObject(name).SetActive(true);
 		}
 		else
 		{
-			foreach (Cloth current2 in list)
+			foreach (Cloth cloth in list)
 			{
-				if (UnitManager.IsEventAbilityCheck(EventAbilityType.Avatar, current2.mst_id, selectStage))
+				if (UnitManager.IsEventAbilityCheck(EventAbilityType.Avatar, cloth.mst_id, selectStage))
 				{
 					this._Effect.GetGameObject(name).SetActive(true);
 					break;
@@ -459,8 +459,7 @@ public class UnitIcon : MonoBehaviour
 		int selectStage = MenuGameData.GetInstance().SelectStage;
 		// 0 and 6 hide the restriction mark; 1 shows the mark without a label; 2 to 5 add the
 		// label for the kind of restriction. Other values leave the previous state.
-		int num = UnitManager.IsStageEntryCheck(selectStage, unitMstID, weaponMstID);
-		switch (num)
+		switch (UnitManager.IsStageEntryCheck(selectStage, unitMstID, weaponMstID))
 		{
 		case 0:
 			this._SortieEffect.SetActive(false);

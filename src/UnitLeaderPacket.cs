@@ -16,7 +16,7 @@ public partial class JsonRpc : MonoBehaviour {
 			// the success callback is skipped.
 			error = mdr.GetError();
 			if(error == null) {
-				var res = mdr.GetResult() as UnitLeaderRes;
+				var res = mdr.GetResult();
 				lastActivity = res.last_activity;
 				// Without a callback the reply is still decoded and last_activity still recorded.
 				if(onSuccess != null) {

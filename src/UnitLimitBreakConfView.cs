@@ -66,7 +66,7 @@ public class UnitLimitBreakConfView : SubPageContent
 		PostUnitLimitBreakFusionCheck();
 
 		// BANのみ表示
-		_Background.NextBarrackType(1);
+		_Background.NextBarrackType(MenuBackgroundController.BarrackType.Personal);
 	}
 
 
@@ -179,9 +179,9 @@ public class UnitLimitBreakConfView : SubPageContent
 				null,
 				UnitFusionType.LimitBreak,
 				delegate(JsonRpc.Fusion_unitStartRes res) {
-				int additinal = res.unit.additional_level;
+				int additionalLevel = res.unit.additional_level;
 				print ("+++ unit : " + res.unit.mst_id);
-				print ("additional : " + (additinal - _BaseUnitData.additional_level));
+				print ("additional : " + (additionalLevel - _BaseUnitData.additional_level));
 				print ("additional_level : " + res.unit.additional_level);
 				// The result view needs its data before the page switch, because its BeginPageIn
 				// reads it.

@@ -95,7 +95,7 @@ public class UnitLimitBreakListView : SubPageContent
 		m_BilletsCameraListView.ResetScrollArea( MenuGameData.GetInstance().BilletIDs.Count );
 
 		// BANのみ表示
-		_Background.NextBarrackType(1);
+		_Background.NextBarrackType(MenuBackgroundController.BarrackType.Personal);
 
 		//コンテンツ
 		if(_ContentInstance == null)
@@ -237,12 +237,12 @@ public class UnitLimitBreakListView : SubPageContent
 			print ("id2 : " + id);	
 		}
 
-		long[] unit = MenuGameData.GetInstance().SelectionUnits.Selects();
-		long[] bullet = MenuGameData.GetInstance().SelectionBillets.Selects();
+		long[] unitIDs = MenuGameData.GetInstance().SelectionUnits.Selects();
+		long[] billetIDs = MenuGameData.GetInstance().SelectionBillets.Selects();
 		// Selected units come first and selected billets after them in a single array.
-		long[] list = new long[unit.Length + bullet.Length];
-		System.Array.Copy(unit, list, unit.Length);
-		System.Array.Copy(bullet, 0, list, unit.Length, bullet.Length);
+		long[] list = new long[unitIDs.Length + billetIDs.Length];
+		System.Array.Copy(unitIDs, list, unitIDs.Length);
+		System.Array.Copy(billetIDs, 0, list, unitIDs.Length, billetIDs.Length);
 		// Nothing picked: show an error and stay on this page.
 		if(list.Length == 0){
 			MessageDialogSimple.OpenOK("エラー","合成対象が選択されていません。",0.15f,null,string.Empty);

@@ -59,7 +59,7 @@ public class UnitLimitBreakResultView : SubPageContent
 		// Only one effect instance exists at a time; EndEnhanceEffect clears it so the next call
 		// makes a fresh one.
 		if( _EffectInstance == null ) {
-			_EffectInstance = Instantiate( _EnhanceEffectPrefab ) as GameObject;
+			_EffectInstance = Instantiate( _EnhanceEffectPrefab );
 			// The effect is always spawned 100 units to the right of the origin.
 			_EffectInstance.transform.localPosition = new Vector3( 100.0f, 0.0f, 0.0f );
 			_EffectInstance.SetActive( true );
@@ -146,8 +146,8 @@ public class UnitLimitBreakResultView : SubPageContent
 		}
 
 		// Only the additional level gain goes in; the other five rise values stay zero.
-		UnitRiseParameter param2 = new UnitRiseParameter(0, 0, 0, 0, 0, resultUnit.additional_level-baseData.additional_level);
-		_ContentInstance.GetComponent<UnitRiseContent>().UpdateRiseParams(param2);
+		UnitRiseParameter riseParameter = new UnitRiseParameter(0, 0, 0, 0, 0, resultUnit.additional_level-baseData.additional_level);
+		_ContentInstance.GetComponent<UnitRiseContent>().UpdateRiseParams(riseParameter);
 		// The level-up popup appears half a second after the page fills.
 		Invoke("OnLevelUpEvent", .5f);
 

@@ -208,17 +208,17 @@ public class UnitListContent : UnitBaseContent
 					Unit unit = Player.SearchUnit((int)unit_id);
 					if (unit != null)
 					{
-						int hp;
-						int attack;
-						int defense;
-						int cost;
+						int maxHp;
+						int maxLevel;
+						int limitBreakLevel;
+						int clippedLevel;
 
-						PlayerUtils.UnitLevelCorrelatedParameters(unit.mst_id, unit.level, true, out attack, out defense, out hp, out cost);
-						int current_hp = Player.UnitHP(unit, hp);
+						PlayerUtils.UnitLevelCorrelatedParameters(unit.mst_id, unit.level, true, out maxLevel, out limitBreakLevel, out maxHp, out clippedLevel);
+						int current_hp = Player.UnitHP(unit, maxHp);
 
 						// Max HP is taken at the unit's level; a max HP of 0 would make this a
 						// division by zero in float, giving NaN or infinity.
-						_LifeBar.fillAmount = (float)current_hp / (float)hp;
+						_LifeBar.fillAmount = (float)current_hp / (float)maxHp;
 					}
 
 				}

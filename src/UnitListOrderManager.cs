@@ -32,14 +32,14 @@ public class UnitListOrderManager {
 
 			// Each kept unit is wrapped so a per-list PossessionCount can sit beside it. The count
 			// starts fresh for every call and is never stored on the Unit.
-			UnitState temp = new UnitState();
-			temp.unit = unit;
+			UnitState unitState = new UnitState();
+			unitState.unit = unit;
 				
 
 			// A mask of zero means no filter: every unit with a master record is kept, including
 			// summons and material units.
-			if(mask ==0){
-				nowList.Add(temp);
+			if(mask == SortMaskUnit.None){
+				nowList.Add(unitState);
 				continue;
 			}
 			// Favorite takes priority over every other bit. Any mask that contains it keeps only
@@ -50,7 +50,7 @@ public class UnitListOrderManager {
 			{
 				if(unit.protect > 0)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 				}
 				continue;
 			}
@@ -61,7 +61,7 @@ public class UnitListOrderManager {
 			{
 				if((mask & SortMaskUnit.Summon) != 0)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 				}
 				continue;
 			}
@@ -80,7 +80,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Sword)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -88,7 +88,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LargeSword)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -96,7 +96,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Knife)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -104,7 +104,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Club)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -112,7 +112,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Spear)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -120,7 +120,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Bow)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -128,7 +128,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Wand)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				}
 			}
@@ -136,7 +136,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LongBow)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 					continue;
 				};
 			}
@@ -146,7 +146,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.type == UnitType.Material)
 				{
-					nowList.Add(temp);
+					nowList.Add(unitState);
 				}
 			}
 		}
@@ -1082,7 +1082,7 @@ public class UnitListOrderManager {
 		Debug.Log("CreateFriendQuestList : mask: " + mask + " type: " + type + " order: " + order);
 
 		// マスクで絞り込み
-		List<FriendQuest> textList = new List<FriendQuest>();
+		List<FriendQuest> filteredList = new List<FriendQuest>();
 		foreach(FriendQuest friendUnit in _friendList)
 		{
 			// 友達のprotectが1以上になることはないので，無条件でfalse扱いで問題無し
@@ -1096,8 +1096,8 @@ public class UnitListOrderManager {
 				continue;
 			}
 
-			if(mask ==0){
-				textList.Add(friendUnit);
+			if(mask == SortMaskUnit.None){
+				filteredList.Add(friendUnit);
 				continue;
 			}
 			// For friends, Favorite is tested for equality, not as a bit. Favorite alone keeps
@@ -1105,7 +1105,7 @@ public class UnitListOrderManager {
 			// this branch and filters by weapon only.
 			if(mask == SortMaskUnit.Favorite)
 			{
-				textList.Add(friendUnit);
+				filteredList.Add(friendUnit);
 				continue;
 			}
 
@@ -1115,7 +1115,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Sword)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1123,7 +1123,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LargeSword)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1131,7 +1131,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Knife)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1139,7 +1139,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Club)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1147,7 +1147,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Spear)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1155,7 +1155,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Bow)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1163,7 +1163,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Wand)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1171,17 +1171,17 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LongBow)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				};
 			}
 		}
 
 		// マスクがかかっているユニットのソートを実行
-		textList = SortFriendList(textList, mask, order, type);
+		filteredList = SortFriendList(filteredList, mask, order, type);
 
-		Debug.Log("CreateUnits Finish ListCount:" + textList.Count);
-		return textList;
+		Debug.Log("CreateUnits Finish ListCount:" + filteredList.Count);
+		return filteredList;
 	}
 
 	/// <summary>
@@ -1193,7 +1193,7 @@ public class UnitListOrderManager {
 		Debug.Log("SortFriendList | mask: " + mask + " type: " + type + " order: " + order);
 
 		// マスクで絞り込み
-		List<FriendQuest> textList = new List<FriendQuest>();
+		List<FriendQuest> filteredList = new List<FriendQuest>();
 		foreach(FriendQuest friendUnit in _friendList)
 		{
 			// 友達のprotectが1以上になることはないので，無条件でfalse扱いで問題無し
@@ -1207,13 +1207,13 @@ public class UnitListOrderManager {
 
 			// Same mask rules as in CreateFriendQuestList. This repeat lets callers re-sort a list
 			// that was never filtered.
-			if(mask ==0){
-				textList.Add(friendUnit);
+			if(mask == SortMaskUnit.None){
+				filteredList.Add(friendUnit);
 				continue;
 			}
 			if(mask == SortMaskUnit.Favorite)
 			{
-				textList.Add(friendUnit);
+				filteredList.Add(friendUnit);
 				continue;
 			}
 
@@ -1221,7 +1221,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Sword)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1229,7 +1229,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LargeSword)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1237,7 +1237,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Knife)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1245,7 +1245,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Club)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1253,7 +1253,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Spear)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1261,7 +1261,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Bow)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1269,7 +1269,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.Wand)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				}
 			}
@@ -1277,7 +1277,7 @@ public class UnitListOrderManager {
 			{
 				if(unitParam.weaponType == WeaponType.LongBow)
 				{
-					textList.Add(friendUnit);
+					filteredList.Add(friendUnit);
 					continue;
 				};
 			}
@@ -1288,155 +1288,155 @@ public class UnitListOrderManager {
 		{
 			if(type == SortType.ID)
 			{
-				textList.Sort(Friend_CompareID_Asc);
+				filteredList.Sort(Friend_CompareID_Asc);
 			}
 			else if(type == SortType.Level)
 			{
-				textList.Sort(Friend_CompareLevel_Asc);
+				filteredList.Sort(Friend_CompareLevel_Asc);
 			}
 			else if(type == SortType.Rarity)
 			{
-				textList.Sort(Friend_CompareRarity_Asc);
+				filteredList.Sort(Friend_CompareRarity_Asc);
 			}
 			else if(type == SortType.Hp)
 			{
-				textList.Sort(Friend_CompareHp_Asc);
+				filteredList.Sort(Friend_CompareHp_Asc);
 			}
 			else if(type == SortType.Cost)
 			{
-				textList.Sort(Friend_CompareCost_Asc);
+				filteredList.Sort(Friend_CompareCost_Asc);
 			}
 			else if(type == SortType.Attack)
 			{
-				textList.Sort(Friend_CompareAttack_Asc);
+				filteredList.Sort(Friend_CompareAttack_Asc);
 			}
 			else if(type == SortType.Defense)
 			{
-				textList.Sort(Friend_CompareDefense_Asc);
+				filteredList.Sort(Friend_CompareDefense_Asc);
 			}
 			else if(type == SortType.MeleeResist)
 			{
-				textList.Sort(Friend_CompareMeleeResist_Asc);
+				filteredList.Sort(Friend_CompareMeleeResist_Asc);
 			}
 			else if(type == SortType.RangeResist)
 			{
-				textList.Sort(Friend_CompareRangeResist_Asc);
+				filteredList.Sort(Friend_CompareRangeResist_Asc);
 			}
 			else if(type == SortType.AreaResist)
 			{
-				textList.Sort(Friend_CompareAreaResist_Asc);
+				filteredList.Sort(Friend_CompareAreaResist_Asc);
 			}
 			else if(type == SortType.Plain)
 			{
-				textList.Sort(Friend_ComparePlain_Asc);
+				filteredList.Sort(Friend_ComparePlain_Asc);
 			}
 			else if(type == SortType.Wasteland)
 			{
-				textList.Sort(Friend_CompareWasteland_Asc);
+				filteredList.Sort(Friend_CompareWasteland_Asc);
 			}
 			else if(type == SortType.Desert)
 			{
-				textList.Sort(Friend_CompareDesert_Asc);
+				filteredList.Sort(Friend_CompareDesert_Asc);
 			}
 			else if(type == SortType.Water)
 			{
-				textList.Sort(Friend_CompareWater_Asc);
+				filteredList.Sort(Friend_CompareWater_Asc);
 			}
 			else if(type == SortType.Bush)
 			{
-				textList.Sort(Friend_CompareBush_Asc);
+				filteredList.Sort(Friend_CompareBush_Asc);
 			}
 			else if(type == SortType.Air)
 			{
-				textList.Sort(Friend_CompareAir_Asc);
+				filteredList.Sort(Friend_CompareAir_Asc);
 			}
 			else if(type == SortType.GetOrder)
 			{
-				textList.Sort(Friend_CompareGetOrder_Asc);
+				filteredList.Sort(Friend_CompareGetOrder_Asc);
 			}
 			else if(type == SortType.Time)
 			{
 				// For friends, Time sorts by the span since each friend's last login.
-				textList.Sort(Friend_CompareLoginDay_Asc);
+				filteredList.Sort(Friend_CompareLoginDay_Asc);
 			}
 		}
 		else
 		{
 			if(type == SortType.ID)
 			{
-				textList.Sort(Friend_CompareID_Desc);
+				filteredList.Sort(Friend_CompareID_Desc);
 			}
 			else if(type == SortType.Level)
 			{
-				textList.Sort(Friend_CompareLevel_Desc);
+				filteredList.Sort(Friend_CompareLevel_Desc);
 			}
 			else if(type == SortType.Rarity)
 			{
-				textList.Sort(Friend_CompareRarity_Desc);
+				filteredList.Sort(Friend_CompareRarity_Desc);
 			}
 			else if(type == SortType.Hp)
 			{
-				textList.Sort(Friend_CompareHp_Desc);
+				filteredList.Sort(Friend_CompareHp_Desc);
 			}
 			else if(type == SortType.Cost)
 			{
-				textList.Sort(Friend_CompareCost_Desc);
+				filteredList.Sort(Friend_CompareCost_Desc);
 			}
 			else if(type == SortType.Attack)
 			{
-				textList.Sort(Friend_CompareAttack_Desc);
+				filteredList.Sort(Friend_CompareAttack_Desc);
 			}
 			else if(type == SortType.Defense)
 			{
-				textList.Sort(Friend_CompareDefense_Desc);
+				filteredList.Sort(Friend_CompareDefense_Desc);
 			}
 			else if(type == SortType.MeleeResist)
 			{
-				textList.Sort(Friend_CompareMeleeResist_Desc);
+				filteredList.Sort(Friend_CompareMeleeResist_Desc);
 			}
 			else if(type == SortType.RangeResist)
 			{
-				textList.Sort(Friend_CompareRangeResist_Desc);
+				filteredList.Sort(Friend_CompareRangeResist_Desc);
 			}
 			else if(type == SortType.AreaResist)
 			{
-				textList.Sort(Friend_CompareAreaResist_Desc);
+				filteredList.Sort(Friend_CompareAreaResist_Desc);
 			}
 			else if(type == SortType.Plain)
 			{
-				textList.Sort(Friend_ComparePlain_Desc);
+				filteredList.Sort(Friend_ComparePlain_Desc);
 			}
 			else if(type == SortType.Wasteland)
 			{
-				textList.Sort(Friend_CompareWasteland_Desc);
+				filteredList.Sort(Friend_CompareWasteland_Desc);
 			}
 			else if(type == SortType.Desert)
 			{
-				textList.Sort(Friend_CompareDesert_Desc);
+				filteredList.Sort(Friend_CompareDesert_Desc);
 			}
 			else if(type == SortType.Water)
 			{
-				textList.Sort(Friend_CompareWater_Desc);
+				filteredList.Sort(Friend_CompareWater_Desc);
 			}
 			else if(type == SortType.Bush)
 			{
-				textList.Sort(Friend_CompareBush_Desc);
+				filteredList.Sort(Friend_CompareBush_Desc);
 			}
 			else if(type == SortType.Air)
 			{
-				textList.Sort(Friend_CompareAir_Desc);
+				filteredList.Sort(Friend_CompareAir_Desc);
 			}
 			else if(type == SortType.GetOrder)
 			{
-				textList.Sort(Friend_CompareGetOrder_Desc);
+				filteredList.Sort(Friend_CompareGetOrder_Desc);
 			}
 			else if(type == SortType.Time)
 			{
-				textList.Sort(Friend_CompareLoginDay_Desc);
+				filteredList.Sort(Friend_CompareLoginDay_Desc);
 			}
 		}
 
-		return textList;
+		return filteredList;
 	}
 
 	// grid整列用のメソッド
@@ -1727,7 +1727,7 @@ public class UnitListOrderManager {
 
 			clothList.Add(cloth);
 			clothMasterIdList.Add(friendClothUnit.mst_id);
-			clothMasterIdList_long.Add((long)friendClothUnit.mst_id);
+			clothMasterIdList_long.Add(friendClothUnit.mst_id);
 			clothLevelList.Add(friendClothUnit.level);
 		}
 

@@ -196,18 +196,18 @@ public class UnitManageSquadListView : SubPageContent
 		if (sender.Owner == m_UnitsCameraListView)
 		{
 			//対象のIDを取得
-			long uintID = MenuGameData.GetInstance().UnitIDs[sender.Index];
+			long unitID = MenuGameData.GetInstance().UnitIDs[sender.Index];
 			
 			//選択情報に切り替えを
-			if (MenuGameData.GetInstance().SelectionUnits.IsSelected(uintID))
+			if (MenuGameData.GetInstance().SelectionUnits.IsSelected(unitID))
 			{
 				// Tapping a selected unit again unselects it, so each tap toggles; no limit
 				// applies to squad selections.
-				MenuGameData.GetInstance().SelectionUnits.Unselect(uintID);
+				MenuGameData.GetInstance().SelectionUnits.Unselect(unitID);
 			}
 			else
 			{
-				MenuGameData.GetInstance().SelectionUnits.Select(uintID);
+				MenuGameData.GetInstance().SelectionUnits.Select(unitID);
 			}
 			
 			//コンテンツの更新
@@ -276,9 +276,9 @@ public class UnitManageSquadListView : SubPageContent
             {
                 if (lists[i].active)
                 {
-                    UnitListContent content = lists[i].content.GetComponent<UnitListContent>() as UnitListContent;
-                    long uintID = MenuGameData.GetInstance().UnitIDs[content.Index];
-                    if (System.Array.Exists(unitIDs, l => l == uintID))
+                    UnitListContent content = lists[i].content.GetComponent<UnitListContent>();
+                    long unitID = MenuGameData.GetInstance().UnitIDs[content.Index];
+                    if (System.Array.Exists(unitIDs, l => l == unitID))
                         panels.Add(lists[i].content);
                 }
             }
@@ -292,7 +292,7 @@ public class UnitManageSquadListView : SubPageContent
             {
                 if (lists[i].active)
                 {
-                    BilletListContent content = lists[i].content.GetComponent<BilletListContent>() as BilletListContent;
+                    BilletListContent content = lists[i].content.GetComponent<BilletListContent>();
                     long billetID = MenuGameData.GetInstance().BilletIDs[content.Index];
                     if (System.Array.Exists(billetIDs, l => l == billetID))
                         panels.Add(lists[i].content);

@@ -107,7 +107,7 @@ public class UnitManager
 		List<long> materialMstUnits = new List<long>();
 		// The unit's own master id is always allowed, so other copies of the same unit qualify as
 		// material alongside the special-evolution materials.
-		materialMstUnits.Add((long)self.mst_id);
+		materialMstUnits.Add(self.mst_id);
 
 		MstUnit.Param selfMstUnit = MstUnit.instance.Search(self.mst_id);
 
@@ -139,7 +139,7 @@ public class UnitManager
 				// units without one are left out.
 				if(mstUnit.id == mstUnitSpecialExp.mstUnitId && mstUnitSpecialExp.type == 2) //Type=2が特殊進化
 				{
-					materialMstUnits.Add((long)mstUnit.id);
+					materialMstUnits.Add(mstUnit.id);
 					break;
 				}
 			}
@@ -253,12 +253,12 @@ public class UnitManager
 			Unit unit = Player.SearchUnit(unitID);
 			if (null != unit)
 			{
-				int maxHP, maxMP, defaultMaxHP, defaultMaxMP;
-				// Argument order here is default MP, then default HP, then max HP, then max MP.
+				int maxHP, clippedLevel, limitBreakLevel, maxLevel;
+				// Only the third out value, the max HP, is used here.
 				// This matches GetMaxHp, which returns the third out value.
 				PlayerUtils.UnitLevelCorrelatedParameters(unit.mst_id, unit.level, true,
-				                                          out defaultMaxMP, out defaultMaxHP,
-				                                          out maxHP, out maxMP);
+				                                          out maxLevel, out limitBreakLevel,
+				                                          out maxHP, out clippedLevel);
 				
 				int nHP = Player.UnitHP(unit, maxHP);
 				// Only units below their computed max HP are returned. IDs that do not resolve to
@@ -499,15 +499,15 @@ public class UnitManager
 	 */
 	public static int GetMaxHp(int mst_unit_id, int unit_level)
 	{
-		int outMp;
-		int outHp;
-		int outMaxMp;
-		int outMaxHp;
+		int maxLevel;
+		int limitBreakLevel;
+		int clippedLevel;
+		int maxHp;
 		PlayerUtils.UnitLevelCorrelatedParameters(mst_unit_id, unit_level, true,
-			                                          out outMp, out outHp,
-			                                          out outMaxHp, out outMaxMp);
+			                                          out maxLevel, out limitBreakLevel,
+			                                          out maxHp, out clippedLevel);
 		
-		return outMaxHp;
+		return maxHp;
 	}
 	
 	/*
@@ -561,7 +561,7 @@ public class UnitManager
 		float next_lv_min_exp = MstUnitLevelExp.instance.Search(level + 1).exp; // 次のレベル到達に必要な最小Exp
 		// Gives the percentage of progress through the current level, truncated. Example: with 100
 		// exp at the current level, 200 at the next, and 150 exp held, the result is 50.
-		return (int)(((float)(exp - cur_lv_min_exp) / (float)(next_lv_min_exp - cur_lv_min_exp)) * 100);
+		return (int)(((exp - cur_lv_min_exp) / (next_lv_min_exp - cur_lv_min_exp)) * 100);
 	}
 
 	/*
@@ -773,7 +773,7 @@ public class UnitManager
 	 * @param	cloth_mst_ids 固有ユニット変換に使用するアバターのマスターIDのリスト
 	 * @param	clothsLevel 固有ユニット変換に使用するアバターのレベルリスト
 	 */
-	public static int GetCost(int mst_unit_id, int mst_weapon_id, int weaponLeve, List<int> cloth_mst_ids, List<int> clothsLevel)
+	public static int GetCost(int mst_unit_id, int mst_weapon_id, int weaponLevel, List<int> cloth_mst_ids, List<int> clothsLevel)
 	{
 		int cost = 0;
 		MstUnit.Param mstUnit = MstUnit.instance.Search(mst_unit_id);
@@ -783,7 +783,7 @@ public class UnitManager
 			cost += mstUnit.cost;
 		}
 
-		cost += GetEquipmentCost(mstUnit, mstDefAvatar, mst_weapon_id, weaponLeve, cloth_mst_ids, clothsLevel);
+		cost += GetEquipmentCost(mstUnit, mstDefAvatar, mst_weapon_id, weaponLevel, cloth_mst_ids, clothsLevel);
 
 		return cost;
 	}
@@ -892,7 +892,7 @@ public class UnitManager
 			{
 				int clothID = (int)cloth_id;
 				Cloth cloth = Player.SearchCloth(clothID);
-				list.Add( (long)cloth.mst_id );
+				list.Add( cloth.mst_id );
 			}
 		}
 

@@ -54,8 +54,6 @@ public class UnitNormalMotionTemplate : UnitMotionTemplate
     {
         // Nothing is inspected, so Check always returns true, whatever clips or deadFadeStartTime
         // are assigned above. A caller that branches on false never takes that branch.
-        bool result = true;
-
-        return result;
+        return true;
     }
 }

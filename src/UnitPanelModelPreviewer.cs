@@ -43,7 +43,7 @@ public class UnitPanelModelPreviewer : MonoBehaviour
 
 		// Layer 8 is applied to the whole hierarchy, so the copy renders only for cameras that
 		// draw that layer.
-		NGUITools.SetLayer( obj, 8 );
+		NGUITools.SetLayer( obj, LayerSettings.GUI );
 
 		obj.transform.parent = modelAnchor.transform;
 		obj.transform.localPosition = Vector3.zero;

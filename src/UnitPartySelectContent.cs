@@ -77,10 +77,10 @@ public class UnitPartySelectContent : UnitListContent
 	private void Update_FitEffect(Unit unit)
 	{
 		string effectName = "TerrainProper";
-		string effectName2 = "TerrainProper_AuraMiniShine";
+		string auraMiniShineName = "TerrainProper_AuraMiniShine";
 
 		_Effect.GetGameObject (effectName).SetActive (false);
-		_Effect.GetGameObject (effectName2).SetActive (false);
+		_Effect.GetGameObject (auraMiniShineName).SetActive (false);
 
 		int stageID = MenuGameData.GetInstance ().SelectStage;
 		// No selected stage (0 or less) means no terrain effect is shown.
@@ -89,16 +89,16 @@ public class UnitPartySelectContent : UnitListContent
 		}
 
 		// 属性相性チェック
-		int anser = UnitManager.GetUnit_MapReasonable (unit, stageID);
+		int reasonableValue = UnitManager.GetUnit_MapReasonable (unit, stageID);
 
 		// -1 shows the TerrainProper effect and 1 the small shine effect; any other result shows
 		// nothing.
-		switch (UnitManager.Get_MapReasonableResult(anser)) {
+		switch (UnitManager.Get_MapReasonableResult(reasonableValue)) {
 		case -1:
 			_Effect.GetGameObject (effectName).SetActive (true);
 			break;
 		case 1:
-			_Effect.GetGameObject (effectName2).SetActive (true);
+			_Effect.GetGameObject (auraMiniShineName).SetActive (true);
 			break;
 		default:
 			break;

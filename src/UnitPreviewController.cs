@@ -284,16 +284,16 @@ public class UnitPreviewController : MonoBehaviour
 	public void OnCleanButtonClicked()
 	{
 		// Toggles every control together, using the avatar table's state as the source of truth.
-		var flag = !avatarTable.gameObject.activeSelf;
-		avatarTable.gameObject.SetActive(flag);
-		unitTable.gameObject.SetActive(flag);
-		stageButton.SetActive(flag);
-		skillButton.SetActive(flag);
-		defaultButton.SetActive(flag);
-		motionButton.SetActive(flag);
-		map.SetActive(flag);
+		var show = !avatarTable.gameObject.activeSelf;
+		avatarTable.gameObject.SetActive(show);
+		unitTable.gameObject.SetActive(show);
+		stageButton.SetActive(show);
+		skillButton.SetActive(show);
+		defaultButton.SetActive(show);
+		motionButton.SetActive(show);
+		map.SetActive(show);
 		// Needs a built unit: unitShadow is only set once a unit has been created.
-		unitShadow.SetActive(flag);
+		unitShadow.SetActive(show);
 	}
 
 	// motion button AddCallBack
@@ -316,8 +316,8 @@ public class UnitPreviewController : MonoBehaviour
 	{
 		// Stops drawing layer 24 and restores layers 0, 9, 12 and 14, then returns the camera to
 		// its pose saved before the skill.
-		fieldCamera.cullingMask &= ~(1 << 24);
-		fieldCamera.cullingMask |= (1 << 0) | (1 << 9) | (1 << 12) | (1 << 14);
+		fieldCamera.cullingMask &= ~LayerSettings.SKILL_BACKGROUND_MASK;
+		fieldCamera.cullingMask |= LayerSettings.DEFAULT_MASK | LayerSettings.BACKGROUND2D_MASK | LayerSettings.FIELD_OBJECT_MASK | LayerSettings.FIELD_MASK;
 		fieldCamera.transform.parent = null;
 		fieldCamera.transform.position = prevPos;
 		fieldCamera.transform.rotation = prevRotation;

@@ -122,7 +122,7 @@ public class UnitRecoveryListView : SubPageContent
                 _Description.text = MessageManager.GetMessage(10001,dict);
 
 				// アイコンのロード
-                IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(1),string.Empty,OnLoadIcon);
+                IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(UseItemData.MstStoneItemID),string.Empty,OnLoadIcon);
 			}
 			else
 			{
@@ -138,11 +138,11 @@ public class UnitRecoveryListView : SubPageContent
                 // アイコンのロード
                 if (_UseItemData.UseStoneCount > 0)
                 {
-                    IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(1), string.Empty, OnLoadIcon);
+                    IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(UseItemData.MstStoneItemID), string.Empty, OnLoadIcon);
                 }
                 else
                 {
-                    IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(5), string.Empty, OnLoadIcon);
+                    IconManager.GetInstance().LoadIcon(ResourceNames.ItemIcon(UseItemData.MstUnitRecoveryItemID), string.Empty, OnLoadIcon);
                 }
 			}
         }
@@ -338,7 +338,7 @@ public class UnitRecoveryListView : SubPageContent
         {
             _MyRoomTop.OnAdvanceMapSelectClick();
         }
-        else if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, 3))
+        else if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, (int)TroopsMenu.UnitPassive))
         {
             _MyRoomTop.OnTroopsUnitDetailViewClick();
         }

@@ -79,7 +79,7 @@ public class UnitRiseContent : UnitBaseContent
 		// Rise values are reset before the unit is loaded, so stats from the last unit never carry
 		// over.
 		_RiseParams.Initialize();
-		base.SetUnitStatus((long)unit_id);
+		base.SetUnitStatus(unit_id);
 	}
 
 	public void UpdateRiseParams(UnitRiseParameter riseParams)

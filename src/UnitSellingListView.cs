@@ -145,16 +145,16 @@ public class UnitSellingListView : SubPageContent
 		if (sender.Owner == m_UnitsCameraListView)
 		{
 			//対象のIDを取得
-			long uintID = MenuGameData.GetInstance().UnitIDs[sender.Index];
+			long unitID = MenuGameData.GetInstance().UnitIDs[sender.Index];
 			
 			//選択情報に切り替えを
-			if (MenuGameData.GetInstance().SelectionUnits.IsSelected(uintID))
+			if (MenuGameData.GetInstance().SelectionUnits.IsSelected(unitID))
 			{
-				MenuGameData.GetInstance().SelectionUnits.Unselect(uintID);
+				MenuGameData.GetInstance().SelectionUnits.Unselect(unitID);
 			}
 			else
 			{
-				MenuGameData.GetInstance().SelectionUnits.Select(uintID);
+				MenuGameData.GetInstance().SelectionUnits.Select(unitID);
 			}
 			
 			//コンテンツの更新
@@ -180,7 +180,7 @@ public class UnitSellingListView : SubPageContent
             // above others while they pan.
             if (lists[i].content != null)
             {
-                UnitBaseContent content = lists[i].content.GetComponent<UnitBaseContent>() as UnitBaseContent;
+                UnitBaseContent content = lists[i].content.GetComponent<UnitBaseContent>();
                 if (content != null)
                     content.DelpthOffset(20);
                 panels.Add(lists[i].content);
@@ -267,7 +267,7 @@ public class UnitSellingListView : SubPageContent
         Debug.Log("PrevMonikerGroop : " + MenuGameData.GetInstance().PrevMoniker.Group);
 
         //直前が詳細表示なら戻る先を変える
-        if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, 3))
+        if (MenuGameData.GetInstance().PrevMoniker.IsEqual(MonikerIndex.Troops, (int)TroopsMenu.UnitPassive))
         {
             m_MyRoomTop.OnTroopsUnitDetailViewClick();
         }

@@ -397,19 +397,19 @@ public class UnitSimpleView : SubPageContent {
 		{
 			this.m_MyRoomTop.OnHomeClick();
 		}
-		else if ( moniker.IsEqual(MonikerIndex.Advance, 4 ) )
+		else if ( moniker.IsEqual(MonikerIndex.Advance, (int)AdvanceMenu.Party ) )
 		{
 			this.m_MyRoomTop.OnAdvanceMapPartySelectClick();
 		}
-		else if ( moniker.IsEqual( MonikerIndex.Troops, 8 ) )
+		else if ( moniker.IsEqual( MonikerIndex.Troops, (int)TroopsMenu.Enhance ) )
 		{
 			this.m_MyRoomTop.OnTroopsUnitEnhanceViewClick();
 		}
-		else if ( moniker.IsEqual( MonikerIndex.Troops, 11 ) )
+		else if ( moniker.IsEqual( MonikerIndex.Troops, (int)TroopsMenu.LimitBreak ) )
 		{
 			this.m_MyRoomTop.OnTroopsUnitLimitBreakViewClick();
 		}
-		else if (moniker.IsEqual(MonikerIndex.Troops, 31))
+		else if (moniker.IsEqual(MonikerIndex.Troops, (int)TroopsMenu.SpSkill))
 		{
 			this.m_MyRoomTop.OnTroopsBuildupUnitsListClick();
 		}

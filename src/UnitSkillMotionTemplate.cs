@@ -29,8 +29,6 @@ public class UnitSkillMotionTemplate : UnitMotionTemplate
 	public bool Check()
 	{
 		// Always returns true; skill, skillCutin, voiceFrame and cameraResetFrame are not checked.
-		bool result = true;
-
-		return result;
+		return true;
 	}
 }

@@ -147,11 +147,11 @@ public class UnitViewController : MonoBehaviour
 		_InformationButton.gameObject.SetActive(isCardView);
 	}
 	
-	private void ChangeNextPrevButtonActivate(bool flag){
+	private void ChangeNextPrevButtonActivate(bool enable){
 		if (_ViewMode == UnitViewMode.Detail){
 			//ユニットビュー上のパーティー、キャラボタンのアクティブを変更する
-			_RightButton.GetComponent<BoxCollider>().enabled = flag;
-			_LeftButton.GetComponent<BoxCollider>().enabled = flag;
+			_RightButton.GetComponent<BoxCollider>().enabled = enable;
+			_LeftButton.GetComponent<BoxCollider>().enabled = enable;
 			
 			// Turning the buttons off and on again re-runs their OnEnable, so NGUI refreshes their
 			// state after the collider change.

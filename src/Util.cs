@@ -26,7 +26,7 @@ public class Util
     {
         // SetParent keeps the prefab's local values, so it ends up offset from the parent rather
         // than kept in place in the world.
-        GameObject obj = UnityEngine.Object.Instantiate(src) as GameObject;
+        GameObject obj = UnityEngine.Object.Instantiate(src);
         SetParent(obj , parent );
 
         // パーティクルのサイズを変更
@@ -47,7 +47,7 @@ public class Util
     /// <returns>ゲームにセットしたエフェクトのGameObject</returns>
     public static GameObject RootEffectInstantiate(GameObject src, Transform parent)
     {
-        GameObject obj = UnityEngine.Object.Instantiate(src) as GameObject;
+        GameObject obj = UnityEngine.Object.Instantiate(src);
 
         // 基点となる部位に設定しなおす
         obj.transform.localPosition = parent.position;
@@ -389,7 +389,7 @@ public class Util
     /// </summary>
     public static string ClipName( AnimationClip clip )
     {
-        if( (AnimationClip)null == clip )
+        if( null == clip )
         {
             return string.Empty;
         }

@@ -131,8 +131,7 @@ public class WebViewManager : MonoBehaviour
     {
 		if (_PanelInst != null)
         {
-			WebViewPanel _webviewpanel = _PanelInst.GetComponent<WebViewPanel>();
-			_webviewpanel.ChangeFooter_Layout(footetype);
+			_PanelInst.GetComponent<WebViewPanel>().ChangeFooter_Layout(footetype);
 		}
 	}
 
@@ -190,8 +189,7 @@ public class WebViewManager : MonoBehaviour
 	{
 		print("OnOpenDetailPage");
 
-		string _detailurl = _RateUrl;
-		ReloadURL(gameObject, _detailurl, "ガチャ", WebViewPanel.FooterType.GachaDetail);
+		ReloadURL(gameObject, _RateUrl, "ガチャ", WebViewPanel.FooterType.GachaDetail);
 	}
 
 	//WebVie戻るときのページOpenイベント
