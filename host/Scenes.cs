@@ -52,7 +52,7 @@ public static class Scenes
 			Loading();
 		});
 		// The layer collision matrix: a side's weapons (player 17, enemy 18) meet only the other side's bodies (15, 16).
-		foreach (var (a, b) in new[] { (15, 17), (16, 18), (17, 17), (18, 18), (17, 18) })
+		foreach (var (a, b) in new[] { (LayerSettings.PLAYER_UNIT, LayerSettings.PLAYER_ATTACK), (LayerSettings.ENEMY_UNIT, LayerSettings.ENEMY_ATTACK), (LayerSettings.PLAYER_ATTACK, LayerSettings.PLAYER_ATTACK), (LayerSettings.ENEMY_ATTACK, LayerSettings.ENEMY_ATTACK), (LayerSettings.PLAYER_ATTACK, LayerSettings.ENEMY_ATTACK) })
 			EngineHost.IgnoreLayerCollision(a, b);
 		EngineHost.RegisterScene("MainStage", () =>
 		{

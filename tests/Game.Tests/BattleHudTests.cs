@@ -52,11 +52,11 @@ public class BattleHudTests
 		Assert.True(StartHarness.Until(() => Application.loadedLevelName == "Map00001"));
 		BattleTests.Begin(() => { });
 		// The boss enters the battle with the raid's hp left after the item, not its full hp.
-		Assert.Equal(hp - 100, (long)Map.instance.boss.hp);
+		Assert.Equal(hp - 100, Map.instance.boss.hp);
 		// A second into the battle the boss shows the item's damage, which raid/start took off the boss's hp.
 		PopupDamageLabel popup = null;
 		Assert.True(StartHarness.Until(() => (popup = Find<PopupDamageLabel>()) != null));
-		Assert.Equal(("100", hp - 100), (popup.m_Label.text, (long)Map.instance.gameInfo.raidStage.hp));
+		Assert.Equal(("100", hp - 100), (popup.m_Label.text, Map.instance.gameInfo.raidStage.hp));
 	}
 
 	[Fact]

@@ -22,9 +22,9 @@ public class EquipmentOrderTests : IDisposable
 
 	// The equipment lists' "filtered" cover: off for GameOptionManager's first-run 8191, on otherwise.
 	[Theory]
-	[InlineData(8191, false)]
-	[InlineData(8191 | (int)SortMaskEquip.SHOW_MAIN_WEAPON, true)]
-	[InlineData(8191 & ~(int)SortMaskEquip.Head, true)]
+	[InlineData((int)SortMaskEquip.DefaultALL, false)]
+	[InlineData((int)SortMaskEquip.DefaultALL | (int)SortMaskEquip.SHOW_MAIN_WEAPON, true)]
+	[InlineData((int)SortMaskEquip.DefaultALL & ~(int)SortMaskEquip.Head, true)]
 	public void FilteredCoverShowsOnlyForANonDefaultMask(int mask, bool filtered)
 	{
 		Assert.Equal(filtered, new GameOption().CheckSortMask((SortMaskEquip)mask));

@@ -73,9 +73,9 @@ public class UnitListOrderTests : IDisposable
 
 	// CheckSortMask lights the sort button's "filtered" cover.
 	[Theory]
-	[InlineData(2047, false)]
-	[InlineData(2047 | (int)SortMaskUnit.Favorite, true)]
-	[InlineData(2047 & ~(int)SortMaskUnit.Bow, true)]
+	[InlineData((int)SortMaskUnit.DefaultALL, false)]
+	[InlineData((int)SortMaskUnit.DefaultALL | (int)SortMaskUnit.Favorite, true)]
+	[InlineData((int)SortMaskUnit.DefaultALL & ~(int)SortMaskUnit.Bow, true)]
 	public void FilteredCoverShowsOnlyForANonDefaultMask(int mask, bool filtered)
 	{
 		Assert.Equal(filtered, new GameOption().CheckSortMask((SortMaskUnit)mask));

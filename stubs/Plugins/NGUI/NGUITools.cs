@@ -6,7 +6,7 @@ static public class NGUITools
 {
 	static public GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		GameObject go = UnityEngine.Object.Instantiate(prefab);
 		if (go != null && parent != null)
 		{
 			Transform t = go.transform;
