@@ -154,7 +154,7 @@ public partial class GameController : MonoBehaviour
 		instance = this;
 		state = State.Initialize;
 		QualitySettings.vSyncCount = 0;
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = Player.GAMEFRAMERATE;
 		StageLoader.enterBattleScene = true;
 	}
 

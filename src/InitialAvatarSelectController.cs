@@ -100,7 +100,7 @@ public class InitialAvatarSelectController : MonoBehaviour
 		m_ProgressBar.ProgressReset();
 		// vSync is turned off so the 30 fps target is the one that applies.
 		QualitySettings.vSyncCount = 0;
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Player.DEFAULTFRAMERATE;
 		
 		// Deactivated and reactivated around the change so the disabled look shows at once;
 		// nothing can be picked yet.

@@ -19,7 +19,7 @@ public class TroopsHeaderEnhanceControl : HeaderBaseControl
         SyncHeaderButton();
         // Uses a fixed barrack background type of 1 on every page-in; _BackgroundID is not used
         // here.
-        _Background.NextBarrackType(1);
+        _Background.NextBarrackType(MenuBackgroundController.BarrackType.Personal);
     }
 
     public override void BeginPageOut(WinMoniker thisMoniker)

@@ -244,7 +244,7 @@ public class WebViewManager : MonoBehaviour
     private void ResetQualitySettings()
     {
         QualitySettings.vSyncCount = 0;
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = Player.DEFAULTFRAMERATE;
     }
 
     //URLを指定した範囲（ワールド座標）に合わせて開く
