@@ -36,25 +36,15 @@ public class SocialJobTests
 		Friends("tap FriendMenuView OnFriendSearchClick", "FriendsSearch");
 		StartHarness.Tap("tap _ButtonID");
 		Assert.True(StartHarness.Opened("_FriendSearchPrefab(Clone)"));
-		StartHarness.Tap("type _FriendSearchPrefab(Clone) " + aki.Id);
-		StartHarness.Tap("tap _FriendSearchPrefab(Clone) OnInputSearchClicked");
-		Assert.True(StartHarness.Settled(() => Row("FriendPickupListContent(Clone)")));
-		Assert.Equal("Aki", MenuGameData.GetInstance().PickupFriendIDs.Single().name);
-	}
-
-	[Fact]
-	public void FriendIdAboveIntRangeIsSearched()
-	{
-		using var h = new StartHarness();
-		Home(h, "Mio", "Aki");
-		Friends("tap FriendMenuView OnFriendSearchClick", "FriendsSearch");
-		StartHarness.Tap("tap _ButtonID");
-		Assert.True(StartHarness.Opened("_FriendSearchPrefab(Clone)"));
 		// Ten digits past int's range are a valid id: friend/search answers that nobody has it.
 		StartHarness.Tap("type _FriendSearchPrefab(Clone) 3000000000");
 		StartHarness.Tap("tap _FriendSearchPrefab(Clone) OnInputSearchClicked");
 		var dialog = Find<FriendIDSearchDialog>();
 		Assert.True(StartHarness.Settled(() => Field<UILabel>(dialog, "_Comment").text == "該当するユーザーはいませんでした"));
+		StartHarness.Tap("type _FriendSearchPrefab(Clone) " + aki.Id);
+		StartHarness.Tap("tap _FriendSearchPrefab(Clone) OnInputSearchClicked");
+		Assert.True(StartHarness.Settled(() => Row("FriendPickupListContent(Clone)")));
+		Assert.Equal("Aki", MenuGameData.GetInstance().PickupFriendIDs.Single().name);
 	}
 
 	[Fact]
