@@ -314,11 +314,9 @@ public class CommandModeController : MonoBehaviour
 		_CommandAutoButton.SetActive(!f);
 	}
 
-	public void TrashUnit(DragDropUnitIcon icon)
+	// The pending auto-summon target follows the hand when the card at its index, or one before it, is taken out.
+	private void OnHandCardRemoved(int index)
 	{
-		int index = castIcon.IndexOf(icon);
-		// Throws if icon is not in the hand, because IndexOf returns -1.
-		castIcon.RemoveAt(index);
 		if (index == _TargetIndex)
 		{
 			_TargetIndex = -1;
@@ -328,6 +326,14 @@ public class CommandModeController : MonoBehaviour
 		{
 			_TargetIndex--;
 		}
+	}
+
+	public void TrashUnit(DragDropUnitIcon icon)
+	{
+		int index = castIcon.IndexOf(icon);
+		// Throws if icon is not in the hand, because IndexOf returns -1.
+		castIcon.RemoveAt(index);
+		OnHandCardRemoved(index);
 		Object.Destroy(icon.gameObject);
 		FillCard(false);
 	}
@@ -371,15 +377,7 @@ public class CommandModeController : MonoBehaviour
 		}
 		int index = castIcon.IndexOf(icon);
 		castIcon.RemoveAt(index);
-		if (index == _TargetIndex)
-		{
-			_TargetIndex = -1;
-			_TargetDelta = 0f;
-		}
-		else if (index < _TargetIndex)
-		{
-			_TargetIndex--;
-		}
+		OnHandCardRemoved(index);
 		Object.Destroy(icon.gameObject);
 		FillCard(false);
 	}
