@@ -224,10 +224,9 @@ public void clean()
 
 	case Function.CameraPath:
 	case Function.CharPath:
-		// Path moves keep only motionPathBegin; motionPath is cleared here as well, despite these
-		// functions being named for it.
+		// Path moves keep only motionPath, the path they follow.
 		message = string.Empty;
-		motionPath = null;
+		motionPathBegin = null;
 		prefab = null;
 		subMovie = null;
 		break;
