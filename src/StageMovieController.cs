@@ -172,6 +172,11 @@ public class StageMovieController : MonoBehaviour
 	/// </summary>
 	private bool							m_Tap           = false;
 	private bool							m_Playing       = false;
+	/// <summary>
+	/// Plays asked for while a movie plays, in order. _PlayFinish starts the first again after its
+	/// StopAllCoroutines, and it leaves the queue when its movie starts.
+	/// </summary>
+	private Queue<IEnumerator>				m_QueuedPlays   = new Queue<IEnumerator>();
 	private bool							m_DebugPlaying  = false;
 	private float							m_PlaySpeedDef  = 0.0f;
 	private int								m_LineY         = 0;
@@ -307,11 +312,15 @@ public class StageMovieController : MonoBehaviour
 
 	/// <summary>
 	/// Undoes everything __Play set up and restores the normal stage view. It stops all coroutines
-	/// first, so no event coroutine can touch objects after they are destroyed.
+	/// first, so no event coroutine can touch objects after they are destroyed; the next queued
+	/// play then waits again in _Play until this teardown is over.
 	/// </summary>
 	private void _PlayFinish()
 	{
 		StopAllCoroutines();
+		if (m_QueuedPlays.Count > 0) {
+			StartCoroutine(m_QueuedPlays.Peek());
+		}
 
 		if (Map.instance != null && Map.instance.mstStage != null) {
 			SoundManager.PlayBGM(Map.instance.mstStage.bgmId);
@@ -378,7 +387,12 @@ public class StageMovieController : MonoBehaviour
 	/// </summary>
 	public void Play(StageMovie demo, float speed, bool debugPlay, bool finishFadeIn, bool finishBlackOut = false)
 	{
-		StartCoroutine(_Play(demo, speed, debugPlay, finishFadeIn, finishBlackOut));
+		IEnumerator play = _Play(demo, speed, debugPlay, finishFadeIn, finishBlackOut);
+		if (m_Playing || m_QueuedPlays.Count > 0) {
+			m_QueuedPlays.Enqueue(play);
+		} else {
+			StartCoroutine(play);
+		}
 	}
 
 	private IEnumerator _Play(StageMovie demo, float speed, bool debugPlay, bool finishFadeIn, bool finishBlackOut)
@@ -387,6 +401,9 @@ public class StageMovieController : MonoBehaviour
 		// UI.
 		while (m_Playing) {
 			yield return null;
+		}
+		if (m_QueuedPlays.Count > 0) {
+			m_QueuedPlays.Dequeue();
 		}
 
 		m_Playing = true;
