@@ -341,9 +341,9 @@ public class MenuNetworkManager
 			{
 				WaitingAnimation.instance.SetConnecting(false);
 
-				// The cached evolution list is only replaced when the response has units; an empty
-				// result keeps the previous cache. A null units array throws here.
-				if (res.units.Length > 0)
+				// The cached evolution list is replaced by every reply that holds a units array, an
+				// empty one too.
+				if (res.units != null)
 				{
 					MenuGameData.GetInstance().InitEvolutionUnits(res.units);
 				}

@@ -111,12 +111,12 @@ public class UnitEvolutionBaseView : SubPageContent
 		} else {
 			MessageWindow.Close();
 
-			// Online, the lists are only sized when the reply holds units; an empty reply leaves
-			// both at zero rows.
+			// Online, the lists are sized from the reply; an empty one shows the "no units"
+			// message.
 			MenuNetworkManager.PostUnitEvolutionList(this.gameObject,
 				new JsonRpc.OnFusion_unitEvolution(
 					res=> {							
-						if (res.units != null && res.units.Length > 0) {
+						if (res.units != null) {
 							ResetScrollArea(MenuGameData.GetInstance().EvolutionUnits.Count, MenuGameData.GetInstance().EvolutionBillets.Count);
 						} 
 						return;

@@ -185,7 +185,8 @@ public class UnitsJobTests
 	{
 		using var h = new StartHarness();
 		long unit = 0;
-		h.Home("Kou", s => { unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
+		// The starting units are already in their last form, so the added one is the only unit to evolve.
+		h.Home("Kou", s => { s.Units.ForEach(u => u["mst_id"] = 1L); unit = Id(s.AddUnit(h.Server.Data, 9, 1)); s.Grant(h.Server.Data, 1, 11, 2); });
 		EvolutionMaterials(unit);
 		// Two crystals (50 points each of the 100 needed) on the material's slider, then the confirmation.
 		var slider = Find<UnitEvolutionSliderContent>().gameObject;
@@ -197,6 +198,13 @@ public class UnitsJobTests
 		Open("tap UnitEvolutionConfView OnEvolutionStart", "TroopsUnitEvolutionResult");
 		Assert.Equal(1, Player.SearchUnit(unit).mst_id);
 		Assert.DoesNotContain(Player.items, i => i.mst_item_id == 11 && i.amount > 0);
+		// Nothing is left to evolve: the list is empty and says so.
+		Open("tap MyRoomTop OnTroopsClick", "Troops");
+		Open("tap MyRoomTop OnTroopsStrengthenClick", "TroopsStrengthenList");
+		Open("tap _ButtonEvolution", "TroopsUnitEvolutionBase");
+		Assert.True(StartHarness.Settled(() => Find<MessageWindow>() != null));
+		Assert.Equal("進化可能なユニットがありません。", Field<UILabel>(Find<MessageWindow>(), "_MessageLabel").text);
+		Assert.Empty(Rows<EvolutionUnitListContent>());
 	}
 
 	[Fact]
