@@ -17,11 +17,11 @@ public class EquipmentGachaResultContent : EquipmentListContent {
         {
             if (item.ItemType == RewardType.Weapon)
             {
-                return new EquipmentListItem((long)item.PickUpID, 0);
+                return new EquipmentListItem((long)item.PickUpID, 0) { isMasterID = true };
             }
             else if (item.ItemType == RewardType.Avatar)
             {
-                return new EquipmentListItem(0, (long)item.PickUpID);
+                return new EquipmentListItem(0, (long)item.PickUpID) { isMasterID = true };
             }
         }
         // Reward types other than weapon and avatar yield null, which callers dereference without

@@ -10,6 +10,7 @@ public class EquipmentListItem {
 	public long clothID;
 	public int  otherEquipped;
 	public int  PossessionCount;
+	public bool isMasterID;	// the IDs are master IDs (a gacha pickup), not IDs of owned items
 	public List < EquipmentListItem > List = new List<EquipmentListItem>();
 
 	public EquipmentListItem() {}
@@ -24,6 +25,7 @@ public class EquipmentListItem {
 
 	public int mst_id {
 		get {
+			if ( isMasterID ) { return (int)( weaponID > 0 ? weaponID : clothID ); }
 			if ( weaponID > 0 ) {
 				// Assumes the owned weapon or cloth exists; a failed lookup throws here, unlike in
 				// rarity.
@@ -38,6 +40,8 @@ public class EquipmentListItem {
 
 	public int level {
 		get {
+			// A pickup is a new item: level 1.
+			if ( isMasterID ) { return 1; }
 			if ( weaponID > 0 ) {
 				return Player.SearchWeapon( weaponID ).level;
 			}
@@ -115,6 +119,7 @@ public class EquipmentListItem {
 
 	public bool IsLock {
 		get {
+			if ( isMasterID ) { return false; }
 			if ( weaponID > 0 ) {
 				if (Player.SearchWeapon (weaponID) == null) {
 					return false;
