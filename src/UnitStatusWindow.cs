@@ -92,8 +92,9 @@ public class UnitStatusWindow : MonoBehaviour {
 		m_BaseParams.Hp = uc.hp.ToString();
 		m_BaseParams.Cost = uc.cost.ToString();
 		m_BaseParams.Level = uc.level.ToString();
-		// MaxLevel is filled from the current level as well.
-		m_BaseParams.MaxLevel = uc.level.ToString();
+		// A player's unit shows its cap with its added levels (UnitManager.GetMaxLevel, kept in
+		// _NowLimitLevel); other entries, which leave that 0, show their rarity's max level.
+		m_BaseParams.MaxLevel = ( uc.entryUnit._NowLimitLevel > 0 ? uc.entryUnit._NowLimitLevel : uc.entryUnit.maxLevel ).ToString();
 		
 		// Hidden by default and shown again only for a friend whose record is found.
 		m_FriendPanel.gameObject.SetActive( false );
