@@ -107,7 +107,7 @@ public class CardEffectView : MonoBehaviour {
 		SetEffectSettings( effectType );
 		SetCardFrame( Mathf.Max( 1, Mathf.Min( (int)mstWeapon.rarity, 8 ) ) );
 
-		IconManager.GetInstance().LoadCard(ResourceNames.AvatarModel(mstWeapon.id), string.Empty, OnLoadCard );
+		IconManager.GetInstance().LoadCard(ResourceNames.WeaponModel(mstWeapon.model != 0 ? mstWeapon.model : mstWeapon.id), string.Empty, OnLoadCard );
 		_CardDetail.LoadCard(mstWeapon, false, false, false, this.gameObject);
 	}
 

@@ -79,7 +79,7 @@ public class EnhanceEffectView : MonoBehaviour
 		SetCardFrame(Mathf.Max(1, Mathf.Min(mstWeapon.rarity, 8)));
 
 		// カード
-		IconManager.GetInstance().LoadCard(ResourceNames.AvatarModel(mstWeapon.id), string.Empty, OnLoadCard);
+		IconManager.GetInstance().LoadCard(ResourceNames.WeaponModel(mstWeapon.model != 0 ? mstWeapon.model : mstWeapon.id), string.Empty, OnLoadCard);
 
 		// カード情報
 		_CardDetail.LoadCard(mstWeapon, false, false, false, this.gameObject);

@@ -83,6 +83,10 @@ public class GoodsJobTests
 		Assert.Null(Player.SearchWeapon(material));
 		Assert.Equal((60, 2950), (Player.SearchWeapon(id).exp, Player.user.zec));
 		Assert.True(Player.SearchWeapon(id).level > 1);
+		// The result's card is the weapon's own picture, named by its model.
+		var weapon = MstWeapon.instance.Search(Player.SearchWeapon(id).mst_id);
+		var card = ResourceNames.WeaponModel(weapon.model != 0 ? weapon.model : weapon.id) + "/";
+		Assert.True(StartHarness.Settled(() => Field<System.Collections.Generic.List<IconData>>(IconManager.GetInstance(), "m_IconCache").Exists(d => d.icontype == IconData.ICONTYPE.CARD && d.iconname == card)));
 	}
 
 	[Fact]
