@@ -172,7 +172,7 @@ public class IconManager : MonoBehaviour
 					}
 					if (iconsprite != null) {
 						iconsprite.Name = iconname;
-						IconData data = IconData.SearchThunk(iconname + "/" + iconLayer);
+						IconData data = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
 						if ((data.cache as IconDataImplBundle) == null) {
 							if (data.cache != null)
 								data.cache.Release();
@@ -198,18 +198,23 @@ public class IconManager : MonoBehaviour
 					PrefabData data = go.GetComponent<PrefabData>();
 					if (data != null) {
 						UIIconData uiicondata = UIIconData.FromPrefabData(data);
-						UIIconData iconData = IconData.SearchThunk(iconname + "/" + iconLayer).data;
+						IconData icon = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
+						if (icon.data == null) {
+							icon.data = gameObject.AddComponent<UIIconData>();
+							icon.cache = icon.data.IconData;
+						}
+						UIIconData iconData = icon.data;
 						if (iconData != null)
 							iconData.OnLoadIconReload(uiicondata);
-						foreach (IconData.OnLoadIcon onLoad in IconData.SearchThunk(iconname + "/" + iconLayer).waitinglist) {
+						foreach (IconData.OnLoadIcon onLoad in icon.waitinglist) {
 							try {
 								if (iconData != null)
-									onLoad (new IconDataRef (IconData.SearchThunk(iconname + "/" + iconLayer)));
+									onLoad (new IconDataRef (icon));
 							} catch (Exception e) {
 								Debug.LogException (e);
 							}
 						}
-						IconData.SearchThunk(iconname + "/" + iconLayer).waitinglist.Clear ();
+						icon.waitinglist.Clear ();
 					}
 				}
 				// 次のフレームまで待つ
