@@ -825,15 +825,19 @@ public class TutorialController : MonoBehaviour
 		m_LocalValue = localValueTmp;
 
 		// Queued callbacks are sent only after every item has run, so receivers see all the flags,
-		// progress and locks set by this event.
-		for (int i = 0; i < m_CallbackTarget.Count; ++i)
+		// progress and locks set by this event. They are sent from copies, since a callback may
+		// fire another event that clears and refills the lists.
+		string[] callbackTarget = m_CallbackTarget.ToArray();
+		string[] callbackMethod = m_CallbackMethod.ToArray();
+		string[] callbackParam = m_CallbackParam.ToArray();
+		for (int i = 0; i < callbackTarget.Length; ++i)
 		{
-			if (m_CallbackTarget[i].CompareTo(string.Empty) != 0)
+			if (callbackTarget[i].CompareTo(string.Empty) != 0)
 			{
-				GameObject go = GameObject.Find(m_CallbackTarget[i]);
+				GameObject go = GameObject.Find(callbackTarget[i]);
 				if (go != null)
 				{
-					go.SendMessage(m_CallbackMethod[i], m_CallbackParam[i], SendMessageOptions.DontRequireReceiver);
+					go.SendMessage(callbackMethod[i], callbackParam[i], SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}
