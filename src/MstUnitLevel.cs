@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Level caps per rarity. Rows are keyed by id, not rarity; looking up by rarity needs a scan of
-/// list.
+/// Level caps per rarity. A row's id is its rarity, so callers search by rarity.
 /// </summary>
 public class MstUnitLevel : ScriptableObject
 {
