@@ -122,7 +122,7 @@ public class IconManager : MonoBehaviour
 					}
 					if (iconsprite != null) {
 						iconsprite.Name = iconname;
-						IconData data = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
+						IconData data = CachedIcon(iconname, iconLayer);
 						if ((data.cache as IconDataImplBundle) == null) {
 							if (data.cache != null)
 								data.cache.Release();
@@ -172,7 +172,7 @@ public class IconManager : MonoBehaviour
 					}
 					if (iconsprite != null) {
 						iconsprite.Name = iconname;
-						IconData data = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
+						IconData data = CachedIcon(iconname, iconLayer);
 						if ((data.cache as IconDataImplBundle) == null) {
 							if (data.cache != null)
 								data.cache.Release();
@@ -198,7 +198,7 @@ public class IconManager : MonoBehaviour
 					PrefabData data = go.GetComponent<PrefabData>();
 					if (data != null) {
 						UIIconData uiicondata = UIIconData.FromPrefabData(data);
-						IconData icon = m_IconCache.Find(d => d.iconname == iconname + "/" + iconLayer) ?? IconData.SearchThunk(iconname + "/" + iconLayer);
+						IconData icon = CachedIcon(iconname, iconLayer);
 						if (icon.data == null) {
 							icon.data = gameObject.AddComponent<UIIconData>();
 							icon.cache = icon.data.IconData;
@@ -234,6 +234,14 @@ public class IconManager : MonoBehaviour
 		if (m_Queueing < 4) {
 			StartCoroutine(Queueing());
 		}
+	}
+
+	// The cache's entry for a loaded icon, or the search thunk when the entry has left the cache.
+	IconData CachedIcon(string iconname, string iconLayer)
+	{
+		IconData thunk = IconData.SearchThunk(iconname + "/" + iconLayer);
+		int findindex = m_IconCache.BinarySearch(thunk);
+		return 0 <= findindex ? m_IconCache[findindex] : thunk;
 	}
 
 	public bool LoadIcon(string iconname, string iconLayer, IconData.OnLoadIcon onLoad)
