@@ -341,12 +341,9 @@ public class MenuNetworkManager
 			{
 				WaitingAnimation.instance.SetConnecting(false);
 
-				// The cached evolution list is replaced by every reply that holds a units array, an
-				// empty one too.
-				if (res.units != null)
-				{
-					MenuGameData.GetInstance().InitEvolutionUnits(res.units);
-				}
+				// Every reply replaces the cached evolution list, an empty one too (a null array
+				// leaves it as it was).
+				MenuGameData.GetInstance().InitEvolutionUnits(res.units);
 				       onSuccess(res);
 			}
 			, (int error_code) => 
